@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A distinct FlyoffAnimalText kind with no added behaviour.
+/// </summary>
+public class FlyoffAnimalTextLuckyEvent : FlyoffAnimalText
+{
+}

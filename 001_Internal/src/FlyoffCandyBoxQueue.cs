@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A distinct FlyoffCandyBox kind with no added behaviour.
+/// </summary>
+public class FlyoffCandyBoxQueue : FlyoffCandyBox
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A distinct FlyoffCandy kind with no added behaviour.
+/// </summary>
+public class FlyoffCandyProduct : FlyoffCandy
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A FlyoffCurrency kind with no behaviour of its own.
+/// </summary>
+public class FlyoffCrateKey : FlyoffCurrency
+{
+}

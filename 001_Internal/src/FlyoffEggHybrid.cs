@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A distinct FlyoffEgg kind with no added behaviour.
+/// </summary>
+public class FlyoffEggHybrid : FlyoffEgg
+{
+}

@@ -1,0 +1,6 @@
+public enum LineageType
+{
+	Invalid = -1,
+	
+	Earth = 0,
+}

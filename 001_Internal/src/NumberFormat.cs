@@ -1,0 +1,6 @@
+public enum NumberFormat
+{
+	Default    = 0,
+
+	Scientific = 1,
+}

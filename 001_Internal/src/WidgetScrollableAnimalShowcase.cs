@@ -1,0 +1,6 @@
+/// <summary>
+/// Shares all its behaviour with WidgetScrollableAnimal.
+/// </summary>
+public class WidgetScrollableAnimalShowcase : WidgetScrollableAnimal
+{
+}

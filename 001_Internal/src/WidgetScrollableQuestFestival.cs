@@ -1,0 +1,6 @@
+/// <summary>
+/// Behavior for quest festival widget
+/// </summary>
+public class WidgetScrollableQuestFestival : WidgetScrollableQuest
+{
+}

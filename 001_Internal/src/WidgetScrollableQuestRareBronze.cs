@@ -1,0 +1,6 @@
+/// <summary>
+/// Behavior for quest rare bronze widget
+/// </summary>
+public class WidgetScrollableQuestRareBronze : WidgetScrollableQuest
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Behavior for quest rare gold widget
+/// </summary>
+public class WidgetScrollableQuestRareGold : WidgetScrollableQuest
+{
+}

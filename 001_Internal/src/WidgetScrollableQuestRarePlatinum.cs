@@ -1,0 +1,6 @@
+/// <summary>
+/// Behavior for quest rare platinum widget
+/// </summary>
+public class WidgetScrollableQuestRarePlatinum : WidgetScrollableQuest
+{
+}

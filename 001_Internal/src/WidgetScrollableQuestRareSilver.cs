@@ -1,0 +1,6 @@
+/// <summary>
+/// Behavior for quest rare silver widget
+/// </summary>
+public class WidgetScrollableQuestRareSilver : WidgetScrollableQuest
+{
+}

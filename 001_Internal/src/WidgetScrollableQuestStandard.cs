@@ -1,0 +1,6 @@
+/// <summary>
+/// Behavior for quest standard widget
+/// </summary>
+public class WidgetScrollableQuestStandard : WidgetScrollableQuest
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Behavior for quest story widget
+/// </summary>
+public class WidgetScrollableQuestStory : WidgetScrollableQuest
+{
+}

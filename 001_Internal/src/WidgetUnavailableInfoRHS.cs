@@ -1,0 +1,7 @@
+/// <summary>
+/// Right-hand-side variant; all behaviour comes from WidgetUnavailableInfo.
+/// </summary>
+public class WidgetUnavailableInfoRHS : WidgetUnavailableInfo
+{
+
+}
