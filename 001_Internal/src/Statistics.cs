@@ -1188,11 +1188,11 @@ public static class Statistics {
 	}
 	/// <summary>
 	/// Every activation counts. The bonus counter also counts when the lineage's bonus state is
-	/// InProgress at that moment.
+	/// Active at that moment.
 	/// </summary>
 	private static void on_profit_boost_activated_listener(LineageType lineage_type, ProfitBoostSource source) {
 		increment_value(SAVE_KEY_NUM_PROFIT_BOOST[lineage_type], 1);
-		if(ProfitBoostManager.get_bonus_state(lineage_type) == ProfitBoostBonusState.InProgress) {
+		if(ProfitBoostManager.get_bonus_state(lineage_type) == ProfitBoostBonus.State.Active) {
 			increment_value(SAVE_KEY_NUM_PROFIT_BOOST_BONUS[lineage_type], 1);
 		}
 	}

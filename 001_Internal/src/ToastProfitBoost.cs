@@ -96,8 +96,8 @@ public class ToastProfitBoost : ToastBase
 	{
 		// Check bonus state
 		var state  = ProfitBoostManager.get_bonus_state(LineageManager.ActiveLineageType);
-		// Both Booted and Available count as having a bonus for choosing the tier visual.
-		var booted = (state == ProfitBoostBonus.State.Booted) ||
+		// Both Active and Available count as having a bonus for choosing the tier visual.
+		var booted = (state == ProfitBoostBonus.State.Active) ||
 		             (state == ProfitBoostBonus.State.Available);
 
 		// Booster
