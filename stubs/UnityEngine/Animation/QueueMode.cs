@@ -1,0 +1,9 @@
+// Stand-in for the game engine's QueueMode (Animation.PlayQueued / CrossFadeQueued).
+namespace UnityEngine
+{
+	public enum QueueMode
+	{
+		CompleteOthers = 0,
+		PlayNow = 2
+	}
+}

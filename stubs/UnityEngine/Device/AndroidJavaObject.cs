@@ -1,0 +1,37 @@
+// Stand-in for the game engine's AndroidJavaObject: a handle to a Java object on the device. There is
+// no Java here: calls do nothing and answer the type's default, except that a call answering a Java
+// object answers another stand-in handle, so the callers' chains of calls keep working.
+using System;
+
+namespace UnityEngine
+{
+	public class AndroidJavaObject : IDisposable
+	{
+		readonly string m_class_name;
+
+		public AndroidJavaObject(string className, params object[] args)
+		{
+			m_class_name = className;
+		}
+
+		public string ClassName { get { return m_class_name; } }
+
+		public void Call(string methodName, params object[] args) { }
+		public T Call<T>(string methodName, params object[] args) { return answer<T>(methodName); }
+		public void CallStatic(string methodName, params object[] args) { }
+		public T CallStatic<T>(string methodName, params object[] args) { return answer<T>(methodName); }
+		public T Get<T>(string fieldName) { return answer<T>(fieldName); }
+		public T GetStatic<T>(string fieldName) { return answer<T>(fieldName); }
+		public void Set<T>(string fieldName, T val) { }
+		public void SetStatic<T>(string fieldName, T val) { }
+
+		public void Dispose() { }
+
+		T answer<T>(string member)
+		{
+			if (typeof(T) == typeof(AndroidJavaClass)) return (T)(object)new AndroidJavaClass(m_class_name + "." + member);
+			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(m_class_name + "." + member);
+			return default(T);
+		}
+	}
+}
