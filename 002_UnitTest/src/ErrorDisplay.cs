@@ -336,7 +336,7 @@ public class ErrorDisplay : MonoBehaviour
         GUI.skin = get_scrollview_gui_skin();
 
         float banner_height = 0.0f;
-        if (AdSystem.BannerVisible && AdSystem.BannerPosition == BannerLocation.Top)
+        if (AdSystem.BannerVisible && AdSystem.BannerPosition == AdSystemBannerPosition.Top)
         {
             // This is an 80:512 banner scaled to the screen width. For example, a width of 1080
             // gives a height of 168.75.

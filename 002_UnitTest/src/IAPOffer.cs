@@ -141,12 +141,12 @@ public sealed class IAPOffer : MonoBehaviour
     }
 
     /// <summary>
-    /// Polls every frame until the status leaves Pending; unlock runs before listeners are told of
+    /// Polls every frame until the status leaves Ongoing; unlock runs before listeners are told of
     /// success.
     /// </summary>
     IEnumerator purchase_coroutine(ITransactionInfo info)
     {
-        while (info.Status == TransactionResult.Pending)
+        while (info.Status == TransactionResult.Ongoing)
         {
             yield return new WaitForEndOfFrame();
         }
