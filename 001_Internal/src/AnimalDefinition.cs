@@ -245,7 +245,7 @@ public class AnimalDefinition : DefinitionBase, IWeightedObject
 	public ResourceID WorldObjectID => m_world_object;
 
 	/// <summary>
-	/// Only positive profit values and rarities from Common to Legendary replace the serialized
+	/// Only positive profit values and rarities from _01 to _05 replace the serialized
 	/// ones; zero, negative or out-of-range arguments keep what was loaded.
 	/// </summary>
 	public void setup(double profit_base, double profit_aux_min, double profit_aux_max, double profit_coefficient, Rarity rarity)
@@ -276,7 +276,7 @@ public class AnimalDefinition : DefinitionBase, IWeightedObject
 		{
 			m_profit_coefficient = profit_coefficient;
 		}
-		if (rarity >= Rarity.Common && rarity <= Rarity.Legendary)
+		if (rarity >= Rarity._01 && rarity <= Rarity._05)
 		{
 			m_rarity = rarity;
 		}

@@ -196,11 +196,11 @@ public class AnimalGachaManager : ManagerSingleton<AnimalGachaManager>
         CurrentSpinType = spin_type;
         SelectedEntry = null;
         CurrentLineageType = lineage_type;
-        // Only mammal bronze draws follow the fixed first set. The entry at the current spin count
+        // Only Earth bronze draws follow the fixed first set. The entry at the current spin count
         // is taken, or the first earlier entry whose animal is still locked. Once the spin count
         // passes the set's length, only locked animals are taken. When all of them are unlocked,
         // SelectedEntry stays null and the weighted draw below runs.
-        if (CurrentLineageType == LineageType.Mammal && CurrentSpinType == TierType.Bronze)
+        if (CurrentLineageType == LineageType.Earth && CurrentSpinType == TierType.Bronze)
         {
             Int32 spins = Statistics.get_num_gacha_spins(CurrentLineageType, TierType.Bronze);
             for (Int32 i = 0; i < s_first_entries.Length; ++i)
@@ -380,9 +380,9 @@ public class AnimalGachaManager : ManagerSingleton<AnimalGachaManager>
         CurrentLineageType = lineage_type;
         switch (CurrentLineageType)
         {
-            case LineageType.Mammal:
+            case LineageType.Earth:
             {
-                // Mammal shop picks first offer a still-locked animal from the guided first set
+                // Earth shop picks first offer a still-locked animal from the guided first set
                 // that matches the rarity. They return early, so no shop date is stored and the
                 // weekly lockout never applies to them.
                 AnimalGachaEntry entry = CollectionHelper.find(s_first_entries, x => !AnimalManager.is_unlocked(x.Definition) && x.Definition.Rarity == animal_rarity && !exclusions.Contains(x.Definition));

@@ -969,13 +969,13 @@ public class EggManager : ManagerSingleton<EggManager>
 			return candidates;
 		}
 		
-		hybrid_definition = AnimalManager.get_definition(egg.AnimalTypes.first_enum());
+		hybrid_definition = AnimalManager.get_definition(egg.AnimalTypes.first_enum(AnimalType.Invalid));
 		if (AnimalManager.is_unlocked(hybrid_definition))
 		{
 			candidates.Add(new AnimalTypeWeight(hybrid_definition.AnimalType, hybrid_definition.EggWeightFancy));
 		}
 		
-		hybrid_definition = AnimalManager.get_definition(egg.AnimalTypes.last_enum());
+		hybrid_definition = AnimalManager.get_definition(egg.AnimalTypes.last_enum(AnimalType.Invalid));
 		if (AnimalManager.is_unlocked(hybrid_definition))
 		{
 			candidates.Add(new AnimalTypeWeight(hybrid_definition.AnimalType, hybrid_definition.EggWeightFancy));
