@@ -1,0 +1,155 @@
+// Stand-in for the game engine's legacy Animation component: holds clips as states and plays them by
+// name. Nothing is posed here; a played clip reads as playing for its length (see AnimationState).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animation : Behaviour, IEnumerable
+	{
+		readonly List<AnimationState> m_states = new List<AnimationState>();
+		AnimationClip m_clip;
+
+		public AnimationClip clip
+		{
+			get { return m_clip; }
+			set
+			{
+				m_clip = value;
+				if (value != null && get_state(value.name) == null) AddClip(value, value.name);
+			}
+		}
+
+		public WrapMode wrapMode { get; set; }
+		public bool playAutomatically { get; set; } = true;
+
+		public AnimationState this[string name] { get { return get_state(name); } }
+
+		public bool isPlaying
+		{
+			get
+			{
+				foreach (AnimationState state in m_states) if (state.enabled) return true;
+				return false;
+			}
+		}
+
+		public bool IsPlaying(string name)
+		{
+			AnimationState state = get_state(name);
+			return state != null && state.enabled;
+		}
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			if (clip == null) return;
+			AnimationState old = get_state(newName);
+			if (old != null) m_states.Remove(old);
+			m_states.Add(new AnimationState(clip, newName, wrapMode));
+		}
+
+		public void RemoveClip(string clipName)
+		{
+			AnimationState state = get_state(clipName);
+			if (state != null) m_states.Remove(state);
+		}
+
+		public AnimationClip GetClip(string name)
+		{
+			AnimationState state = get_state(name);
+			return state != null ? state.clip : null;
+		}
+
+		public int GetClipCount() { return m_states.Count; }
+
+		public bool Play() { return m_clip != null && Play(m_clip.name); }
+		public bool Play(PlayMode mode) { return Play(); }
+		public bool Play(string animation, PlayMode mode) { return Play(animation); }
+
+		public bool Play(string animation)
+		{
+			AnimationState target = get_state(animation);
+			if (target == null || !isActiveAndEnabled) return false;
+			foreach (AnimationState state in m_states)
+			{
+				if (state != target && state.layer == target.layer) stop_state(state);
+			}
+			if (!target.enabled) target.time = target.speed < 0f ? target.length : 0f;
+			target.weight = 1f;
+			target.enabled = true;
+			return true;
+		}
+
+		// No blending happens here: a cross fade starts the clip at once.
+		public void CrossFade(string animation) { Play(animation); }
+		public void CrossFade(string animation, float fadeLength) { Play(animation); }
+		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation); }
+
+		public AnimationState CrossFadeQueued(string animation) { return CrossFadeQueued(animation, 0.3f, QueueMode.CompleteOthers); }
+		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return CrossFadeQueued(animation, fadeLength, QueueMode.CompleteOthers); }
+		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue)
+		{
+			// Queued clips play as soon as they are asked for: nothing waits here for the others to end.
+			return Play(animation) ? get_state(animation) : null;
+		}
+
+		public void Blend(string animation) { Blend(animation, 1f, 0.3f); }
+		public void Blend(string animation, float targetWeight) { Blend(animation, targetWeight, 0.3f); }
+		public void Blend(string animation, float targetWeight, float fadeLength)
+		{
+			AnimationState state = get_state(animation);
+			if (state == null || !isActiveAndEnabled) return;
+			state.weight = targetWeight;
+			state.enabled = true;
+		}
+
+		public void Stop()
+		{
+			foreach (AnimationState state in m_states) stop_state(state);
+		}
+
+		public void Stop(string name)
+		{
+			AnimationState state = get_state(name);
+			if (state != null) stop_state(state);
+		}
+
+		public void Rewind()
+		{
+			foreach (AnimationState state in m_states) state.time = 0f;
+		}
+
+		public void Rewind(string name)
+		{
+			AnimationState state = get_state(name);
+			if (state != null) state.time = 0f;
+		}
+
+		// Posing is not done here.
+		public void Sample() { }
+
+		public IEnumerator GetEnumerator() { return new List<AnimationState>(m_states).GetEnumerator(); }
+
+		static void stop_state(AnimationState state)
+		{
+			state.enabled = false;
+			state.time = 0f;
+		}
+
+		AnimationState get_state(string name)
+		{
+			foreach (AnimationState state in m_states) if (state.name == name) return state;
+			return null;
+		}
+
+		internal override void engine_activate()
+		{
+			if (playAutomatically && enabled && m_clip != null) Play();
+		}
+
+		internal override void engine_deactivate()
+		{
+			Stop();
+		}
+	}
+}

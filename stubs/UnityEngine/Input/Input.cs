@@ -1,0 +1,72 @@
+// Stand-in for the game engine's Input: there is no device here, so there is no input unless the start
+// program or a test gives some through the Set* calls below. A button or key pressed (or released)
+// through them reads as "down" (or "up") during the frame it was set in (Time.frameCount).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Input
+	{
+		static readonly List<Touch> s_touches = new List<Touch>();
+		static readonly bool[] s_mouse_held = new bool[3];
+		static readonly int[] s_mouse_down_frame = { -1, -1, -1 };
+		static readonly int[] s_mouse_up_frame = { -1, -1, -1 };
+		static readonly HashSet<KeyCode> s_keys_held = new HashSet<KeyCode>();
+		static readonly Dictionary<KeyCode, int> s_key_down_frame = new Dictionary<KeyCode, int>();
+		static readonly Dictionary<KeyCode, int> s_key_up_frame = new Dictionary<KeyCode, int>();
+
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static Vector3 mousePosition { get; private set; }
+
+		public static int touchCount { get { return s_touches.Count; } }
+		public static Touch GetTouch(int index) { return s_touches[index]; }
+
+		public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && s_mouse_held[button]; }
+		public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && s_mouse_down_frame[button] == Time.frameCount; }
+		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && s_mouse_up_frame[button] == Time.frameCount; }
+
+		public static bool GetKey(KeyCode key) { return s_keys_held.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { int frame; return s_key_down_frame.TryGetValue(key, out frame) && frame == Time.frameCount; }
+		public static bool GetKeyUp(KeyCode key) { int frame; return s_key_up_frame.TryGetValue(key, out frame) && frame == Time.frameCount; }
+
+		// Setters for the start program and tests.
+		public static void SetTouches(params Touch[] touches)
+		{
+			s_touches.Clear();
+			if (touches != null) s_touches.AddRange(touches);
+		}
+
+		public static void SetMousePosition(Vector3 position) { mousePosition = position; }
+
+		public static void SetMouseButton(int button, bool held)
+		{
+			if (s_mouse_held[button] == held) return;
+			s_mouse_held[button] = held;
+			if (held) s_mouse_down_frame[button] = Time.frameCount;
+			else s_mouse_up_frame[button] = Time.frameCount;
+		}
+
+		public static void SetKey(KeyCode key, bool held)
+		{
+			if (held == s_keys_held.Contains(key)) return;
+			if (held)
+			{
+				s_keys_held.Add(key);
+				s_key_down_frame[key] = Time.frameCount;
+			}
+			else
+			{
+				s_keys_held.Remove(key);
+				s_key_up_frame[key] = Time.frameCount;
+			}
+		}
+
+		// Lets go of every touch, button and key.
+		public static void ResetInputAxes()
+		{
+			s_touches.Clear();
+			for (int i = 0; i < 3; i++) s_mouse_held[i] = false;
+			s_keys_held.Clear();
+		}
+	}
+}
