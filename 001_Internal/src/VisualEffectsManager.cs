@@ -165,7 +165,7 @@ public class VisualEffectsManager : ManagerSingleton<VisualEffectsManager>
         if (resouce_id == null)
             return null;
         // Effects start under the temp container, the parent return_to_pool checks against.
-        var visual_effect = resouce_id.create<VisualEffect>(Data.m_temp_object_container);
+        var visual_effect = ResourceManager.create<VisualEffect>(resouce_id, Data.m_temp_object_container);
         if (visual_effect == null)
             return null;
         // The effect is activated before on_spawned, because time-scaled effects skip particle
