@@ -6,6 +6,11 @@ using System.Collections.Generic;
 /// </summary>
 public struct EnumEqualityComparer<T> : IEqualityComparer<T> where T : struct
 {
+	/// <summary>
+	/// One shared comparer for the dictionaries that key by T.
+	/// </summary>
+	public static readonly IEqualityComparer<T> m_instance = new EnumEqualityComparer<T>();
+
 	private int to_int( T enum_value )
 	{
 		return EnumInt32ToInt.Convert<T>( enum_value );

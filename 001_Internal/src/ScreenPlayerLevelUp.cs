@@ -116,7 +116,7 @@ public class ScreenPlayerLevelUp : ScreenBase
 		}
 		else
 		{
-			DebugHelper.assert(false, "ScreenPlayerLevelUp invoked with no level numbers");
+			DebugUtils.assert(false, "ScreenPlayerLevelUp invoked with no level numbers");
 		}
 	}
 	#endregion
