@@ -1,0 +1,36 @@
+// Stand-in for the game engine's Renderer: nothing is drawn; it keeps its materials and sorting.
+// Reading `material` gives this renderer its own copy of the shared material, as in the engine.
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		Material m_shared_material;
+		bool m_material_is_instance;
+
+		public bool enabled { get; set; } = true;
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+
+		public Material sharedMaterial
+		{
+			get { return m_shared_material; }
+			set { m_shared_material = value; m_material_is_instance = false; }
+		}
+
+		public Material material
+		{
+			get
+			{
+				if (!m_material_is_instance)
+				{
+					Material source = m_shared_material;
+					m_shared_material = source != null ? new Material(source) : new Material(Shader.Find("Standard"));
+					m_shared_material.name = (source != null ? source.name : "Default-Material") + " (Instance)";
+					m_material_is_instance = true;
+				}
+				return m_shared_material;
+			}
+			set { m_shared_material = value; m_material_is_instance = true; }
+		}
+	}
+}
