@@ -81,7 +81,7 @@ namespace UnityEngine
 		{
 			angle %= 360f;
 			if (angle < 0f) angle += 360f;
-			return angle;
+			return angle + 0f;  // no negative zero
 		}
 
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
