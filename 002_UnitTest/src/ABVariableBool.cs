@@ -10,7 +10,7 @@ public class ABVariableBool : ABVariable<bool>
 	/// Runs after the base constructor, so the variable is already registered even if defining it
 	/// on the service fails here.
 	/// </summary>
-	public ABVariableBool(string name, bool default_value) : base(name, default_value)
+	public ABVariableBool(string name, bool default_value = false) : base(name, default_value)
 	{
 		try
 		{

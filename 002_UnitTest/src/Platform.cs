@@ -1,0 +1,8 @@
+/// <summary>
+/// The device platform the build runs on; see Platforms.platform.
+/// </summary>
+public enum Platform
+{
+	Android,
+	iPad
+}
