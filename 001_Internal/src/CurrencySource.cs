@@ -93,4 +93,5 @@ public enum CurrencySource
 	VideoRewardVault,
 	VideoVIP,
 	VIP,
+	ProductEgg,
 }

@@ -139,7 +139,7 @@ public static class EnumHelper
 	/// Maps an animal type to its category. Types not listed return Invalid, so a new AnimalType
 	/// needs a case here or it also drops out of get_animal_categories and is_hybrid.
 	/// </summary>
-	public static AnimalCategory get_animal_category( AnimalType animal_type )
+	public static AnimalCategory get_animal_category( this AnimalType animal_type )
 	{
 		switch( animal_type )
         {
@@ -531,7 +531,7 @@ public static class EnumHelper
 		return CurrencyType.Invalid;
 	}
 
-	public static CurrencyType get_currency_type_soft( LineageType lineage_type )
+	public static CurrencyType get_currency_type_soft( this LineageType lineage_type )
 	{
 		switch( lineage_type )
 		{
@@ -758,7 +758,7 @@ public static class EnumHelper
     /// VisitorCenter belongs to Earth here even though its category is Periphery. ComingSoon and
     /// PortalToXYZ fall through to Invalid.
     /// </summary>
-    public static LineageType get_lineage_type( HabitatType habitat_type )
+    public static LineageType get_lineage_type( this HabitatType habitat_type )
     {
 		switch( habitat_type )
 		{
@@ -826,7 +826,7 @@ public static class EnumHelper
 	/// Steps one band toward the top, so TopFifty goes to TopTwentyFive. TopOne has nothing above
 	/// it and returns Invalid.
 	/// </summary>
-	public static Percentile get_percentile_above( Percentile percentile )
+	public static Percentile get_percentile_above( this Percentile percentile )
 	{
 		switch( percentile )
 		{
@@ -846,7 +846,7 @@ public static class EnumHelper
 	/// <summary>
 	/// The inverse of get_percentile_above. TopHundred has nothing below it and returns Invalid.
 	/// </summary>
-	public static Percentile get_percentile_below( Percentile percentile )
+	public static Percentile get_percentile_below( this Percentile percentile )
 	{
 		switch( percentile )
 		{
@@ -986,7 +986,7 @@ public static class EnumHelper
     /// The inverse of get_egg_type for the basic eggs. Keep the two in step when adding an egg
     /// type.
     /// </summary>
-    public static Rarity get_rarity_max( EggType egg_type )
+    public static Rarity get_rarity_max( this EggType egg_type )
 	{
 		switch( egg_type )
 		{
@@ -1000,7 +1000,7 @@ public static class EnumHelper
 		return Rarity.Invalid;
 	}
 
-    public static Rarity get_rarity_min( EggType egg_type )
+    public static Rarity get_rarity_min( this EggType egg_type )
 	{
 		switch( egg_type )
 		{
@@ -1195,7 +1195,7 @@ public static class EnumHelper
         return false;
     }
 
-    public static bool is_currency_festival( CurrencyType currency_type )
+    public static bool is_currency_festival( this CurrencyType currency_type )
 	{
 		switch( currency_type )
 		{
@@ -1218,7 +1218,7 @@ public static class EnumHelper
 		return false;
 	}
 
-	public static bool is_currency_premium( CurrencyType currency_type )
+	public static bool is_currency_premium( this CurrencyType currency_type )
     {
         switch( currency_type )
         {
@@ -1233,7 +1233,7 @@ public static class EnumHelper
         return false;
     }
 
-    public static bool is_currency_soft( CurrencyType currency_type )
+    public static bool is_currency_soft( this CurrencyType currency_type )
     {
 		if( currency_type == CurrencyType.Soft ) { return true; }
         
@@ -1450,14 +1450,14 @@ public static class EnumHelper
 		return ( animal_category == AnimalCategory.Hybrid );
 	}
 
-	public static bool is_idle( AnimationType animation_type )
+	public static bool is_idle( this AnimationType animation_type )
 	{
 		if( animation_type == AnimationType.Idle ) { return true; }
 		
 		return false;
 	}
 
-	public static bool is_idle_variation( AnimationType animation_type )
+	public static bool is_idle_variation( this AnimationType animation_type )
 	{
 		switch( animation_type )
 		{
@@ -1472,7 +1472,7 @@ public static class EnumHelper
 		return false;
 	}
 
-	public static bool is_idle_or_variation( AnimationType animation_type )
+	public static bool is_idle_or_variation( this AnimationType animation_type )
 	{
 		// Plain Idle or any of the four variations.
 		return ( is_idle( animation_type ) == true || is_idle_variation( animation_type ) == true );
@@ -1527,7 +1527,7 @@ public static class EnumHelper
     /// Goes through the category, so any habitat type mapped to a natural category counts as
     /// habitable.
     /// </summary>
-    public static bool is_habitable( HabitatType habitat_type )
+    public static bool is_habitable( this HabitatType habitat_type )
     {
         HabitatCategory habitat_category = get_habitat_category( habitat_type );
 
@@ -1602,7 +1602,7 @@ public static class EnumHelper
         return false;
     }
 
-	public static bool is_product( CurrencySource source )
+	public static bool is_product( this CurrencySource source )
 	{
 		switch( source )
 		{
@@ -1956,7 +1956,7 @@ public static class EnumHelper
 		return ( is_product_token_gacha_bronze( product_type ) || is_product_token_gacha_silver( product_type ) || is_product_token_gacha_gold( product_type ) );
 	}
 
-	public static bool is_quest( CurrencyType currency_type )
+	public static bool is_quest( this CurrencyType currency_type )
     {
         switch( currency_type )
         {
@@ -1970,7 +1970,7 @@ public static class EnumHelper
 		return false;
     }
 
-	public static bool is_profit_multiplier( CurrencyType currency_type )
+	public static bool is_profit_multiplier( this CurrencyType currency_type )
 	{
 		if( currency_type == CurrencyType.ProfitMultiplier ) { return true; }
 
@@ -2050,7 +2050,7 @@ public static class EnumHelper
 		return false;
     }
 
-	public static bool is_token( CurrencyType currency_type )
+	public static bool is_token( this CurrencyType currency_type )
     {
         switch( currency_type )
         {
@@ -2069,7 +2069,7 @@ public static class EnumHelper
         return false;
     }
 
-	public static bool is_token_gacha( CurrencyType currency_type )
+	public static bool is_token_gacha( this CurrencyType currency_type )
     {
         switch( currency_type )
         {
@@ -2114,7 +2114,7 @@ public static class EnumHelper
 		return false;
 	}
 	
-	public static bool is_video( RewardSource reward_source )
+	public static bool is_video( this RewardSource reward_source )
 	{
 		switch( reward_source )
 		{
@@ -2132,7 +2132,7 @@ public static class EnumHelper
 		return false;
 	}
 
-	public static bool is_walk( AnimationType animation_type )
+	public static bool is_walk( this AnimationType animation_type )
 	{
 		if( animation_type == AnimationType.Walk ) { return true; }
 		

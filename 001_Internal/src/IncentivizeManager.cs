@@ -258,12 +258,12 @@ public class IncentivizeManager : ManagerSingleton<IncentivizeManager>
     }
 
     /// <summary>
-    /// Only a Pending offer can complete; its status becomes Failure first, so any early return
+    /// Only an Incomplete offer can complete; its status becomes Failure first, so any early return
     /// leaves it Failure and a second call is rejected.
     /// </summary>
     public static bool complete(VideoOfferFreeCandy offer, int points)
     {
-        if (offer == null || offer.Status != VideoOfferStatus.Pending)
+        if (offer == null || offer.Status != VideoOfferStatus.Incomplete)
             return false;
 
         offer.Status = VideoOfferStatus.Failure;
@@ -297,7 +297,7 @@ public class IncentivizeManager : ManagerSingleton<IncentivizeManager>
     /// </summary>
     public static bool complete(VideoOfferProductCandyUpgrade offer, ValidationBehavior source, int points)
     {
-        if (offer == null || offer.Status != VideoOfferStatus.Pending)
+        if (offer == null || offer.Status != VideoOfferStatus.Incomplete)
             return false;
 
         offer.Status = VideoOfferStatus.Failure;
@@ -316,7 +316,7 @@ public class IncentivizeManager : ManagerSingleton<IncentivizeManager>
 
     public static bool decline(VideoOfferProductCandyUpgrade offer)
     {
-        if (offer == null || offer.Status != VideoOfferStatus.Pending)
+        if (offer == null || offer.Status != VideoOfferStatus.Incomplete)
             return false;
 
         offer.Status = VideoOfferStatus.Declined;

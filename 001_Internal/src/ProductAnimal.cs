@@ -79,7 +79,7 @@ public class ProductAnimal : ProductStandard
 			return;
 
 		//we don't want to mess with the animal gacha lineup
-		if (ProductType >= ProductType.AnimalGachaRed && ProductType <= ProductType.AnimalGachaJade)
+		if (ProductType >= ProductType.Animal_00 && ProductType <= ProductType.Animal_05)
 			return;
 
         ProductType = ProductType.AnimalCustom;

@@ -182,7 +182,7 @@ public class ProductEgg : ProductStandard
 
         if (Definition == null)
         {
-            Log.error("No egg definition or egg tuple definition exists for '{0}'", display_name);
+            Log.error("No egg definition or egg tuple definition exists for '{0}'", DisplayName);
             return;
         }
 

@@ -34,6 +34,7 @@ public enum ProductType
 
 	CurrencySoftExchange = 26500000,
 
+	Egg = 50000000,
 	EggAccelerate = 50100000,
 	EggHybrid = 50800000,
 

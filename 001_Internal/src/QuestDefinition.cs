@@ -146,7 +146,7 @@ public class QuestDefinition: DefinitionBase, IWeightedObject
         // and a positive festival weight is set.
         if(m_weight_festival > 0 && FestivalManager.IsAvailable)
         {
-            if(FestivalManager.FeatureState == FeatureState.Active || FestivalManager.FeatureState == FeatureState.Complete)
+            if(FestivalManager.FeatureState == FeatureState.Active || FestivalManager.FeatureState == FeatureState.Concluding)
                 weight = m_weight_festival;
         }
 
@@ -235,7 +235,7 @@ public class QuestDefinition: DefinitionBase, IWeightedObject
 
     private bool is_available_tournament_enroll()
     {
-        return (TournamentManager.FeatureState == FeatureState.Active || TournamentManager.FeatureState == FeatureState.Complete) ? TournamentManager.is_enroll_available(LineageType.Invalid) : false;
+        return (TournamentManager.FeatureState == FeatureState.Active || TournamentManager.FeatureState == FeatureState.Concluding) ? TournamentManager.is_enroll_available(LineageType.Invalid) : false;
     }
 
     private bool is_available_upgrade_animal()

@@ -55,7 +55,7 @@ public class ToastTournamentTimer : ToastBase {
         }
 
         // if feature closed, show expiration state
-        if (TournamentManager.FeatureState == FeatureState.Closed) {
+        if (TournamentManager.FeatureState == FeatureState.Concluding) {
             PopupManager.show<PopupTournamentState>(UISource.ToastTournamentTimer);
             return;
         }

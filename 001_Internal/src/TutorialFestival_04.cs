@@ -97,7 +97,7 @@ public class TutorialFestival_04 : TutorialInteractionHighlight
     private static void unsubscribe_and_show()
     {
         // Qualifies only while the festival is active or completed.
-        if (FestivalManager.FeatureState != FeatureState.Active && FestivalManager.FeatureState != FeatureState.Completed)
+        if (FestivalManager.FeatureState != FeatureState.Active && FestivalManager.FeatureState != FeatureState.Concluding)
         {
             return;
         }
