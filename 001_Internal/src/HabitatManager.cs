@@ -887,6 +887,11 @@ public class HabitatManager : ManagerSingleton<HabitatManager> {
         return socket >= 0 && socket < get_num_sockets(habitat_type);
     }
 
+    /// <summary>True if the last habitat of the specified lineage is unlocked.</summary>
+    public static bool is_final_habitat_unlocked(LineageType lineage_type) {
+        return is_unlocked(LineageManager.get_habitat_type_last(lineage_type));
+    }
+
     /// <summary>If true, this habitat has a transition sequence (event).</summary>
     public static bool is_transition(HabitatType habitat_type) {
         return habitat_type == HabitatType.PortalToXYZ;
@@ -1200,7 +1205,7 @@ public class HabitatManager : ManagerSingleton<HabitatManager> {
             var lineage_type = EnumList.LINEAGE_TYPE[i];
             string save_key_max_habitat = string.Empty;
             s_save_keys_max_habitat_type.TryGetValue(lineage_type, out save_key_max_habitat);
-            s_max_habitat_types_lineage[lineage_type] = SaveSystem.get_enum<HabitatType>(save_key_max_habitat, lineage_type == LineageType.Earth ? HabitatType.MeadowBluebell : HabitatType.Invalid);
+            s_max_habitat_types_lineage[lineage_type] = SaveSystem.get_enum<HabitatType>(save_key_max_habitat, lineage_type == LineageType.Earth ? HabitatType.GrasslandMeadow : HabitatType.Invalid);
         }
 
         for (int i = 1; i < EnumList.HABITAT_TYPE.Length; ++i) {

@@ -16,8 +16,8 @@ public class PopupFastTravel : PopupBase
 
 	public static bool IsAvailable
 	{
-		// Fast travel is available once the highest unlocked Earth habitat is past Cove.
-		get { return HabitatManager.get_max_habitat_unlocked(LineageType.Earth) > HabitatType.Cove; }
+		// Fast travel is available once the highest unlocked Earth habitat is past the first.
+		get { return HabitatManager.get_max_habitat_unlocked_index(LineageType.Earth) > 0; }
 	}
 
 	public Transform TransformWidgetHabitatLast

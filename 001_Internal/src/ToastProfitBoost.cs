@@ -43,7 +43,7 @@ public class ToastProfitBoost : ToastBase
 		}
 
 		// Return state
-		return HabitatManager.get_max_habitat_unlocked(LineageType.Earth) >= HabitatType.Windmill_02;
+		return HabitatManager.get_max_habitat_unlocked_index(LineageType.Earth) >= 1;
 	}
 
 	#region Listeners
