@@ -106,7 +106,7 @@ public class PopupProfitBoost : PopupBase
     {
         CurrencyDelta activate_price = ProfitBoostManager.get_activation_price();
         // Paying in premium currency counts as a purchase; any other currency counts as soft.
-        ProfitBoostSource source = activate_price.CurrencyType == CurrencyType.Premium ? ProfitBoostSource.Purchase : ProfitBoostSource.Soft;
+        ProfitBoostSource source = activate_price.CurrencyType == CurrencyType.Premium ? ProfitBoostSource.CurrencyPremium : ProfitBoostSource.CurrencySoft;
 
         // Currency is removed before the boost is activated, so a failed charge never activates
         // it.
@@ -173,8 +173,8 @@ public class PopupProfitBoost : PopupBase
         LineageType lineage_type = LineageManager.ActiveLineageType;
         ProfitBoostBonus.State bonus_state = ProfitBoostManager.get_bonus_state(lineage_type);
         bool is_boost_active = ProfitBoostManager.get_seconds_remaining(lineage_type) > 0;
-        // An unknown bonus state is treated as available.
-        bool is_bonus_active = bonus_state == ProfitBoostBonus.State.Unknown || bonus_state == ProfitBoostBonus.State.Available;
+        // An invalid bonus state is treated as available.
+        bool is_bonus_active = bonus_state == ProfitBoostBonus.State.Invalid || bonus_state == ProfitBoostBonus.State.Available;
         // A token is used only if the player has one and the lineage still has token uses left.
         bool is_token_boost = CurrencyManager.get_amount(CurrencyType.TokenProfitBoost) > 0 && ProfitBoostManager.get_num_tokens_remaining(lineage_type) > 0;
         bool has_additions_remaining = ProfitBoostManager.get_num_additions_remaining(lineage_type) > 0;

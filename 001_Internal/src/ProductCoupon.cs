@@ -24,9 +24,9 @@ public static class ProductCoupon
 
 	private const string FIRST_COUPON_TYPE = "BOGO";
 
-	private const double COOLDOWN_NEXT = 14.0 * TimeSpan.SECONDS_PER_DAY;
-	private const double COOLDOWN_INSTALL = 14.0 * TimeSpan.SECONDS_PER_DAY;
-	private const double COOLDOWN_IAP = TimeSpan.SECONDS_PER_DAY * 14.0;
+	private const double COOLDOWN_NEXT = 14.0 * TimeHelper.SECONDS_IN_DAY;
+	private const double COOLDOWN_INSTALL = 14.0 * TimeHelper.SECONDS_IN_DAY;
+	private const double COOLDOWN_IAP = TimeHelper.SECONDS_IN_DAY * 14.0;
 
 	/// <summary>
 	/// UnityEngine.Random.Range with ints excludes the max, so when min equals max the result is
@@ -354,7 +354,7 @@ public static class ProductCoupon
 		CouponType = coupon_type;
 		Target = product_type;
 		// Each coupon lasts 24 hours from the moment it starts.
-		EndTime = Main.CurrentTime + TimeSpan.SECONDS_PER_HOUR * 24.0;
+		EndTime = Main.CurrentTime + TimeHelper.SECONDS_IN_HOUR * 24.0;
 
 		ProductCurrencyPremium product_wanted = ProductManager.get_product(Target);
 		if (product_wanted == null)
@@ -536,9 +536,9 @@ public static class ProductCoupon
 
 	private static void on_animal_count_changed_listener(Animal animal, bool is_new_level, bool is_new_unlock, AnimalSource source)
 	{
-		// Only gacha sources in the enum range from GachaCraft to GachaFestivalBoundless count, so
-		// their enum order matters.
-		if (source < AnimalSource.GachaCraft || source > AnimalSource.GachaFestivalBoundless)
+		// Only gacha sources in the enum range from GachaBronze to GachaGold count, so their enum
+		// order matters.
+		if (source < AnimalSource.GachaBronze || source > AnimalSource.GachaGold)
 		{
 			return;
 		}

@@ -10,4 +10,6 @@ public enum ProfitBoostSource
 	TokenProfitBoost,
 
 	Video,
+
+	CurrencySoft,
 }
