@@ -198,6 +198,11 @@ public class Animal : SaveObjectBase {
 		private set { SaveSystem.set_int(m_save_key_num_name_changes, value); }
 	}
 
+	public PaletteType PaletteType {
+		// Fancy animals show their maturation bar in gold.
+		get { return IsFancy ? PaletteType.Gold : PaletteType.Default; }
+	}
+
 	public String PortraitName {
 		get {
 			if (m_definition == null) {

@@ -1149,7 +1149,7 @@ public class WidgetMapSocketAnimal : WidgetMapSocket, IWidgetAnimal
 
         // Closing the level-up screen starts the celebration. Any other screen about this animal
         // plays the return from celebration to idle.
-        AnimationType animation_type = (screen is ScreenAnimalLevelUp) ? AnimationType.Idle_To_Celebration_Stand : AnimationType.Celebration_Stand_To_Idle;
+        AnimationType animation_type = (screen is ScreenAnimalLevelUp) ? AnimationType.Celebrate : AnimationType.Idle;
         this.show_animal(animation_type);
     }
 
