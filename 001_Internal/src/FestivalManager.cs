@@ -493,7 +493,7 @@ public class FestivalManager : ManagerSingleton<FestivalManager>
 			// Completion is recorded once, and the next habitat festival is held back for a week
 			// from the moment it ended.
 			SaveSystem.set_bool(save_key, true);
-			DateHabitatAvailable = Main.Date.AddSeconds(TimeHelper.SECONDS_IN_A_WEEK);
+			DateHabitatAvailable = Main.Date.AddSeconds(TimeHelper.SECONDS_IN_WEEK);
 		}
 		//Are we specifically the final festival?
 		if ((ActiveFestivalType == s_habitat_final_festival_type))

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 public class InternalInterstitialProfitBoost : InternalInterstitialPopupBase
 {
 	#region Private
-	private const	double	INTERSTITIAL_COOLDOWN	= SECONDS_PER_HOUR * 4;
+	private const	double	INTERSTITIAL_COOLDOWN	= TimeHelper.SECONDS_IN_HOUR * 4;
 
-	private const double INTERSTITIAL_TRIGGER = SECONDS_PER_MINUTE * 30;
+	private const double INTERSTITIAL_TRIGGER = TimeHelper.SECONDS_IN_MINUTE * 30;
 	/// <summary>
 	/// Only the Invalid and Earth lineages have a key, so reading TimeCanShow while any other
 	/// lineage is active throws KeyNotFoundException.

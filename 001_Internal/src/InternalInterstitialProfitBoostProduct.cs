@@ -4,9 +4,9 @@ using System.Collections.Generic;
 public class InternalInterstitialProfitBoostProduct : InternalInterstitialPopupBase
 {
 	#region Private
-	private const	double	INTERSTITIAL_COOLDOWN	= SECONDS_PER_HOUR * 4;
+	private const	double	INTERSTITIAL_COOLDOWN	= TimeHelper.SECONDS_IN_HOUR * 4;
 
-	private const double INTERSTITIAL_TRIGGER = SECONDS_PER_MINUTE * 30;
+	private const double INTERSTITIAL_TRIGGER = TimeHelper.SECONDS_IN_MINUTE * 30;
 	/// <summary>
 	/// Each lineage keeps its own cooldown, and a lineage missing from this table throws on lookup.
 	/// </summary>

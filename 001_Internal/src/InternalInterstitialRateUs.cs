@@ -9,7 +9,7 @@ public class InternalInterstitialRateUs : InternalInterstitialPopupBase
 	/// </summary>
 	private const	string	SAVE_KEY_VIEW_COUNT		= "PopupRateUs::ViewCount{0}";
 
-	private const	double	SECONDS_INTERSTITIAL_COOLDOWN	= (SECONDS_PER_HOUR * 4);
+	private const	double	SECONDS_INTERSTITIAL_COOLDOWN	= (TimeHelper.SECONDS_IN_HOUR * 4);
 
 	private	const	int		SESSION_REQUIREMENT	= 12;
 	private	const	int		MAX_VIEWS			= 10;

@@ -5,7 +5,7 @@ public class InternalInterstitialRemoveAds : InternalInterstitialPopupBase
 	#region Private
 	private const	string	SAVE_KEY_TIME_CAN_SHOW	= "InternalInterstitialRemoveAds::TimeCanShow";
 
-	private const	double	SECONDS_INTERSTITIAL_COOLDOWN	= (SECONDS_PER_HOUR * 4);
+	private const	double	SECONDS_INTERSTITIAL_COOLDOWN	= (TimeHelper.SECONDS_IN_HOUR * 4);
 
 	private	const	int		LEVEL_REQUIREMENT	= 12;
 	#endregion

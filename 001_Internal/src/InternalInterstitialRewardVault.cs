@@ -68,7 +68,7 @@ public class InternalInterstitialRewardVault : InternalInterstitialPopupBase
 		PopupManager.show<PopupRewardVault>(UISource.InternalInterstitial);
 
 		// A one day cooldown, unlike the 4 hours the other offers use.
-		TimeCanShow	= Main.CurrentTime + SECONDS_PER_DAY;
+		TimeCanShow	= Main.CurrentTime + TimeHelper.SECONDS_IN_DAY;
 
 		base.show(placement_alias, placement_id);
 	}

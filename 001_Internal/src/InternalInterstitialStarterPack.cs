@@ -7,7 +7,7 @@ public class InternalInterstitialStarterPack : InternalInterstitialPopupBase
 	#region Private
 	private const	string	SAVE_KEY_TIME_CAN_SHOW	= "InternalInterstitialStarterPack::TimeCanShow";
 
-	private	const	double	INTERSTITIAL_COOLDOWN	= (SECONDS_PER_HOUR * 4);
+	private	const	double	INTERSTITIAL_COOLDOWN	= (TimeHelper.SECONDS_IN_HOUR * 4);
 	#endregion
 
 

@@ -5,7 +5,7 @@ public class InternalInterstitialVideoIncent : InternalInterstitialPopupBase
 	#region Data
 	public	const	string	SAVE_KEY_TIME_CAN_SHOW	= "InternalInterstitialVideoIncent::TimeCanShow";
 
-	public	const	double	SECONDS_INTERSTITIAL_COOLDOWN = SECONDS_PER_DAY;
+	public	const	double	SECONDS_INTERSTITIAL_COOLDOWN = TimeHelper.SECONDS_IN_DAY;
 
 	public	const	int		LEVEL_REQUIREMENT = 5;
 	#endregion

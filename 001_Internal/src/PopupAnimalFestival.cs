@@ -20,7 +20,7 @@ public class PopupAnimalFestival : PopupScrollable
 
 
 		// The timer changes color once less than two days (172800 seconds) are left.
-		UIHelper.set_timer_color(m_label_timer, (seconds_remaining < SECONDS_PER_DAY * 2.0));
+		UIHelper.set_timer_color(m_label_timer, (seconds_remaining < TimeHelper.SECONDS_IN_DAY * 2.0));
 		start_timer(m_label_timer, seconds_remaining);
 	}
 

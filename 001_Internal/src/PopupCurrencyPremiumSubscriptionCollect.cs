@@ -126,7 +126,7 @@ public class PopupCurrencyPremiumSubscriptionCollect : PopupBase
 
 		// The bar shows the fraction of the day left. For example, 21600 seconds to midnight out
 		// of 86400 gives 0.25.
-		m_progress_bar.fillAmount = (float)(Main.SecondsUntilMidnight / TimeHelper.SEC_PER_DAY);
+		m_progress_bar.fillAmount = (float)(Main.SecondsUntilMidnight / TimeHelper.SECONDS_IN_DAY);
 	}
 
 	/// <summary>

@@ -124,7 +124,7 @@ public class PopupDailyGift : PopupBase
 	{
 		base.on_timer_changed(label, seconds);
 
-		m_progress_bar.fillAmount = (float)(DailyGiftManager.SecondsRemaining / TimeHelper.SEC_PER_DAY);
+		m_progress_bar.fillAmount = (float)(DailyGiftManager.SecondsRemaining / TimeHelper.SECONDS_IN_DAY);
 	}
 
 	private IEnumerator collect_coroutine()

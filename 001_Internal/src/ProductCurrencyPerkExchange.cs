@@ -5,7 +5,7 @@ public class ProductCurrencyPerkExchange : ProductStandardCurrency
 	/// <summary>
 	/// The price is only as large as the amount the Five-tier pack gives.
 	/// </summary>
-	private const double CONVERSION_SECONDS = 5.0 * TimeSpan.SECONDS_PER_MINUTE;
+	private const double CONVERSION_SECONDS = 5.0 * TimeHelper.SECONDS_IN_MINUTE;
 	private const double CONVERSION_EXPONENT = 1.15;
 	private const double DEFAULT_PRICE = 350.0;
 	private const PriceTier PRICE_TIER_CAP = PriceTier.Five;

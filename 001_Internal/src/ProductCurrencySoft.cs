@@ -12,7 +12,7 @@ public class ProductCurrencySoft : ProductStandardCurrency
 	/// The amount grows with current income: profit per second × 86400 × days, so 2/s for 1 day
 	/// gives 172800.
 	/// </summary>
-	public override double Amount { get { return HabitatManager.MaxProfitPerSecondNoTimedBonus * TimeSpan.SECONDS_PER_DAY * m_days; } }
+	public override double Amount { get { return HabitatManager.MaxProfitPerSecondNoTimedBonus * TimeHelper.SECONDS_IN_DAY * m_days; } }
 
 	public override CurrencySource CurrencySource { get { return CurrencySource.ProductCurrencySoft; } }
 

@@ -157,7 +157,7 @@ public class ProductFestivalCrate : ProductStandard
     /// </summary>
     private static bool is_sale_available()
     {
-        if (FestivalManager.FeatureState != FeatureState.Active || FestivalManager.SecondsRemaining > Constants.SECONDS_IN_DAY * 2)
+        if (FestivalManager.FeatureState != FeatureState.Active || FestivalManager.SecondsRemaining > TimeHelper.SECONDS_IN_DAY * 2)
         {
             return false;
         }

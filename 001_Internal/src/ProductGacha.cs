@@ -10,7 +10,7 @@ public class ProductGacha : ProductStandard
     #region CONSTANTS
     private const string SAVE_KEY_IS_SURPRESSING_RECENT = "ProductGacha::IsSuppressingRecent";
     private const string SAVE_KEY_TIME_AVAILABLE = "ProductGacha::TimeAvailable";
-    private const double SECONDS_RECENT = Constants.SECONDS_IN_DAY;
+    private const double SECONDS_RECENT = TimeHelper.SECONDS_IN_DAY;
     #endregion CONSTANTS
 
     #region FIELDS

@@ -107,10 +107,10 @@ public class ProfitBoostManager : ManagerSingleton<ProfitBoostManager>
 
 	public static double SecondsRemainingBonus
 	{
-		// The bonus window lasts one Main.SECONDS_PER_DAY from TimeBonusAvailable. This is clamped
+		// The bonus window lasts one TimeHelper.SECONDS_IN_DAY from TimeBonusAvailable. This is clamped
 		// to 0 once the window has passed, and it holds the full day while the bonus is not yet
 		// available.
-		get { return Math.Max( 0.0, TimeBonusAvailable + Main.SECONDS_PER_DAY - Main.CurrentTime ); }
+		get { return Math.Max( 0.0, TimeBonusAvailable + TimeHelper.SECONDS_IN_DAY - Main.CurrentTime ); }
 	}
 
 	public static double SecondsUntilBonusAvailable
@@ -514,7 +514,7 @@ public class ProfitBoostManager : ManagerSingleton<ProfitBoostManager>
 		// A reset time more than a day ahead means the clock moved backwards. It is re-anchored to
 		// the next midnight unless the player is flagged as a time cheater, in which case the far
 		// reset stays and the counters stay frozen.
-		if ( TimeDailyReset - Main.CurrentTime > Main.SECONDS_PER_DAY && !Main.IsTimeCheater )
+		if ( TimeDailyReset - Main.CurrentTime > TimeHelper.SECONDS_IN_DAY && !Main.IsTimeCheater )
 		{
 			TimeDailyReset = Main.Midnight;
 		}
@@ -579,7 +579,7 @@ public class ProfitBoostManager : ManagerSingleton<ProfitBoostManager>
 		{
 			// Random.Range with int arguments excludes the maximum, so the cooldown is 3 to 6
 			// whole days, never 7.
-			TimeBonusAvailable = Main.CurrentTime + Main.SECONDS_PER_DAY * UnityEngine.Random.Range( BONUS_COOLDOWN_DAYS_MIN, BONUS_COOLDOWN_DAYS_MAX );
+			TimeBonusAvailable = Main.CurrentTime + TimeHelper.SECONDS_IN_DAY * UnityEngine.Random.Range( BONUS_COOLDOWN_DAYS_MIN, BONUS_COOLDOWN_DAYS_MAX );
 		}
 
 		for ( int i = 1; i < EnumList.LINEAGE_TYPE.Length; ++i )
@@ -661,7 +661,7 @@ public class ProfitBoostManager : ManagerSingleton<ProfitBoostManager>
 		ProfitBoostBonus = null;
 
 		// The window ended more than a day ago, so it expires and a fresh cooldown is rolled.
-		if ( TimeBonusAvailable < Main.CurrentTime - Main.SECONDS_PER_DAY )
+		if ( TimeBonusAvailable < Main.CurrentTime - TimeHelper.SECONDS_IN_DAY )
 		{
 			expire_bonus();
 			return;
@@ -848,7 +848,7 @@ public class ProfitBoostManager : ManagerSingleton<ProfitBoostManager>
 
 			// One week serves as the starting minimum. Lineages without a valid boost are skipped,
 			// and if none remain, the loop ends.
-			double min_seconds_remaining = Main.SECONDS_PER_WEEK;
+			double min_seconds_remaining = TimeHelper.SECONDS_IN_WEEK;
 			lineage_expiring = LineageType.Invalid;
 
 			for ( int i = 1; i < EnumList.LINEAGE_TYPE.Length; ++i )

@@ -379,7 +379,7 @@ public class QuestManager : ManagerSingleton<QuestManager>
     {
         get
         {
-            return SaveSystem.get_double(SAVE_KEY_TIME_QUEST_RARE, Main.CurrentTime+Main.TIME_SECONDS_ARUMENTARIAN_YEAR);
+            return SaveSystem.get_double(SAVE_KEY_TIME_QUEST_RARE, Main.CurrentTime+TimeHelper.SECONDS_IN_YEAR);
         }
         private set
         {
@@ -905,7 +905,7 @@ public class QuestManager : ManagerSingleton<QuestManager>
         // midnight reset sets it back to 0.
         if(CurrentDailyReward == (2))
         {
-            TimeDailyRewardAvailable = (Main.CurrentTime + Main.TIME_SECONDS_ARUMENTARIAN_YEAR);
+            TimeDailyRewardAvailable = (Main.CurrentTime + TimeHelper.SECONDS_IN_YEAR);
 
             CurrentDailyReward = -1;
         }
@@ -915,7 +915,7 @@ public class QuestManager : ManagerSingleton<QuestManager>
 
             // Between steps the wait is a sixth of a day. For example, a 86400-second day gives
             // 14400 seconds.
-            TimeDailyRewardAvailable = (Main.CurrentTime + (Main.TIME_SECONDS_ARUMENTARIAN_DAY/6d));
+            TimeDailyRewardAvailable = (Main.CurrentTime + (TimeHelper.SECONDS_IN_DAY/6d));
         }
     }
     #endregion
@@ -987,7 +987,7 @@ public class QuestManager : ManagerSingleton<QuestManager>
 		{
 			// While a rare quest is active, the rare timer is pushed a year out so no second rare
 			// is drawn. Claiming it sets the real cooldown.
-			TimeRareAvailable = (Main.CurrentTime + Main.TIME_SECONDS_ARUMENTARIAN_YEAR);
+			TimeRareAvailable = (Main.CurrentTime + TimeHelper.SECONDS_IN_YEAR);
 		}
 	}
     private static void assign_quests()
@@ -1320,7 +1320,7 @@ public class QuestManager : ManagerSingleton<QuestManager>
         // A reset time more than one day ahead means the clock moved backwards. It is pulled back
         // to the next midnight unless Main flags the player as a time cheater, and in that case
         // the far reset is kept.
-        if(TimeDailyRewardReset - Main.CurrentTime > Main.TIME_SECONDS_ARUMENTARIAN_DAY)
+        if(TimeDailyRewardReset - Main.CurrentTime > TimeHelper.SECONDS_IN_DAY)
 		{
 			if(!Main.IsTimeCheater)
 			{
@@ -1390,7 +1390,7 @@ public class QuestManager : ManagerSingleton<QuestManager>
     /// </summary>
     private static void set_time_available_rare()
     {
-        TimeRareAvailable = (Main.CurrentTime + (UnityEngine.Random.Range(COOLDOWN_RARE_MIN, COOLDOWN_RARE_MAX) * Main.TIME_SECONDS_ARUMENTARIAN_DAY));
+        TimeRareAvailable = (Main.CurrentTime + (UnityEngine.Random.Range(COOLDOWN_RARE_MIN, COOLDOWN_RARE_MAX) * TimeHelper.SECONDS_IN_DAY));
     }
 
     private static void update_quest_progress(QuestType quest_type, params object[] args)

@@ -173,7 +173,7 @@ public class ScreenSettings : ScreenBase
 
 	public void on_number_format_click()
 	{
-		UIManager.NumberFormat = ((UIManager.NumberFormat == NumberFormat.Scientific) ? NumberFormat.Normal : NumberFormat.Scientific);
+		UIManager.NumberFormat = ((UIManager.NumberFormat == NumberFormat.Scientific) ? NumberFormat.Default : NumberFormat.Scientific);
 		refresh_buttons();
 	}
 

@@ -371,7 +371,7 @@ public class WidgetScrollableMap : WidgetScrollable
     NGUITools.SetActive((UnityEngine.Component) this.m_socket_egg, flag);
     if (flag)
     {
-      UIHelper.refresh((IList<IWidgetProcedural>) this.m_sockets);
+      UIHelper.refresh((IList<WidgetBase>) this.m_sockets);
       this.m_socket_egg.refresh();
       // Assumes the info badge exists; populate creates it whenever sockets are greater than zero.
       this.m_widget_habitat_info.refresh();
