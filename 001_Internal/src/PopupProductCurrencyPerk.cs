@@ -8,7 +8,7 @@ public class PopupProductCurrencyPerk : PopupProducts
 {
 	[SerializeField] private UITweener[] m_tweens_purchase;
 
-	public ProductCurrencyPerk Product { get { return ProductManager.ProductCurrencyPerk; } }
+	public ProductCurrencyPerk Product { get { return ProductManager.ProductCurrencyPerkPremium; } }
 
 	protected override UISource UISourceDismiss { get { return UISource.PopupProductCurrencyPerkButtonDismiss; } }
 
@@ -37,7 +37,7 @@ public class PopupProductCurrencyPerk : PopupProducts
 		}
 
 		FlyoffManager.prep_currency_flyoffs(this, CurrencyType.Perk);
-		Product.prep_offer();
+		Product.refresh();
 
 		refresh();
 	}
@@ -64,7 +64,7 @@ public class PopupProductCurrencyPerk : PopupProducts
 
 		// A new offer is prepared after each purchase so the shown offer is never the one just
 		// bought.
-		Product.prep_offer();
+		Product.refresh();
 		refresh();
 	}
 }
