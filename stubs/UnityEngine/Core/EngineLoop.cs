@@ -142,6 +142,11 @@ namespace UnityEngine
 			return null;
 		}
 
+		internal static string[] resource_paths()
+		{
+			return new List<string>(s_resources.Keys).ToArray();
+		}
+
 		internal static void component_added(Component c)
 		{
 			if (is_building) s_build_components.Add(c);
