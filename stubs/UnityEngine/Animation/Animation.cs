@@ -7,8 +7,27 @@ namespace UnityEngine
 {
 	public class Animation : Behaviour, IEnumerable
 	{
-		readonly List<AnimationState> m_states = new List<AnimationState>();
+		// The clips by name; the array is replaced, never changed, so a clone may share it.
+		// Each clone keeps its own states.
+		ClipEntry[] m_clips = new ClipEntry[0];
+		readonly Dictionary<string, AnimationState> m_state_by_name = new Dictionary<string, AnimationState>();
 		AnimationClip m_clip;
+
+		struct ClipEntry
+		{
+			public AnimationClip clip;
+			public string name;
+		}
+
+		List<AnimationState> m_states
+		{
+			get
+			{
+				List<AnimationState> states = new List<AnimationState>();
+				foreach (ClipEntry entry in m_clips) states.Add(get_state(entry.name));
+				return states;
+			}
+		}
 
 		public AnimationClip clip
 		{
@@ -43,15 +62,19 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			if (clip == null) return;
-			AnimationState old = get_state(newName);
-			if (old != null) m_states.Remove(old);
-			m_states.Add(new AnimationState(clip, newName, wrapMode));
+			List<ClipEntry> clips = new List<ClipEntry>(m_clips);
+			clips.RemoveAll(e => e.name == newName);
+			clips.Add(new ClipEntry { clip = clip, name = newName });
+			m_clips = clips.ToArray();
+			m_state_by_name.Remove(newName);
 		}
 
 		public void RemoveClip(string clipName)
 		{
-			AnimationState state = get_state(clipName);
-			if (state != null) m_states.Remove(state);
+			List<ClipEntry> clips = new List<ClipEntry>(m_clips);
+			clips.RemoveAll(e => e.name == clipName);
+			m_clips = clips.ToArray();
+			m_state_by_name.Remove(clipName);
 		}
 
 		public AnimationClip GetClip(string name)
@@ -60,7 +83,7 @@ namespace UnityEngine
 			return state != null ? state.clip : null;
 		}
 
-		public int GetClipCount() { return m_states.Count; }
+		public int GetClipCount() { return m_clips.Length; }
 
 		public bool Play() { return m_clip != null && Play(m_clip.name); }
 		public bool Play(PlayMode mode) { return Play(); }
@@ -128,7 +151,7 @@ namespace UnityEngine
 		// Posing is not done here.
 		public void Sample() { }
 
-		public IEnumerator GetEnumerator() { return new List<AnimationState>(m_states).GetEnumerator(); }
+		public IEnumerator GetEnumerator() { return m_states.GetEnumerator(); }
 
 		static void stop_state(AnimationState state)
 		{
@@ -138,7 +161,16 @@ namespace UnityEngine
 
 		AnimationState get_state(string name)
 		{
-			foreach (AnimationState state in m_states) if (state.name == name) return state;
+			if (name == null) return null;
+			AnimationState state;
+			if (m_state_by_name.TryGetValue(name, out state)) return state;
+			foreach (ClipEntry entry in m_clips)
+			{
+				if (entry.name != name) continue;
+				state = new AnimationState(entry.clip, entry.name, wrapMode);
+				m_state_by_name[name] = state;
+				return state;
+			}
 			return null;
 		}
 

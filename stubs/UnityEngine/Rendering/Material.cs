@@ -10,6 +10,8 @@ namespace UnityEngine
 		readonly Dictionary<string, Vector4> m_vectors = new Dictionary<string, Vector4>();
 		readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 		int m_render_queue = -1;
+		// The renderer this material is the own copy of (see Renderer.material).
+		internal Renderer m_owner;
 
 		public Material(Shader shader)
 		{
