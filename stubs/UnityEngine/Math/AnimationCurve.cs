@@ -1,10 +1,12 @@
 // Stand-in for the game engine's AnimationCurve: keys evaluated with cubic Hermite segments,
-// clamped (or looped / ping-ponged) outside the keys' time range.
+// clamped (or looped / ping-ponged) outside the keys' time range. Serializable, so a script's curve
+// field is never null (an empty curve evaluates to 0), as with the engine's serializer.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	[Serializable]
 	public class AnimationCurve
 	{
 		List<Keyframe> m_keys = new List<Keyframe>();
