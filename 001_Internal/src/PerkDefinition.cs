@@ -203,6 +203,8 @@ public class PerkDefinition : DefinitionBase
 
     public bool is_relevant(HabitatType habitat_type) { return HabitatTypes.contains_enum(habitat_type); }
 
+    public bool is_relevant(ProductType product_type) { return m_product_types != null && m_product_types.contains_enum(product_type); }
+
     public bool is_relevant(Rarity rarity) { return Rarities.contains_enum(rarity); }
 
     public bool is_relevant(TierType tier_type) { return TierTypes.contains_enum(tier_type); }
