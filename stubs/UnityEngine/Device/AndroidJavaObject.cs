@@ -14,16 +14,12 @@ namespace UnityEngine
 			m_class_name = className;
 		}
 
-		public string ClassName { get { return m_class_name; } }
-
 		public void Call(string methodName, params object[] args) { }
 		public T Call<T>(string methodName, params object[] args) { return answer<T>(methodName); }
 		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return answer<T>(methodName); }
 		public T Get<T>(string fieldName) { return answer<T>(fieldName); }
 		public T GetStatic<T>(string fieldName) { return answer<T>(fieldName); }
-		public void Set<T>(string fieldName, T val) { }
-		public void SetStatic<T>(string fieldName, T val) { }
 
 		public void Dispose() { }
 

@@ -18,8 +18,6 @@ namespace UnityEngine
 			s_style = style;
 		}
 
-		public static int GetActivityIndicatorStyle() { return (int)s_style; }
-
 		public static void StartActivityIndicator()
 		{
 			IsActivityIndicatorShown = s_style != AndroidActivityIndicatorStyle.DontShow;
