@@ -160,8 +160,9 @@ public class AnimalManager : ManagerSingleton<AnimalManager>
 		List<double> initial_profit_aux = StringHelper.parse_doubles(ABVariables.ANIMAL_INITIAL_PROFIT_AUX);
 		double profit_aux = initial_profit_aux.value_or_default(Statistics.get_num_animals_acquired());
 		
-		// The slot is filled before the animal is built, so listeners of the acquired event find
-		// it in the collection.
+		// The new animal is counted before it is built, since it raises its acquired event while
+		// being built.
+		NumAnimals++;
 		Animal animal = new Animal(definition, hex, is_fancy, profit_aux, source);
 		s_animals[index] = animal;
 		count_animals();
@@ -597,22 +598,29 @@ public class AnimalManager : ManagerSingleton<AnimalManager>
 		Animal.on_animal_habitat_changed_event -= on_animal_habitat_changed_listener;
 	}
 	
-	// Recounts the collection
+	// Rebuilds and recounts the collection
 	static void count_animals()
 	{
-		if (s_animal_collection == null) { s_animal_collection = new List<Animal>(s_animals.Count); }
-		s_animal_collection.Clear();
-		NumAnimalsOutOfHabitat = 0;
-		
+		// A new list each time, so callers going through the previous one are not disturbed.
+		s_animal_collection = new List<Animal>(s_animals.Count);
 		for (int i = 0; i < s_animals.Count; i++)
 		{
 			Animal animal = s_animals[i];
-			if (animal == null) { continue; }
-			s_animal_collection.Add(animal);
-			if (!animal.IsInHabitat) { NumAnimalsOutOfHabitat++; }
+			if (animal != null) { s_animal_collection.Add(animal); }
 		}
 		
 		NumAnimals = s_animal_collection.Count;
+		count_animals_out_of_habitat();
+	}
+	
+	static void count_animals_out_of_habitat()
+	{
+		if (s_animal_collection == null) { return; }
+		NumAnimalsOutOfHabitat = 0;
+		for (int i = 0; i < s_animal_collection.Count; i++)
+		{
+			if (!s_animal_collection[i].IsInHabitat) { NumAnimalsOutOfHabitat++; }
+		}
 	}
 	
 	static string get_save_key_is_unlocked(AnimalType animal_type)
@@ -688,6 +696,6 @@ public class AnimalManager : ManagerSingleton<AnimalManager>
 	
 	static void on_animal_habitat_changed_listener(Animal animal, HabitatType habitat_type_previous, HabitatType habitat_type_new)
 	{
-		count_animals();
+		count_animals_out_of_habitat();
 	}
 }
