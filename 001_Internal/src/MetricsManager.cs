@@ -2254,7 +2254,7 @@ public class MetricsManager : ManagerSingleton<MetricsManager>
 			// then always true, so the attribute is always "True". This also replaces the whole
 			// user_attributes dictionary.
 			Dictionary<string, object> user_attributes = new Dictionary<string, object> { { DATA_KEY_CURRENCY_PREMIUM_CHEATER, BOOL_NAME[CurrencyManager.IsCurrencyPremiumCheater] } };
-			Singleton<ABTestManager>.Instance.user_attributes = user_attributes;
+			Singleton<ABTestManager>.Instance.set_user_attributes(user_attributes);
 		}
 		if (currency.IsQuest)
 		{

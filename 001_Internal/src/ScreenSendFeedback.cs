@@ -214,7 +214,7 @@ public class ScreenSendFeedback : ScreenBase
 		// get_save_file_path.
 		SaveSystem.save_game_state("ZooShare");
 		save_ab_variables(m_file_path_abv, ABTestManager.VariableValueType.Local);
-		save_ab_variables(m_file_path_abv_cached, ABTestManager.VariableValueType.Loaded);
+		save_ab_variables(m_file_path_abv_cached, ABTestManager.VariableValueType.Dashboard);
 		save_user_data(m_file_path_user_data);
 		ErrorManager.save_to_file(m_file_path_error_log);
 	}

@@ -65,7 +65,7 @@ public abstract class AutomationDataRequestMenu : MonoBehaviour {
 
             // The origin must be a two-element numeric array such as [10, 200]. Anything else
             // leaves it at (0,0).
-            ArrayList array = dict_value as ArrayList;
+            IList array = dict_value as IList;
             if (array == null || array.Count != 2) {
                 LoggerUtilities.log_raw("AutomationDataRequestMenu: Expected 2-element array for key: " + KEY_DATA_REQUEST_MENU_ORIGIN,
                         "AutomationDataRequestMenu", LogLevel.LogVerbose);

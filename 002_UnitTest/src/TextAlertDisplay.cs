@@ -52,7 +52,7 @@ public class TextAlertDisplay : MonoBehaviour
     {
         // This is enabled when the QA toolkit is available or in debug builds; otherwise alerts
         // are silently dropped and no coroutine runs.
-        m_system_enabled = Singleton<CyleBex.QAToolkit>.Instance.IsAvailable;
+        m_system_enabled = Singleton<QAToolkit>.Instance.IsAvailable;
 
         m_system_enabled = m_system_enabled || Debug.isDebugBuild;
 
