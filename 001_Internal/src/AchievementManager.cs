@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using EnumToInt;
 using System.Collections;
 
 public class AchievementManager : ManagerSingleton<AchievementManager>
@@ -86,8 +85,8 @@ public class AchievementManager : ManagerSingleton<AchievementManager>
 
 		Singleton<AchievementsManager>.Instance.initialize(string.Empty);
 
-		ManagerSingleton<AchievementManager>.start_coroutine(poll_achievements_local_coroutine(), out s_coroutine_poll_local);
-		ManagerSingleton<AchievementManager>.start_coroutine(poll_achievements_social_coroutine(), out s_coroutine_poll_social);
+		ManagerSingleton<AchievementManager>.start_coroutine(poll_achievements_local_coroutine(), ref s_coroutine_poll_local);
+		ManagerSingleton<AchievementManager>.start_coroutine(poll_achievements_social_coroutine(), ref s_coroutine_poll_social);
 	}
 
 	public static void localize_strings()

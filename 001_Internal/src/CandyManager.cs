@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Functional;
-using Malee;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using ObjectModel;
 
 [Serializable]
 public class FestivalObjective : DefinitionBase

@@ -1,5 +1,4 @@
 using System;
-using DR;
 using UnityEngine;
 
 public class InternalInterstitialRewardVault : InternalInterstitialPopupBase

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using CyleBex;
 using UnityEngine;
-using TimeExtensions;
 using CyleBex.Patcher;
 using CyleBex.SaveSystem;
 using CyleBex.Diagnostics;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DR;
 using UnityEngine;
 
 public class PopupAnimalDonate : PopupConfirmation

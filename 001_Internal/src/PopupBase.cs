@@ -107,6 +107,15 @@ public abstract class PopupBase : UIBase
         {
 
         }
+
+        /// <summary>
+        /// A show that got too few arguments calls this instead of showing: the popup stays hidden
+        /// and the call is logged.
+        /// </summary>
+        protected void invalid_args(object[] args)
+        {
+            DebugManager.log_error(string.Format("{0}.show: invalid arguments ({1})", ClassName, (args == null) ? 0 : args.Length));
+        }
     #endregion
 
     #region Fields

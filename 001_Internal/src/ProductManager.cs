@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using EggNestUI;
-using EnumToStringMapping;
 
 public class ProductManager :
     ManagerSingleton<ProductManager>

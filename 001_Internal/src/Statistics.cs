@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using IncentType = NativeInterfaceCore.IncentivizedAdType;
 
 /// <summary>
 /// Static store of player statistics kept in SaveSystem under keys prefixed "Statistics::". Event

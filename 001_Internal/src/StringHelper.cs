@@ -359,7 +359,7 @@ public static class StringHelper
 		return result;
 	}
 
-	public static List<double> parse_doubles(ABVariable<string> abv)
+	public static List<double> parse_doubles(this ABVariable<string> abv)
 	{
 		string[] entries = split_list(abv);
 		List<double> result = new List<double>(entries.Length);

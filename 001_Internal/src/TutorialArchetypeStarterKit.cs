@@ -10,7 +10,7 @@ public class TutorialArchetypeStarterKit : TutorialBase
 	//tutorial specifics
 	//==================================================
 
-	public override bool on_back_button()
+	public override bool navigate_backwards()
 	{
 		// Back dismisses rather than being ignored, so the dismiss event still fires and the next
 		// step in the chain is shown.

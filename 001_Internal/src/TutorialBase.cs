@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SwissArmyKnife;
 
 /// <summary>
 /// Base for every tutorial step; subclasses chain to each other through the static show and dismiss

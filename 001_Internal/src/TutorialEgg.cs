@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using SwissArmyKnife;
 
 /// <summary>
 /// Shared base for the egg steps: finds the target egg or box, builds a map egg over the nest and

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SwissArmyKnife;
 
 /// <summary>
 /// First step of the chain; shows text only and starts when the player is idle on the map.

@@ -1,4 +1,3 @@
-using SwissArmyKnife;
 
 /// <summary>
 /// Step that gives a tutorial egg box and waits for it to be opened.

@@ -1,4 +1,3 @@
-using SWS;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using M2Curve;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zoo;
 
 /// <summary>
 /// Level badge over a map animal that grows or shrinks with feed mode and can preview a future

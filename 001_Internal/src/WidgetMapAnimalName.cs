@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zoo;
 
 /// <summary>
 /// Shows the name and info panel for the animal in a map socket, hiding itself when the socket is

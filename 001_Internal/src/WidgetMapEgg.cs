@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Zoo;
 
 /// <summary>
 /// Egg overlay on a habitat socket. It shows either a placed egg with a timer or a preview of a

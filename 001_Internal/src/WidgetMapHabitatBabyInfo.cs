@@ -100,7 +100,7 @@ public class WidgetMapHabitatBabyInfo : WidgetMap
         
     }
 
-    protected override float play_tweens_dismiss()
+    protected override float play_tweens_dismiss(bool is_skipped)
     {
         return UIHelper.play(m_tweens_dismiss, true, true);
     }

@@ -49,7 +49,7 @@ public class WidgetMenu : WidgetBase
         ScreenManager.show<ScreenSettings>(UISource.WidgetHUDMenuButtonSettings);
     }
 
-    protected override float play_tweens_dismiss()
+    protected override float play_tweens_dismiss(bool is_skipped)
     {
         return UIHelper.play(m_tween_dismiss, true, true);
     }

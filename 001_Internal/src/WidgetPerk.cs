@@ -1,4 +1,3 @@
-using SWS;
 using System;
 using UnityEngine;
 
