@@ -20,18 +20,18 @@ public class WidgetSystemUnlocked: WidgetBase
 		}
 		NGUITools.SetActive(this, true);
 		StringBuilder sb = new StringBuilder(32);
-		if (ZooHelper.has_flag((int)system, (int)SystemType.Gacha))
+		if (ZooHelper.has_flag((int)system, (int)SystemType.AnimalGacha))
 		{
 			// A newline goes only between entries, so there is no leading or trailing blank line.
 			sb.Append(sb.Length > 0 ? "\n" : string.Empty);
 			sb.Append(Localization.Get("PHRASE_GACHA_UNLOCKED"));
 		}
-		if (ZooHelper.has_flag((int)system, (int)SystemType.Egg))
+		if (ZooHelper.has_flag((int)system, (int)SystemType.Eggs))
 		{
 			sb.Append(sb.Length > 0 ? "\n" : string.Empty);
 			sb.Append(Localization.Get("PHRASE_EGGS_UNLOCKED"));
 		}
-		if (ZooHelper.has_flag((int)system, (int)SystemType.Lucky))
+		if (ZooHelper.has_flag((int)system, (int)SystemType.LuckyEvents))
 		{
 			sb.Append(sb.Length > 0 ? "\n" : string.Empty);
 			sb.Append(Localization.Get("PHRASE_LUCKY_EVENTS_UNLOCKED"));
@@ -41,7 +41,7 @@ public class WidgetSystemUnlocked: WidgetBase
 			sb.Append(sb.Length > 0 ? "\n" : string.Empty);
 			sb.Append(Localization.Get("PHRASE_PERKS_UNLOCKED"));
 		}
-		if (ZooHelper.has_flag((int)system, (int)SystemType.CandyShop))
+		if (ZooHelper.has_flag((int)system, (int)SystemType.ProductCandy))
 		{
 			sb.Append(sb.Length > 0 ? "\n" : string.Empty);
 			sb.Append(Localization.Get("PHRASE_CANDY_SHOP_UNLOCKED"));
