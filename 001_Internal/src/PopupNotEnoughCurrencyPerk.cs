@@ -266,7 +266,7 @@ public class PopupNotEnoughCurrencyPerk : PopupProducts
 
         // PriceStatus only records whether the player can afford the exchange; it does not block
         // the purchase.
-        PriceStatus = CurrencyManager.has_amount(m_exchange_price) ? PriceStatus.Valid : PriceStatus.Invalid;
+        PriceStatus = CurrencyManager.has_amount(m_exchange_price) ? PriceStatus.Affordable : PriceStatus.Invalid;
 
         UIHelper.set_loc
         (

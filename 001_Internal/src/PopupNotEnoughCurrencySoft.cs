@@ -438,7 +438,7 @@ public class PopupNotEnoughCurrencySoft : PopupProducts
 		CurrencyType activeCurrencySoft = LineageManager.ActiveCurrencySoft;
 		double currency_premium_conversion = ProductCurrencySoftExchange.get_currency_premium_conversion(Shortfall);
 		m_exchange_price = new CurrencyDelta(CurrencyType.Premium, currency_premium_conversion, CurrencySource.NotEnoughCurrency);
-		PriceStatus = (CurrencyManager.has_amount(m_exchange_price) ? PriceStatus.CanAfford : PriceStatus.CantAfford);
+		PriceStatus = (CurrencyManager.has_amount(m_exchange_price) ? PriceStatus.Affordable : PriceStatus.NotAffordable);
 		UIHelper.set_loc(m_label_title, "TITLE_NOT_ENOUGH", StringCache.DISPLAY_NAMES_CURRENCY_TYPE_PLURAL[activeCurrencySoft]);
 		double amount = CurrencyManager.get_amount(activeCurrencySoft);
 		// Below 1 unit the current balance is left out of the description.
