@@ -102,9 +102,9 @@ public class PopupRewardVault : PopupBase
 
     public void on_collect_click()
     {
-        // Tapjoy points fly off as vanity tokens, and any other source flies off as premium
+        // Tapjoy points fly off as crate keys, and any other source flies off as premium
         // currency.
-        var flyoff_currency = m_incent_type == IncentType.Tapjoy ? CurrencyType.TokenVanity : CurrencyType.Premium;
+        var flyoff_currency = m_incent_type == IncentType.Tapjoy ? CurrencyType.CrateKey : CurrencyType.Premium;
         var duration = FlyoffManager.show_currency_flyoffs(this, flyoff_currency, m_points, 0.0f, m_flyoff_origin, false);
 
         if (m_incent_type == IncentType.Tapjoy)

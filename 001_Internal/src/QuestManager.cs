@@ -1645,7 +1645,7 @@ public class QuestManager : ManagerSingleton<QuestManager>
             return;
         }
 
-        if(quest.QuestCompletionType == QuestCompletionType.Currency)
+        if(quest.QuestCompletionType == QuestCompletionType.Premium)
         {
             UsedPremium = true;
         }
@@ -1759,7 +1759,7 @@ public class QuestManager : ManagerSingleton<QuestManager>
             VideoEventType video_event_type = VideoEventManager.ActiveVideoEventType;
             switch(video_event_type)
             {
-                case(VideoEventType.VideoCrate):
+                case(VideoEventType.FortuneWheel):
                 {
                     update_quest_progress(QuestType.RewardViaVideoEvent, new object[]
                     {

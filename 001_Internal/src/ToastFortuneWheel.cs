@@ -47,7 +47,7 @@ public class ToastFortuneWheel : ToastBase
 		base.on_show_start();
 
 		// Check for video event
-		NGUITools.SetActive(m_display_video_event, (VideoEventManager.ActiveVideoEventType == VideoEventType.FortuneWheelSpin) &&
+		NGUITools.SetActive(m_display_video_event, (VideoEventManager.ActiveVideoEventType == VideoEventType.FortuneWheel) &&
 		                                           (VideoEventManager.FeatureState == FeatureState.Active));
 	}
 }
