@@ -108,7 +108,7 @@ public class ProductRewardCrate : ProductStandard
 
 	public RewardBase get_random_reward()
 	{
-		return RewardManager.get_reward(m_tier_type, RewardSource.Shop, new List<CurrencyType> { CurrencyType.TokenQuest });
+		return RewardManager.get_reward(m_tier_type, RewardSource.CrateKey, new List<CurrencyType> { CurrencyType.TokenQuest });
 	}
 
 	/// <summary>

@@ -982,7 +982,7 @@ public class UIManager : ManagerSingleton<UIManager>
 		if (IncentRequester is PopupReward)
 		{
 			PopupReward popup_reward = IncentRequester as PopupReward;
-			if (popup_reward.RewardSource == RewardSource.Chance ||
+			if (popup_reward.RewardSource == RewardSource.FortuneWheel ||
 				popup_reward.RewardSource == RewardSource.DailyGift ||
 				popup_reward.RewardSource == RewardSource.Quest)
 			{
