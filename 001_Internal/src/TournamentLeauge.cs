@@ -20,10 +20,10 @@ public class TournamentLeauge : DefinitionBase
     public SubTier SubTier { get { return m_sub_tier; } }
 
     /// <summary>
-    /// Valid leagues run from the silver tier through Tier5 and need a sub-tier of at least
-    /// SubTier1.
+    /// Valid leagues run from the silver tier through Platinum and need a sub-tier of at least
+    /// _01.
     /// </summary>
-    public bool IsValid { get { return ( (int)TierType >= (int)TierType.TierSilver && (int)TierType <= (int)TierType.Tier5 && (int)SubTier >= (int)SubTier.SubTier1 ); } }
+    public bool IsValid { get { return ( (int)TierType >= (int)TierType.Silver && (int)TierType <= (int)TierType.Platinum && (int)SubTier >= (int)SubTier._01 ); } }
 
     [UnityEngine.SerializeField]
     private double m_profit_min = 0;
