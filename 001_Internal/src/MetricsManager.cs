@@ -2570,7 +2570,7 @@ public class MetricsManager : ManagerSingleton<MetricsManager>
 		refresh_global_event_data_player_level(level_string);
 		// This replaces the whole user_attributes dictionary with one that holds only the level.
 		Dictionary<string, object> user_attributes = new Dictionary<string, object> { { DATA_KEY_CURRENT_PLAYER_LEVEL, level_string } };
-		Singleton<ABTestManager>.Instance.user_attributes = user_attributes;
+		Singleton<ABTestManager>.Instance.set_user_attributes(user_attributes);
 
 		Dictionary<string, string> data = new Dictionary<string, string>();
 		data[DATA_KEY_VALUE_PREVIOUS]    = level_previous.ToString();
@@ -2885,7 +2885,7 @@ public class MetricsManager : ManagerSingleton<MetricsManager>
 		data[DATA_KEY_NAME]     = EnumCache.PUSH_NOTIFICATION_TYPE[push_notification_type];
 		switch (push_notification_type)
 		{
-		case PushNotificationType.Currency:
+		case PushNotificationType.ChurnIncentivized:
 			data[DATA_KEY_REWARD_ID]    = EnumCache.CURRENCY_TYPE[CurrencyType.Premium];
 			break;
 		default:
