@@ -58,7 +58,7 @@ public class ToastEggSpawned : ToastBase
             return false;
         }
 
-        HabitatType visible_habitat = screen_map.VisibleHabitatType;
+        HabitatType visible_habitat = screen_map.HabitatTypeVisible;
 
         // Eggs in the visible habitat need no notice; one elsewhere is enough.
         for (int i = 0; i < m_eggs.Count; i++)
