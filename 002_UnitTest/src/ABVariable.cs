@@ -57,6 +57,14 @@ public abstract class ABVariable<T> : ABVariableBase
 		}
 	}
 
+	/// <summary>
+	/// A variable reads as its Value wherever a T is expected.
+	/// </summary>
+	public static implicit operator T(ABVariable<T> variable)
+	{
+		return variable.Value;
+	}
+
 	protected T RawValue
 	{
         get
