@@ -69,25 +69,13 @@ namespace UnityEngine
 			m_state_by_name.Remove(newName);
 		}
 
-		public void RemoveClip(string clipName)
-		{
-			List<ClipEntry> clips = new List<ClipEntry>(m_clips);
-			clips.RemoveAll(e => e.name == clipName);
-			m_clips = clips.ToArray();
-			m_state_by_name.Remove(clipName);
-		}
-
 		public AnimationClip GetClip(string name)
 		{
 			AnimationState state = get_state(name);
 			return state != null ? state.clip : null;
 		}
 
-		public int GetClipCount() { return m_clips.Length; }
-
 		public bool Play() { return m_clip != null && Play(m_clip.name); }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string animation, PlayMode mode) { return Play(animation); }
 
 		public bool Play(string animation)
 		{
@@ -106,9 +94,7 @@ namespace UnityEngine
 		// No blending happens here: a cross fade starts the clip at once.
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation); }
 
-		public AnimationState CrossFadeQueued(string animation) { return CrossFadeQueued(animation, 0.3f, QueueMode.CompleteOthers); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return CrossFadeQueued(animation, fadeLength, QueueMode.CompleteOthers); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue)
 		{
@@ -117,7 +103,6 @@ namespace UnityEngine
 		}
 
 		public void Blend(string animation) { Blend(animation, 1f, 0.3f); }
-		public void Blend(string animation, float targetWeight) { Blend(animation, targetWeight, 0.3f); }
 		public void Blend(string animation, float targetWeight, float fadeLength)
 		{
 			AnimationState state = get_state(animation);

@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal MinMaxCurve m_start_delay = new MinMaxCurve(0f);
 		internal MinMaxCurve m_start_lifetime = new MinMaxCurve(5f);
 		internal MinMaxCurve m_start_size = new MinMaxCurve(1f);
-		internal MinMaxCurve m_start_speed = new MinMaxCurve(5f);
 		internal MinMaxGradient m_start_color = new MinMaxGradient(Color.white);
 		bool m_emitting;
 
@@ -38,7 +37,6 @@ namespace UnityEngine
 
 		public bool isPaused { get { return !m_clock.Running && m_clock.Position > 0f; } }
 		public bool isStopped { get { return !isPlaying && !isPaused; } }
-		public bool isEmitting { get { return isPlaying && m_emitting && (m_loop || m_clock.Position < m_start_delay.constant + m_duration); } }
 
 		public float time
 		{
@@ -113,7 +111,6 @@ namespace UnityEngine
 			public MinMaxCurve startDelay { get { return m_system.m_start_delay; } set { m_system.m_start_delay = value; } }
 			public MinMaxCurve startLifetime { get { return m_system.m_start_lifetime; } set { m_system.m_start_lifetime = value; } }
 			public MinMaxCurve startSize { get { return m_system.m_start_size; } set { m_system.m_start_size = value; } }
-			public MinMaxCurve startSpeed { get { return m_system.m_start_speed; } set { m_system.m_start_speed = value; } }
 			public MinMaxGradient startColor { get { return m_system.m_start_color; } set { m_system.m_start_color = value; } }
 
 			public float simulationSpeed

@@ -11,10 +11,8 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
 		public TransparencySortMode transparencySortMode { get; set; }
 		// The normalized viewport rectangle on the screen.
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
@@ -49,8 +47,6 @@ namespace UnityEngine
 				return cameras.ToArray();
 			}
 		}
-
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		// Half the view's extent at the given distance in front of the camera.
 		Vector2 half_extent(float distance)

@@ -1,4 +1,4 @@
-// Stand-in for the game engine's Material: keeps the colours, floats, vectors and textures it is given.
+// Stand-in for the game engine's Material: keeps the colours, floats and textures it is given.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
-		readonly Dictionary<string, Vector4> m_vectors = new Dictionary<string, Vector4>();
 		readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 		int m_render_queue = -1;
 		// The renderer this material is the own copy of (see Renderer.material).
@@ -26,7 +25,6 @@ namespace UnityEngine
 			m_render_queue = source.m_render_queue;
 			foreach (KeyValuePair<string, float> p in source.m_floats) m_floats[p.Key] = p.Value;
 			foreach (KeyValuePair<string, Color> p in source.m_colors) m_colors[p.Key] = p.Value;
-			foreach (KeyValuePair<string, Vector4> p in source.m_vectors) m_vectors[p.Key] = p.Value;
 			foreach (KeyValuePair<string, Texture> p in source.m_textures) m_textures[p.Key] = p.Value;
 		}
 
@@ -42,24 +40,11 @@ namespace UnityEngine
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
-		public bool HasProperty(string name)
-		{
-			return m_floats.ContainsKey(name) || m_colors.ContainsKey(name) || m_vectors.ContainsKey(name) || m_textures.ContainsKey(name);
-		}
-
 		public void SetFloat(string name, float value) { m_floats[name] = value; }
-		public void SetFloat(int nameID, float value) { SetFloat(Shader.IDToProperty(nameID) ?? nameID.ToString(), value); }
 		public float GetFloat(string name) { float v; return m_floats.TryGetValue(name, out v) ? v : 0f; }
-		public float GetFloat(int nameID) { return GetFloat(Shader.IDToProperty(nameID) ?? nameID.ToString()); }
-
-		public void SetInt(string name, int value) { SetFloat(name, value); }
-		public int GetInt(string name) { return (int)GetFloat(name); }
 
 		public void SetColor(string name, Color value) { m_colors[name] = value; }
 		public Color GetColor(string name) { Color c; return m_colors.TryGetValue(name, out c) ? c : Color.clear; }
-
-		public void SetVector(string name, Vector4 value) { m_vectors[name] = value; }
-		public Vector4 GetVector(string name) { Vector4 v; return m_vectors.TryGetValue(name, out v) ? v : Vector4.zero; }
 
 		public void SetTexture(string name, Texture value) { m_textures[name] = value; }
 		public Texture GetTexture(string name) { Texture t; return m_textures.TryGetValue(name, out t) ? t : null; }
