@@ -66,7 +66,7 @@ namespace UnityEngine
 				case LogType.Warning: line = "Warning: " + text; break;
 				case LogType.Error: line = "Error: " + text; break;
 				case LogType.Assert: line = "Assert: " + text; break;
-				case LogType.Exception: line = "Exception: " + text + (string.IsNullOrEmpty(stack_trace) ? "" : Environment.NewLine + stack_trace); break;
+				case LogType.Exception: line = text + (string.IsNullOrEmpty(stack_trace) ? "" : Environment.NewLine + stack_trace); break;
 				default: line = text; break;
 			}
 			lock (s_lock)

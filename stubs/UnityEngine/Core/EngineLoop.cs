@@ -20,7 +20,7 @@
 //         then raises SceneManager's events.
 //     EngineLoop.RegisterResource("path", () => obj)  what Resources.Load("path") returns (else null).
 //   Running:
-//     EngineLoop.Step()            runs one frame: pending scene load, Start, Update, coroutines, Invoke,
+//     EngineLoop.Step()            runs one frame: pending scene load, Start, Update, coroutines,
 //                                  LateUpdate, destroys, end-of-frame coroutines. Returns false once quit.
 //     EngineLoop.Run(max_frames)   Step until Application.Quit (or max_frames frames when > 0); returns frames run.
 //     EngineLoop.Pause(bool), EngineLoop.Focus(bool)  send OnApplicationPause / OnApplicationFocus.
@@ -76,7 +76,6 @@ namespace UnityEngine
 		private static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		private static readonly List<(Object obj, float time)> s_destroys = new List<(Object, float)>();
-		private static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
 		private static readonly ConcurrentQueue<AsyncOperation> s_async_done = new ConcurrentQueue<AsyncOperation>();
 		private static readonly Dictionary<string, Func<Object>> s_resources = new Dictionary<string, Func<Object>>(StringComparer.OrdinalIgnoreCase);
 		private static readonly Stopwatch s_clock = Stopwatch.StartNew();
@@ -84,15 +83,6 @@ namespace UnityEngine
 		private static bool s_in_frame;
 		private static bool s_quit_requested;
 		private static double s_last_real;
-
-		private class InvokeEntry
-		{
-			public MonoBehaviour owner;
-			public string method;
-			public float time;
-			public float rate;
-			public bool cancelled;
-		}
 
 		public static bool HasQuit { get; private set; }
 
@@ -192,7 +182,6 @@ namespace UnityEngine
 				s_tick++;
 				raise_async_completed();
 				resume_coroutines(false);
-				run_invokes();
 
 				s_tick++;
 				foreach (MonoBehaviour b in s_behaviours.ToArray())
@@ -402,42 +391,6 @@ namespace UnityEngine
 		{
 			AsyncOperation op;
 			while (s_async_done.TryDequeue(out op)) op.raise_completed();
-		}
-
-		// ---- Invoke ----
-		internal static void add_invoke(MonoBehaviour owner, string method, float delay, float rate)
-		{
-			s_invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + delay, rate = rate });
-		}
-
-		internal static void cancel_invokes(MonoBehaviour owner, string method)
-		{
-			foreach (InvokeEntry e in s_invokes)
-			{
-				if (e.owner == (object)owner && (method == null || e.method == method)) e.cancelled = true;
-			}
-		}
-
-		internal static bool is_invoking(MonoBehaviour owner, string method)
-		{
-			foreach (InvokeEntry e in s_invokes)
-			{
-				if (!e.cancelled && e.owner == (object)owner && (method == null || e.method == method)) return true;
-			}
-			return false;
-		}
-
-		private static void run_invokes()
-		{
-			foreach (InvokeEntry e in s_invokes.ToArray())
-			{
-				if (e.cancelled || Time.time < e.time) continue;
-				if (e.owner == null) { e.cancelled = true; continue; }
-				if (e.rate > 0f) e.time += e.rate;
-				else e.cancelled = true;
-				if (e.owner.m_game_object.activeInHierarchy) Messages.call(e.owner, e.method);
-			}
-			s_invokes.RemoveAll(e => e.cancelled);
 		}
 
 		// ---- destroy ----

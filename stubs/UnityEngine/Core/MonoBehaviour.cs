@@ -1,7 +1,7 @@
 // Stand-in for the engine's MonoBehaviour: the base of the game's scripts. The engine's callbacks
 // (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplication*) are found by
-// reflection and called by GameObject activation and by EngineLoop; coroutines and Invoke run
-// through EngineLoop's frame.
+// reflection and called by GameObject activation and by EngineLoop; coroutines run through
+// EngineLoop's frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,8 +16,6 @@ namespace UnityEngine
 		internal bool m_started;
 
 		public bool useGUILayout { get; set; } = true;
-
-		public static void print(object message) { Debug.Log(message); }
 
 		// ---- lifecycle ----
 		internal override void engine_activate()
@@ -66,7 +64,6 @@ namespace UnityEngine
 		internal override void engine_destroy()
 		{
 			EngineLoop.stop_coroutines(this, null);
-			EngineLoop.cancel_invokes(this, null);
 			if (m_awoken)
 			{
 				Messages.call(this, "OnDestroy");
@@ -129,21 +126,5 @@ namespace UnityEngine
 		{
 			EngineLoop.stop_coroutines(this, null);
 		}
-
-		// ---- Invoke ----
-		public void Invoke(string methodName, float time)
-		{
-			EngineLoop.add_invoke(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			EngineLoop.add_invoke(this, methodName, time, repeatRate);
-		}
-
-		public void CancelInvoke() { EngineLoop.cancel_invokes(this, null); }
-		public void CancelInvoke(string methodName) { EngineLoop.cancel_invokes(this, methodName); }
-		public bool IsInvoking() { return EngineLoop.is_invoking(this, null); }
-		public bool IsInvoking(string methodName) { return EngineLoop.is_invoking(this, methodName); }
 	}
 }

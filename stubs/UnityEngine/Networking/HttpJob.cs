@@ -16,6 +16,7 @@ namespace UnityEngine.Networking
 		private volatile bool m_done;
 
 		public long status_code;
+		public string reason = string.Empty;
 		public byte[] body = new byte[0];
 		public string network_error;
 		public Dictionary<string, string> response_headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -62,6 +63,7 @@ namespace UnityEngine.Networking
 					using (HttpResponseMessage response = await s_client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, m_cancel.Token))
 					{
 						status_code = (long)response.StatusCode;
+						reason = response.ReasonPhrase ?? string.Empty;
 						foreach (var h in response.Headers) response_headers[h.Key] = string.Join(", ", h.Value);
 						foreach (var h in response.Content.Headers) response_headers[h.Key] = string.Join(", ", h.Value);
 						Interlocked.Exchange(ref expected_length, response.Content.Headers.ContentLength ?? -1);

@@ -64,7 +64,7 @@ namespace UnityEngine.Networking
 			{
 				if (!isDone) return null;
 				if (m_job.network_error != null) return m_job.network_error;
-				if (m_job.status_code >= 400) return "HTTP/1.1 " + m_job.status_code + " " + ((System.Net.HttpStatusCode)m_job.status_code);
+				if (m_job.status_code >= 400) return "HTTP/1.1 " + m_job.status_code + " " + m_job.reason;
 				return null;
 			}
 		}

@@ -56,7 +56,7 @@ namespace UnityEngine
 			{
 				if (!m_job.done) return null;
 				if (m_job.network_error != null) return m_job.network_error;
-				if (m_job.status_code >= 400) return m_job.status_code + " " + ((System.Net.HttpStatusCode)m_job.status_code);
+				if (m_job.status_code >= 400) return m_job.status_code + " " + m_job.reason;
 				return null;
 			}
 		}
@@ -70,7 +70,7 @@ namespace UnityEngine
 			get
 			{
 				Dictionary<string, string> h = new Dictionary<string, string>(m_job.done ? m_job.response_headers : new Dictionary<string, string>());
-				if (m_job.done && m_job.network_error == null) h["STATUS"] = "HTTP/1.1 " + m_job.status_code + " " + ((System.Net.HttpStatusCode)m_job.status_code);
+				if (m_job.done && m_job.network_error == null) h["STATUS"] = "HTTP/1.1 " + m_job.status_code + " " + m_job.reason;
 				return h;
 			}
 		}
