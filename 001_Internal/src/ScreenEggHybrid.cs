@@ -305,8 +305,8 @@ public class ScreenEggHybrid : ScreenScrollable
     ZooHelper.populate(m_widgets_animal_fancy_right, (AnimalDefinition)null);
     m_widget_animal_hybrid.populate((AnimalDefinition)null);
     // An egg's existing pair fills the slots as first and last of its AnimalTypes.
-    m_widget_animal_info_left.populate(m_egg != null ? EnumHelper.first_enum<AnimalType>(m_egg.AnimalTypes) : AnimalType.Invalid);
-    m_widget_animal_info_right.populate(m_egg != null ? EnumHelper.last_enum<AnimalType>(m_egg.AnimalTypes) : AnimalType.Invalid);
+    m_widget_animal_info_left.populate(m_egg != null ? EnumHelper.first_enum<AnimalType>(m_egg.AnimalTypes, AnimalType.Invalid) : AnimalType.Invalid);
+    m_widget_animal_info_right.populate(m_egg != null ? EnumHelper.last_enum<AnimalType>(m_egg.AnimalTypes, AnimalType.Invalid) : AnimalType.Invalid);
     for (int i = 0; i < m_widgets_product.Length; i++)
     {
       if (m_product_accelerate != null)
