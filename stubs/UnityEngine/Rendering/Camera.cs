@@ -25,14 +25,15 @@ namespace UnityEngine
 		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect { get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; } }
 
-		// The first enabled camera tagged MainCamera.
+		// The first enabled camera tagged MainCamera, else the first enabled camera.
 		public static Camera main
 		{
 			get
 			{
-				foreach (Camera camera in allCameras)
+				Camera[] cameras = allCameras;
+				foreach (Camera camera in cameras)
 					if (camera.CompareTag("MainCamera")) return camera;
-				return null;
+				return cameras.Length > 0 ? cameras[0] : null;
 			}
 		}
 
