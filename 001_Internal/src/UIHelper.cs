@@ -1104,7 +1104,7 @@ public static class UIHelper
     /// <param name="reset">If reset is true and the tween is playing forward, resets the tween's
     /// playback head to the beginning.</param>
     /// <returns>Returns the total length of the tween (including the delay).</returns>
-    public static float play(this UITweener tween, bool forward, bool reset)
+    public static float play(this UITweener tween, bool forward = true, bool reset = true)
     {
         if (tween == null)
             return 0f;
@@ -1131,7 +1131,7 @@ public static class UIHelper
     /// <param name="reset">If reset is true and the tween is playing forward, resets the tween's
     /// playback head to the beginning.</param>
     /// <returns>Returns the total length of the longest tween (including the delay).</returns>
-    public static float play(this IList<UITweener> tweens, bool forward, bool reset)
+    public static float play(this IList<UITweener> tweens, bool forward = true, bool reset = true)
     {
         UITweener tween;
         return tweens.play(forward, reset, out tween);

@@ -830,7 +830,7 @@ public class UIManager : ManagerSingleton<UIManager>
 		HUD.Top.show(UISource.UIManagerLoadingDismiss);
 		HUD.Toaster.show(UISource.UIManagerLoadingDismiss);
 
-		float delay = UIHelper.play(ManagerSingleton<UIManager>.Data.m_tween_loading_dismiss, is_forward: true);
+		float delay = UIHelper.play(ManagerSingleton<UIManager>.Data.m_tween_loading_dismiss, forward: true);
 		ManagerSingleton<UIManager>.wait_to_call(on_wait_for_loading_dismiss_complete, ref s_wait_for_loading_dismiss, delay);
 	}
 	/// <summary>
@@ -1067,7 +1067,7 @@ public class UIManager : ManagerSingleton<UIManager>
 		{
 			// Starting from the current value lets a fade reversed mid-tween continue smoothly.
 			tween_alpha.from = tween_alpha.Value;
-			UIHelper.play(tween_alpha, is_forward: true);
+			UIHelper.play(tween_alpha, forward: true);
 		}
 	}
 	/// <summary>
