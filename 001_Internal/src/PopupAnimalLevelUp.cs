@@ -91,7 +91,7 @@ public class PopupAnimalLevelUp : PopupBase
 
 		// XP is computed from the level before the popup through the current level, so a
 		// multi-level jump pays all levels.
-		m_player_xp = PlayerManager.get_xp_animal_level_up(m_level_previous, Animal.Level);
+		m_player_xp = PlayerManager.get_xp_animal_level_up(m_level_previous, Animal.Level, Statistics.get_max_level_animal(Animal.LineageType));
 
 		m_widget_animal_info.populate(Animal);
 		m_widget_animal_level.populate(Animal);

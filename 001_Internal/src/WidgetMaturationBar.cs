@@ -174,9 +174,9 @@ public class WidgetMaturationBar : WidgetBase
         m_coroutine_timer               = null;
     }
 
-    private void on_animal_level_changed_listener(Animal animal, int previous_level, int current_level, Candy candy)
+    private void on_animal_level_changed_listener(AnimalLevelDelta animal_level_data)
     {
-        if (animal == m_animal)
+        if (animal_level_data.Animal == m_animal)
         {
             this.refresh();
             this.refresh_palette();
