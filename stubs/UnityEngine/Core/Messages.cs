@@ -13,16 +13,26 @@ namespace UnityEngine
 
 		private static readonly Dictionary<(Type, string), MethodInfo> s_cache = new Dictionary<(Type, string), MethodInfo>();
 
-		/// <summary>The most derived method of that name taking at most one parameter, or null.</summary>
+		/// <summary>The engine's callbacks and the number of parameters each takes.</summary>
+		private static readonly Dictionary<string, int> s_callbacks = new Dictionary<string, int>
+		{
+			{ "Awake", 0 }, { "OnEnable", 0 }, { "Start", 0 }, { "FixedUpdate", 0 }, { "Update", 0 }, { "LateUpdate", 0 },
+			{ "OnDisable", 0 }, { "OnDestroy", 0 }, { "OnApplicationQuit", 0 }, { "OnApplicationPause", 1 }, { "OnApplicationFocus", 1 }
+		};
+
+		/// <summary>The most derived method of that name taking at most one parameter (an engine callback: exactly its own count), or null.</summary>
 		internal static MethodInfo find(Type type, string name)
 		{
 			MethodInfo found;
 			if (s_cache.TryGetValue((type, name), out found)) return found;
+			int wanted;
+			if (!s_callbacks.TryGetValue(name, out wanted)) wanted = -1;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 			{
 				foreach (MethodInfo m in t.GetMethods(FLAGS))
 				{
 					if (m.Name != name || m.IsGenericMethodDefinition || m.GetParameters().Length > 1) continue;
+					if (wanted >= 0 && m.GetParameters().Length != wanted) continue;
 					if (found == null || m.GetParameters().Length == 0) found = m;
 				}
 				if (found != null) break;

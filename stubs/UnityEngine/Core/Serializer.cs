@@ -52,11 +52,13 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>A class of the game's own marked [Serializable] (the engine leaves framework and generic classes alone).</summary>
 		private static bool is_serializable_class(Type t)
 		{
-			return t.IsClass && !t.IsAbstract && !t.IsGenericTypeDefinition && t != typeof(string)
-				&& !typeof(Object).IsAssignableFrom(t) && t.IsSerializable
-				&& !typeof(Delegate).IsAssignableFrom(t);
+			if (!t.IsClass || t.IsAbstract || t.IsGenericType || t == typeof(string) || !t.IsSerializable) return false;
+			if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)) return false;
+			string assembly = t.Assembly.GetName().Name;
+			return !(assembly == "mscorlib" || assembly == "netstandard" || assembly.StartsWith("System") || assembly.StartsWith("Microsoft") || assembly.StartsWith("Newtonsoft"));
 		}
 
 		private static bool is_list(Type t)
@@ -64,10 +66,37 @@ namespace UnityEngine
 			return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 		}
 
+		/// <summary>The element type of a serialized array or List&lt;&gt;, or null when the type is not one.</summary>
+		private static Type collection_element(Type t)
+		{
+			Type element = null;
+			if (t.IsArray && t.GetArrayRank() == 1) element = t.GetElementType();
+			else if (is_list(t)) element = t.GetGenericArguments()[0];
+			if (element == null || element.IsArray || is_list(element) || !is_serializable(element)) return null;
+			return element;
+		}
+
+		/// <summary>Whether the engine serializes a field of this type.</summary>
+		private static bool is_serializable(Type t)
+		{
+			if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.IsArray || is_list(t)) return collection_element(t) != null;
+			return is_serializable_class(t);
+		}
+
+		/// <summary>A new instance through the parameterless constructor, or null when that fails.</summary>
 		private static object create(Type t)
 		{
-			ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-			return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
+			try
+			{
+				ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+				return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+				return null;
+			}
 		}
 
 		internal static void init_fields(object target)
@@ -88,11 +117,12 @@ namespace UnityEngine
 					continue;
 				}
 				if (t == typeof(string)) f.SetValue(target, string.Empty);
-				else if (t.IsArray && t.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
-				else if (is_list(t)) f.SetValue(target, Activator.CreateInstance(t));
+				else if (t.IsArray && collection_element(t) != null) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+				else if (is_list(t) && collection_element(t) != null) f.SetValue(target, Activator.CreateInstance(t));
 				else if (is_serializable_class(t) && depth < MAX_DEPTH)
 				{
 					object instance = create(t);
+					if (instance == null) continue;
 					f.SetValue(target, instance);
 					init_fields(instance, depth + 1);
 				}
@@ -122,6 +152,7 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in serialized_fields(source.GetType()))
 			{
+				if (!is_serializable(f.FieldType)) continue;
 				object v = deep_copy(f.GetValue(source), f.FieldType, map, depth);
 				if (v != SKIP) f.SetValue(clone, v);
 			}
@@ -165,6 +196,7 @@ namespace UnityEngine
 			if (is_serializable_class(t))
 			{
 				object instance = create(t);
+				if (instance == null) return SKIP;
 				copy_fields(value, instance, map, depth + 1);
 				return instance;
 			}
