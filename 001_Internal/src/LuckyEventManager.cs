@@ -36,9 +36,9 @@ public class LuckyEventManager : ManagerSingleton<LuckyEventManager>
 		get { return s_timed_effect != null ? s_timed_effect.SecondsRemaining : 0.0; }
 	}
 	
-	public static LuckyEventTimedEffect ActiveTimedEvent				// The running timed event, null when none runs
+	public static LuckyEventTimedEffect ActiveTimedEvent				// The last timed event; it runs while seconds remain
 	{
-		get { return ActiveSecondsRemaining > 0.0 ? s_timed_effect : null; }
+		get { return s_timed_effect; }
 	}
 	
 	public static bool IsIncentAvailable								// Flags whether the pending event can still be doubled by a video
@@ -169,7 +169,7 @@ public class LuckyEventManager : ManagerSingleton<LuckyEventManager>
 	public static double get_coefficient(LuckyEventType lucky_event_type)
 	{
 		LuckyEventTimedEffect timed_effect = ActiveTimedEvent;
-		if (timed_effect == null || timed_effect.LuckyEventType != lucky_event_type) { return 1.0; }
+		if (timed_effect == null || timed_effect.SecondsRemaining <= 0.0 || timed_effect.LuckyEventType != lucky_event_type) { return 1.0; }
 		return timed_effect.Coefficient;
 	}
 	
