@@ -14,7 +14,7 @@ public class Choreography : ResourceBase
 	/// </summary>
 	public class Options
 	{
-		public readonly BezierPath.Options BezierOptions = new BezierPath.Options();
+		public BezierPath.Options BezierOptions = new BezierPath.Options();
 		public float ShowDelay;
 		public string Text;
 

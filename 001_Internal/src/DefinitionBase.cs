@@ -29,7 +29,7 @@ public abstract class DefinitionBase : ISortable
       }
       // GetType is cached on first use; the field is not serialized, so it is fetched again after
       // deserialization.
-      return m_type.get_string();
+      return StringCache.get_string(m_type);
     }
   }
 

@@ -2136,7 +2136,7 @@ public static class UIHelper
     /// </summary>
     /// <param name="particle_systems">A list of particle systems to stop.</param>
     /// <param name="clear">If true, clears the particles.</param>
-    public static void stop(this IList<ParticleSystem> particle_systems, bool clear)
+    public static void stop(this IList<ParticleSystem> particle_systems, bool clear = false)
     {
         if (particle_systems.is_null_empty())
             return;
