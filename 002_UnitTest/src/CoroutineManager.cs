@@ -19,6 +19,11 @@ public class CoroutineManager : MonoBehaviourSingleton<CoroutineManager>
 	/// </summary>
 	private Dictionary<object, Dictionary<string, RunningCoroutine>> m_running = new Dictionary<object, Dictionary<string, RunningCoroutine>>(ReferenceEqualityComparer.Instance);
 
+	private void Awake()
+	{
+		gameObject.hideFlags = HideFlags.HideInHierarchy;
+	}
+
 	/// <summary>
 	/// Returns false, and starts nothing, when the owner already runs a coroutine under this name
 	/// or when the owner or routine is missing.
