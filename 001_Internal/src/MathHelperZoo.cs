@@ -38,6 +38,18 @@ public static class MathHelperZoo
 	}
 
 
+	public static bool approximately( this Vector3 a, Vector3 b )
+	{
+		return Mathf.Approximately( a.x, b.x ) && Mathf.Approximately( a.y, b.y ) && Mathf.Approximately( a.z, b.z );
+	}
+
+
+	public static bool is_zero( this double num )
+	{
+		return num.approximately( 0d, double.Epsilon );
+	}
+
+
 	public static double clamp( double value, double min, double max )
 	{
 		if( value < min )
