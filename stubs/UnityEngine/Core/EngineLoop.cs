@@ -18,6 +18,10 @@
 //         registers a scene (build index = order of registration); SceneManager.LoadScene("Name") or
 //         LoadScene(index) destroys the objects not marked DontDestroyOnLoad, runs the builder as Build does,
 //         then raises SceneManager's events.
+//     EngineLoop.CreatePrefab("Name")
+//         a game object that stands for a prefab asset: in no scene, never woken (no Awake/OnEnable), not
+//         found by Find/FindObjectsOfType; add components and children to it, then Instantiate it (the clone
+//         wakes) or hand it out through RegisterResource.
 //     EngineLoop.RegisterResource("path", () => obj)  what Resources.Load("path") returns (else null).
 //   Running:
 //     EngineLoop.Step()            runs one frame: pending scene load, Start, Update, coroutines,
@@ -113,6 +117,14 @@ namespace UnityEngine
 			{
 				if (!c.m_destroyed && c.m_game_object != null && c.m_game_object.activeInHierarchy) c.engine_activate();
 			}
+		}
+
+		public static GameObject CreatePrefab(string name)
+		{
+			GameObject prefab = new GameObject(name);
+			prefab.m_is_prefab = true;
+			prefab.m_scene_handle = SceneManagement.SceneManager.PREFAB_HANDLE;
+			return prefab;
 		}
 
 		public static void RegisterScene(string name, Action build)

@@ -14,6 +14,8 @@ namespace UnityEngine
 		internal Transform m_transform;
 		internal bool m_active_self = true;
 		internal int m_scene_handle;
+		/// <summary>A prefab asset (EngineLoop.CreatePrefab): in no scene, never active in the hierarchy, never woken.</summary>
+		internal bool m_is_prefab;
 		private string m_tag = "Untagged";
 
 		public GameObject() : this("New Game Object") {}
@@ -65,6 +67,7 @@ namespace UnityEngine
 				for (Transform t = m_transform; t != null; t = t.m_parent)
 				{
 					if (!t.m_game_object.m_active_self) return false;
+					if (t.m_parent == null && t.m_game_object.m_is_prefab) return false;
 				}
 				return true;
 			}
@@ -91,6 +94,8 @@ namespace UnityEngine
 			{
 				foreach (Component c in go.m_components.ToArray())
 				{
+					// A callback may have changed the activation again; the engine stops at that.
+					if (go.m_destroyed || go.activeInHierarchy != now_active) break;
 					if (!c.m_destroyed && c.m_game_object == go)
 					{
 						if (now_active) c.engine_activate();

@@ -157,7 +157,7 @@ namespace UnityEngine
 			if (!IsAlive(target)) return;
 			GameObject go = target as GameObject;
 			if (go == null && target is Component) go = ((Component)target).gameObject;
-			if (go == null) return;
+			if (go == null || go.transform.root.gameObject.m_is_prefab) return;
 			go.transform.root.gameObject.m_scene_handle = SceneManagement.SceneManager.DONT_DESTROY_HANDLE;
 		}
 

@@ -13,6 +13,7 @@ namespace UnityEngine.SceneManagement
 	{
 		internal const int UNTITLED_HANDLE = 0;
 		internal const int DONT_DESTROY_HANDLE = -2;
+		internal const int PREFAB_HANDLE = -3;
 
 		private static readonly List<(string name, Action build)> s_scenes = new List<(string, Action)>();
 		private static readonly List<int> s_loaded = new List<int> { UNTITLED_HANDLE };
