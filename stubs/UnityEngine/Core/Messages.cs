@@ -17,7 +17,7 @@ namespace UnityEngine
 		private static readonly Dictionary<string, int> s_callbacks = new Dictionary<string, int>
 		{
 			{ "Awake", 0 }, { "OnEnable", 0 }, { "Start", 0 }, { "FixedUpdate", 0 }, { "Update", 0 }, { "LateUpdate", 0 },
-			{ "OnDisable", 0 }, { "OnDestroy", 0 }, { "OnApplicationQuit", 0 }, { "OnApplicationPause", 1 }, { "OnApplicationFocus", 1 }
+			{ "OnDisable", 0 }, { "OnDestroy", 0 }, { "OnApplicationQuit", 0 }, { "OnApplicationPause", 1 }, { "OnApplicationFocus", 1 }, { "OnTransformParentChanged", 0 }
 		};
 
 		/// <summary>The most derived method of that name taking at most one parameter (an engine callback: exactly its own count), or null.</summary>
@@ -76,10 +76,11 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>SendMessage: calls the method on every MonoBehaviour of the object that has it.</summary>
+		/// <summary>SendMessage: calls the method on every MonoBehaviour of the object that has it (an inactive object gets nothing).</summary>
 		internal static bool send(GameObject go, string name, object value)
 		{
 			bool received = false;
+			if (!go.activeInHierarchy) return false;
 			foreach (Component c in go.m_components.ToArray())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;

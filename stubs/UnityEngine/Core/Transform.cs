@@ -75,6 +75,13 @@ namespace UnityEngine
 			}
 			hasChanged = true;
 			m_game_object.activation_changed(was_active);
+			if (!EngineLoop.is_building)
+			{
+				foreach (MonoBehaviour b in GetComponentsInChildren<MonoBehaviour>(true))
+				{
+					if (b.m_awoken && !b.m_destroyed) Messages.call(b, "OnTransformParentChanged");
+				}
+			}
 		}
 
 		public void DetachChildren()
