@@ -1,4 +1,3 @@
-using Com.Amazon.Device.IAP;
 using System;
 using System.Collections;
 using System.Collections.Generic;
