@@ -300,6 +300,7 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
+			if (m_destroyed || !activeInHierarchy) return;
 			bool received = Messages.send(this, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
