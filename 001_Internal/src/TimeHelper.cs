@@ -147,11 +147,14 @@ public static class TimeHelper
 
 	/// <summary>
 	/// Calls the action after the delay (on the next frame when there is none), or at the end of
-	/// that frame.
+	/// that frame; GameHelper runs the wait.
 	/// </summary>
 	public static Coroutine wait_to_call<T>(this T script, Action action, ref Coroutine coroutine, float delay = 0f, bool end_of_frame = false) where T : MonoBehaviour
 	{
-		return start_coroutine<T>(script, wait_routine(action, delay, end_of_frame), ref coroutine);
+		stop_coroutine<T>(script, ref coroutine);
+
+		coroutine = GameHelper.wait_to_call(script, action, delay, end_of_frame);
+		return coroutine;
 	}
 
 	/// <summary>
@@ -160,28 +163,6 @@ public static class TimeHelper
 	public static Coroutine wait_while_paused<T>(this T script, Action action, ref Coroutine coroutine, float delay = 0f) where T : MonoBehaviour
 	{
 		return start_coroutine<T>(script, wait_while_paused_routine(action, delay), ref coroutine);
-	}
-
-	private static IEnumerator wait_routine(Action action, float delay, bool end_of_frame)
-	{
-		if (delay > 0f)
-		{
-			yield return new WaitForSeconds(delay);
-		}
-		else if (!end_of_frame)
-		{
-			yield return null;
-		}
-
-		if (end_of_frame)
-		{
-			yield return GameHelper.WAIT_FOR_END_OF_FRAME;
-		}
-
-		if (action != null)
-		{
-			action();
-		}
 	}
 
 	private static IEnumerator wait_while_paused_routine(Action action, float delay)
