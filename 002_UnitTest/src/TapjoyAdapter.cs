@@ -190,7 +190,7 @@ public class TapjoyAdapter : AdWrapperBase, IIncentivized
         s_action_ids = new Dictionary<string, string>();
         if (AppIDs.has_string_id(ValidAppIDs.TapjoyPayPerActionIDs))
         {
-            string[] tapjoyPayPerActionIDs = AppIDs.TapjoyPayPerActionIDs;
+            List<string> tapjoyPayPerActionIDs = AppIDs.TapjoyPayPerActionIDs;
             foreach (string text in tapjoyPayPerActionIDs)
             {
                 // Entries have the form "key:id". Anything that does not split into exactly two
