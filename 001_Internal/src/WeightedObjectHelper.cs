@@ -58,7 +58,7 @@ public static class WeightedObjectHelper
 		}
 
 		// A roll in [0, total) lands in the span of exactly one entry.
-		int roll = UnityEngine.Random.Range(0, total);
+		int roll = RandomHelper.random(0, total);
 		for (int i = 0; i < list.Count; i++)
 		{
 			if (list[i] == null || list[i].Weight <= 0)
