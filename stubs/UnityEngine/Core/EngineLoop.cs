@@ -6,9 +6,12 @@
 //                                  default <working folder>/data. Created on demand.
 //     EngineLoop.CachePath         folder behind Application.temporaryCachePath; default <DataPath>/cache.
 //     EngineLoop.ResourcesPath     optional folder that Resources.Load reads text assets from (path.txt, .json, .bytes...).
-//     EngineLoop.FixedFrameTime    seconds a frame lasts; 0 (default) = real elapsed time. Set it (e.g. 1/30f)
-//                                  for repeatable runs.
-//     EngineLoop.PaceFrames        when true, Step sleeps so a frame takes at least its frame time in real time.
+//     EngineLoop.FixedFrameTime    seconds a frame lasts; 0 (default) = real elapsed time, with Step sleeping so
+//                                  frames come at Application.targetFrameRate (30 when unset, as on Android).
+//                                  Set it (e.g. 1/30f) for repeatable runs: time then advances by exactly that
+//                                  much a frame and realtimeSinceStartup follows it, and frames run flat out
+//                                  unless PaceFrames is set.
+//     EngineLoop.PaceFrames        with FixedFrameTime set: when true, Step sleeps so a frame takes its frame time.
 //     EngineLoop.AppVersion, BundleIdentifier, Reachability, Language, IsDebugBuild: what Application/Debug answer.
 //   Building objects:
 //     EngineLoop.Build(() => { ...new GameObject, AddComponent, set fields... })
@@ -213,9 +216,9 @@ namespace UnityEngine
 				s_in_frame = false;
 			}
 			if (s_quit_requested) do_quit();
-			if (PaceFrames && !HasQuit)
+			if ((PaceFrames || FixedFrameTime <= 0f) && !HasQuit)
 			{
-				double frame = FixedFrameTime > 0f ? FixedFrameTime : (Application.targetFrameRate > 0 ? 1.0 / Application.targetFrameRate : 1.0 / 60.0);
+				double frame = FixedFrameTime > 0f ? FixedFrameTime : 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
 				double left = frame - (real_seconds - frame_start);
 				if (left > 0) Thread.Sleep(TimeSpan.FromSeconds(left));
 			}
@@ -428,13 +431,16 @@ namespace UnityEngine
 		}
 
 		// ---- application events ----
+		/// <summary>The app goes to the background (true) or comes back (false); the engine saves PlayerPrefs on pause.</summary>
 		public static void Pause(bool paused)
 		{
 			send_to_all("OnApplicationPause", paused);
+			if (paused) PlayerPrefs.Save();
 		}
 
 		public static void Focus(bool focused)
 		{
+			Application.isFocused = focused;
 			send_to_all("OnApplicationFocus", focused);
 		}
 
