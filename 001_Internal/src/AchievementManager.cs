@@ -72,7 +72,7 @@ public class AchievementManager : ManagerSingleton<AchievementManager>
 			}
 
 			// Grows the array by appending, producing a new array each time.
-			CollectionHelper.add_range<Achievement, Achievement>(s_achievements, achievement_definition_lineage.Achievements, out s_achievements);
+			CollectionHelper.add_range<Achievement, Achievement>(s_achievements, achievement_definition_lineage.Achievements, ref s_achievements);
 		}
 		
 		SortingHelper.sort(s_achievements, SortType.Weight, true);

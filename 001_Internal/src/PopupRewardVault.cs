@@ -172,7 +172,7 @@ public class PopupRewardVault : PopupBase
         // reused. If that is Invalid too, nothing is shown.
         if (args.Length > 1)
         {
-            invoke_show(ZooHelper.get_enum<IncentType>(args), args);
+            invoke_show(ZooHelper.get_enum<IncentType>(args, IncentType.Invalid), args);
         }
         else if (IncentivizeManager.LastIncentType != IncentType.Invalid)
         {

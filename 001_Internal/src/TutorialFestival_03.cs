@@ -40,7 +40,7 @@ public class TutorialFestival_03 : TutorialInteractionHighlight
 
         // Targets the first widget of the sorted objective list. An empty list yields null, and
         // the highlight base then dismisses the step.
-        List<WidgetScrollableFestivalObjective> list = screen.get_sorted_component_list<WidgetScrollableFestivalObjective>(false);
+        WidgetScrollableFestivalObjective[] list = screen.get_sorted_component_list<WidgetScrollableFestivalObjective>(false);
         WidgetScrollableFestivalObjective first = list.first();
         if (first == null)
         {

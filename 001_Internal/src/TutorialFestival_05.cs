@@ -52,14 +52,14 @@ public class TutorialFestival_05 : TutorialInteractionHighlight
             return null;
         }
 
-        List<WidgetScrollableFestivalObjective> list = screen.get_sorted_component_list<WidgetScrollableFestivalObjective>(false);
+        WidgetScrollableFestivalObjective[] list = screen.get_sorted_component_list<WidgetScrollableFestivalObjective>(false);
         WidgetScrollableFestivalObjective first = list.first();
         if (first == null)
         {
             return null;
         }
 
-        List<WidgetFestivalSubObjective> list_sub = first.get_sorted_component_list<WidgetFestivalSubObjective>(false);
+        WidgetFestivalSubObjective[] list_sub = first.get_sorted_component_list<WidgetFestivalSubObjective>(false);
         WidgetFestivalSubObjective first_sub = list_sub.first();
         if (first_sub == null)
         {
