@@ -25,7 +25,8 @@
 //         a game object that stands for a prefab asset: in no scene, never woken (no Awake/OnEnable), not
 //         found by Find/FindObjectsOfType; add components and children to it, then Instantiate it (the clone
 //         wakes) or hand it out through RegisterResource.
-//     EngineLoop.RegisterResource("path", () => obj)  what Resources.Load("path") returns (else null).
+//     EngineLoop.RegisterResource("path", () => obj) (or an object)  what Resources.Load("path") returns (else
+//         null); the factory runs once, on the first load.
 //   Running:
 //     EngineLoop.Step()            runs one frame: pending scene load, Start, Update, coroutines,
 //                                  LateUpdate, destroys, end-of-frame coroutines. Returns false once quit.
@@ -85,6 +86,7 @@ namespace UnityEngine
 		private static readonly List<(Object obj, float time)> s_destroys = new List<(Object, float)>();
 		private static readonly ConcurrentQueue<AsyncOperation> s_async_done = new ConcurrentQueue<AsyncOperation>();
 		private static readonly Dictionary<string, Func<Object>> s_resources = new Dictionary<string, Func<Object>>(StringComparer.OrdinalIgnoreCase);
+		private static readonly Dictionary<string, Object> s_loaded_resources = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		private static readonly Stopwatch s_clock = Stopwatch.StartNew();
 		private static long s_tick;
 		private static bool s_in_frame;
@@ -135,16 +137,27 @@ namespace UnityEngine
 			SceneManagement.SceneManager.register(name, build);
 		}
 
+		/// <summary>The factory runs on the first Resources.Load of the path; later loads answer the same object, as an asset is one object.</summary>
 		public static void RegisterResource(string path, Func<Object> factory)
 		{
 			s_resources[path] = factory;
+			s_loaded_resources.Remove(path);
+		}
+
+		public static void RegisterResource(string path, Object asset)
+		{
+			RegisterResource(path, () => asset);
 		}
 
 		internal static Object find_resource(string path)
 		{
 			Func<Object> factory;
-			if (path != null && s_resources.TryGetValue(path, out factory)) return factory();
-			return null;
+			if (path == null || !s_resources.TryGetValue(path, out factory)) return null;
+			Object loaded;
+			if (s_loaded_resources.TryGetValue(path, out loaded) && loaded != null) return loaded;
+			loaded = factory();
+			s_loaded_resources[path] = loaded;
+			return loaded;
 		}
 
 		internal static string[] resource_paths()
