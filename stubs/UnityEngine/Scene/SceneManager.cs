@@ -58,7 +58,7 @@ namespace UnityEngine.SceneManagement
 			if (!s_loaded.Contains(scene.handle)) return false;
 			Scene old = GetActiveScene();
 			s_active = scene.handle;
-			if (activeSceneChanged != null && old != scene) activeSceneChanged(old, scene);
+			if (old != scene) raise(activeSceneChanged, old, scene);
 			return true;
 		}
 
@@ -147,7 +147,7 @@ namespace UnityEngine.SceneManagement
 		{
 			foreach (GameObject go in new Scene(handle).GetRootGameObjects()) go.destroy_now();
 			s_loaded.Remove(handle);
-			if (sceneUnloaded != null) sceneUnloaded(new Scene(handle));
+			raise(sceneUnloaded, new Scene(handle));
 		}
 
 		private static void do_load(int handle, LoadSceneMode mode)
@@ -180,8 +180,25 @@ namespace UnityEngine.SceneManagement
 				s_building = previous_building;
 			}
 			Time.level_loaded();
-			if (mode == LoadSceneMode.Single && activeSceneChanged != null && old_active != scene) activeSceneChanged(old_active, scene);
-			if (sceneLoaded != null) sceneLoaded(scene, mode);
+			if (mode == LoadSceneMode.Single && old_active != scene) raise(activeSceneChanged, old_active, scene);
+			raise(sceneLoaded, scene, mode);
+		}
+
+		/// <summary>Calls each handler; what one throws is logged and the others still run, as in the engine.</summary>
+		private static void raise(Delegate handlers, params object[] args)
+		{
+			if (handlers == null) return;
+			foreach (Delegate d in handlers.GetInvocationList())
+			{
+				try
+				{
+					d.DynamicInvoke(args);
+				}
+				catch (System.Reflection.TargetInvocationException e)
+				{
+					Debug.LogException(e.InnerException ?? e);
+				}
+			}
 		}
 	}
 }
