@@ -14,6 +14,11 @@ public class SimpleEncodedInt
 
     private int m_mask = 0;
 
+    /// <summary>
+    /// Masks come from a generator of their own, so encoding leaves the game's random sequence alone.
+    /// </summary>
+    private static readonly System.Random s_mask_random = new System.Random();
+
     public SimpleEncodedInt()
     {
     }
@@ -49,7 +54,7 @@ public class SimpleEncodedInt
 
     private void set_value(int value)
     {
-        m_mask = Random.Range(int.MinValue, int.MaxValue);
+        m_mask = s_mask_random.Next(int.MinValue, int.MaxValue);
         m_encoded_value = value ^ m_mask;
     }
 }
