@@ -53,7 +53,7 @@ namespace UnityEngine
 
 		public SceneManagement.Scene scene
 		{
-			get { return new SceneManagement.Scene(m_scene_handle); }
+			get { return new SceneManagement.Scene(m_transform.root.gameObject.m_scene_handle); }
 		}
 
 		// ---- activation ----
