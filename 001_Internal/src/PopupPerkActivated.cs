@@ -61,7 +61,7 @@ public class PopupPerkActivated : PopupBase
 			break;
 		}
 		UIHelper.set_value(m_label_new_perks_available, value);
-		UIHelper.play(m_tweens_checkmark, forward: true, soft_set: true);
+		UIHelper.play(m_tweens_checkmark, forward: true);
 		UIHelper.play(m_fx_checkmark);
 		// Sound is delayed by the serialized value to line up with the checkmark effects.
 		SoundManager.play_sound(SoundType.EventAnimalGachaCollect, m_delay_sound_checkmark);

@@ -10,7 +10,7 @@ using UnityEngine;
 /// Numbers below a million are written in full. Larger ones are shortened with a suffix (1.5M,
 /// 2.25B, ...) or, in the scientific number format or past the last suffix, written as a
 /// mantissa and a power of ten (1.23456e15). Decimals past the precision are cut, not rounded:
-/// 1234.5678 with precision 3 gives 1234.567.
+/// 1234.5678 with precision 3 gives 1234.567; a negative precision keeps every decimal.
 /// </summary>
 public static class StringHelper
 {
@@ -36,7 +36,7 @@ public static class StringHelper
 			return value.ToString(CultureInfo.InvariantCulture);
 		}
 
-		precision = Mathf.Clamp(precision, 0, PRECISION_MAX);
+		precision = Mathf.Min(precision, PRECISION_MAX);
 		string sign = (value < 0d) ? "-" : string.Empty;
 		double abs = Math.Abs(value);
 
@@ -400,10 +400,16 @@ public static class StringHelper
 	}
 
 	/// <summary>
-	/// Cuts the value to the precision; trims the zeros left at the end when asked.
+	/// Cuts the value to the precision; trims the zeros left at the end when asked. A negative
+	/// precision keeps the value as it is.
 	/// </summary>
 	private static string format_decimal(double value, int precision, bool trim_zeros)
 	{
+		if (precision < 0)
+		{
+			return value.ToString("0.##########", CultureInfo.InvariantCulture);
+		}
+
 		double factor = Math.Pow(10d, precision);
 		// The small step keeps a value such as 0.29 (0.28999... in binary) from being cut to 0.28.
 		double cut = Math.Floor((value * factor) + 1e-6) / factor;

@@ -191,14 +191,14 @@ public class WidgetAnimalLevel : WidgetBase
 
         if(string.IsNullOrEmpty(m_loc_key))
         {
-            UIHelper.increment_text(label_level, level_previous, level_new, is_use_locale: true, pace: pace_level, is_linear: m_is_linear);
+            UIHelper.increment_text(label_level, level_previous, level_new, frame_delta: pace_level, linear: m_is_linear);
         }
         else
         {
-            UIHelper.increment_text(label_level, level_previous, level_new, is_use_locale: true, prefix: Localization.Get(m_loc_key), pace: pace_level, is_linear: m_is_linear);
+            UIHelper.increment_text(label_level, level_previous, level_new, formatted_string: Localization.Get(m_loc_key), frame_delta: pace_level, linear: m_is_linear);
         }
 
-        UIHelper.increment_profit_per_second(label_profit, LineageManager.ActiveCurrencySoft, profit_previous, profit_new, pace: pace_profit, is_linear: m_is_linear);
+        UIHelper.increment_profit_per_second(label_profit, LineageManager.ActiveCurrencySoft, profit_previous, profit_new, frame_delta: pace_profit, linear: m_is_linear);
     }
 
 

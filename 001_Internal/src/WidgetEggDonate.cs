@@ -76,13 +76,13 @@ public class WidgetEggDonate : WidgetBase
     private void enlarge()
     {
         UIHelper.stop(m_tweens_shrink);
-        UIHelper.play(m_tweens_enlarge, is_forward: true, is_skipped: true);
+        UIHelper.play(m_tweens_enlarge, forward: true);
     }
 
     private void shrink()
     {
         UIHelper.stop(m_tweens_enlarge);
-        UIHelper.play(m_tweens_shrink, is_forward: true, is_skipped: true);
+        UIHelper.play(m_tweens_shrink, forward: true);
     }
 
     private bool is_intersecting(WidgetEgg widget_egg)

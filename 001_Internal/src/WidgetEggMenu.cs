@@ -419,7 +419,7 @@ public class WidgetEggMenu : WidgetBase
             {
                 seconds_start += (double)ABVariables.EGG_VIDEO_ACCELERATION_SECONDS.Value;
             }
-            UIHelper.increment_timer(m_labels_timer, seconds_start, Egg.SecondsRemaining, 5f, is_looping: true, refresh);
+            UIHelper.increment_timer(m_labels_timer, seconds_start, Egg.SecondsRemaining, 5f, linear: true, refresh);
         }
     }
 

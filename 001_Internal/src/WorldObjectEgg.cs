@@ -137,7 +137,7 @@ public class WorldObjectEgg : WorldObjectBase
             return;
         }
 
-        m_tweens_incubating.play(isolate: true, reset: true);
+        m_tweens_incubating.play(reset: true);
         m_tweens_ready_to_hatch.stop();
     }
 
@@ -152,7 +152,7 @@ public class WorldObjectEgg : WorldObjectBase
         }
 
         m_tweens_incubating.stop();
-        m_tweens_ready_to_hatch.play(isolate: true, reset: true);
+        m_tweens_ready_to_hatch.play(reset: true);
     }
 
     #endregion

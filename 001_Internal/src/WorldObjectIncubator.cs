@@ -23,7 +23,7 @@ public class WorldObjectIncubator : WorldObjectBase
     /// </summary>
     public void play_tweens_show()
     {
-        m_tweens_enlarge.play(isolate: true, reset: true);
+        m_tweens_enlarge.play(reset: true);
     }
 
     public void set_label_timer(double value)
