@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using CyleBex;
 using UnityEngine;
-using CyleBex.Patcher;
-using CyleBex.SaveSystem;
-using CyleBex.Diagnostics;
 
 #if UNITY_EDITOR || UNITY_ANDROID || UNITY_IOS
 using CyleBex.NativeUtilities;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SimpleJSON;
 
 /*
 Definition to split up animals possible in tournament into

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SimpleJSON;
 
 /*
 The set of leagues that people begin in for 

@@ -1,5 +1,4 @@
 using System;
-using SimpleJSON;
 
 /*
 Simple defintion of the leagues in the game for tournaments.
