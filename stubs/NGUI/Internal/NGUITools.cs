@@ -35,7 +35,7 @@ public static class NGUITools
 	/// Activates or deactivates the object. Activating an object none of whose children is active
 	/// activates its children too, down the hierarchy, as the toolkit does.
 	/// </summary>
-	public static void SetActive(GameObject go, bool state) { SetActive(go, state, true); }
+	public static void SetActive(GameObject go, bool value) { SetActive(go, value, true); }
 
 	public static void SetActive(GameObject go, bool state, bool compatibilityMode)
 	{
@@ -53,6 +53,22 @@ public static class NGUITools
 	{
 		if (component == null) return;
 		SetActive(component.gameObject, state, true);
+	}
+
+	/// <summary>SetActive on every object of the list.</summary>
+	public static void SetActive(IList<GameObject> objects, bool state)
+	{
+		if (objects == null) return;
+		for (int i = 0, imax = objects.Count; i < imax; ++i)
+			SetActive(objects[i], state);
+	}
+
+	/// <summary>SetActive on the object of every component of the list.</summary>
+	public static void SetActive<T>(IList<T> components, bool state) where T : Component
+	{
+		if (components == null) return;
+		for (int i = 0, imax = components.Count; i < imax; ++i)
+			SetActive(components[i], state);
 	}
 
 	static void Activate(Transform t, bool compatibilityMode)
