@@ -43,7 +43,7 @@ namespace CyleBex
       m_minute_utc = Mathf.Clamp(minute_utc, 0, 59);
       m_is_network_reliant = is_network_reliant;
       m_is_recurring = recurring;
-      m_target_date = get_next_target_date(Now);
+      m_target_date = get_next_target_date(TargetBaseDate);
 
       save();
     }
@@ -63,13 +63,25 @@ namespace CyleBex
       }
     }
 
+    /// <summary>
+    /// The date a new target is counted from: Now, or the device clock while a network-reliant
+    /// timer has no network date yet.
+    /// </summary>
+    private DateTime TargetBaseDate
+    {
+      get
+      {
+        DateTime now = Now;
+        return (now != DateTime.MinValue) ? now : DateTime.UtcNow;
+      }
+    }
+
     public override TimeSpan TimeRemaining
     {
       get
       {
         DateTime now = Now;
-        if (m_is_recurring == true && now != DateTime.MinValue && now >= m_target_date)
-          m_target_date = get_next_target_date(now);
+        advance_recurring_target(now);
 
         TimeSpan remaining = m_target_date - now;
         return (remaining > TimeSpan.Zero) ? remaining : TimeSpan.Zero;
@@ -85,8 +97,7 @@ namespace CyleBex
     {
       get
       {
-        // Reading the time left moves a recurring timer's target on first.
-        TimeSpan remaining = TimeRemaining;
+        advance_recurring_target(Now);
         return m_target_date;
       }
     }
@@ -102,8 +113,7 @@ namespace CyleBex
 
     public override void reset()
     {
-      DateTime now = Now;
-      m_target_date = get_next_target_date(now != DateTime.MinValue ? now : DateTime.UtcNow);
+      m_target_date = get_next_target_date(TargetBaseDate);
       save();
 
       if (Timer.on_timer_reset_event != null)
@@ -143,6 +153,15 @@ namespace CyleBex
       IsPersistent = true;
 
       return m_target_date != default(DateTime);
+    }
+
+    /// <summary>
+    /// Once a recurring timer's time has passed, its target moves on to the next day's time.
+    /// </summary>
+    private void advance_recurring_target(DateTime now)
+    {
+      if (m_is_recurring == true && now != DateTime.MinValue && now >= m_target_date)
+        m_target_date = get_next_target_date(now);
     }
 
     /// <summary>
