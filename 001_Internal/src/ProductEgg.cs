@@ -21,9 +21,9 @@ public class ProductEgg : ProductStandard
 
     public override double Amount { get { return 1d; } }
 
-    public override string ConfirmDescription00 { get { return Localization.Format("DESCRIPTION_CONFIRM_PURCHASE_EGG", m_display_name_localized); } }
+    public override string ConfirmDescription_00 { get { return Localization.Format("DESCRIPTION_CONFIRM_PURCHASE_EGG", m_display_name_localized); } }
 
-    public override string ConfirmDescription01 { get { return string.Empty; } }
+    public override string ConfirmDescription_01 { get { return string.Empty; } }
 
     // CURRENCY_SOURCE
     public override CurrencySource CurrencySource { get { return CurrencySource.ProductEgg; } }
@@ -215,7 +215,7 @@ public class ProductEgg : ProductStandard
         localize_strings();
     }
 
-    protected override void send_product_purchased_event(ValidationBehavior source)
+    protected override void send_product_purchased_event(ValidationBehavior source, params object[] args)
     {
         if (on_product_egg_purchased_event != null)
         {

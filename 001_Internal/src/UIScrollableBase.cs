@@ -253,7 +253,7 @@ public class UIScrollableBase : ValidationBehavior, IGameObjectRename
     /// Store some of the initial values to be used when rebuilding later.
     /// Also, attach to any events we need.
     /// </summary>
-    public void setup(UIBase owner, ISortable[] data)
+    public void setup(UIBase owner, ISortable[] data = null)
     {
         // Only the first call takes effect; later data changes must go through rebuild() or
         // update_data(), which keeps the drag listeners from being added twice.

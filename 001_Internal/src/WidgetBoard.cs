@@ -669,7 +669,7 @@ public class WidgetBoard : WidgetBase
 			active_merge.State = ActiveMergeState.Scale;
 			active_merge.TimeElapsed -= m_duration_merge_smash;
 			
-			widget_source.return_to_pool(refresh:true);
+			widget_source.return_to_pool(send_to_recycling:true);
 			active_merge.WidgetSource = null;
 			
 			// The ghost is removed at the same moment the target takes on the new candy, so the

@@ -51,7 +51,7 @@ public abstract class WidgetMap : WidgetBase
 			return m_habitat_type;
 		}
 
-		private set { m_habitat_type = value; }
+		protected set { m_habitat_type = value; }
 	}
 
 	/// <summary>

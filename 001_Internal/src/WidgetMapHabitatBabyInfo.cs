@@ -17,7 +17,7 @@ public class WidgetMapHabitatBabyInfo : WidgetMap
     /// </summary>
     public void populate(WidgetScrollableMap map, Transform anchor)
     {
-        base.populate(anchor);
+        base.populate(map, anchor);
         
         if (map == null)
         {
