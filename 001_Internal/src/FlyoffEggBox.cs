@@ -1,5 +1,4 @@
 using UnityEngine;
-using Prime31;
 
 /// <summary>
 /// A distinct FlyoffEgg kind with no added behaviour.
