@@ -56,7 +56,7 @@ public static class TournamentEmulator
             s_contestants[ i ] = new TournamentContestant( i.ToString( "00000" ), name, profit_per_second );
         }
         // Percentiles are assigned only after sorting, so ranks follow profit order.
-        s_contestants = s_contestants.sort_by_weight();       
+        s_contestants.sort(SortType.Weight, false);       
         for( int i = 0; i < NUM_CONTESTANTS; ++i )
         {
             var cs = s_contestants[ i ];
