@@ -125,6 +125,11 @@ namespace UnityEngine
 		{
 			if (m_destroyed) return null;
 			if (componentType == typeof(Transform)) return null;
+			if (componentType.IsAbstract || !typeof(Component).IsAssignableFrom(componentType))
+			{
+				Debug.LogError("AddComponent: '" + componentType.Name + "' is not a component that can be added.");
+				return null;
+			}
 			Component component = (Component)Activator.CreateInstance(componentType, true);
 			Serializer.init_fields(component);
 			component.attach(this);
