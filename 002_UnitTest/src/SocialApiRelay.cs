@@ -15,7 +15,8 @@ public abstract class SocialApiRelay : GCServerRelay
     protected const string SECONDARY_PLAYER_IDS_KEY = "SecondaryPlayerIds";
 
     /// <summary>
-    /// The player data api answers under the older system version.
+    /// Player data requests go out under system version 1, so GCServerCall names the app id "appid";
+    /// the newer server api (version 2) names it "app_id".
     /// </summary>
     private const int SOCIAL_API_SYSTEM_VERSION = 1;
 
