@@ -192,9 +192,14 @@ public static class StringHelper
 		return (tier + " " + sub_tier).Trim();
 	}
 
+	/// <summary>
+	/// The text of a bonus flyoff: the signed amount in the PHRASE_BONUS_X phrase where the
+	/// localization has it, else the signed amount alone.
+	/// </summary>
 	public static string build_bonus_string(CurrencyType currency_type, double amount)
 	{
-		return Localization.Format("PHRASE_BONUS_X", build_string(currency_type, amount, 1));
+		string text = build_string(currency_type, amount, 1);
+		return Localization.Exists("PHRASE_BONUS_X") ? Localization.Format("PHRASE_BONUS_X", text) : text;
 	}
 
 	/// <summary>
