@@ -44,7 +44,8 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object obj = other as Object;
-			if (other != null && obj == null) return false;
+			if (other != null && (object)obj == null) return false;
+			if (ReferenceEquals(this, other)) return true;
 			return CompareBaseObjects(this, obj);
 		}
 
