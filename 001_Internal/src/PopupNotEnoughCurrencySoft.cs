@@ -356,7 +356,7 @@ public class PopupNotEnoughCurrencySoft : PopupProducts
 	{
 		clear();
 		dismiss(UISource.PopupNotEnoughCurrencySoft);
-		PopupManager.handle_reward(reward, auto_collect: false, UISource.PopupNotEnoughCurrencySoft);
+		PopupManager.handle_reward(reward, false, UISource.PopupNotEnoughCurrencySoft);
 	}
 
 	/// <summary>
@@ -372,7 +372,7 @@ public class PopupNotEnoughCurrencySoft : PopupProducts
 
 	private void invoke_show(CurrencyDelta currency_delta, Action callback, params object[] args)
 	{
-		HUDTop.set_unlocked(CurrencyType.Soft);
+		HUDTop.set_unlocked(CurrencyType.Soft, true);
 		clear();
 		// Static state is reset for each new request so an earlier decline or price status does
 		// not leak in.
