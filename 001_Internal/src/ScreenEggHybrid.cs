@@ -275,7 +275,7 @@ public class ScreenEggHybrid : ScreenScrollable
     var widget_data = new WidgetScrollableAnimalRow.WidgetData[widget_count];
     for (int i = 0; i < widget_count; ++i)
     {
-      widget_data[i] = new WidgetScrollableAnimalRow.WidgetData(i, m_num_columns, sortable: true);
+      widget_data[i] = new WidgetScrollableAnimalRow.WidgetData(i, m_num_columns, is_definition: true);
       for (int j = 0; j < m_num_columns && (i * m_num_columns + j) < definition_count; ++j)
       {
         widget_data[i].Definitions[j] = m_definitions[i * m_num_columns + j];
