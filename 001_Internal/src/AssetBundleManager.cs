@@ -283,7 +283,7 @@ public static class AssetBundleManager
     if (AssetBundleManager.s_pending_asset_bundle_type != AssetBundleType.Invalid || !DownloadManager.Instance.IsSystemReady)
       return;
     string bundleID = AssetBundleManager.ASSET_BUNDLE_ID[asset_bundle_type];
-    List<string> availableBundleIds = DownloadManager.Instance.available_bundle_ids;
+    List<string> availableBundleIds = DownloadManager.Instance.get_available_bundle_ids();
     // If the manifest is stale or does not list the bundle, the manifest is fetched first. The
     // new-manifest listener then calls back here with the pending type.
     if (DownloadManager.Instance.IsForceManifest || !availableBundleIds.Contains(bundleID))
@@ -384,7 +384,7 @@ public static class AssetBundleManager
   /// </summary>
   private static void auto_download_asset_bundles()
   {
-    List<string> availableBundleIds = DownloadManager.Instance.available_bundle_ids;
+    List<string> availableBundleIds = DownloadManager.Instance.get_available_bundle_ids();
     foreach (KeyValuePair<AssetBundleType, string> keyValuePair in AssetBundleManager.ASSET_BUNDLE_ID)
     {
       AssetBundleType key = keyValuePair.Key;
@@ -449,7 +449,7 @@ public static class AssetBundleManager
   {
     if (AssetBundleManager.s_is_cache_loaded)
       return;
-    List<string> cachedBundleIds = DownloadManager.Instance.cached_bundle_ids;
+    List<string> cachedBundleIds = DownloadManager.Instance.get_cached_bundle_ids();
     for (int index = 0; index < cachedBundleIds.Count; ++index)
       DownloadManager.Instance.load_bundle_async(cachedBundleIds[index]);
     AssetBundleManager.s_is_cache_loaded = true;
