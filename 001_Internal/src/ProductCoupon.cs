@@ -304,7 +304,7 @@ public static class ProductCoupon
 	{
 		get
 		{
-			return SaveSystem.get_enum<ProductTypeIAP>(SAVE_KEY_PRODUCT_TYPE);
+			return SaveSystem.get_enum<ProductTypeIAP>(SAVE_KEY_PRODUCT_TYPE, ProductTypeIAP.Invalid);
 		}
 		private set
 		{
@@ -415,7 +415,7 @@ public static class ProductCoupon
 		{
 			// BOGO grants the product's premium amount a second time, on top of what the purchase
 			// itself adds.
-			CurrencyManager.add_amount(CurrencyType.PremiumIAP, product.get_amount(CurrencyType.Premium, actual: true, override_amount: true), CurrencySource.IAP);
+			CurrencyManager.add_amount(CurrencyType.PremiumIAP, product.get_amount(CurrencyType.Premium, true, true), CurrencySource.IAP);
 			consumed = true;
 		}
 		else if (product == DiscountProduct)

@@ -60,7 +60,7 @@ public class ProductCurrencyPerkExchange : ProductStandardCurrency
 			ProductCurrencyPremium comparison_product = products_iap.find(x => x.PriceTier == PriceTier.Five);
 			if (comparison_product != null)
 			{
-				s_max_currency_conversion = comparison_product.get_amount(CurrencyType.Premium, actual: true, override_amount: false);
+				s_max_currency_conversion = comparison_product.get_amount(CurrencyType.Premium, true, false);
 			}
 			else
 			{

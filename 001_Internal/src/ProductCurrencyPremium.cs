@@ -147,7 +147,7 @@ public class ProductCurrencyPremium : ProductIAP
 	{
 		// The premium amount is granted before base handling, so a throw from the base call is
 		// swallowed without undoing the grant.
-		CurrencyManager.add_amount(CurrencyType.PremiumIAP, get_amount(CurrencyType.Premium, actual: false, override_amount: true), CurrencySource.IAP);
+		CurrencyManager.add_amount(CurrencyType.PremiumIAP, get_amount(CurrencyType.Premium, false, true), CurrencySource.IAP);
 		try
 		{
 			base.on_purchase_successful();
