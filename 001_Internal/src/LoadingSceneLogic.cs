@@ -260,7 +260,7 @@ public class LoadingSceneLogic : CoroutineBehaviour
 		// In the editor the device unique identifier replaces the received id.
 		if(Application.isEditor)
 		{
-            m_advertiser_id                         = DeviceUtilities.system_info_device_unique_identifier;
+            m_advertiser_id                         = DeviceUtilities.get_system_info_device_unique_identifier();
 		}
 
 		init_leanplum();

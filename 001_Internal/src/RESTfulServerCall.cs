@@ -189,7 +189,7 @@ public class RESTfulServerCall : GCServerRelay
 
         Data[KEY_ACTION] = ACTIONS[ActionType];
         Data[KEY_ADVERTISER_ID] = DeviceUtilities.AdvertiserID;
-        Data[KEY_VENDOR_ID] = DeviceUtilities.vendor_id;
+        Data[KEY_VENDOR_ID] = DeviceUtilities.get_vendor_id();
 
         if (on_restful_server_call_send_event != null)
         {

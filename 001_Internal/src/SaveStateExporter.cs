@@ -107,7 +107,7 @@ public static class SaveStateExporter
 	
 	public static string get_save_directory()
 	{
-		string data_path = DeviceUtilities.internal_storage_path;
+		string data_path = DeviceUtilities.get_internal_storage_path();
 		if (!string.IsNullOrEmpty(data_path)) {
 			return data_path;
 		}

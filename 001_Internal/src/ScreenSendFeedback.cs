@@ -284,14 +284,14 @@ public class ScreenSendFeedback : ScreenBase
 		StringBuilder stringBuilder = new StringBuilder(1024);
 		stringBuilder.AppendLine("Version: " + StringHelper.build_version_number());
 		stringBuilder.AppendLine("Advertiser ID: " + Main.AdvertiserID);
-		stringBuilder.AppendLine("Vendor ID: " + DeviceUtilities.vendor_id);
+		stringBuilder.AppendLine("Vendor ID: " + DeviceUtilities.get_vendor_id());
 		stringBuilder.AppendLine("Cloud ID (Last Posted): " + CloudSaveHandler.LastPostedCloudId);
 		stringBuilder.AppendLine("Cloud ID (Primary): " + CloudSaveHandler.PrimaryId);
 		stringBuilder.AppendLine("Cloud Patch ID: " + CloudPatchHandler.CloudPatchID);
 		stringBuilder.AppendLine("Device Model: " + SystemInfo.deviceModel);
 		stringBuilder.AppendLine("Device Name: " + SystemInfo.deviceName);
 		stringBuilder.AppendLine("Device Type: " + SystemInfo.deviceType);
-		stringBuilder.AppendLine("Device Unique Identifier: " + DeviceUtilities.system_info_device_unique_identifier);
+		stringBuilder.AppendLine("Device Unique Identifier: " + DeviceUtilities.get_system_info_device_unique_identifier());
 		stringBuilder.AppendLine("Graphics Device ID: " + SystemInfo.graphicsDeviceID);
 		stringBuilder.AppendLine("Graphics Device Name: " + SystemInfo.graphicsDeviceName);
 		stringBuilder.AppendLine("Graphics Device Type: " + SystemInfo.graphicsDeviceType);
