@@ -85,7 +85,7 @@ namespace UnityEngine
 			{
 				if (state != target && state.layer == target.layer) stop_state(state);
 			}
-			if (!target.enabled) target.time = target.speed < 0f ? target.length : 0f;
+			// The state plays on from its time: a stopped or ended state was rewound, a set time is kept.
 			target.weight = 1f;
 			target.enabled = true;
 			return true;
