@@ -311,12 +311,12 @@ public class WidgetBoard : WidgetBase
 			return false;
 		
 		// Spawning is blocked while merges or openings are running, while the board is paused or
-		// while any popup is open, including popups that are otherwise ignored.
+		// while any popup is open, including popups tombstoned beneath another.
 		if (IsBusy || IsPaused)
 			return false;
 		
 		if (ScreenMap.IsMapIdle == false 
-		    || PopupManager.is_any_active(ignore_ignored_popups:false))
+		    || PopupManager.is_any_active(include_tombstone:true))
 			return false;
 		
 		// Stop spawning eggs until the hybrid objective popup has been closed.
@@ -961,7 +961,7 @@ public class WidgetBoard : WidgetBase
 			return;
 
 		if (open_type == OpenType.Debug)
-			widget_candy_box.begin_open_sequence(await_user_input:true);
+			widget_candy_box.begin_open_sequence(is_open_skipped:true);
 		else
 			widget_candy_box.begin_open_sequence();
 		
@@ -1036,7 +1036,7 @@ public class WidgetBoard : WidgetBase
 			return;
 		
 		if (open_type == OpenType.Debug)
-			widget_egg_box.begin_open_sequence(await_user_input:true);
+			widget_egg_box.begin_open_sequence(is_open_skipped:true);
 		else
 			widget_egg_box.begin_open_sequence();
 
