@@ -16,8 +16,6 @@ public class UIButton : UIButtonColor
 
 	static Transform s_current_transform;
 
-	public bool dragHighlight = false;
-
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	/// <summary>Delegates run instead of onClick while the button is unavailable.</summary>

@@ -19,7 +19,6 @@ public class UIButtonColor : UIWidgetContainer
 	public Color disabledColor = Color.grey;
 	public float duration = 0.2f;
 
-	[System.NonSerialized] protected Color mStartingColor;
 	[System.NonSerialized] protected Color mDefaultColor;
 	[System.NonSerialized] protected bool mInitDone = false;
 	[System.NonSerialized] protected UIWidget mWidget;
@@ -56,15 +55,12 @@ public class UIButtonColor : UIWidgetContainer
 		set { enabled = value; }
 	}
 
-	public void ResetDefaultColor() { defaultColor = mStartingColor; }
-
 	protected virtual void OnInit()
 	{
 		mInitDone = true;
 		if (tweenTarget == null) tweenTarget = gameObject;
 		mWidget = tweenTarget.GetComponent<UIWidget>();
 		mDefaultColor = mWidget != null ? mWidget.color : Color.white;
-		mStartingColor = mDefaultColor;
 	}
 
 	protected virtual void OnEnable()

@@ -79,7 +79,6 @@ public class UICamera : MonoBehaviour
 
 	public static BoolDelegate onPress;
 	public static BoolDelegate onSelect;
-	public static BoolDelegate onHover;
 	public static VoidDelegate onClick;
 	public static VoidDelegate onDragStart;
 	public static VoidDelegate onDragEnd;

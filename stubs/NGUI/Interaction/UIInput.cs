@@ -49,21 +49,6 @@ public class UIInput : MonoBehaviour
 	[System.NonSerialized] protected string mDefaultText = "";
 	[System.NonSerialized] bool mInitDone = false;
 
-	public string defaultText
-	{
-		get
-		{
-			Init();
-			return mDefaultText;
-		}
-		set
-		{
-			Init();
-			mDefaultText = value;
-			UpdateLabel();
-		}
-	}
-
 	public string value
 	{
 		get { return mValue ?? ""; }

@@ -25,7 +25,6 @@ public class UIScrollView : MonoBehaviour
 	public Movement movement = Movement.Horizontal;
 	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
 	public bool restrictWithinPanel = true;
-	public bool disableDragIfFits = false;
 	public float momentumAmount = 35f;
 	public float dampenStrength = 9f;
 	public Vector2 customMovement = new Vector2(1f, 0f);
@@ -183,15 +182,6 @@ public class UIScrollView : MonoBehaviour
 			co.y -= relative.y;
 			mPanel.clipOffset = co;
 		}
-	}
-
-	/// <summary>Moves the content by the offset given in world space.</summary>
-	public void MoveAbsolute(Vector3 absolute)
-	{
-		if (mTrans == null) mTrans = transform;
-		Vector3 a = mTrans.InverseTransformPoint(absolute);
-		Vector3 b = mTrans.InverseTransformPoint(Vector3.zero);
-		MoveRelative(a - b);
 	}
 
 	/// <summary>Brings the content back within the clip region; true if it moved.</summary>

@@ -19,7 +19,6 @@ public class EventDelegate
 	{
 		public UnityEngine.Object obj;
 		public string field;
-		public Type expectedType = typeof(void);
 		object mValue;
 
 		public Parameter() { }

@@ -91,20 +91,6 @@ public static class NGUITools
 		if (w != null) w.ParentHasChanged();
 	}
 
-	/// <summary>Activates or deactivates the object's children.</summary>
-	public static void SetActiveChildren(GameObject go, bool state)
-	{
-		if (go == null) return;
-		Transform t = go.transform;
-		for (int i = 0, imax = t.childCount; i < imax; ++i)
-			SetActive(t.GetChild(i).gameObject, state);
-	}
-
-	public static bool GetActive(GameObject go)
-	{
-		return go != null && go.activeInHierarchy;
-	}
-
 	public static bool GetActive(Behaviour mb)
 	{
 		return mb != null && mb.enabled && mb.gameObject.activeInHierarchy;

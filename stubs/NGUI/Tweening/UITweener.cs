@@ -71,9 +71,6 @@ public abstract class UITweener : MonoBehaviour
 		set { mFactor = Mathf.Clamp01(value); }
 	}
 
-	/// <summary>True when playing forward.</summary>
-	public bool isForward { get { return amountPerDelta >= 0f; } }
-
 	protected virtual void Start() { DoUpdate(); }
 
 	protected void Update() { if (!useFixedUpdate) DoUpdate(); }
@@ -161,12 +158,6 @@ public abstract class UITweener : MonoBehaviour
 	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
 
 	public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
-
-	public void RemoveOnFinished(EventDelegate del)
-	{
-		if (onFinished != null) onFinished.Remove(del);
-		if (mTemp != null) mTemp.Remove(del);
-	}
 
 	protected virtual void OnDisable() { mStarted = false; }
 

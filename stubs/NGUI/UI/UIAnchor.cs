@@ -23,14 +23,9 @@ public class UIAnchor : MonoBehaviour
 	public Vector2 relativeOffset = Vector2.zero;
 	public Vector2 pixelOffset = Vector2.zero;
 
-	void Start()
-	{
-		if (uiCamera == null) uiCamera = UICamera.FindCameraForLayer(gameObject.layer);
-		Update();
-	}
-
 	void Update()
 	{
+		if (uiCamera == null) uiCamera = UICamera.FindCameraForLayer(gameObject.layer);
 		if (uiCamera == null) return;
 
 		Rect rect = uiCamera.pixelRect;

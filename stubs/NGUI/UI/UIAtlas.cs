@@ -32,15 +32,4 @@ public class UIAtlas : MonoBehaviour
 		}
 		return null;
 	}
-
-	public List<string> GetListOfSprites()
-	{
-		List<string> list = new List<string>();
-		for (int i = 0, imax = mSprites.Count; i < imax; ++i)
-		{
-			UISpriteData s = mSprites[i];
-			if (s != null && !string.IsNullOrEmpty(s.name)) list.Add(s.name);
-		}
-		return list;
-	}
 }

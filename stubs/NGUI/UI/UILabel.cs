@@ -5,26 +5,7 @@ using UnityEngine;
 
 public class UILabel : UIWidget
 {
-	public enum Effect
-	{
-		None,
-		Shadow,
-		Outline,
-		Outline8,
-	}
-
-	public enum Overflow
-	{
-		ShrinkContent,
-		ClampContent,
-		ResizeFreely,
-		ResizeHeight,
-	}
-
 	[SerializeField] string mText = "";
-	[SerializeField] int mFontSize = 16;
-	[SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
-	[SerializeField] Effect mEffectStyle = Effect.None;
 	[SerializeField] Color mEffectColor = Color.black;
 
 	Coroutine m_coroutine_incrementing;
@@ -40,46 +21,7 @@ public class UILabel : UIWidget
 		}
 	}
 
-	public int fontSize
-	{
-		get { return mFontSize; }
-		set
-		{
-			value = Mathf.Clamp(value, 0, 256);
-			if (mFontSize != value)
-			{
-				mFontSize = value;
-				MarkAsChanged();
-			}
-		}
-	}
-
-	public Overflow overflowMethod
-	{
-		get { return mOverflow; }
-		set
-		{
-			if (mOverflow != value)
-			{
-				mOverflow = value;
-				MarkAsChanged();
-			}
-		}
-	}
-
-	public Effect effectStyle
-	{
-		get { return mEffectStyle; }
-		set
-		{
-			if (mEffectStyle != value)
-			{
-				mEffectStyle = value;
-				MarkAsChanged();
-			}
-		}
-	}
-
+	/// <summary>Colour of the shadow or outline.</summary>
 	public Color effectColor
 	{
 		get { return mEffectColor; }
@@ -88,7 +30,7 @@ public class UILabel : UIWidget
 			if (mEffectColor != value)
 			{
 				mEffectColor = value;
-				if (mEffectStyle != Effect.None) MarkAsChanged();
+				MarkAsChanged();
 			}
 		}
 	}
@@ -108,11 +50,5 @@ public class UILabel : UIWidget
 			StopCoroutine(m_coroutine_incrementing);
 			m_coroutine_incrementing = null;
 		}
-	}
-
-	protected override void OnDisable()
-	{
-		m_coroutine_incrementing = null;
-		base.OnDisable();
 	}
 }

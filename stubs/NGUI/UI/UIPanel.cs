@@ -1,7 +1,6 @@
 // Stand-in for the UI toolkit (NGUI): UIPanel, the holder of widgets with its own alpha, depth and
 // clipping. The clip region (baseClipRegion moved by clipOffset) is kept and used for what is
 // visible and for scroll-view limits; nothing is drawn.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIPanel : UIRect
@@ -13,8 +12,6 @@ public class UIPanel : UIRect
 		SoftClip,
 		ConstrainButDontClip,
 	}
-
-	public static List<UIPanel> list = new List<UIPanel>();
 
 	public bool softBorderPadding = true;
 
@@ -53,8 +50,6 @@ public class UIPanel : UIRect
 		get { return mClipping; }
 		set { mClipping = value; }
 	}
-
-	public bool hasClipping { get { return mClipping == Clipping.SoftClip || mClipping == Clipping.TextureMask; } }
 
 	public Vector2 clipSoftness
 	{
@@ -152,8 +147,4 @@ public class UIPanel : UIRect
 		}
 		return NGUIMath.ConstrainRect(minRect, maxRect, minArea, maxArea);
 	}
-
-	void OnEnable() { if (!list.Contains(this)) list.Add(this); }
-
-	void OnDisable() { list.Remove(this); }
 }

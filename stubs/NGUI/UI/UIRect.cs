@@ -14,12 +14,6 @@ public abstract class UIRect : MonoBehaviour
 
 		public AnchorPoint() { }
 		public AnchorPoint(float relative) { this.relative = relative; }
-
-		public void Set(float relative, float absolute)
-		{
-			this.relative = relative;
-			this.absolute = Mathf.FloorToInt(absolute + 0.5f);
-		}
 	}
 
 	public AnchorPoint leftAnchor = new AnchorPoint();
@@ -52,11 +46,6 @@ public abstract class UIRect : MonoBehaviour
 
 	/// <summary>Tells the rectangle that its parent changed.</summary>
 	public virtual void ParentHasChanged() { }
-
-	/// <summary>Anchors are not evaluated by the stand-in.</summary>
-	public void UpdateAnchors() { }
-
-	public void ResetAnchors() { }
 
 	/// <summary>The rectangle whose alpha multiplies this one's: the nearest UIRect above it.</summary>
 	public UIRect parent

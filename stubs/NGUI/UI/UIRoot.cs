@@ -12,9 +12,6 @@ public class UIRoot : MonoBehaviour
 
 	public int activeHeight { get { return Mathf.Max(2, manualHeight); } }
 
-	/// <summary>UI units per screen pixel.</summary>
-	public float pixelSizeAdjustment { get { return Screen.height > 0 ? activeHeight / (float)Screen.height : 1f; } }
-
 	void OnEnable() { list.Add(this); }
 
 	void OnDisable() { list.Remove(this); }

@@ -79,12 +79,6 @@ public class UIWidget : UIRect
 		}
 	}
 
-	public Pivot rawPivot
-	{
-		get { return mPivot; }
-		set { pivot = value; }
-	}
-
 	/// <summary>The pivot as a fraction of the size, (0,0) bottom-left to (1,1) top-right.</summary>
 	public Vector2 pivotOffset { get { return NGUIMath.GetPivotOffset(mPivot); } }
 
@@ -138,15 +132,6 @@ public class UIWidget : UIRect
 		}
 	}
 
-	public void SetDimensions(int w, int h)
-	{
-		mWidth = Mathf.Max(minWidth, w);
-		mHeight = Mathf.Max(minHeight, h);
-		MarkAsChanged();
-	}
-
-	public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
-
 	/// <summary>The corners in local space: bottom-left, top-left, top-right, bottom-right.</summary>
 	public virtual Vector3[] localCorners
 	{
@@ -196,10 +181,6 @@ public class UIWidget : UIRect
 		set { }
 	}
 
-	public bool hasChanged { get { return mChanged; } }
-
-	public bool isVisible { get { return cachedGameObject.activeInHierarchy && enabled && CalculateFinalAlpha(0) > 0.001f; } }
-
 	public override float CalculateFinalAlpha(int frameID)
 	{
 		UIRect p = parent;
@@ -236,6 +217,4 @@ public class UIWidget : UIRect
 		mPanel = null;
 		mChanged = true;
 	}
-
-	protected virtual void OnDisable() { }
 }
