@@ -79,7 +79,7 @@ public class PopupAnimalLevelUp : PopupBase
 		if (Animal == null)
 		{
 			Log.error("Animal not valid.");
-			dismiss(UISource.PopupAnimalLevelUpNullAnimal);
+			dismiss(UISource.NullReference);
 			return;
 		}
 

@@ -32,7 +32,7 @@ public class PopupProductCurrencyPerk : PopupProducts
 		if (Product == null)
 		{
 			Log.error("Product is invalid");
-			dismiss(UISource.PopupProductCurrencyPerkNullProduct);
+			dismiss(UISource.NullReference);
 			return;
 		}
 

@@ -495,4 +495,6 @@ public enum UISource {
   /// The trailing comma lets new members be appended here without touching this line.
   /// </summary>
   WidgetTournamentRewardButtonClaim,
+  PopupAnimalLevelUpButtonDismiss,
+  PopupPlayerLevelUpButtonScreen,
 }
