@@ -5,7 +5,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 
 		// The shape in the object's local space.
 		internal virtual Bounds local_bounds { get { return new Bounds(Vector3.zero, Vector3.zero); } }

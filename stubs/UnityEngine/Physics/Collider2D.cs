@@ -4,7 +4,6 @@ namespace UnityEngine
 {
 	public class Collider2D : Behaviour
 	{
-		public bool isTrigger { get; set; }
 		public Vector2 offset { get; set; }
 
 		internal virtual Vector2 local_size { get { return Vector2.zero; } }
