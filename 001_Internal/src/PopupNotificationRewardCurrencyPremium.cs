@@ -44,7 +44,7 @@ public class PopupNotificationRewardCurrencyPremium : PopupBase
 		// Input is disabled first so a second click cannot add the reward twice.
 		disable_input(this);
 		CurrencyManager.add_amount(CurrencyType.Premium, 10.0, CurrencySource.Tutorial);
-		float seconds = FlyoffManager.show_currency_flyoffs(this, CurrencyType.Premium, 10.0, 0f, m_label_reward.transform, do_dispatch_events: false);
+		float seconds = FlyoffManager.show_currency_flyoffs(this, CurrencyType.Premium, 10.0, 0f, m_label_reward.transform);
 		wait_to_dismiss(seconds, UISource.PopupNotificationRewardCurrencyPremiumButtonCollect);
 	}
 

@@ -34,7 +34,7 @@ public class PopupNotificationsEnabled : PopupBase
 		CurrencyManager.add_amount(CurrencyType.Premium, 10.0, CurrencySource.Tutorial);
 		// Stored right after the grant, before the flyoff and dismissal.
 		CollectedReward = true;
-		float seconds = FlyoffManager.show_currency_flyoffs(this, CurrencyType.Premium, 10.0, 0f, m_label_reward.transform, do_dispatch_events: false);
+		float seconds = FlyoffManager.show_currency_flyoffs(this, CurrencyType.Premium, 10.0, 0f, m_label_reward.transform);
 		wait_to_dismiss(seconds, UISource.PopupNotificationsEnabledButtonCollect);
 	}
 }

@@ -148,7 +148,7 @@ public class ScreenAnimalLevelUp : ScreenBase
 		disable_input(this);
 		double xp = PlayerManager.get_xp_animal_level_up(m_animal_level_data);
 		UIHelper.set_value(m_label_xp, xp);
-		m_widget_candy_info.populate(null);
+		m_widget_candy_info.populate((Candy)null);
 		m_widget_animal_info.populate(Animal);
 		m_widget_animal_level.populate(Animal);
 
@@ -191,7 +191,7 @@ public class ScreenAnimalLevelUp : ScreenBase
 		// Skipping drops the XP flyoff animation entirely and goes straight to enabling input.
 		if (!m_is_skipped)
 		{
-			float last_flyoff_delay = FlyoffManager.show_currency_flyoffs(this, CurrencyType.XP, xp, delay: 0f, origin: m_flyoff_origin, is_pooled: false);
+			float last_flyoff_delay = FlyoffManager.show_currency_flyoffs(this, CurrencyType.XP, xp, delay: 0f, start: m_flyoff_origin);
 			yield return TimeHelper.get_yield(last_flyoff_delay);
 		}
 
