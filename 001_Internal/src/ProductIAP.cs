@@ -158,7 +158,7 @@ public abstract class ProductIAP : ProductBase
 
         PriceTier = ProductManager.get_price_tier(usd);
 
-        Dictionary<string, int> c_info = Offer != null ? Offer.consumable_info : null;
+        Dictionary<string, int> c_info = Offer != null ? Offer.get_consumable_info() : null;
 
         // m_base_amount stays 0 when there is no offer or when the offer has no entry for
         // OfferKey.
@@ -231,14 +231,14 @@ public abstract class ProductIAP : ProductBase
             return 0;
         }
 
-        Dictionary<string, int> c_info = offer_sale.consumable_info;
+        Dictionary<string, int> c_info = offer_sale.get_consumable_info();
 
         if (!c_info.TryGetValue(OfferKey, out current_amount))
         {
             return 0;
         }
 
-        c_info = offer.consumable_info;
+        c_info = offer.get_consumable_info();
 
         if (!c_info.TryGetValue(OfferKey, out original_amount))
         {
