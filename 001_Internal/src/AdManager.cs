@@ -300,7 +300,7 @@ public class AdManager : ManagerSingleton<AdManager>
         }
         try
         {
-            AdSystem.quit_interstitial_placement = "GameQuit";
+            AdSystem.set_quit_interstitial_placement("GameQuit");
             setup_interstitial_placement_alias_table();
             setup_internal_interstitials();
         }
