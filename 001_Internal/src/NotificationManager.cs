@@ -54,7 +54,7 @@ public class NotificationManager : ManagerSingleton<NotificationManager>
             return;
         }
 
-        string push_notification_info = GCPushNotifications.push_notification_reward_information;
+        string push_notification_info = GCPushNotifications.get_push_notification_reward_information();
         if (string.IsNullOrEmpty(push_notification_info))
         {
             return;
