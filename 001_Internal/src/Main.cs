@@ -1038,7 +1038,7 @@ public class Main : ManagerSingleton<Main>
 
     private static void on_player_level_changed_listener(int level_previous, int level_new)
     {
-        CrossPromo.progression_level = level_new;
+        CrossPromo.set_progression_level(level_new);
     }
 
     private static void on_popup_dismiss_listener(PopupBase popup)
