@@ -442,7 +442,7 @@ public class PopupManager : ManagerSingleton<PopupManager> {
             show_pending_popups(UISource.PopupManagerPending);
         }
         // Fires the callback when a dismiss-on-confirm popup closes without any decision.
-        if (popup_confirmation != null && popup_confirmation.DismissOnConfirm && popup_confirmation.DecisionState == PopupConfirmation.ConfirmState.INVALID) {
+        if (popup_confirmation != null && popup_confirmation.DismissOnConfirm && popup_confirmation.DecisionState == PopupConfirmation.State.Invalid) {
             popup_confirmation.invoke_callback();
         }
         GC.Collect();
