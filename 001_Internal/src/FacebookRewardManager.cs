@@ -68,7 +68,7 @@ public static class FacebookRewardManager
 	public static void setup()
 	{
 		add_listeners();
-		GCFacebookManager.Instance.initialize(isDev: false);
+		GCFacebookManager.Instance.initialize();
 	}
 
 	public static bool can_send_invites()
@@ -128,7 +128,7 @@ public static class FacebookRewardManager
 				list.Add(gCFacebookRequest);
 			}
 		}
-		GCFacebookManager.Instance.delete_app_request(list, deleteFromServerList: true);
+		GCFacebookManager.Instance.delete_app_request(list, discard_requests: true);
 	}
 
 	public static List<GCFacebookFriend> get_available_friends(string app_request_type)
