@@ -2405,12 +2405,12 @@ public class MetricsManager : ManagerSingleton<MetricsManager>
 	private static void on_game_social_login_complete_listener()
 	{
 		// Game Center is reported on iOS and Google Play Games on every other platform.
-		track_event(new MetricEventData(DATA_KEY_SIGNED_IN, SUBTYPE_GAMEPLAY, Platforms.IsiOS ? SUBTYPE_GAME_CENTER : SUBTYPE_GOOGLE_PLAY_GAMES, null));
+		track_event(new MetricEventData(DATA_KEY_SIGNED_IN, SUBTYPE_GAMEPLAY, Platforms.IsiOS ? SUBTYPE_GAME_CENTER : SUBTYPE_GOOGLE_PLAY_GAMES));
 	}
 
 	private static void on_game_social_logout_complete_listener()
 	{
-		track_event(new MetricEventData(DATA_KEY_SIGNED_OUT, SUBTYPE_GAMEPLAY, Platforms.IsiOS ? SUBTYPE_GAME_CENTER : SUBTYPE_GOOGLE_PLAY_GAMES, null));
+		track_event(new MetricEventData(DATA_KEY_SIGNED_OUT, SUBTYPE_GAMEPLAY, Platforms.IsiOS ? SUBTYPE_GAME_CENTER : SUBTYPE_GOOGLE_PLAY_GAMES));
 	}
 
 	private static void on_game_notifications_processed_listener(List<NotificationBase> notifications)
@@ -2488,7 +2488,7 @@ public class MetricsManager : ManagerSingleton<MetricsManager>
 			subtype_name = SUBTYPE_VIDEO;
 			break;
 		}
-		track_event(new MetricEventData(DATA_KEY_DISMISSED, SUBTYPE_UI, subtype_name, null));
+		track_event(new MetricEventData(DATA_KEY_DISMISSED, SUBTYPE_UI, subtype_name));
 	}
 
 	private static void on_internal_interstitial_show_listener(InternalInterstitial interstitial)
@@ -2613,7 +2613,7 @@ public class MetricsManager : ManagerSingleton<MetricsManager>
 
 		track_event(new MetricEventData(DATA_KEY_DISMISSED, SUBTYPE_UI, SUBTYPE_POPUP, data));
 
-		Singleton<ABTestManager>.Instance.advance_to_state();
+		Singleton<ABTestManager>.Instance.advance_to_state(null);
 	}
 
 	private static void on_popup_game_social_achievements_listener()
@@ -3021,7 +3021,7 @@ public class MetricsManager : ManagerSingleton<MetricsManager>
 
 		track_event(new MetricEventData(DATA_KEY_DISMISSED, SUBTYPE_UI, SUBTYPE_SCREEN, data));
 
-		Singleton<ABTestManager>.Instance.advance_to_state();
+		Singleton<ABTestManager>.Instance.advance_to_state(null);
 	}
 
 	private static void on_screen_fortune_wheel_spin_click_listener()
