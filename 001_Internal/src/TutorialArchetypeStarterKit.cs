@@ -14,12 +14,15 @@ public class TutorialArchetypeStarterKit : TutorialBase
 	{
 		// Back dismisses rather than being ignored, so the dismiss event still fires and the next
 		// step in the chain is shown.
-		dismiss(UISource.TutorialBack);
+		dismiss(UISource.NavigateBackwards);
 
 		return true;
 	}
 }
 
+// TutorialRewardCrates_01 is built from its own file, TutorialRewardCrates_01.cs: the step shown after
+// TutorialRewardCrates_00 that leads to the reward crates screen, where 02 follows. This copy stays out of the build.
+#if false
 /// <summary>
 /// Grants the starter reward. Chained after TutorialArchetypeStarterKit through the shared
 /// tutorial-dismiss event.
@@ -93,6 +96,7 @@ public class TutorialRewardCrates_01 : TutorialBase
 		TutorialManager.show<TutorialRewardCrates_01>();
 	}
 }
+#endif
 
 /// <summary>
 /// Highlights the crate display on the reward-crates screen; shown after TutorialRewardCrates_01 is

@@ -473,6 +473,9 @@ public class TutorialTournament_04 : TutorialInteractionHighlight
 }
 #endregion
 
+// TutorialTournament_05 is built from its own file, TutorialTournament_05.cs: the step for enrolled
+// players, which 00 leaves alone. This copy, shown after 04, stays out of the build.
+#if false
 #region TutorialQuestScroll
 /// <summary>
 /// Last step of the series. Completing it, along with 00, stops register from subscribing again.
@@ -544,3 +547,4 @@ public class TutorialTournament_05 : TutorialInteractionHighlight
 	}
 }
 #endregion
+#endif

@@ -43,7 +43,7 @@ public class TutorialTournament_05 : TutorialInteractionHighlight
     protected override Transform get_widget_transform()
     {
         ToastTournamentTimer toaster_widget = HUD.Toaster.get<ToastTournamentTimer>();
-        toaster_widget.restore_buttons();
+        UIHelper.restore_buttons(toaster_widget);
 
         return (toaster_widget.transform);
     }
