@@ -1,7 +1,7 @@
 // Stand-in for the UI toolkit (NGUI): UIDragDropItem, which lets its object be dragged by the touch
 // that pressed it (while interactable): the object follows the touch, and the drag's start and end
 // are sent to the object as "on_drag_drop_start" and "on_drag_drop_end". OffsetDragTouchStart is
-// where the touch was on the object when the drag started (parent space, from the object's origin).
+// where the touch pressed the object (parent space, from the object's origin).
 using UnityEngine;
 
 public class UIDragDropItem : MonoBehaviour
@@ -63,8 +63,10 @@ public class UIDragDropItem : MonoBehaviour
 		if (mTrans == null) mTrans = transform;
 		mDragging = true;
 
+		// Measured from where the touch pressed, so that after the drag's moves the offset still
+		// takes the object to under the touch.
 		Vector3 offset = Vector3.zero;
-		if (mTouch != null && ToParentSpace(mTouch.pos, out offset))
+		if (mTouch != null && ToParentSpace(mTouch.pos - mTouch.totalDelta, out offset))
 		{
 			offset -= mTrans.localPosition;
 			offset.z = 0f;
