@@ -301,6 +301,10 @@ public class UIPrefabReferences : ManagerSingleton<UIPrefabReferences> {
 	ResourceID m_widget_scrollable_shop_footer = null;
 	[SerializeField]
 	ResourceID m_widget_scrollable_shop_iap = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_shop_animal = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_shop_pack = null;
 	#endregion
 
 	#region static.
@@ -545,6 +549,8 @@ public class UIPrefabReferences : ManagerSingleton<UIPrefabReferences> {
 		dict.Add(typeof(WidgetScrollableShop), m_widget_scrollable_shop);
 		dict.Add(typeof(WidgetScrollableShopFooter), m_widget_scrollable_shop_footer);
 		dict.Add(typeof(WidgetScrollableShopIAP), m_widget_scrollable_shop_iap);
+		dict.Add(typeof(WidgetScrollableShopAnimal), m_widget_scrollable_shop_animal);
+		dict.Add(typeof(WidgetScrollableShopPack), m_widget_scrollable_shop_pack);
 		dict.Add(typeof(DebugMenu), m_debug_menu);
 		// The static table is published only after every Add succeeds. Readers never see a
 		// half-filled table.
