@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// First step of the reward-crate chain; dismissing it, including via back, is what triggers
-/// TutorialRewardCrates_01 to show.
+/// First step of the starter-kit chain; back dismisses it. The step that followed its dismissal,
+/// the TutorialRewardCrates_01 copy below, is left out of the build.
 /// </summary>
 public class TutorialArchetypeStarterKit : TutorialBase
 {
