@@ -1,0 +1,90 @@
+// The scene's data: what the scene file holds for each object's serialized fields (definitions,
+// tuning values). It ships with the game as one JSON file a component type, 001_Internal/data/<Type>.json,
+// and is read into the component's serialized fields here, as the engine's deserializer would.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using UnityEngine;
+
+public static class SceneData
+{
+	public static string Folder = Path.Combine(AppContext.BaseDirectory, "data");
+
+	static readonly JsonSerializerSettings SETTINGS = new JsonSerializerSettings {
+		ContractResolver = new SerializedFields(),
+		Converters = { new ChildComponents() },
+	};
+
+	static Transform s_owner;
+
+	/// <summary>Reads the component's data file into its serialized fields, where there is one.</summary>
+	public static void read(Component target)
+	{
+		string path = Path.Combine(Folder, target.GetType().Name + ".json");
+		if (File.Exists(path)) {
+			s_owner = target.transform;
+			JsonConvert.PopulateObject(File.ReadAllText(path), target, SETTINGS);
+		}
+	}
+
+	/// <summary>
+	/// A component that the data holds (a product, say) stands on a child object of its own, as in the
+	/// scene; "$component" names its class where the field's type is a base class.
+	/// </summary>
+	class ChildComponents : JsonConverter
+	{
+		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type); }
+
+		public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer)
+		{
+			var data = Newtonsoft.Json.Linq.JObject.Load(reader);
+			var name = (string)data["$component"];
+			if (name != null) {
+				type = typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name);
+				data.Remove("$component");
+			}
+			var child = new GameObject(type.Name);
+			child.transform.SetParent(s_owner, false);
+			var component = child.AddComponent(type);
+			var owner = s_owner;
+			s_owner = child.transform;
+			serializer.Populate(data.CreateReader(), component);
+			s_owner = owner;
+			return component;
+		}
+
+		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
+	}
+
+	/// <summary>The fields the engine serializes: public ones and those marked SerializeField.</summary>
+	class SerializedFields : DefaultContractResolver
+	{
+		protected override List<MemberInfo> GetSerializableMembers(Type type)
+		{
+			var members = new List<MemberInfo>();
+			for (var t = type; t != null && t != typeof(object) && t.Assembly != typeof(MonoBehaviour).Assembly && t.Assembly != typeof(UIWidget).Assembly; t = t.BaseType) {
+				members.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField))));
+			}
+			return members;
+		}
+
+		protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization serialization)
+		{
+			var property = base.CreateProperty(member, serialization);
+			property.Readable = property.Writable = true;
+			return property;
+		}
+
+		protected override JsonObjectContract CreateObjectContract(Type type)
+		{
+			var contract = base.CreateObjectContract(type);
+			contract.DefaultCreator = () => Activator.CreateInstance(type, true);
+			return contract;
+		}
+	}
+}

@@ -1,0 +1,134 @@
+// The objects that the game's two scenes hold and the assets that the game loads from Resources,
+// built in code as the engine would load them. Scene references that the scene data would set are
+// wired to plain objects made for them: nothing here stands in for the game's logic.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+	public const string LOADING = "Loading";
+	public const string MAIN = "Main";
+
+	const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+	public static void register()
+	{
+		register_assets();
+		EngineLoop.RegisterScene(LOADING, build_loading);
+		EngineLoop.RegisterScene(MAIN, build_main);
+	}
+
+	/// <summary>The assets under the game's Resources folders.</summary>
+	static void register_assets()
+	{
+		asset<AppInfo>(AppInfo.APP_INFO_FILENAME, info => {
+			set(info, "m_version", 1.0f);
+			set(info, "m_version_string", "1.0");
+			set(info, "m_revision", 1);
+			set(info, "m_revision_string", "1");
+		});
+		asset<AdSystemConfig>(AdSystemConfig.ASSET_FILE_NAME, null);
+		asset<URLData>(URLData.ASSET_FILE_NAME, null);
+		asset<AppIDs>(AppIDs.ASSET_FILE_NAME, null);
+		asset<NotificationManagerSettings>(NotificationManagerSettings.NOTIFICATION_SETTINGS_FILENAME, null);
+		asset<AchievementsAdapterConfig>(AchievementsAdapterConfig.ASSET_FILE_NAME, null);
+		asset<GCGooglePlayGamesManager>(GCGooglePlayGamesManager.GAMES_MANAGER_NAME, null);
+		prefab<IAPManager>(IAPManager.IAP_ASSET_NAME);
+		prefab<GCFacebookManager>(GCFacebookManager.FACEBOOK_MANAGER_NAME);
+	}
+
+	static void build_loading()
+	{
+		add_camera();
+		var logic = add<LoadingSceneLogic>();
+		set(logic, "m_scene_name", MAIN);
+		set(logic, "m_advertiser_id_timeout", 5);
+		set(logic, "m_leanplum_start_timeout", 5);
+		set(logic, "m_leanplum_download_timeout", 10);
+	}
+
+	static void build_main()
+	{
+		add_camera();
+		foreach (var type in typeof(Main).Assembly.GetTypes()) {
+			if (!type.IsAbstract && is_manager(type)) {
+				var manager = new GameObject(type.Name).AddComponent(type);
+				SceneData.read(manager);
+				wire(manager, 2);
+			}
+		}
+	}
+
+	static bool is_manager(Type type)
+	{
+		for (var t = type.BaseType; t != null; t = t.BaseType) {
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(ManagerSingleton<>)) return true;
+		}
+		return false;
+	}
+
+	static Camera add_camera()
+	{
+		var camera = add<Camera>();
+		camera.gameObject.tag = "MainCamera";
+		return camera;
+	}
+
+	static T add<T>() where T : Component
+	{
+		return wire(new GameObject(typeof(T).Name).AddComponent<T>(), 2);
+	}
+
+	static void asset<T>(string name, Action<T> fill) where T : ScriptableObject
+	{
+		EngineLoop.RegisterResource(name, () => {
+			var asset = ScriptableObject.CreateInstance<T>();
+			asset.name = name;
+			fill?.Invoke(asset);
+			return asset;
+		});
+	}
+
+	static void prefab<T>(string name) where T : Component
+	{
+		EngineLoop.RegisterResource(name, () => {
+			var prefab = EngineLoop.CreatePrefab(name);
+			wire(prefab.AddComponent<T>(), 2);
+			return prefab;
+		});
+	}
+
+	/// <summary>
+	/// Gives each serialized scene reference of the component that is still empty (a game object,
+	/// transform or component) a plain child object of its own, named after the field, as the scene
+	/// would hold it; the references of those go the given depth further.
+	/// </summary>
+	static T wire<T>(T component, int depth) where T : Component
+	{
+		if (depth <= 0) return component;
+		for (var t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+			foreach (var f in t.GetFields(FIELDS)) {
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(component) as UnityEngine.Object != null) continue;
+				var child = new GameObject(f.Name.TrimStart('m', '_'));
+				child.transform.SetParent(component.transform, false);
+				if (f.FieldType == typeof(GameObject)) f.SetValue(component, child);
+				else if (f.FieldType == typeof(Transform)) f.SetValue(component, child.transform);
+				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(component, wire(child.AddComponent(f.FieldType), depth - 1));
+				else UnityEngine.Object.Destroy(child);
+			}
+		}
+		return component;
+	}
+
+	/// <summary>Sets a serialized field, as the scene's data would.</summary>
+	static void set(object target, string field, object value)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType) {
+			var f = t.GetField(field, FIELDS);
+			if (f != null) { f.SetValue(target, value); return; }
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+}
