@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// The game, started once for the tests that share it, as the start program starts it: the loading
+/// scene, then the main scene with its managers and their scene data, on a fresh data folder, run
+/// until the game is playable. The engine and the game keep static state, so every test class that
+/// uses the game is in the "Game" collection and runs one at a time.
+/// </summary>
+public sealed class GameFixture
+{
+	public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+	public GameFixture()
+	{
+		if (Main.IsGamePlayable) return;
+		EngineLoop.DataPath = DataPath;
+		EngineLoop.FixedFrameTime = 1f / 30f;
+		NtpServer.start();
+		Scenes.register();
+		SceneManager.LoadScene(Scenes.LOADING);
+		for (int i = 0; i < 3000 && !Main.IsGamePlayable; i++) {
+			EngineLoop.Step();
+		}
+		Assert.True(Main.IsGamePlayable, "the game did not become playable");
+	}
+
+	/// <summary>Runs the engine's frame loop for the given number of frames.</summary>
+	public static void frames(int count)
+	{
+		for (int i = 0; i < count; i++) {
+			EngineLoop.Step();
+		}
+	}
+}
+
+[CollectionDefinition("Game")]
+public class GameCollection : ICollectionFixture<GameFixture> { }
