@@ -83,7 +83,11 @@ public static class SceneData
 		protected override JsonObjectContract CreateObjectContract(Type type)
 		{
 			var contract = base.CreateObjectContract(type);
-			contract.DefaultCreator = () => Activator.CreateInstance(type, true);
+			// A class without a parameterless constructor (CurrencyDelta, say) is made as the engine makes it:
+			// without running a constructor.
+			contract.DefaultCreator = () => type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(type, true)
+				: System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 			return contract;
 		}
 	}
