@@ -83,11 +83,9 @@ public static class SceneData
 		protected override JsonObjectContract CreateObjectContract(Type type)
 		{
 			var contract = base.CreateObjectContract(type);
-			// A class without a parameterless constructor (CurrencyDelta, say) is made as the engine makes it:
-			// without running a constructor.
+			// A class without a parameterless constructor is made without running one, as the engine's deserializer does.
 			contract.DefaultCreator = () => type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-				? Activator.CreateInstance(type, true)
-				: System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+				? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 			return contract;
 		}
 	}

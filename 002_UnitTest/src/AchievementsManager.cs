@@ -274,6 +274,8 @@ public class AchievementsManager : Singleton<AchievementsManager>
     /// <param name="send_immediate">If set to <c>true</c> send immediate to adapter platforms.</param>
     private void complete_achievement(Achievement achievement, bool send_immediate = true)
     {
+        achievement.update_current_amount(achievement.TargetAmount);
+
         // Hidden achievements are not reported to adapters but still raise the completion event
         // and are saved.
         if(!achievement.IsHidden) {

@@ -1,0 +1,104 @@
+using System;
+using GooglePlayGames;
+using Xunit;
+
+/// <summary>
+/// Achievements: a statistic reaching a tier's goal is found by the manager's poll, and claiming the
+/// tier pays premium currency; the meta achievement goes to the platform's achievements manager
+/// once the player is signed in to the games service.
+/// </summary>
+[Collection("Game")]
+public class AchievementTests
+{
+	static Achievement find(string id)
+	{
+		return Array.Find(AchievementManager.Achievements, x => x.UniqueID == id);
+	}
+
+	static void claim_ready(Achievement achievement)
+	{
+		while (achievement.IsReady) achievement.claim();
+	}
+
+	[Fact]
+	public void a_tier_reached_in_play_is_found_by_the_poll_and_its_claim_pays_premium()
+	{
+		Achievement achievement = find("PremiumAcquired");
+		claim_ready(achievement);
+		int tier = achievement.TierCurrent;
+
+		CurrencyManager.add_amount(CurrencyType.Premium, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.Debug);
+		GameFixture.frames(90);
+
+		Assert.True(achievement.IsReady);
+		Assert.True(AchievementManager.NumUnclaimedAchievements >= 1);
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		double reward = achievement.NextRewardAmount;
+		achievement.claim();
+		Assert.Equal(premium + reward, CurrencyManager.get_amount(CurrencyType.Premium));
+		Assert.Equal(tier + 1, achievement.TierCurrent);
+	}
+
+	[Fact]
+	public void tiers_passed_at_once_complete_one_a_poll_and_a_claim_with_none_ready_pays_nothing()
+	{
+		Achievement achievement = find("PremiumAcquired");
+		GameFixture.frames(90);
+		claim_ready(achievement);
+		int completed = achievement.TiersCompleted;
+
+		// Past the next three goals at once.
+		CurrencyManager.add_amount(CurrencyType.Premium, achievement.get_tier(achievement.TierCurrent + 2).GoalValue, CurrencySource.Debug);
+		GameFixture.frames(70);
+		Assert.Equal(completed + 1, achievement.TiersCompleted);
+		GameFixture.frames(60);
+		Assert.Equal(completed + 2, achievement.TiersCompleted);
+
+		claim_ready(achievement);
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		int tier = achievement.TierCurrent;
+		achievement.claim();
+		Assert.Equal(premium, CurrencyManager.get_amount(CurrencyType.Premium));
+		Assert.Equal(tier, achievement.TierCurrent);
+	}
+
+	[Fact]
+	public void a_claim_pays_by_difficulty_and_tier()
+	{
+		// Sessions is Medium: tier 0 pays 10. Its first goal (1 session) is reached from the start.
+		Achievement achievement = find("Sessions");
+		GameFixture.frames(70);
+		Assert.Equal(0, achievement.TierCurrent);
+		Assert.True(achievement.IsReady);
+		Assert.Equal(10d, achievement.NextRewardAmount);
+		achievement.claim();
+		Assert.Equal(11d, achievement.NextRewardAmount);
+	}
+
+	[Fact]
+	public void once_signed_in_a_claim_completes_the_meta_achievement_on_the_platform()
+	{
+		const string META = "Master of the Universe";
+		GameFixture.frames(40);
+		Assert.False(AchievementsManager.Instance.is_achievement_completed(META));
+
+		PlayGamesPlatform.TestSignInAnswer = new PlayGamesLocalUser("player-1", "Player", "token");
+		try {
+			GameSocialManager.login();
+			GameFixture.frames(5);
+			Assert.True(GameSocialManager.IsLoggedIn);
+
+			Achievement achievement = find("PremiumAcquired");
+			CurrencyManager.add_amount(CurrencyType.Premium, achievement.TierGoal, CurrencySource.Debug);
+			GameFixture.frames(70);
+			achievement.claim();
+
+			Assert.True(AchievementsManager.Instance.is_achievement_completed(META));
+		}
+		finally {
+			PlayGamesPlatform.TestSignInAnswer = null;
+			GCGooglePlayGamesManager.Instance.logout();
+			GameFixture.frames(2);
+		}
+	}
+}
