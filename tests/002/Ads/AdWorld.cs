@@ -1,0 +1,62 @@
+// Sets up the ad system once as the game has it: the AdSystemConfig asset lists the networks, the
+// ad profiles are text assets under Resources/AdProfiles, and AdSystem.initialize attaches the core.
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class AdWorld
+{
+	public const string PROFILE = @"{""Ads"":[
+		{""GlobalLimiter.Interstitial"":[{""Timeout"":{""Seconds"":100000}}]},
+		{""Mediation"":{""ServiceType"":""Interstitial"",""PlacementAlias"":""level_end"",
+			""Providers"":{""NetA"":{""Priority"":2,""PlacementID"":""a1""},""NetB"":{""Priority"":1,""PlacementID"":""b1""}}}},
+		{""Mediation"":{""ServiceType"":""Interstitial"",""PlacementAlias"":""capped"",""Limiter"":[{""MaxPerPeriod"":{""Times"":1,""Seconds"":60}}],
+			""Providers"":{""NetA"":{""Priority"":1,""PlacementID"":""a2""}}}},
+		{""Mediation"":{""ServiceType"":""Interstitial"",""PlacementAlias"":""free"",""Limiter"":[{""IgnoreGlobal"":{}}],
+			""Providers"":{""NetA"":{""Priority"":1,""PlacementID"":""a3""}}}},
+		{""Mediation"":{""ServiceType"":""Incentivized"",""PlacementAlias"":""video"",
+			""Providers"":{""NetA"":{""Priority"":1,""PlacementID"":""av""}}}},
+		{""Mediation"":{""ServiceType"":""Banner"",""PlacementAlias"":""main_banner"",
+			""Providers"":{""NetA"":{""Priority"":2,""PlacementID"":""ab"",""Params"":""pa""},""NetB"":{""Priority"":1,""PlacementID"":""bb"",""Params"":""pb""}}}}
+	]}";
+
+	public static TestAdNetwork NetA;
+	public static TestAdNetwork NetB;
+
+	private static bool s_ready;
+
+	/// <summary>The ad system with the "Ads" profile freshly loaded, nothing busy, no calls recorded.</summary>
+	public static void fresh()
+	{
+		World.start();
+		if (!s_ready)
+		{
+			s_ready = true;
+			NetA = ScriptableObject.CreateInstance<TestAdNetwork>();
+			NetA.Identity = "NetA";
+			NetB = ScriptableObject.CreateInstance<TestAdNetwork>();
+			NetB.Identity = "NetB";
+			AdSystemConfig config = ScriptableObject.CreateInstance<AdSystemConfig>();
+			World.set(config, "m_ad_sdks", new List<AdWrapperBase> { NetA, NetB });
+			EngineLoop.RegisterResource(AdSystemConfig.ASSET_FILE_NAME, config);
+			register_profile("Ads", PROFILE);
+			register_profile("Off", @"{""Off"":[]}");
+			AdSystem.initialize();
+		}
+
+		AdSystem.request_profile("Off");
+		AdSystem.request_profile("Ads");
+		typeof(AdSystem).GetProperty("IsBusy").SetValue(null, false);
+		NetA.Calls.Clear();
+		NetB.Calls.Clear();
+		NetA.BannerAccepts = true;
+		NetB.BannerAccepts = true;
+	}
+
+	private static void register_profile(string name, string json)
+	{
+		TextAsset asset = new TextAsset(json);
+		asset.name = name;
+		EngineLoop.RegisterResource("AdProfiles/" + name, asset);
+	}
+}
