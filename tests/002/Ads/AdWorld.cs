@@ -47,6 +47,11 @@ public static class AdWorld
 		AdSystem.request_profile("Off");
 		AdSystem.request_profile("Ads");
 		typeof(AdSystem).GetProperty("IsBusy").SetValue(null, false);
+		// An ad left open by an earlier test is closed.
+		AdSystemCore core = GameObject.Find(AdSystem.AD_SYSTEM_MANAGER_NAME).GetComponent<AdSystemCore>();
+		World.set(core, "m_interstitial_is_active", false);
+		World.set(core, "m_incentivized_is_active", false);
+		core.show_banner_internal();
 		NetA.Calls.Clear();
 		NetB.Calls.Clear();
 		NetA.BannerAccepts = true;
