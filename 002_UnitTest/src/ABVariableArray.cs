@@ -143,6 +143,7 @@ public abstract class ABVariableArray<T> : ABVariableBase
 	{
 		OverrideEnabled = true;
 		m_unparsed_value = string.Join(",", (from x in vals select x.ToString()).ToArray());
+		m_parse_is_dirty = true;
 	}
 
 	[System.Diagnostics.Conditional("DEBUG")]
