@@ -90,6 +90,7 @@ namespace CyleBex
     
     private void init()
     {
+      IsPersistent = true;
       // These handlers stay attached until clear() removes them.
       UnityEventManager.Instance.on_unity_update_event += on_unity_update_listener;
       NetworkTime.on_date_query_success_event += on_network_date_update_listener;
