@@ -17,11 +17,11 @@ public class UnitTestFrameworkTests
 	public void the_manager_runs_a_suite_over_frames_and_reports_passes_and_failures_once()
 	{
 		var reporter = new CapturingReporter();
-		UnitTestManager.execute_unit_tests(reporter, new[] { typeof(SampleSuiteMethod) });
-		Assert.True(UnitTestManager.IsUnitTestingActive);
+		UnitTest.UnitTestManager.execute_unit_tests(reporter, new[] { typeof(SampleSuiteMethod) });
+		Assert.True(UnitTest.UnitTestManager.IsUnitTestingActive);
 		World.seconds(2f);
 
-		Assert.False(UnitTestManager.IsUnitTestingActive);
+		Assert.False(UnitTest.UnitTestManager.IsUnitTestingActive);
 		Assert.Equal(1, reporter.Reports);
 		TestResult result = reporter.Got;
 		Assert.Equal(5, result.NumTestsRun);
@@ -41,7 +41,7 @@ public class UnitTestFrameworkTests
 
 		// A second run reports once too: the first run's listener has let go.
 		var second = new CapturingReporter();
-		UnitTestManager.execute_unit_tests(second, new[] { typeof(SampleSuiteMethod) });
+		UnitTest.UnitTestManager.execute_unit_tests(second, new[] { typeof(SampleSuiteMethod) });
 		World.seconds(2f);
 		Assert.Equal(1, reporter.Reports);
 		Assert.Equal(1, second.Reports);
