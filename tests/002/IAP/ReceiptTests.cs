@@ -58,7 +58,7 @@ public class ReceiptTests : IDisposable
 		Dictionary<string, object> sent = Assert.Single(server.Sent);
 		Assert.Equal(receipt.receipt_id, sent["ReceiptId"]);
 		Assert.Equal("Google", sent["Platform"]);
-		Assert.Equal(1, sent["SendCount"]);
+		Assert.Equal(1.0, sent["SendCount"]);
 		Assert.Equal(new[] { "valid " + receipt.receipt_id + " Coins" }, m_events);
 		Assert.Equal(new[] { receipt.receipt_id }, IAPManager.Instance.get_all_valid_unconsumed_receipt_ids());
 
@@ -81,7 +81,7 @@ public class ReceiptTests : IDisposable
 		server.Answer = sent => TestServerDispatch.data(new Dictionary<string, object> { { "ReceiptStatus", 3 } });
 		World.seconds(5.5f);
 		Assert.Equal(2, server.Sent.Count);
-		Assert.Equal(2, server.Sent[1]["SendCount"]);
+		Assert.Equal(2.0, server.Sent[1]["SendCount"]);
 		Assert.Equal(new[] { "invalid " + receipt.receipt_id }, m_events);
 		Assert.Equal(new[] { receipt.receipt_id }, IAPManager.Instance.get_all_invalid_unconsumed_receipt_ids());
 		Assert.Empty(Singleton<IAPReceiptManager>.Instance.get_all_pending_receipts());

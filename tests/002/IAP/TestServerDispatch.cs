@@ -1,7 +1,9 @@
 // Test double for the maker's server behind the gc/gcs dispatch: put first among the dispatch
-// handlers, it takes every gcs connection, records what is sent and answers at once with what the
-// test sets (the dictionary GCServerCall hands back: "data" on success, "errorstr" on failure).
+// handlers, it takes every gcs connection, records what is sent and answers with what the test
+// sets (the dictionary GCServerCall hands back: "data" on success, "errorstr" on failure), passed
+// through JSON as the wire does; at once, or on the next frame as an HTTP answer comes.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 public class TestServerDispatch : Dispatch
@@ -9,6 +11,7 @@ public class TestServerDispatch : Dispatch
 	public static readonly TestServerDispatch Instance = new TestServerDispatch();
 
 	public Func<Dictionary<string, object>, Dictionary<string, object>> Answer;
+	public bool NextFrame;
 	public readonly List<Dictionary<string, object>> Sent = new List<Dictionary<string, object>>();
 
 	private TestServerDispatch()
@@ -25,6 +28,7 @@ public class TestServerDispatch : Dispatch
 		handlers.Insert(0, Instance);
 		World.set_static(typeof(IAPReceiptValidator), "s_dispatch", null);
 		Instance.Sent.Clear();
+		Instance.NextFrame = false;
 		return Instance;
 	}
 
@@ -47,7 +51,21 @@ public class TestServerDispatch : Dispatch
 
 	public override void send(Dictionary<string, object> send_data, Action<Dictionary<string, object>> receive_callback)
 	{
-		Sent.Add(new Dictionary<string, object>(send_data));
-		receive_callback(Answer(send_data));
+		Dictionary<string, object> sent = send_data.to_json().dictionary_from_json();
+		Sent.Add(sent);
+		Dictionary<string, object> answer = Answer(sent).to_json().dictionary_from_json();
+		if (!NextFrame)
+		{
+			receive_callback(answer);
+			return;
+		}
+
+		CoroutineManager.Instance.start_coroutine(new object(), "answer", answer_later(receive_callback, answer));
+	}
+
+	private static IEnumerator answer_later(Action<Dictionary<string, object>> receive_callback, Dictionary<string, object> answer)
+	{
+		yield return null;
+		receive_callback(answer);
 	}
 }
