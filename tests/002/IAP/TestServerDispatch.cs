@@ -27,6 +27,7 @@ public class TestServerDispatch : Dispatch
 		handlers.Remove(Instance);
 		handlers.Insert(0, Instance);
 		World.set_static(typeof(IAPReceiptValidator), "s_dispatch", null);
+		World.set_static(typeof(SocialApiRelay), "s_dispatch", null);
 		Instance.Sent.Clear();
 		Instance.NextFrame = false;
 		return Instance;
