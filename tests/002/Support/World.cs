@@ -25,6 +25,7 @@ public static class World
 		EngineLoop.PaceFrames = false;
 		EngineLoop.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 		Directory.CreateDirectory(EngineLoop.DataPath);
+		hold_network_check();
 		EngineLoop.Step();
 	}
 
@@ -46,10 +47,20 @@ public static class World
 		}
 	}
 
-	/// <summary>What the network check would find; the sandbox has no network, so tests say it.</summary>
+	/// <summary>
+	/// What the network check would find: tests say it, and NetworkStateManager's own background
+	/// check (a UDP connect to the time servers) is held as if one were always under way, so it
+	/// never changes the answer behind a test's back.
+	/// </summary>
 	public static void set_connected(bool connected)
 	{
+		hold_network_check();
 		set_static(typeof(NetworkStateManager), "s_currently_connected", connected);
+	}
+
+	private static void hold_network_check()
+	{
+		set_static(typeof(NetworkStateManager), "s_connection_test_in_progress", true);
 	}
 
 	public static object get_static(Type type, string name)
