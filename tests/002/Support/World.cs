@@ -127,7 +127,7 @@ public static class World
 	/// The AppIDs asset the game loads from Resources, holding the given entries for one platform
 	/// ("Google" or "Amazon"), made current.
 	/// </summary>
-	public static AppIDs app_ids(string platform, Dictionary<string, string> entries)
+	public static AppIDs app_ids(string platform, Dictionary<string, string> entries, Dictionary<string, List<string>> lists = null)
 	{
 		AppIDs ids = ScriptableObject.CreateInstance<AppIDs>();
 		set(ids, "m_platform_name", platform);
@@ -138,6 +138,13 @@ public static class World
 		{
 			AppID id = new AppID(AppID.DataTypes.StringType, entry.Key);
 			id.StringID = entry.Value;
+			call(collection, "add_app_id", id);
+		}
+
+		foreach (KeyValuePair<string, List<string>> entry in lists ?? new Dictionary<string, List<string>>())
+		{
+			AppID id = new AppID(AppID.DataTypes.StringListType, entry.Key);
+			id.StringListID = entry.Value;
 			call(collection, "add_app_id", id);
 		}
 
