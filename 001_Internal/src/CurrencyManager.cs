@@ -558,6 +558,11 @@ public class CurrencyManager : ManagerSingleton<CurrencyManager>
 
   private static bool is_valid_for_removal( CurrencyType currency_type, CurrencySource source )
   {
+    // A festival clears its own currency as the next one begins (FestivalManager.clear_data).
+    if ( currency_type.is_currency_festival() && source == EnumHelper.get_currency_source( (FestivalType)( currency_type - CurrencyType.FestivalChristmas ) ) )
+    {
+      return true;
+    }
     if ( source.is_product() )
     {
       return true;
