@@ -376,7 +376,8 @@ public class CurrencyManager : ManagerSingleton<CurrencyManager>
     {
       return false;
     }
-    // Only purchase, debug, unit-test and the VIP-time/VIP source pairs may remove currency.
+    // Only purchase, debug, unit-test and the VIP-time/VIP source pairs, and the fortune wheel and
+    // profit boost tokens spent by their own features, may remove currency.
     if ( !is_valid_for_removal( currency_type, source ) )
     {
       return false;
@@ -567,6 +568,14 @@ public class CurrencyManager : ManagerSingleton<CurrencyManager>
       return true;
     }
     if ( currency_type == CurrencyType.VIPTime && source == CurrencySource.VIP )
+    {
+      return true;
+    }
+    if ( currency_type == CurrencyType.TokenFortuneWheel && source == CurrencySource.FortuneWheel )
+    {
+      return true;
+    }
+    if ( currency_type == CurrencyType.TokenProfitBoost && source == CurrencySource.ProfitBoost )
     {
       return true;
     }

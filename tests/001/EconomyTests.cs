@@ -1,0 +1,196 @@
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// Currencies and player level, shop products bought with game currency, rewards and crates, daily
+/// gift, VIP, profit boost and fortune wheel: each through the game's own managers, on the game as
+/// the start program starts it.
+/// </summary>
+[Collection("Game")]
+public class EconomyTests
+{
+	static void give(CurrencyType type, double amount)
+	{
+		CurrencyManager.add_amount(type, amount, CurrencySource.Debug);
+	}
+
+	[Fact]
+	public void xp_raises_the_player_level_and_pays_its_rewards()
+	{
+		int level = PlayerManager.Level;
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		int raised = 0;
+		System.Action<int, int> listener = (from, to) => raised = to;
+		PlayerManager.on_player_level_changed_event += listener;
+		try {
+			give(CurrencyType.XP, PlayerManager.get_xp_required());
+		} finally {
+			PlayerManager.on_player_level_changed_event -= listener;
+		}
+		Assert.Equal(level + 1, PlayerManager.Level);
+		Assert.Equal(level + 1, raised);
+		if (level == 1) {
+			// level 2's reward in the scene data: 5 premium
+			Assert.Equal(premium + 5, CurrencyManager.get_amount(CurrencyType.Premium));
+		}
+	}
+
+	[Fact]
+	public void currency_removal_needs_a_spending_source_and_the_amount()
+	{
+		give(CurrencyType.CrateKey, 3);
+		double keys = CurrencyManager.get_amount(CurrencyType.CrateKey);
+		Assert.False(CurrencyManager.remove_amount(CurrencyType.CrateKey, 1, CurrencySource.Achievement));
+		Assert.False(CurrencyManager.remove_amount(CurrencyType.CrateKey, keys + 1, CurrencySource.ProductRewardCrate));
+		Assert.False(CurrencyManager.remove_amount(new CurrencyDelta(CurrencyType.Premium, 1, CurrencySource.ProductRewardCrate)));
+		Assert.True(CurrencyManager.remove_amount(CurrencyType.CrateKey, 2, CurrencySource.ProductRewardCrate));
+		Assert.Equal(keys - 2, CurrencyManager.get_amount(CurrencyType.CrateKey));
+	}
+
+	[Fact]
+	public void premium_is_spent_across_its_kinds()
+	{
+		CurrencyManager.add_amount(CurrencyType.PremiumVideo, 4, CurrencySource.VideoIncent);
+		give(CurrencyType.Premium, 3);
+		double total = CurrencyManager.get_amount(CurrencyType.Premium);
+		Assert.Null(CurrencyManager.remove_amount_currency_premium(total + 1, CurrencySource.ProductPerk));
+		var receipt = CurrencyManager.remove_amount_currency_premium(total, CurrencySource.ProductPerk);
+		Assert.Equal(total, receipt.Sum(x => x.Amount));
+		Assert.Equal(0, CurrencyManager.get_amount(CurrencyType.Premium));
+	}
+
+	[Fact]
+	public void a_shop_product_is_bought_with_game_currency()
+	{
+		var product = ProductManager.get<ProductCurrencyPerk>(x => x.ProductType == ProductType.CurrencyPerkPremium);
+		product.refresh();
+		CurrencyDelta price = product.Price;
+		double granted = product.Delta.Amount;
+		CurrencyManager.remove_amount_currency_premium(CurrencyManager.get_amount(CurrencyType.Premium), CurrencySource.Debug);
+		double perk = CurrencyManager.get_amount(CurrencyType.Perk);
+
+		product.finalize_purchase(PurchaseType.Default);
+		Assert.Equal(perk, CurrencyManager.get_amount(CurrencyType.Perk));
+
+		give(CurrencyType.Premium, price.Amount);
+		Assert.True(CurrencyManager.has_amount(price));
+		int purchases = product.NumPurchases;
+		product.finalize_purchase(PurchaseType.Default);
+		Assert.Equal(perk + granted, CurrencyManager.get_amount(CurrencyType.Perk));
+		Assert.Equal(0, CurrencyManager.get_amount(CurrencyType.Premium));
+		Assert.Equal(purchases + 1, product.NumPurchases);
+	}
+
+	[Fact]
+	public void a_reward_crate_is_bought_with_keys_and_opens_to_a_reward()
+	{
+		var crate = ProductManager.get<ProductRewardCrate>(x => x.TierType == TierType.Bronze);
+		crate.update_price();
+		double price = crate.Price.Amount;
+		give(CurrencyType.CrateKey, price);
+		double keys = CurrencyManager.get_amount(CurrencyType.CrateKey);
+		int counter = crate.PurchaseCounter;
+
+		crate.finalize_purchase(PurchaseType.Default);
+		Assert.Equal(keys - price, CurrencyManager.get_amount(CurrencyType.CrateKey));
+		Assert.Equal(counter + 1, crate.PurchaseCounter);
+		crate.update_price();
+		Assert.True(crate.Price.Amount > price);
+
+		var reward = crate.get_random_reward() as RewardCurrency;
+		Assert.NotNull(reward);
+		double before = CurrencyManager.get_amount(reward.CurrencyType);
+		Assert.True(reward.claim());
+		Assert.Equal(before + reward.CurrencyDelta.Amount, CurrencyManager.get_amount(reward.CurrencyType));
+		Assert.False(reward.claim());
+	}
+
+	[Fact]
+	public void reward_tiers_give_their_own_currencies()
+	{
+		var reward = RewardManager.get_reward(TierType.Gold, CurrencyType.Premium, RewardSource.CrateKey);
+		Assert.InRange(reward.CurrencyDelta.Amount, 20, 50);
+		Assert.Null(RewardManager.get_reward(TierType.None, RewardSource.CrateKey));
+		for (int i = 0; i < 20; i++) {
+			var other = RewardManager.get_exchange_reward(reward, RewardSource.CrateKey) as RewardCurrency;
+			Assert.NotEqual(CurrencyType.Premium, other.CurrencyType);
+		}
+	}
+
+	[Fact]
+	public void the_daily_gift_cycles_its_tiers_and_waits_for_midnight()
+	{
+		Assert.Equal(TierType.Bronze, DailyGiftManager.get_tier_type(0));
+		Assert.Equal(TierType.Silver, DailyGiftManager.get_tier_type(4));
+		Assert.Equal(TierType.Gold, DailyGiftManager.get_tier_type(6));
+		Assert.Equal(TierType.Bronze, DailyGiftManager.get_tier_type(7));
+		RewardCurrency collected = null;
+		System.Action<RewardCurrency> listener = r => collected = r;
+		DailyGiftManager.on_daily_gift_collected_event += listener;
+		var gift = new RewardCurrency(CurrencyType.Soft, 10, RewardSource.DailyGift);
+		try {
+			DailyGiftManager.update_reward_data(gift);
+		} finally {
+			DailyGiftManager.on_daily_gift_collected_event -= listener;
+		}
+		Assert.Same(gift, collected);
+		Assert.Equal(Main.Midnight, DailyGiftManager.TimeAvailable);
+		Assert.False(DailyGiftManager.IsAvailable);
+		Assert.Null(DailyGiftManager.get_reward());
+	}
+
+	[Fact]
+	public void vip_points_raise_the_level_and_vip_time_runs_it()
+	{
+		give(CurrencyType.VIP, 400);
+		Assert.True(VIPManager.Level >= 2);
+		double end = VIPManager.EndTime;
+		double remaining = VIPManager.SecondsRemaining;
+		give(CurrencyType.VIPTime, 2);
+		Assert.Equal(0, CurrencyManager.get_amount(CurrencyType.VIPTime));
+		if (remaining > 0) Assert.Equal(end + 7200, VIPManager.EndTime, 3);
+		else Assert.InRange(VIPManager.EndTime - Main.CurrentTime, 7190, 7200);
+		Assert.True(VIPManager.SecondsRemaining > 0);
+		Assert.Equal(VIPManager.CurrentLevel.CoefficientOfflineProfit, VIPManager.CoefficientOfflineProfit);
+	}
+
+	[Fact]
+	public void a_profit_boost_multiplies_profit_for_its_duration()
+	{
+		double remaining = ProfitBoostManager.get_seconds_remaining(LineageType.Earth);
+		ProfitBoostManager.activate_boost(LineageType.Earth, ProfitBoostSource.Video);
+		Assert.True(ProfitBoostManager.is_active(LineageType.Earth));
+		Assert.InRange(ProfitBoostManager.get_seconds_remaining(LineageType.Earth) - remaining, ProfitBoostManager.get_duration(LineageType.Earth) - 5, ProfitBoostManager.get_duration(LineageType.Earth));
+		Assert.Equal(ProfitBoostManager.get_multiplier(LineageType.Earth), ProfitBoostManager.get_profit_bonus(LineageType.Earth, 1, 0), 3);
+	}
+
+	[Fact]
+	public void the_profit_boost_is_paid_with_a_token_before_premium()
+	{
+		CurrencyManager.remove_all(CurrencyType.TokenProfitBoost, CurrencySource.Debug);
+		Assert.Equal(CurrencyType.Premium, ProfitBoostManager.get_activation_price().CurrencyType);
+		give(CurrencyType.TokenProfitBoost, 1);
+		var price = ProfitBoostManager.get_activation_price();
+		Assert.Equal(CurrencyType.TokenProfitBoost, price.CurrencyType);
+		Assert.True(CurrencyManager.remove_amount(price));
+		Assert.Equal(0, CurrencyManager.get_amount(CurrencyType.TokenProfitBoost));
+	}
+
+	[Fact]
+	public void the_fortune_wheel_spends_a_token_for_a_prize()
+	{
+		FortuneWheelManager.get_rewards();
+		CurrencyManager.remove_all(CurrencyType.TokenFortuneWheel, CurrencySource.Debug);
+		Assert.Null(FortuneWheelManager.get_reward_won());
+		Assert.Equal(-1, FortuneWheelManager.IndexOfReward);
+
+		give(CurrencyType.TokenFortuneWheel, 1);
+		var prize = FortuneWheelManager.get_reward_won();
+		Assert.NotNull(prize);
+		Assert.Equal(0, CurrencyManager.get_amount(CurrencyType.TokenFortuneWheel));
+		Assert.InRange(FortuneWheelManager.IndexOfReward, 0, FortuneWheelManager.NUM_REWARDS - 1);
+		double before = CurrencyManager.get_amount(prize.CurrencyType);
+		Assert.True(prize.claim());
+		Assert.True(CurrencyManager.get_amount(prize.CurrencyType) > before);
+	}
+}
