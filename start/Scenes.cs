@@ -115,7 +115,11 @@ public static class Scenes
 				child.transform.SetParent(component.transform, false);
 				if (f.FieldType == typeof(GameObject)) f.SetValue(component, child);
 				else if (f.FieldType == typeof(Transform)) f.SetValue(component, child.transform);
-				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(component, wire(child.AddComponent(f.FieldType), depth - 1));
+				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
+					// A screen, popup or HUD part waits inactive in the scene until the game shows it (UIBase.show).
+					if (typeof(UIBase).IsAssignableFrom(f.FieldType)) child.SetActive(false);
+					f.SetValue(component, wire(child.AddComponent(f.FieldType), depth - 1));
+				}
 				else UnityEngine.Object.Destroy(child);
 			}
 		}
