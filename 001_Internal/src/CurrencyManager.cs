@@ -376,8 +376,8 @@ public class CurrencyManager : ManagerSingleton<CurrencyManager>
     {
       return false;
     }
-    // Only purchase, debug, unit-test and the VIP-time/VIP source pairs, and the fortune wheel and
-    // profit boost tokens spent by their own features, may remove currency.
+    // Only purchase, debug, unit-test, the VIP-time/VIP source pair, and the fortune wheel's and
+    // profit boost's own prices may remove currency.
     if ( !is_valid_for_removal( currency_type, source ) )
     {
       return false;
@@ -571,13 +571,13 @@ public class CurrencyManager : ManagerSingleton<CurrencyManager>
     {
       return true;
     }
-    if ( currency_type == CurrencyType.TokenFortuneWheel && source == CurrencySource.FortuneWheel )
+    switch ( source )
     {
-      return true;
-    }
-    if ( currency_type == CurrencyType.TokenProfitBoost && source == CurrencySource.ProfitBoost )
-    {
-      return true;
+      case CurrencySource.FortuneWheel:
+      case CurrencySource.ProfitBoost:
+      case CurrencySource.ProfitBoostUpgradeDuration:
+      case CurrencySource.ProfitBoostUpgradeMultiplier:
+        return true;
     }
     return false;
   }

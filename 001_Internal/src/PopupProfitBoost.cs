@@ -110,7 +110,7 @@ public class PopupProfitBoost : PopupBase
 
         // Currency is removed before the boost is activated, so a failed charge never activates
         // it.
-        if (!CurrencyManager.remove_amount(activate_price))
+        if (activate_price.IsCurrencyPremium ? CurrencyManager.remove_amount_currency_premium(activate_price) == null : !CurrencyManager.remove_amount(activate_price))
         {
             PopupManager.show<PopupNotEnoughCurrencyPremium>(activate_price, UISource.PopupProfitBoostButtonActivate);
             return;

@@ -136,7 +136,7 @@ public class PopupProfitBoostUpgrades : PopupBase
         LineageType lineage_type = LineageManager.ActiveLineageType;
 
         CurrencyDelta delta = ProfitBoostManager.get_duration_upgrade_price(lineage_type);
-        if (!CurrencyManager.remove_amount(delta))
+        if (CurrencyManager.remove_amount_currency_premium(delta) == null)
         {
             PopupManager.show<PopupNotEnoughCurrencyPremium>(delta, UISource.PopupProfitBoostUpgradesButtonDuration);
             return;
@@ -158,7 +158,7 @@ public class PopupProfitBoostUpgrades : PopupBase
         LineageType lineage_type = LineageManager.ActiveLineageType;
 
         CurrencyDelta delta = ProfitBoostManager.get_multiplier_upgrade_price(lineage_type);
-        if (!CurrencyManager.remove_amount(delta))
+        if (CurrencyManager.remove_amount_currency_premium(delta) == null)
         {
             PopupManager.show<PopupNotEnoughCurrencyPremium>(delta, UISource.PopupProfitBoostUpgradesButtonMultiplier);
             return;

@@ -161,19 +161,44 @@ public class EconomyTests
 		ProfitBoostManager.activate_boost(LineageType.Earth, ProfitBoostSource.Video);
 		Assert.True(ProfitBoostManager.is_active(LineageType.Earth));
 		Assert.InRange(ProfitBoostManager.get_seconds_remaining(LineageType.Earth) - remaining, ProfitBoostManager.get_duration(LineageType.Earth) - 5, ProfitBoostManager.get_duration(LineageType.Earth));
-		Assert.Equal(ProfitBoostManager.get_multiplier(LineageType.Earth), ProfitBoostManager.get_profit_bonus(LineageType.Earth, 1, 0), 3);
+		Assert.Equal(ProfitBoostManager.get_multiplier(LineageType.Earth), ProfitBoostManager.get_profit_bonus(LineageType.Earth, 1, Main.CurrentTime), 3);
+		Assert.Equal(1, ProfitBoostManager.get_profit_bonus(LineageType.Earth, 1, ProfitBoostManager.get_time_end(LineageType.Earth) + 1));
 	}
 
 	[Fact]
 	public void the_profit_boost_is_paid_with_a_token_before_premium()
 	{
 		CurrencyManager.remove_all(CurrencyType.TokenProfitBoost, CurrencySource.Debug);
-		Assert.Equal(CurrencyType.Premium, ProfitBoostManager.get_activation_price().CurrencyType);
-		give(CurrencyType.TokenProfitBoost, 1);
 		var price = ProfitBoostManager.get_activation_price();
+		Assert.Equal(CurrencyType.Premium, price.CurrencyType);
+		give(CurrencyType.Premium, price.Amount);
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		Assert.NotNull(CurrencyManager.remove_amount_currency_premium(price));
+		Assert.Equal(premium - price.Amount, CurrencyManager.get_amount(CurrencyType.Premium));
+
+		give(CurrencyType.TokenProfitBoost, 1);
+		price = ProfitBoostManager.get_activation_price();
 		Assert.Equal(CurrencyType.TokenProfitBoost, price.CurrencyType);
 		Assert.True(CurrencyManager.remove_amount(price));
 		Assert.Equal(0, CurrencyManager.get_amount(CurrencyType.TokenProfitBoost));
+	}
+
+	[Fact]
+	public void profit_boost_upgrades_raise_duration_and_multiplier_and_their_price()
+	{
+		var earth = LineageType.Earth;
+		ProfitBoostManager.activate_boost(earth, ProfitBoostSource.Video);
+		double duration = ProfitBoostManager.get_duration(earth), multiplier = ProfitBoostManager.get_multiplier(earth, false);
+		double price = ProfitBoostManager.get_duration_upgrade_price(earth).Amount;
+		double end = ProfitBoostManager.get_time_end(earth);
+		give(CurrencyType.Premium, price);
+		Assert.NotNull(CurrencyManager.remove_amount_currency_premium(ProfitBoostManager.get_duration_upgrade_price(earth)));
+		ProfitBoostManager.upgrade_duration(earth);
+		ProfitBoostManager.upgrade_multiplier(earth);
+		Assert.Equal(duration + 600, ProfitBoostManager.get_duration(earth));
+		Assert.Equal(end + 600, ProfitBoostManager.get_time_end(earth), 3);
+		Assert.Equal(multiplier + 0.1, ProfitBoostManager.get_multiplier(earth, false), 3);
+		Assert.Equal(System.Math.Min(price + 1, 10), ProfitBoostManager.get_duration_upgrade_price(earth).Amount);
 	}
 
 	[Fact]
