@@ -210,10 +210,16 @@ public class EconomyTests
 		Assert.Equal(-1, FortuneWheelManager.IndexOfReward);
 
 		give(CurrencyType.TokenFortuneWheel, 1);
+		bool preset = Statistics.get_num_spent(CurrencyType.TokenFortuneWheel) < RewardManager.PRESET_REWARDS.Length;
+		int cooldown = FortuneWheelManager.JackpotCooldown;
 		var prize = FortuneWheelManager.get_reward_won();
 		Assert.NotNull(prize);
 		Assert.Equal(0, CurrencyManager.get_amount(CurrencyType.TokenFortuneWheel));
 		Assert.InRange(FortuneWheelManager.IndexOfReward, 0, FortuneWheelManager.NUM_REWARDS - 1);
+		// the jackpots (slots 0 and 6) wait out the preset spins and the cooldown, which each other prize counts down
+		bool jackpot = FortuneWheelManager.IndexOfReward % 6 == 0;
+		Assert.False(jackpot && (preset || cooldown > 0));
+		Assert.Equal(jackpot ? 5 : cooldown - 1, FortuneWheelManager.JackpotCooldown);
 		double before = CurrencyManager.get_amount(prize.CurrencyType);
 		Assert.True(prize.claim());
 		Assert.True(CurrencyManager.get_amount(prize.CurrencyType) > before);
