@@ -36,6 +36,26 @@ public class EconomyTests
 	}
 
 	[Fact]
+	public void the_level_tables_give_levels_and_animal_level_up_xp()
+	{
+		Assert.Equal(1, PlayerManager.get_level_from_xp(0));
+		Assert.Equal(2, PlayerManager.get_level_from_xp(29));
+		Assert.Equal(3, PlayerManager.get_level_from_xp(30));
+		Assert.Equal(PlayerManager.MaxLevel, PlayerManager.get_level_from_xp(1e9));
+		// levels 4 and 5 pay 4*10 + 5*5, and level 5 passes the previous best of 4: 1*0.5*(5+4+1)
+		Assert.Equal(70, PlayerManager.get_xp_animal_level_up(3, 5, 4));
+		Assert.Equal(0, PlayerManager.get_xp_animal_level_up(5, 5, 5));
+	}
+
+	[Fact]
+	public void a_profit_multiplier_grant_replaces_its_base_of_one()
+	{
+		double before = CurrencyManager.get_amount(CurrencyType.ProfitMultiplier);
+		give(CurrencyType.ProfitMultiplier, 3);
+		Assert.Equal(before == 1 ? 3 : before + 3, CurrencyManager.get_amount(CurrencyType.ProfitMultiplier));
+	}
+
+	[Fact]
 	public void currency_removal_needs_a_spending_source_and_the_amount()
 	{
 		give(CurrencyType.CrateKey, 3);
