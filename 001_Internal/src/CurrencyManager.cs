@@ -376,8 +376,8 @@ public class CurrencyManager : ManagerSingleton<CurrencyManager>
     {
       return false;
     }
-    // Only purchase, debug, unit-test, the VIP-time/VIP source pair, and the fortune wheel's and
-    // profit boost's own prices may remove currency.
+    // Only purchase, debug, unit-test, the VIP-time/VIP source pair, a festival clearing its own
+    // currency, and the fortune wheel's and profit boost's own prices may remove currency.
     if ( !is_valid_for_removal( currency_type, source ) )
     {
       return false;

@@ -1,5 +1,6 @@
 using System;
 using GooglePlayGames;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -20,15 +21,28 @@ public class AchievementTests
 		while (achievement.IsReady) achievement.claim();
 	}
 
+	/// <summary>Whether the manager's poll has counted every tier whose goal is reached.</summary>
+	static bool polled(Achievement achievement)
+	{
+		AchievementTier next = achievement.get_tier(achievement.TiersCompleted);
+		return next == null || !next.IsGoalReached;
+	}
+
+	/// <summary>Runs frames until the condition holds (the manager polls 5 s after setup, then every 2 s).</summary>
+	static void frames_until(Func<bool> condition)
+	{
+		for (int i = 0; i < 400 && !condition(); i++) GameFixture.frames(1);
+	}
+
 	[Fact]
 	public void a_tier_reached_in_play_is_found_by_the_poll_and_its_claim_pays_premium()
 	{
-		Achievement achievement = find("PremiumAcquired");
+		Achievement achievement = find("PremiumFromVideos");
 		claim_ready(achievement);
 		int tier = achievement.TierCurrent;
 
-		CurrencyManager.add_amount(CurrencyType.Premium, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.Debug);
-		GameFixture.frames(90);
+		CurrencyManager.add_amount(CurrencyType.PremiumVideo, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.VideoIncent);
+		frames_until(() => achievement.IsReady);
 
 		Assert.True(achievement.IsReady);
 		Assert.True(AchievementManager.NumUnclaimedAchievements >= 1);
@@ -42,16 +56,16 @@ public class AchievementTests
 	[Fact]
 	public void tiers_passed_at_once_complete_one_a_poll_and_a_claim_with_none_ready_pays_nothing()
 	{
-		Achievement achievement = find("PremiumAcquired");
-		GameFixture.frames(90);
+		Achievement achievement = find("PremiumFromVideos");
+		frames_until(() => polled(achievement));
 		claim_ready(achievement);
 		int completed = achievement.TiersCompleted;
 
 		// Past the next three goals at once.
-		CurrencyManager.add_amount(CurrencyType.Premium, achievement.get_tier(achievement.TierCurrent + 2).GoalValue, CurrencySource.Debug);
-		GameFixture.frames(70);
+		CurrencyManager.add_amount(CurrencyType.PremiumVideo, achievement.get_tier(achievement.TierCurrent + 2).GoalValue, CurrencySource.VideoIncent);
+		frames_until(() => achievement.TiersCompleted > completed);
 		Assert.Equal(completed + 1, achievement.TiersCompleted);
-		GameFixture.frames(60);
+		GameFixture.frames(61);
 		Assert.Equal(completed + 2, achievement.TiersCompleted);
 
 		claim_ready(achievement);
@@ -67,7 +81,7 @@ public class AchievementTests
 	{
 		// Sessions is Medium: tier 0 pays 10. Its first goal (1 session) is reached from the start.
 		Achievement achievement = find("Sessions");
-		GameFixture.frames(70);
+		frames_until(() => achievement.IsReady);
 		Assert.Equal(0, achievement.TierCurrent);
 		Assert.True(achievement.IsReady);
 		Assert.Equal(10d, achievement.NextRewardAmount);
@@ -79,18 +93,25 @@ public class AchievementTests
 	public void once_signed_in_a_claim_completes_the_meta_achievement_on_the_platform()
 	{
 		const string META = "Master of the Universe";
-		GameFixture.frames(40);
+		Achievement achievement = find("PremiumHeld");
+		frames_until(() => AchievementsManager.Instance.get_current_achievement_status(META) != null);
 		Assert.False(AchievementsManager.Instance.is_achievement_completed(META));
 
+		const string AUTO_SIGN_IN = "GCGooglePlayGamesManager.AutoSignInAvailable";
+		int auto_sign_in = PlayerPrefs.GetInt(AUTO_SIGN_IN, 1);
+		// The Google Play build, online (earlier tests in the run may have left another store or no network).
+		World.app_ids("GooglePlay", new System.Collections.Generic.Dictionary<string, string>());
+		World.set_connected(true);
 		PlayGamesPlatform.TestSignInAnswer = new PlayGamesLocalUser("player-1", "Player", "token");
 		try {
 			GameSocialManager.login();
 			GameFixture.frames(5);
 			Assert.True(GameSocialManager.IsLoggedIn);
 
-			Achievement achievement = find("PremiumAcquired");
-			CurrencyManager.add_amount(CurrencyType.Premium, achievement.TierGoal, CurrencySource.Debug);
-			GameFixture.frames(70);
+			claim_ready(achievement);
+			CurrencyManager.add_amount(CurrencyType.Premium, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.Debug);
+			frames_until(() => achievement.IsReady);
+			Assert.True(achievement.IsReady);
 			achievement.claim();
 
 			Assert.True(AchievementsManager.Instance.is_achievement_completed(META));
@@ -98,6 +119,7 @@ public class AchievementTests
 		finally {
 			PlayGamesPlatform.TestSignInAnswer = null;
 			GCGooglePlayGamesManager.Instance.logout();
+			PlayerPrefs.SetInt(AUTO_SIGN_IN, auto_sign_in);
 			GameFixture.frames(2);
 		}
 	}

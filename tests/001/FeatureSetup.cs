@@ -17,12 +17,29 @@ public static class FeatureSetup
 		type.GetField("m_value", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(variable, value ?? variable.DefaultValue);
 	}
 
-	/// <summary>A second session of a player at the given level with an animal unlocked on Earth.</summary>
+	const string SESSION = "Main::Session";
+	const string ANIMALS_EARTH = "Statistics::NumAnimalsUnlockedEarth";
+	static int[] s_saved;
+
+	/// <summary>
+	/// A second session of a player at the given level with an animal unlocked on Earth;
+	/// restore_player gives the shared game its own values back.
+	/// </summary>
 	public static void returning_player(int level)
 	{
-		SaveSystem.set_int("Main::Session", Math.Max(2, Main.Session));
-		SaveSystem.set_int(PlayerManager.SAVE_KEY_LEVEL, Math.Max(level, PlayerManager.Level));
-		SaveSystem.set_int("Statistics::NumAnimalsUnlockedEarth", Math.Max(1, Statistics.get_num_animals_unlocked(LineageType.Earth)));
+		s_saved = s_saved ?? new[] { Main.Session, PlayerManager.Level, Statistics.get_num_animals_unlocked(LineageType.Earth) };
+		SaveSystem.set_int(SESSION, Math.Max(2, s_saved[0]));
+		SaveSystem.set_int(PlayerManager.SAVE_KEY_LEVEL, Math.Max(level, s_saved[1]));
+		SaveSystem.set_int(ANIMALS_EARTH, Math.Max(1, s_saved[2]));
+	}
+
+	public static void restore_player()
+	{
+		if (s_saved == null) return;
+		SaveSystem.set_int(SESSION, s_saved[0]);
+		SaveSystem.set_int(PlayerManager.SAVE_KEY_LEVEL, s_saved[1]);
+		SaveSystem.set_int(ANIMALS_EARTH, s_saved[2]);
+		s_saved = null;
 	}
 
 	/// <summary>A content bundle downloaded to the bundle cache, as the download manager finds it on disk.</summary>

@@ -36,6 +36,7 @@ public class FestivalTests : IDisposable
 		FeatureSetup.set_ab(ABVariables.FESTIVAL_DATE_CONCLUDING, null);
 		FeatureSetup.set_ab(ABVariables.FESTIVAL_DATE_END, null);
 		FestivalManager.setup();
+		FeatureSetup.restore_player();
 	}
 
 	[Fact]

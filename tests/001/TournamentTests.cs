@@ -43,6 +43,7 @@ public class TournamentTests : IDisposable
 		FeatureSetup.set_ab(ABVariables.TOURNAMENT_DAYS, null);
 		TournamentManager.setup();
 		GameFixture.frames(3);
+		FeatureSetup.restore_player();
 	}
 
 	[Fact]
