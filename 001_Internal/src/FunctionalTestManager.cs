@@ -303,10 +303,13 @@ public class FunctionalTestManager : ManagerSingleton<FunctionalTestManager> {
         // which runs another pending list while this one is still being walked.
         while (i < tests.Count) {
             FunctionalTest test = tests[i];
+            // Only a test that this exec finishes is recorded: a nested run over the same list
+            // (a completion raised by one of its tests) has already recorded the ones it finished.
+            bool was_pending = test.TestState == TestState.Pending;
             test.exec(data);
-            if (test.TestState == TestState.Failed) {
+            if (was_pending && test.TestState == TestState.Failed) {
                 s_tests_failed.Add(test);
-            } else if (test.TestState == TestState.Passed) {
+            } else if (was_pending && test.TestState == TestState.Passed) {
                 s_tests_passed.Add(test);
             }
             i++;

@@ -245,7 +245,7 @@ public class Main : ManagerSingleton<Main>
 
     public static int Session
     {
-        get => SaveSystem.get_int(SAVE_KEY_SESSION, 1);
+        get => SaveSystem.get_int(SAVE_KEY_SESSION, 0);
 
         private set
         {

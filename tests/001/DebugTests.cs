@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The developer tools: the developer-device gate, functional tests (CSV in, CSV out) and gameplay
+/// automation (the game driven by simulated taps).
+/// </summary>
+[Collection("Game")]
+public class DebugTests
+{
+	[Fact]
+	public void developer_device_is_a_debug_build_or_the_developer_ab_variable()
+	{
+		bool debug_build = EngineLoop.IsDebugBuild;
+		try {
+			EngineLoop.IsDebugBuild = false;
+			Assert.False(DebugManager.IsDeveloperDevice);
+			ABVariables.DEBUG_IS_DEVELOPER_DEVICE.debug_set_value(true);
+			Assert.True(DebugManager.IsDeveloperDevice);
+			ABVariables.DEBUG_IS_DEVELOPER_DEVICE.debug_clear_set_value();
+			Assert.False(DebugManager.IsDeveloperDevice);
+			Assert.Null(UIManager.DebugMenu);
+			EngineLoop.IsDebugBuild = true;
+			Assert.True(DebugManager.IsDeveloperDevice);
+		} finally {
+			ABVariables.DEBUG_IS_DEVELOPER_DEVICE.debug_clear_set_value();
+			EngineLoop.IsDebugBuild = debug_build;
+		}
+	}
+
+	[Fact]
+	public void functional_tests_read_the_csv_run_on_events_and_write_results()
+	{
+		Directory.CreateDirectory("/sdcard");
+		string results = "/sdcard/ZooFunctionalTestResults.csv";
+		File.Delete(results);
+		File.WriteAllLines("/sdcard/ZooFunctionalTests.csv", new[] {
+			"ID,Event,Expression,Requirements,FailFirstExec",
+			"1,on_functional_test_complete,functional_test[TimeStamp] >= 0,,",
+			"2,on_functional_test_complete,functional_test[IsFailFirstExec] == true,,X",
+			"3,on_screen_show,is_active[ScreenMap] == true,,",
+			"4,on_no_such_event,is_active[ScreenMap] == true,,",
+			"5,on_screen_show,is_active[ScreenMap] == true,,",
+		});
+		try {
+			FunctionalTestManager.start();
+			Assert.True(FunctionalTestManager.IsActive);
+			Assert.True(FunctionalTestManager.IsCompiled);
+			// The import stops at the row naming an unknown event: rows 4 and 5 are not read.
+			Assert.Equal(new[] { 1, 2, 3 }, FunctionalTestManager.get_tests(TestState.Pending).ConvertAll(t => t.ID));
+
+			// A test completing anywhere raises the completion event that tests 1 and 2 wait on.
+			var trigger = new FunctionalTest(99, "on_functional_test_complete", "1 == 1", "");
+			trigger.exec();
+			Assert.Equal(TestState.Passed, trigger.TestState);
+
+			FunctionalTestManager.export();
+			Assert.Equal(new[] { "1,Passed", "2,Failed", "3,Pending" }, File.ReadAllLines(results));
+		} finally {
+			FunctionalTestManager.stop();
+			File.Delete("/sdcard/ZooFunctionalTests.csv");
+			File.Delete(results);
+		}
+	}
+
+	[Fact]
+	public void gameplay_automation_runs_without_the_purchase_bypass_outside_developer_devices()
+	{
+		Assert.False(DebugManager.IsDeveloperDevice);
+		GameplayAutomation.start();
+		try {
+			Assert.True(GameplayAutomation.IsActive);
+			Assert.True(automation_object().activeSelf);
+			Assert.False(IAPManager.DebugBypassIAP);
+			GameFixture.frames(30);
+		} finally {
+			GameplayAutomation.stop();
+		}
+		Assert.False(GameplayAutomation.IsActive);
+		Assert.False(automation_object().activeSelf);
+	}
+
+	static GameObject automation_object()
+	{
+		var data = typeof(ManagerSingleton<GameplayAutomation>).GetField("Data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		return ((GameplayAutomation)data.GetValue(null)).gameObject;
+	}
+}

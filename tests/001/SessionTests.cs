@@ -1,0 +1,81 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Start and sessions: the session count, install time, the game's clock, the daily reset
+/// ("midnight", 04:00 UTC) and the time-cheat check that a resume runs.
+/// </summary>
+[Collection("Game")]
+public class SessionTests
+{
+	const string SAVE_KEY_LOG_OUT = "Main::LogOut";
+
+	[Fact]
+	public void start_counts_a_session_and_sets_install_time_and_clock()
+	{
+		// The shared game started on a fresh install: its first session is 1 (first-session checks
+		// read Session < 2), and a resume within half an hour counts no new session.
+		Assert.Equal(1, Main.Session);
+		Assert.True(Main.InstallTime > 0.0);
+		Assert.True(Main.InstallDate <= DateTime.UtcNow && Main.InstallDate > DateTime.UtcNow.AddDays(-1));
+		double current = Main.CurrentTime;
+		GameFixture.frames(30);
+		Assert.True(Main.CurrentTime > current);
+		Assert.True(Math.Abs((Main.Date - DateTime.UtcNow).TotalHours) < 1.0);
+		Assert.True(Main.SecondsCurrentSession > 0.0);
+	}
+
+	[Fact]
+	public void midnight_is_the_next_four_oclock_utc_within_a_day()
+	{
+		GameFixture.frames(1);
+		Assert.InRange(Main.SecondsUntilMidnight, 0.0, 24.0 * 60.0 * 60.0);
+		DateTime now = Main.Date;
+		DateTime expected = new DateTime(now.Year, now.Month, now.Day, 4, 0, 0);
+		if (expected < now) expected = expected.AddDays(1);
+		Assert.InRange((Main.get_date(Main.Midnight) - expected).TotalSeconds, -1.0, 1.0);
+	}
+
+	[Fact]
+	public void resume_counts_a_time_cheat_only_for_a_clock_turned_back_a_day()
+	{
+		int count = Main.TimeCheatCounter;
+		try {
+			// Last log-out half an hour ahead of the device clock: not a cheat.
+			SaveSystem.set_date(SAVE_KEY_LOG_OUT, DateTime.UtcNow.AddMinutes(30));
+			resume();
+			Assert.Equal(count, Main.TimeCheatCounter);
+			Assert.False(Main.IsTimeCheater);
+
+			// Two days ahead (the device clock was turned back): counted, and this session is a cheat.
+			SaveSystem.set_date(SAVE_KEY_LOG_OUT, DateTime.UtcNow.AddDays(2));
+			resume();
+			Assert.Equal(count + 1, Main.TimeCheatCounter);
+			Assert.True(Main.IsTimeCheater);
+			Assert.True(Main.SecondsOutOfSync >= 364.0 * 24.0 * 60.0 * 60.0);
+
+			// The cheat session lasts until the game restarts: a later honest resume keeps it.
+			SaveSystem.delete_key(SAVE_KEY_LOG_OUT);
+			resume();
+			Assert.True(Main.IsTimeCheater);
+		} finally {
+			// Only a restart ends a cheat session; the shared game is put back as it was.
+			typeof(Main).GetField("s_is_cheat_session", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			SaveSystem.set_int("Main::TimeCheatCount", count);
+			SaveSystem.delete_key(SAVE_KEY_LOG_OUT);
+			resume();
+		}
+		Assert.False(Main.IsTimeCheater);
+		Assert.True(Math.Abs((Main.Date - DateTime.UtcNow).TotalHours) < 1.0);
+	}
+
+	static void resume()
+	{
+		EngineLoop.Pause(true);
+		GameFixture.frames(2);
+		EngineLoop.Pause(false);
+		GameFixture.frames(2);
+	}
+}
