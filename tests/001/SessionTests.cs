@@ -71,6 +71,29 @@ public class SessionTests
 		Assert.True(Math.Abs((Main.Date - DateTime.UtcNow).TotalHours) < 1.0);
 	}
 
+	[Fact]
+	public void network_time_is_confirmed_by_the_time_server_again_after_a_resume()
+	{
+		Assert.True(wait_for(() => NetworkTime.IsLoginDateSet));
+		GameFixture.frames(30);
+		float confirmed = NetworkTime.TimeOfLastConfirmedDate;
+		// A resume drops the confirmation; the server is asked again (at the latest on the 120 s
+		// heartbeat when a connection test was under way).
+		resume();
+		Assert.True(wait_for(() => NetworkTime.IsLoginDateSet && NetworkTime.TimeOfLastConfirmedDate > confirmed));
+		Assert.True(Math.Abs((NetworkTime.ProjectedDate - DateTime.UtcNow).TotalMinutes) < 1.0);
+	}
+
+	static bool wait_for(Func<bool> condition)
+	{
+		var until = DateTime.UtcNow.AddSeconds(30);
+		while (!condition() && DateTime.UtcNow < until) {
+			GameFixture.frames(10);
+			System.Threading.Thread.Sleep(2);
+		}
+		return condition();
+	}
+
 	static void resume()
 	{
 		EngineLoop.Pause(true);
