@@ -82,6 +82,45 @@ public class DebugTests
 		Assert.False(automation_object().activeSelf);
 	}
 
+	[Fact]
+	public void a_qa_toolkit_folder_turns_on_automation_and_ab_variable_overrides()
+	{
+		string dir = Path.Combine(GameFixture.DataPath, "QAToolkit");
+		Directory.CreateDirectory(Path.Combine(dir, "Automation"));
+		Directory.CreateDirectory(Path.Combine(dir, "ABVariableOverrides"));
+		File.WriteAllText(Path.Combine(dir, "QAToolkit.settings"), "{\"AutomationEnabled\": true, \"ABVariableOverridesEnabled\": true}");
+		File.WriteAllText(Path.Combine(dir, "Automation", "GCAutomation"), "{\"InterstitialBypass\": true}");
+		File.WriteAllText(Path.Combine(dir, "ABVariableOverrides", "ABVariableOverrides.json"), "{\"Debug.FunctionalTests\": true, \"Time.CheatCount\": 5}");
+		var shared = typeof(Singleton<QAToolkit>).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		object shared_toolkit = shared.GetValue(null);
+		string path = EngineLoop.QAToolkitPath;
+		try {
+			EngineLoop.QAToolkitPath = null;
+			Assert.False(new QAToolkit().IsAvailable);
+
+			EngineLoop.QAToolkitPath = dir;
+			var toolkit = new QAToolkit();
+			Assert.True(toolkit.IsAvailable);
+			Assert.Equal(dir, toolkit.QAToolkitPath);
+			Assert.True(toolkit.is_qatoolkit_system_enabled("AutomationEnabled"));
+			Assert.False(toolkit.is_qatoolkit_system_enabled("OtherSystem"));
+
+			// Automation and the overrides read the toolkit that the device started with.
+			shared.SetValue(null, toolkit);
+			var automation = new Automation();
+			Assert.True(automation.IsEnabled);
+			Assert.True(automation.InterstitialBypass);
+			Assert.False(automation.IncentivizedBypass);
+			var overrides = new ABVariableFileOverrides();
+			Assert.True(overrides.get_bool_variable_override("Debug.FunctionalTests"));
+			Assert.Equal(5, overrides.get_int_variable_override("Time.CheatCount"));
+			Assert.Null(overrides.get_bool_variable_override("Debug.DeveloperDevice"));
+		} finally {
+			shared.SetValue(null, shared_toolkit);
+			EngineLoop.QAToolkitPath = path;
+		}
+	}
+
 	static GameObject automation_object()
 	{
 		var data = typeof(ManagerSingleton<GameplayAutomation>).GetField("Data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);

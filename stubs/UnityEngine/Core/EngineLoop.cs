@@ -13,6 +13,9 @@
 //                                  unless PaceFrames is set.
 //     EngineLoop.PaceFrames        with FixedFrameTime set: when true, Step sleeps so a frame takes its frame time.
 //     EngineLoop.AppVersion, BundleIdentifier, Reachability, Language, IsDebugBuild: what Application/Debug answer.
+//     EngineLoop.QAToolkitPath     the device's QA toolkit folder (the studio's QA devices hold one); the device's
+//                                  automation plugin reports the toolkit available while that folder exists. Default
+//                                  null: no toolkit, as on a player's device.
 //   Building objects:
 //     EngineLoop.Build(() => { ...new GameObject, AddComponent, set fields... })
 //         runs the code with Awake/OnEnable held back, then wakes every object it made that is active,
@@ -77,6 +80,8 @@ namespace UnityEngine
 		public static SystemLanguage Language { get; set; } = SystemLanguage.English;
 
 		public static bool IsDebugBuild { get; set; }
+
+		public static string QAToolkitPath { get; set; }
 
 		// ---- state ----
 		private static int s_build_depth;

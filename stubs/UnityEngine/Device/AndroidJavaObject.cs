@@ -1,7 +1,8 @@
 // Stand-in for the game engine's AndroidJavaObject: a handle to a Java object on the device. There is
 // no Java here: calls do nothing and answer the type's default (an empty string for a string, an empty
 // array for an array), except that a call answering a Java object answers another stand-in handle, so
-// the callers' chains of calls keep working.
+// the callers' chains of calls keep working. The QA automation plugin (com.dalratec.GCAutomation)
+// answers from EngineLoop.QAToolkitPath: available while that folder exists, and its path.
 using System;
 
 namespace UnityEngine
@@ -26,6 +27,10 @@ namespace UnityEngine
 
 		T answer<T>(string member)
 		{
+			if (m_class_name == "com.dalratec.GCAutomation") {
+				if (member == "is_qatoolkit_available") return (T)(object)(EngineLoop.QAToolkitPath != null && System.IO.Directory.Exists(EngineLoop.QAToolkitPath));
+				if (member == "get_qatoolkit_path") return (T)(object)(EngineLoop.QAToolkitPath ?? string.Empty);
+			}
 			if (typeof(T) == typeof(AndroidJavaClass)) return (T)(object)new AndroidJavaClass(m_class_name + "." + member);
 			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(m_class_name + "." + member);
 			if (typeof(T) == typeof(string)) return (T)(object)string.Empty;
