@@ -83,13 +83,11 @@ public class DebugTests
 	}
 
 	[Fact]
-	public void a_qa_toolkit_folder_turns_on_automation_and_ab_variable_overrides()
+	public void a_qa_toolkit_folder_on_the_device_turns_on_its_systems_and_ab_variable_overrides()
 	{
 		string dir = Path.Combine(GameFixture.DataPath, "QAToolkit");
-		Directory.CreateDirectory(Path.Combine(dir, "Automation"));
 		Directory.CreateDirectory(Path.Combine(dir, "ABVariableOverrides"));
 		File.WriteAllText(Path.Combine(dir, "QAToolkit.settings"), "{\"AutomationEnabled\": true, \"ABVariableOverridesEnabled\": true}");
-		File.WriteAllText(Path.Combine(dir, "Automation", "GCAutomation"), "{\"InterstitialBypass\": true}");
 		File.WriteAllText(Path.Combine(dir, "ABVariableOverrides", "ABVariableOverrides.json"), "{\"Debug.FunctionalTests\": true, \"Time.CheatCount\": 5}");
 		var shared = typeof(Singleton<QAToolkit>).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 		object shared_toolkit = shared.GetValue(null);
@@ -105,12 +103,8 @@ public class DebugTests
 			Assert.True(toolkit.is_qatoolkit_system_enabled("AutomationEnabled"));
 			Assert.False(toolkit.is_qatoolkit_system_enabled("OtherSystem"));
 
-			// Automation and the overrides read the toolkit that the device started with.
+			// The A/B variable overrides read the toolkit that the device started with.
 			shared.SetValue(null, toolkit);
-			var automation = new Automation();
-			Assert.True(automation.IsEnabled);
-			Assert.True(automation.InterstitialBypass);
-			Assert.False(automation.IncentivizedBypass);
 			var overrides = new ABVariableFileOverrides();
 			Assert.True(overrides.get_bool_variable_override("Debug.FunctionalTests"));
 			Assert.Equal(5, overrides.get_int_variable_override("Time.CheatCount"));

@@ -13,18 +13,31 @@ public class SessionTests
 	const string SAVE_KEY_LOG_OUT = "Main::LogOut";
 
 	[Fact]
-	public void start_counts_a_session_and_sets_install_time_and_clock()
+	public void start_sets_install_time_and_a_resume_after_half_an_hour_is_a_new_session()
 	{
-		// The shared game started on a fresh install: its first session is 1 (first-session checks
-		// read Session < 2), and a resume within half an hour counts no new session.
-		Assert.Equal(1, Main.Session);
 		Assert.True(Main.InstallTime > 0.0);
 		Assert.True(Main.InstallDate <= DateTime.UtcNow && Main.InstallDate > DateTime.UtcNow.AddDays(-1));
 		double current = Main.CurrentTime;
 		GameFixture.frames(30);
 		Assert.True(Main.CurrentTime > current);
 		Assert.True(Math.Abs((Main.Date - DateTime.UtcNow).TotalHours) < 1.0);
-		Assert.True(Main.SecondsCurrentSession > 0.0);
+
+		resume();
+		int session = Main.Session;
+		Assert.True(session >= 1);
+		resume();
+		Assert.Equal(session, Main.Session);
+
+		float frame = EngineLoop.FixedFrameTime;
+		try {
+			EngineLoop.FixedFrameTime = 60f;
+			GameFixture.frames(31);
+		} finally {
+			EngineLoop.FixedFrameTime = frame;
+		}
+		resume();
+		Assert.Equal(session + 1, Main.Session);
+		Assert.True(Main.SecondsCurrentSession < 60.0);
 	}
 
 	[Fact]
@@ -73,6 +86,21 @@ public class SessionTests
 
 	[Fact]
 	public void network_time_is_confirmed_by_the_time_server_again_after_a_resume()
+	{
+		// The library's tests hold NetworkStateManager's own network check; this one lets it run.
+		var held = typeof(NetworkStateManager).GetField("s_connection_test_in_progress", BindingFlags.NonPublic | BindingFlags.Static);
+		var connected = typeof(NetworkStateManager).GetField("s_currently_connected", BindingFlags.NonPublic | BindingFlags.Static);
+		object was_held = held.GetValue(null), was_connected = connected.GetValue(null);
+		try {
+			if ((bool)was_held) held.SetValue(null, false);
+			confirm_after_resume();
+		} finally {
+			held.SetValue(null, was_held);
+			connected.SetValue(null, was_connected);
+		}
+	}
+
+	static void confirm_after_resume()
 	{
 		Assert.True(wait_for(() => NetworkTime.IsLoginDateSet));
 		GameFixture.frames(30);

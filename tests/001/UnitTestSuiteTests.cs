@@ -56,11 +56,11 @@ public class UnitTestSuiteTests
 		Assert.False(UnitTest.UnitTestManager.IsUnitTestingActive);
 		var passed = results[0].SuccessfulTests.SelectMany(p => p.Value.Select(m => p.Key + "." + m)).ToList();
 		var failed = results[0].FailedTests.SelectMany(p => p.Value.Select(f => p.Key + "." + f.MethodName)).ToList();
-		Assert.Equal(15, passed.Count + failed.Count);
+		// The library's own suites hold 15 tests (the run also takes any TestCase of other assemblies).
+		Assert.Equal(15, passed.Concat(failed).Count(n => typeof(AppIDs).Assembly.GetType(n.Split('.')[0]) != null));
 		Assert.Contains("MessageAuth_UnitTest.test_hmac_rfc_4231", passed);
 		Assert.Contains("DebugManager_UnitTest.test_log_level_set", passed);
 		Assert.Contains("AppIDs_UnitTest.test_non_existent_ids", passed);
-		System.IO.File.WriteAllText("/tmp/dbg-ut-ingame.txt", "PASS\n" + string.Join("\n", passed) + "\nFAIL\n" + string.Join("\n", failed));
 	}
 
 	/// <summary>
