@@ -66,7 +66,7 @@ public class DebugTests
 	}
 
 	[Fact]
-	public void gameplay_automation_runs_without_the_purchase_bypass_outside_developer_devices()
+	public void gameplay_automation_runs_without_the_purchase_bypass_and_stops_on_an_error()
 	{
 		Assert.False(DebugManager.IsDeveloperDevice);
 		GameplayAutomation.start();
@@ -75,10 +75,18 @@ public class DebugTests
 			Assert.True(automation_object().activeSelf);
 			Assert.False(IAPManager.DebugBypassIAP);
 			GameFixture.frames(30);
+			Assert.True(GameplayAutomation.IsActive);
+
+			// An error reaching the error manager stops the bot (a warning does not).
+			int errors = ErrorManager.NumErrors;
+			Debug.LogWarning("DebugTests: a warning");
+			Assert.True(GameplayAutomation.IsActive);
+			Debug.LogError("DebugTests: an error");
+			Assert.Equal(errors + 2, ErrorManager.NumErrors);
+			Assert.False(GameplayAutomation.IsActive);
 		} finally {
 			GameplayAutomation.stop();
 		}
-		Assert.False(GameplayAutomation.IsActive);
 		Assert.False(automation_object().activeSelf);
 	}
 
