@@ -17,12 +17,17 @@ public sealed class LocalHttpServer : IDisposable
 		public string Path;
 		public Dictionary<string, string> Query = new Dictionary<string, string>();
 		public string RawQuery;
+		public byte[] BodyBytes;
 		public string Body;
 		public string ContentType;
+		public Dictionary<string, string> Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 	}
 
 	public readonly List<Request> Requests = new List<Request>();
 	public Func<Request, (int status, string body)> Answer;
+
+	/// <summary>When set, answers in place of Answer with raw bytes and their content type.</summary>
+	public Func<Request, (int status, string content_type, byte[] body)> BinaryAnswer;
 	public readonly int Port;
 	private readonly HttpListener m_listener = new HttpListener();
 
@@ -63,9 +68,16 @@ public sealed class LocalHttpServer : IDisposable
 				}
 			}
 
-			using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+			using (MemoryStream body = new MemoryStream())
 			{
-				request.Body = reader.ReadToEnd();
+				context.Request.InputStream.CopyTo(body);
+				request.BodyBytes = body.ToArray();
+				request.Body = Encoding.UTF8.GetString(request.BodyBytes);
+			}
+
+			foreach (string header in context.Request.Headers.AllKeys)
+			{
+				request.Headers[header] = context.Request.Headers[header];
 			}
 
 			request.ContentType = context.Request.ContentType;
@@ -74,19 +86,27 @@ public sealed class LocalHttpServer : IDisposable
 				Requests.Add(request);
 			}
 
-			(int status, string body) answer;
+			(int status, string content_type, byte[] body) answer;
 			try
 			{
-				answer = Answer(request);
+				if (BinaryAnswer != null)
+				{
+					answer = BinaryAnswer(request);
+				}
+				else
+				{
+					(int status, string body) text = Answer(request);
+					answer = (text.status, "application/json", Encoding.UTF8.GetBytes(text.body));
+				}
 			}
 			catch (Exception e)
 			{
-				answer = (599, e.Message);
+				answer = (599, "text/plain", Encoding.UTF8.GetBytes(e.Message));
 			}
 
-			byte[] bytes = Encoding.UTF8.GetBytes(answer.body);
+			byte[] bytes = answer.body;
 			context.Response.StatusCode = answer.status;
-			context.Response.ContentType = "application/json";
+			context.Response.ContentType = answer.content_type;
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
 		}

@@ -19,6 +19,32 @@ public class ServerCallTests : IDisposable
 	public void Dispose()
 	{
 		m_server.Dispose();
+		GCServerCall.SessionToken = null;
+	}
+
+	/// <summary>The server's side of an encrypted exchange: checks the request's signature and reads it; answers signed and encrypted.</summary>
+	private static (int, string, byte[]) encrypted_answer(LocalHttpServer.Request request, Dictionary<string, object> data, bool tamper)
+	{
+		string auth = request.Headers["Authorization"];
+		Assert.StartsWith("gcst=session-1;gcv=", auth);
+		byte[] gcv = Convert.FromBase64String(auth.Substring(auth.IndexOf("gcv=") + 4));
+		Assert.Equal(1, System.Net.IPAddress.NetworkToHostOrder(BitConverter.ToInt16(gcv, 0)));
+		Assert.Equal(MessageAuth.hmac_sha256(request.BodyBytes, MessageAuth.SigningKey), gcv[2..]);
+		request.Body = System.Text.Encoding.UTF8.GetString(DataEncryptor.decrypt_data(null, request.BodyBytes));
+
+		byte[] encrypted = DataEncryptor.encrypt_data(null, System.Text.Encoding.UTF8.GetBytes(new Dictionary<string, object> { { "data", data } }.to_json()));
+		byte[] hmac = MessageAuth.hmac_sha256(encrypted, MessageAuth.SigningKey);
+		if (tamper)
+		{
+			encrypted[encrypted.Length - 1] ^= 1;
+		}
+
+		var frame = new List<byte>();
+		frame.AddRange(BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder((short)1)));
+		frame.AddRange(BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder(hmac.Length)));
+		frame.AddRange(hmac);
+		frame.AddRange(encrypted);
+		return (200, "application/x-binary", frame.ToArray());
 	}
 
 	/// <summary>The answer as the maker's server signs it: a crypt key over the data keys and the md5 of the answer without its key.</summary>
@@ -31,9 +57,10 @@ public class ServerCallTests : IDisposable
 		return unsigned_body.Substring(0, unsigned_body.Length - 1) + ",\"key\":\"" + key + "\"}";
 	}
 
-	private Dictionary<string, object> call(Dictionary<string, object> send)
+	private Dictionary<string, object> call(Dictionary<string, object> send, bool encrypt = false)
 	{
 		Dispatch dispatch = Dispatch.connect("gc://localhost:" + m_server.Port + "/api.php", string.Empty);
+		dispatch.set_control(DispatchGCServer.GC_SERVER_CALL_ENCRYPTION_FLAG_KEY, encrypt);
 		Dictionary<string, object> answer = null;
 		dispatch.send(send, response => answer = response);
 		Stopwatch clock = Stopwatch.StartNew();
@@ -85,5 +112,26 @@ public class ServerCallTests : IDisposable
 		m_server.Answer = request => (500, "{}");
 		Assert.Equal(false, call(new Dictionary<string, object>())["success"]);
 		Assert.Equal("GET", m_server.Requests[m_server.Requests.Count - 1].Method);
+	}
+
+	[Fact]
+	public void an_encrypted_call_is_signed_and_sealed_both_ways_and_a_tampered_answer_is_refused()
+	{
+		Assert.Equal("Session token is empty.", call(new Dictionary<string, object> { { "Secret", "x" } }, true)["errorstr"]);
+		Assert.Empty(m_server.Requests);
+
+		GCServerCall.SessionToken = "session-1";
+		m_server.BinaryAnswer = request => encrypted_answer(request, new Dictionary<string, object> { { "Gems", 12 } }, false);
+		Dictionary<string, object> answer = call(new Dictionary<string, object> { { "Secret", "x" }, { "session_token", "drop-me" } }, true);
+		Assert.Equal(true, answer["success"]);
+		Assert.Equal(12.0, Convert.ToDouble(((Dictionary<string, object>)answer["data"])["Gems"]));
+		LocalHttpServer.Request request = Assert.Single(m_server.Requests);
+		Assert.Equal("application/x-binary", request.ContentType);
+		Assert.DoesNotContain("Secret", System.Text.Encoding.UTF8.GetString(request.BodyBytes));
+		Assert.Equal(new Dictionary<string, object> { { "Secret", "x" } }, request.Body.dictionary_from_json());
+		Assert.False(request.Query.ContainsKey("key"));
+
+		m_server.BinaryAnswer = r => encrypted_answer(r, new Dictionary<string, object> { { "Gems", 12 } }, true);
+		Assert.Equal("Generated HMAC hash did not match received hash.", call(new Dictionary<string, object> { { "Secret", "x" } }, true)["errorstr"]);
 	}
 }
