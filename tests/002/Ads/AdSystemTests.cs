@@ -15,6 +15,7 @@ public class AdSystemTests : IDisposable
 
 	public AdSystemTests()
 	{
+		MetricsWorld.start();
 		AdWorld.fresh();
 		m_displayed = (p, a) => m_events.Add("displayed " + p + " " + a);
 		m_dismissed = (p, a) => m_events.Add("dismissed " + p + " " + a);
@@ -56,7 +57,12 @@ public class AdSystemTests : IDisposable
 		Assert.Equal("banner.hide", AdWorld.NetA.Calls[AdWorld.NetA.Calls.Count - 2]);
 
 		AdWorld.NetA.send("interstitial_displayed_listener", "NetA_a1");
+		AdWorld.NetA.send("track_interstitial_displayed_listener", "NetA_a1");
 		Assert.False(AdSystem.IsBusy);
+		var shown = MetricsWorld.last();
+		Assert.Equal("CyleBex:Ads:Interstitial:Displayed", shown.Name);
+		Assert.Equal("NetA", shown.Parameters["Provider"]);
+		Assert.Equal("a1", shown.Parameters["Placement"]);
 		AdWorld.NetA.send("interstitial_dismissed_listener", "NetA_a1");
 
 		Assert.Equal(new[] { "displayed NetA a1", "dismissed NetA a1" }, m_events);
@@ -68,7 +74,7 @@ public class AdSystemTests : IDisposable
 	[Fact]
 	public void rewarded_video_grants_the_reward_the_network_reports()
 	{
-		AdSystem.show_incentivized("video");
+		AdSystem.show_incentivized("video", new Dictionary<string, string> { { "Source", "shop" }, { "Secret", "x" } });
 		Assert.Equal(new[] { "video.show video av" }, AdWorld.NetA.Calls);
 		Assert.True(AdSystem.is_incentivized_active());
 
@@ -78,6 +84,14 @@ public class AdSystemTests : IDisposable
 
 		Assert.Equal(new[] { "granted NetA video av 25" }, m_events);
 		Assert.False(AdSystem.is_incentivized_active());
+
+		AdWorld.NetA.send("track_incentivized_reward_granted_listener", @"{""GC_PROVIDER_NAME"":""NetA"",""GC_PLACEMENT_ALIAS"":""video"",""REWARD_AMOUNT"":""25""}");
+		var rewarded = MetricsWorld.last();
+		Assert.Equal("CyleBex:Monetization:Video:RewardGranted", rewarded.Name);
+		Assert.Equal(25.0, rewarded.Value);
+		Assert.Equal("shop", rewarded.Parameters["Source"]);
+		Assert.False(rewarded.Parameters.ContainsKey("Secret"));
+		Assert.Contains("Secret", (string)rewarded.Parameters["AdditionalData"]);
 	}
 
 	[Fact]

@@ -60,6 +60,10 @@ public class IAPTests : IDisposable
 		Assert.True(store.MadePurchaseThisSession);
 		Assert.False(store.PurchaseInProgress);
 
+		var store_purchase = LeanplumSDK.LeanplumFactory.SDK.TrackedEvents.Last(e => e.Name == "Purchase");
+		Assert.Equal("Coins", store_purchase.Info);
+		Assert.Equal(1.99, store_purchase.Value, 6);
+
 		IAPReceipt receipt = Assert.Single(pending());
 		Assert.Equal("com.game.coins", receipt.sku);
 		Assert.Equal("1.99", receipt.usd_price);
