@@ -163,4 +163,22 @@ public class AdSystemTests : IDisposable
 		Assert.Equal(new[] { "banner.enable Bottom pb", "banner.show" }, AdWorld.NetB.Calls);
 		Assert.True(AdSystem.BannerActive);
 	}
+
+	[Fact]
+	public void an_in_house_interstitial_shows_when_it_can_and_otherwise_hands_over_to_the_network()
+	{
+		InternalInterstitialAdapter.add_placement("house", new[] { "NoSuchAd", "TestHouseAd" });
+		TestHouseAd.Available = true;
+		Assert.True(AdSystem.show_interstitial("house_end"));
+		Assert.True(InternalInterstitial.IsShowingAny);
+		TestHouseAd.Last.dismiss();
+		Assert.Equal(new[] { "displayed InternalInterstitial house_end", "dismissed InternalInterstitial house_end" }, m_events);
+		Assert.Empty(AdWorld.NetA.Calls);
+
+		World.seconds(AdSystem.AdSystemBusyTimeout + 0.5f);
+		TestHouseAd.Available = false;
+		Assert.True(AdSystem.show_interstitial("house_end"));
+		Assert.Equal(new[] { "interstitial.show house_end a4" }, AdWorld.NetA.Calls);
+		AdWorld.NetA.send("interstitial_displayed_listener", "NetA_a4");
+	}
 }

@@ -14,6 +14,8 @@ public static class AdWorld
 			""Providers"":{""NetA"":{""Priority"":1,""PlacementID"":""a2""}}}},
 		{""Mediation"":{""ServiceType"":""Interstitial"",""PlacementAlias"":""free"",""Limiter"":[{""IgnoreGlobal"":{}}],
 			""Providers"":{""NetA"":{""Priority"":1,""PlacementID"":""a3""}}}},
+		{""Mediation"":{""ServiceType"":""Interstitial"",""PlacementAlias"":""house_end"",
+			""Providers"":{""InternalInterstitial"":{""Priority"":2,""PlacementID"":""house""},""NetA"":{""Priority"":1,""PlacementID"":""a4""}}}},
 		{""Mediation"":{""ServiceType"":""Incentivized"",""PlacementAlias"":""video"",
 			""Providers"":{""NetA"":{""Priority"":1,""PlacementID"":""av""}}}},
 		{""Mediation"":{""ServiceType"":""Banner"",""PlacementAlias"":""main_banner"",
@@ -37,7 +39,7 @@ public static class AdWorld
 			NetB = ScriptableObject.CreateInstance<TestAdNetwork>();
 			NetB.Identity = "NetB";
 			AdSystemConfig config = ScriptableObject.CreateInstance<AdSystemConfig>();
-			World.set(config, "m_ad_sdks", new List<AdWrapperBase> { NetA, NetB });
+			World.set(config, "m_ad_sdks", new List<AdWrapperBase> { NetA, NetB, ScriptableObject.CreateInstance<InternalInterstitialAdapter>() });
 			EngineLoop.RegisterResource(AdSystemConfig.ASSET_FILE_NAME, config);
 			register_profile("Ads", PROFILE);
 			register_profile("Off", @"{""Off"":[]}");

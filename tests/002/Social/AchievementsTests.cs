@@ -24,14 +24,10 @@ public class AchievementsTests : System.IDisposable
 	{
 		World.app_ids("GooglePlay", new Dictionary<string, string>(),
 			new Dictionary<string, List<string>> { { "google_play_games_achievements", new List<string> { "hatch_10:gp-hatch", "first_egg:gp-first", "bad" } } });
-		if (GCGooglePlayGamesManager.Instance == null)
-		{
-			EngineLoop.RegisterResource(GCGooglePlayGamesManager.GAMES_MANAGER_NAME, ScriptableObject.CreateInstance<GCGooglePlayGamesManager>());
-		}
-
+		GCGooglePlayGamesManager play_games = SocialTests.play_games();
 		PlayGamesPlatform.TestSignInAnswer = new PlayGamesLocalUser("g-2", "Cy", "token");
-		GCGooglePlayGamesManager.Instance.initialize(false);
-		GCGooglePlayGamesManager.Instance.login();
+		play_games.initialize(false);
+		play_games.login();
 		World.frames(2);
 		Assert.True(GCGooglePlayGamesManager.Instance.IsLoggedIn);
 

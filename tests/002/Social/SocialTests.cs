@@ -35,13 +35,13 @@ public class SocialTests : IDisposable
 		return GCFacebookManager.Instance;
 	}
 
-	private static GCGooglePlayGamesManager play_games()
+	/// <summary>A newly started Google Play Games manager (as loaded from its asset), signed out, with automatic sign-in allowed.</summary>
+	public static GCGooglePlayGamesManager play_games()
 	{
-		if (GCGooglePlayGamesManager.Instance == null)
-		{
-			EngineLoop.RegisterResource(GCGooglePlayGamesManager.GAMES_MANAGER_NAME, ScriptableObject.CreateInstance<GCGooglePlayGamesManager>());
-		}
-
+		PlayGamesPlatform.Instance.SignOut();
+		PlayerPrefs.DeleteKey("GCGooglePlayGamesManager.AutoSignInAvailable");
+		World.set_static(typeof(GCGooglePlayGamesManager), "s_instance", null);
+		EngineLoop.RegisterResource(GCGooglePlayGamesManager.GAMES_MANAGER_NAME, ScriptableObject.CreateInstance<GCGooglePlayGamesManager>());
 		return GCGooglePlayGamesManager.Instance;
 	}
 
