@@ -48,6 +48,7 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void facebook_login_fails_while_signed_out_and_loads_the_user_once_signed_in()
 	{
+		World.app_ids("GooglePlay", new Dictionary<string, string> { { "facebook_id", "fb-app" } });
 		GCFacebookManager manager = facebook();
 		Action<string> failed = e => m_events.Add("failed");
 		Action done = () => m_events.Add("logged in");
