@@ -24,9 +24,12 @@ public class SessionTests
 
 		resume();
 		int session = Main.Session;
+		int played = SessionManager.get_num_sessions_played();
 		Assert.True(session >= 1);
 		resume();
 		Assert.Equal(session, Main.Session);
+		// The library's own count takes every resume as a session.
+		Assert.Equal(played + 1, SessionManager.get_num_sessions_played());
 
 		float frame = EngineLoop.FixedFrameTime;
 		try {
@@ -82,6 +85,24 @@ public class SessionTests
 		}
 		Assert.False(Main.IsTimeCheater);
 		Assert.True(Math.Abs((Main.Date - DateTime.UtcNow).TotalHours) < 1.0);
+	}
+
+	[Fact]
+	public void a_player_with_as_many_counted_cheats_as_allowed_stays_a_time_cheater()
+	{
+		int count = Main.TimeCheatCounter;
+		try {
+			SaveSystem.set_int("Main::TimeCheatCount", (int)ABVariables.TIME_CHEAT_COUNT.Value - 1);
+			GameFixture.frames(1);
+			Assert.False(Main.IsTimeCheater);
+			SaveSystem.set_int("Main::TimeCheatCount", (int)ABVariables.TIME_CHEAT_COUNT.Value);
+			GameFixture.frames(1);
+			Assert.True(Main.IsTimeCheater);
+		} finally {
+			SaveSystem.set_int("Main::TimeCheatCount", count);
+			GameFixture.frames(1);
+		}
+		Assert.False(Main.IsTimeCheater);
 	}
 
 	[Fact]
