@@ -24,6 +24,10 @@ public class SessionTests
 
 		resume();
 		int session = Main.Session;
+		// A fresh save holds no session: the start's count makes the first session 1.
+		SaveSystem.delete_key("Main::Session");
+		Assert.Equal(0, Main.Session);
+		SaveSystem.set_int("Main::Session", session);
 		int played = SessionManager.get_num_sessions_played();
 		Assert.True(session >= 1);
 		resume();
