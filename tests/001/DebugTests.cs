@@ -66,11 +66,18 @@ public class DebugTests
 	}
 
 	[Fact]
-	public void gameplay_automation_runs_without_the_purchase_bypass_and_stops_on_an_error()
+	public void gameplay_automation_bypasses_purchases_only_on_developer_devices_and_stops_on_an_error()
 	{
-		Assert.False(DebugManager.IsDeveloperDevice);
-		GameplayAutomation.start();
+		bool debug_build = EngineLoop.IsDebugBuild;
 		try {
+			EngineLoop.IsDebugBuild = true;
+			GameplayAutomation.start();
+			Assert.True(IAPManager.DebugBypassIAP);
+			GameplayAutomation.stop();
+			Assert.False(IAPManager.DebugBypassIAP);
+
+			EngineLoop.IsDebugBuild = false;
+			GameplayAutomation.start();
 			Assert.True(GameplayAutomation.IsActive);
 			Assert.True(automation_object().activeSelf);
 			Assert.False(IAPManager.DebugBypassIAP);
@@ -86,6 +93,7 @@ public class DebugTests
 			Assert.False(GameplayAutomation.IsActive);
 		} finally {
 			GameplayAutomation.stop();
+			EngineLoop.IsDebugBuild = debug_build;
 		}
 		Assert.False(automation_object().activeSelf);
 	}
