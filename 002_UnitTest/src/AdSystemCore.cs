@@ -1051,6 +1051,10 @@ public partial class AdSystemCore : MonoBehaviour
 
 	public void incentivized_displayed_listener(string provider_and_placement)
 	{
+		if (m_incentivized_mediation != null && m_incentivized_mediation.m_limiter != null)
+		{
+			m_incentivized_mediation.m_limiter.shown(m_curr_profile.m_limiter_incentivized);
+		}
 		if (on_incentivized_displayed_event != null)
 		{
 			string[] split_provider_placement = split_provider_and_placement(provider_and_placement);
@@ -1539,6 +1543,10 @@ public partial class AdSystemCore :MonoBehaviour
             // Signals quitting_timeout_coroutine that the quit ad reached the screen, so the
             // timeout does not close the app underneath it.
             QuitInterstitialDisplayed = true;
+        }
+        if (m_interstitial_mediation != null && m_interstitial_mediation.m_limiter != null)
+        {
+            m_interstitial_mediation.m_limiter.shown(m_curr_profile.m_limiter_interstitial);
         }
         if (on_interstitial_displayed_event != null)
         {

@@ -34,6 +34,16 @@ public class AdLimiterTests
 	}
 
 	[Fact]
+	public void an_interstitial_that_reaches_the_screen_counts_against_its_placement_limit()
+	{
+		AdWorld.fresh();
+		Assert.True(AdSystem.show_interstitial("once"));
+		AdWorld.NetA.send("interstitial_displayed_listener", "NetA_a5");
+		AdWorld.NetA.send("interstitial_dismissed_listener", "NetA_a5");
+		Assert.False(AdSystem.show_interstitial("once"));
+	}
+
+	[Fact]
 	public void an_ignoring_placement_does_not_use_up_the_global_allowance()
 	{
 		AdSystemProfile p = profile(@"[{""IgnoreGlobal"":{}}]", @"[{""MaxPerPeriod"":{""Times"":1,""Seconds"":600}}]");

@@ -14,6 +14,8 @@ public static class AdWorld
 			""Providers"":{""NetA"":{""Priority"":1,""PlacementID"":""a2""}}}},
 		{""Mediation"":{""ServiceType"":""Interstitial"",""PlacementAlias"":""free"",""Limiter"":[{""IgnoreGlobal"":{}}],
 			""Providers"":{""NetA"":{""Priority"":1,""PlacementID"":""a3""}}}},
+		{""Mediation"":{""ServiceType"":""Interstitial"",""PlacementAlias"":""once"",""Limiter"":[{""IgnoreGlobal"":{}},{""MaxPerPeriod"":{""Times"":1,""Seconds"":600}}],
+			""Providers"":{""NetA"":{""Priority"":1,""PlacementID"":""a5""}}}},
 		{""Mediation"":{""ServiceType"":""Interstitial"",""PlacementAlias"":""house_end"",
 			""Providers"":{""InternalInterstitial"":{""Priority"":2,""PlacementID"":""house""},""NetA"":{""Priority"":1,""PlacementID"":""a4""}}}},
 		{""Mediation"":{""ServiceType"":""Incentivized"",""PlacementAlias"":""video"",
