@@ -28,6 +28,7 @@ public static class Program
 		EngineLoop.DataPath = System.IO.Path.GetFullPath(data);
 		EngineLoop.FixedFrameTime = 1f / 30f;
 		NtpServer.start();
+		DataPortalServer.start();
 		Scenes.register();
 		SceneManager.LoadScene(Scenes.LOADING);
 		int run_frames = EngineLoop.Run(frames);

@@ -37,6 +37,7 @@ public static class Scenes
 		asset<GCGooglePlayGamesManager>(GCGooglePlayGamesManager.GAMES_MANAGER_NAME, null);
 		prefab<IAPManager>(IAPManager.IAP_ASSET_NAME);
 		prefab<GCFacebookManager>(GCFacebookManager.FACEBOOK_MANAGER_NAME);
+		NetworkAssets.register();
 	}
 
 	static void build_loading()

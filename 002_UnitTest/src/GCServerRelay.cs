@@ -9,10 +9,11 @@ using System.Collections.Generic;
 public abstract class GCServerRelay
 {
     /// <summary>
-    /// The gc/gcs schemes are the ones DispatchGCServer turns into http/https.
+    /// The data portal, at the host GCServerCall names by default; the gc scheme is the one
+    /// DispatchGCServer turns into http (gcs: https).
     /// </summary>
-    protected const string DEV_URI = "gcs://dataportal-dev.example/";
-    protected const string PRODUCTION_URI = "gcs://dataportal.example/";
+    protected const string DEV_URI = "gc://dataportal.example/";
+    protected const string PRODUCTION_URI = "gc://dataportal.example/";
 
     /// <summary>
     /// Keys of the dictionary GCServerCall answers with: the returned data on success, the error

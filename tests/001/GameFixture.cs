@@ -20,6 +20,7 @@ public sealed class GameFixture
 		EngineLoop.DataPath = DataPath;
 		EngineLoop.FixedFrameTime = 1f / 30f;
 		NtpServer.start();
+		DataPortalServer.start();
 		Scenes.register();
 		SceneManager.LoadScene(Scenes.LOADING);
 		for (int i = 0; i < 3000 && !Main.IsGamePlayable; i++) {

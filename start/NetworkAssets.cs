@@ -1,0 +1,101 @@
+// The contents of the Resources assets that the game's network parts load: the app's ids (AppIDs), the
+// store's offers on the IAPManager prefab, and the ad system's config (AdSystemConfig), built in code as
+// the engine would load them. Called from Scenes.register_assets, after the plain assets, which these
+// replace.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class NetworkAssets
+{
+	const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	/// <summary>The app's ids on its platform (Google Play): the store key, bundle and the maker's app id.</summary>
+	public static readonly Dictionary<string, string> APP_IDS = new Dictionary<string, string> {
+		{ "package_bundle_id", "com.example.game" },
+		{ "internal_cross_promotion_id", "game" },
+		{ "internal_game_id", "game" },
+		{ "android_public_key", "stand-in" },
+	};
+
+	public const string PLATFORM_NAME = "Android";
+
+	/// <summary>The store's offers: name (the product type the game asks for), store SKU, USD price, premium currency.</summary>
+	public static readonly (string name, string sku, string usd, int premium)[] OFFERS = {
+		("CurrencyPremium50_USD01", "currencypremium50_usd01", "0.99", 50),
+		("CurrencyPremium300_USD05", "currencypremium300_usd05", "4.99", 300),
+	};
+
+	public static void register()
+	{
+		EngineLoop.RegisterResource(AppIDs.ASSET_FILE_NAME, () => app_ids(PLATFORM_NAME));
+		EngineLoop.RegisterResource(IAPManager.IAP_ASSET_NAME, iap_manager);
+		EngineLoop.RegisterResource(AdSystemConfig.ASSET_FILE_NAME, ad_system_config);
+	}
+
+	/// <summary>The AppIDs asset, with the ids under the given platform, which it answers as its own.</summary>
+	public static AppIDs app_ids(string platform)
+	{
+		var asset = ScriptableObject.CreateInstance<AppIDs>();
+		asset.name = AppIDs.ASSET_FILE_NAME;
+		set(asset, "m_platform_name", platform);
+		var pairs = (System.Collections.IList)get(asset, "m_platforms_to_app_ids");
+		var pair = Activator.CreateInstance(pairs.GetType().GetGenericArguments()[0], FIELDS, null, new object[] { platform }, null);
+		var collection = get(pair, "m_app_ids");
+		var add = collection.GetType().GetMethod("add_app_id");
+		foreach (var id in APP_IDS) {
+			var app_id = new AppID(AppID.DataTypes.StringType, id.Key);
+			app_id.StringID = id.Value;
+			add.Invoke(collection, new object[] { app_id });
+		}
+		pairs.Add(pair);
+		return asset;
+	}
+
+	static UnityEngine.Object iap_manager()
+	{
+		var prefab = EngineLoop.CreatePrefab(IAPManager.IAP_ASSET_NAME);
+		prefab.AddComponent<IAPManager>();
+		foreach (var o in OFFERS) {
+			var offer = prefab.AddComponent<IAPOffer>();
+			set(offer, "m_name", o.name);
+			set(offer, "m_offer_id", o.sku);
+			set(offer, "m_usd_price", o.usd);
+			var action = ScriptableObject.CreateInstance<IAPOfferActionCurrencyPremium>();
+			action.name = o.name;
+			action.initialize(o.premium.ToString());
+			((List<IAPOfferAction>)get(offer, "m_offer_actions")).Add(action);
+		}
+		return prefab;
+	}
+
+	/// <summary>The ad system's config: the one ad network the game's placements name, Tapjoy.</summary>
+	static UnityEngine.Object ad_system_config()
+	{
+		var config = ScriptableObject.CreateInstance<AdSystemConfig>();
+		config.name = AdSystemConfig.ASSET_FILE_NAME;
+		var sdk = ScriptableObject.CreateInstance<TapjoyAdapter>();
+		sdk.name = "TapjoyAdapter";
+		((List<AdWrapperBase>)get(config, "m_ad_sdks")).Add(sdk);
+		return config;
+	}
+
+	static object get(object target, string field)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType) {
+			var f = t.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
+			if (f != null) return f.GetValue(target);
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+
+	static void set(object target, string field, object value)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType) {
+			var f = t.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
+			if (f != null) { f.SetValue(target, value); return; }
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+}

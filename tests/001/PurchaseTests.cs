@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// In-app purchase through the game's own path: the premium product of the shop buys its store offer
+/// through IAPManager and the Google billing stand-in (which answers unpaid unless the test says),
+/// the store's receipt goes to the data portal's stand-in for validation.
+/// </summary>
+[Collection("Game")]
+public class PurchaseTests
+{
+	static ProductCurrencyPremium premium_product()
+	{
+		return ProductManager.get_product(ProductTypeIAP.CurrencyPremium50_USD01);
+	}
+
+	/// <summary>Runs frames until the condition holds (the store and the server answer off the frame loop).</summary>
+	static bool frames_until(Func<bool> done, int max = 600)
+	{
+		for (int i = 0; i < max && !done(); i++) {
+			GameFixture.frames(1);
+			System.Threading.Thread.Sleep(2);
+		}
+		return done();
+	}
+
+	[Fact]
+	public void premium_purchase_pays_only_when_the_store_takes_payment_and_its_receipt_validates()
+	{
+		Assert.True(frames_until(() => IAPManager.Instance.ReadyForPurchases), "the store did not become ready");
+		var product = premium_product();
+		Assert.NotNull(product.Offer);
+		double before = CurrencyManager.get_amount(CurrencyType.Premium);
+
+		string failure = null;
+		Action<string> on_failed = reason => failure = reason;
+		IAPHelper.on_iap_purchase_failed_event += on_failed;
+		product.finalize_purchase(PurchaseType.Default);
+		IAPHelper.on_iap_purchase_failed_event -= on_failed;
+		Assert.NotNull(failure);
+		Assert.Equal(before, CurrencyManager.get_amount(CurrencyType.Premium));
+
+		IAPReceipt validated = null;
+		ProductCurrencyPremium purchased = null;
+		Action<IAPReceipt, IAPOffer> on_validated = (receipt, offer) => validated = receipt;
+		Action<ProductCurrencyPremium, ValidationBehavior> on_purchased = (p, source) => purchased = p;
+		IAPManager.on_receipt_validated_event += on_validated;
+		ProductCurrencyPremium.on_product_currency_premium_purchased_event += on_purchased;
+		try {
+			GoogleIAB.TestNextPurchaseSucceeds = true;
+			product.finalize_purchase(PurchaseType.Default);
+			Assert.True(frames_until(() => validated != null), "the receipt was not validated");
+		}
+		finally {
+			IAPManager.on_receipt_validated_event -= on_validated;
+			ProductCurrencyPremium.on_product_currency_premium_purchased_event -= on_purchased;
+		}
+		Assert.Same(product, purchased);
+		// The store's premium currency counts where the game's currencies hold it (CurrencyManager's data).
+		double paid = CurrencyManager.is_valid(CurrencyType.PremiumIAP) ? product.get_amount(CurrencyType.Premium, false, true) : 0;
+		Assert.Equal(before + paid, CurrencyManager.get_amount(CurrencyType.Premium));
+		Assert.Equal(product.Offer.OfferID, validated.sku);
+		Assert.True(IAPManager.Instance.MadePurchaseEver);
+	}
+}
