@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using Facebook.Unity;
+using LeanplumSDK;
+using Xunit;
+
+/// <summary>
+/// The game's network jobs from the start: Facebook sign-in (signed out until the test signs in),
+/// the cloud save through the data portal's stand-in that follows it, and the metrics that the
+/// game's MetricsManager sends on through Metrics to the Leanplum stand-in.
+/// </summary>
+[Collection("Game")]
+public class NetworkTests
+{
+	const string PLAYER = "1001";
+
+	static bool frames_until(Func<bool> done, int max = 600)
+	{
+		for (int i = 0; i < max && !done(); i++) {
+			GameFixture.frames(1);
+			System.Threading.Thread.Sleep(2);
+		}
+		return done();
+	}
+
+	[Fact]
+	public void facebook_sign_in_tracks_the_login_and_the_cloud_save_round_trips_through_the_server()
+	{
+		GameFixture.frames(1);
+		Assert.False(FB.IsLoggedIn);
+		Assert.False(CloudSaveHandler.IsAvailable);
+		int tracked = LeanplumFactory.SDK.TrackedEvents.Count;
+		bool available = false;
+		Action on_available = () => available = true;
+		CloudSaveHandler.on_cloud_save_available_event += on_available;
+		FB.TestLoginAnswer = new AccessToken("token", PLAYER);
+		FB.GraphResponder = (query, method) => query.StartsWith("me") || query.StartsWith("/me") ? "{\"id\":\"" + PLAYER + "\",\"name\":\"Player One\"}" : "{\"data\":[]}";
+		try {
+			// As the Facebook connecting popup does.
+			GCFacebookManager.Instance.login();
+			Assert.True(frames_until(() => CloudSaveHandler.IsAvailable && !CloudSaveHandler.IsRequestingHeader), "the login did not complete");
+			Assert.Equal(PLAYER, CloudSaveHandler.PrimaryId);
+			Assert.Contains(LeanplumFactory.SDK.TrackedEvents.Skip(tracked), e => e.Name.Contains("Facebook") && e.Name.Contains("Login"));
+
+			// The settings' cloud save: the game saves and posts its state; fetching it back finds it.
+			Main.IsSavingEnabled = true;
+			Main.save(true, true);
+			Assert.True(frames_until(() => CloudSaveHandler.LastPostedCloudId == PLAYER && !CloudSaveHandler.PendingPost), "the save was not posted");
+			CloudSaveHandler.get_new_cloud_data();
+			Assert.True(frames_until(() => available), "the posted save did not come back");
+			Assert.True(CloudSaveHandler.HasCloudData);
+		}
+		finally {
+			CloudSaveHandler.on_cloud_save_available_event -= on_available;
+			GCFacebookManager.Instance.logout();
+			FB.TestLoginAnswer = null;
+			FB.GraphResponder = null;
+			frames_until(() => !FB.IsLoggedIn);
+		}
+	}
+}
