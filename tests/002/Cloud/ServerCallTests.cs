@@ -33,7 +33,8 @@ public class ServerCallTests : IDisposable
 
 	private Dictionary<string, object> call(Dictionary<string, object> send)
 	{
-		Dispatch dispatch = Dispatch.connect("gc://localhost:" + m_server.Port + "/api.php", string.Empty);
+		// The gc dispatch itself, whatever test double stands first among the handlers.
+		Dispatch dispatch = new DispatchGCServer().clone_and_connect("gc://localhost:" + m_server.Port + "/api.php", string.Empty);
 		Dictionary<string, object> answer = null;
 		dispatch.send(send, response => answer = response);
 		Stopwatch clock = Stopwatch.StartNew();

@@ -1,5 +1,5 @@
 // Test double for the maker's server behind the gc/gcs dispatch: put first among the dispatch
-// handlers, it takes every gcs connection, records what is sent and answers with what the test
+// handlers, it takes every gc and gcs connection, records what is sent and answers with what the test
 // sets (the dictionary GCServerCall hands back: "data" on success, "errorstr" on failure), passed
 // through JSON as the wire does; at once, or on the next frame as an HTTP answer comes.
 using System;
@@ -16,6 +16,7 @@ public class TestServerDispatch : Dispatch
 
 	private TestServerDispatch()
 	{
+		URISchemes.Add("gc");
 		URISchemes.Add("gcs");
 	}
 
