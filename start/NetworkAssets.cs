@@ -11,12 +11,17 @@ public static class NetworkAssets
 {
 	const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-	/// <summary>The app's ids on its platform (Google Play): the store key, bundle and the maker's app id.</summary>
+	/// <summary>The app's ids on its platform (Google Play): the store key, the bundle and the maker's app id.</summary>
 	public static readonly Dictionary<string, string> APP_IDS = new Dictionary<string, string> {
 		{ "package_bundle_id", "com.example.game" },
 		{ "internal_cross_promotion_id", "game" },
 		{ "internal_game_id", "game" },
 		{ "android_public_key", "stand-in" },
+	};
+
+	/// <summary>The app's id lists: the game's leaderboards as "its name:Google Play Games id".</summary>
+	public static readonly Dictionary<string, List<string>> APP_ID_LISTS = new Dictionary<string, List<string>> {
+		{ "google_play_games_leaderboards", new List<string> { "Lifetime Animals Acquired:leaderboard_lifetime_animals_acquired" } },
 	};
 
 	public const string PLATFORM_NAME = "Android";
@@ -47,6 +52,11 @@ public static class NetworkAssets
 		foreach (var id in APP_IDS) {
 			var app_id = new AppID(AppID.DataTypes.StringType, id.Key);
 			app_id.StringID = id.Value;
+			add.Invoke(collection, new object[] { app_id });
+		}
+		foreach (var id in APP_ID_LISTS) {
+			var app_id = new AppID(AppID.DataTypes.StringListType, id.Key);
+			app_id.StringListID = id.Value;
 			add.Invoke(collection, new object[] { app_id });
 		}
 		pairs.Add(pair);

@@ -58,4 +58,25 @@ public class NetworkTests
 			frames_until(() => !FB.IsLoggedIn);
 		}
 	}
+
+	[Fact]
+	public void google_play_games_signs_in_only_with_an_answer_and_the_game_tracks_it()
+	{
+		GameFixture.frames(1);
+		GameSocialManager.login();
+		GameFixture.frames(3);
+		Assert.False(GCGooglePlayGamesManager.Instance.IsLoggedIn);
+
+		int tracked = LeanplumFactory.SDK.TrackedEvents.Count;
+		GooglePlayGames.PlayGamesPlatform.TestSignInAnswer = new GooglePlayGames.PlayGamesLocalUser("g-1", "Player One", "token");
+		try {
+			GameSocialManager.login();
+			Assert.True(frames_until(() => GCGooglePlayGamesManager.Instance.IsLoggedIn), "the sign-in did not complete");
+			Assert.Contains(LeanplumFactory.SDK.TrackedEvents.Skip(tracked), e => e.Name.Contains("SignedIn") && e.Name.Contains("GooglePlayGames"));
+		}
+		finally {
+			GooglePlayGames.PlayGamesPlatform.TestSignInAnswer = null;
+			GCGooglePlayGamesManager.Instance.logout();
+		}
+	}
 }
