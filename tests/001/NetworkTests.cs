@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
 using LeanplumSDK;
@@ -77,6 +78,50 @@ public class NetworkTests
 		finally {
 			GooglePlayGames.PlayGamesPlatform.TestSignInAnswer = null;
 			GCGooglePlayGamesManager.Instance.logout();
+		}
+	}
+
+	[Fact]
+	public void a_cloud_patch_posted_for_the_player_is_fetched_applied_once_and_cleared()
+	{
+		GameFixture.frames(1);
+		string player = CloudPatchHandler.CloudPatchID;
+		Assert.False(string.IsNullOrEmpty(player));
+		bool available = false;
+		Action on_available = () => available = true;
+		CloudPatchHandler.on_cloud_patch_available_event += on_available;
+		try {
+			// The maker's support posts a patch for the player: a message and 100 soft currency.
+			byte[] patch = SaveStateExporter.build_serialized_bytes(new Dictionary<string, int>(), new Dictionary<string, float>(),
+				new Dictionary<string, double> { { "Soft", 100 } }, new Dictionary<string, string> { { CloudPatchHandler.SAVE_KEY_MESSAGE_TO_USER, "Sorry" } });
+			bool posted = false;
+			Action on_posted = () => posted = true;
+			GCCloudSaveManager.OnSaveStatePostSuccessEvent += on_posted;
+			GCCloudSaveManager.post_state(player, "CloudPatchZoo", Convert.ToBase64String(patch));
+			Assert.True(frames_until(() => posted), "the patch was not posted");
+			GCCloudSaveManager.OnSaveStatePostSuccessEvent -= on_posted;
+
+			// The game asks for patches (as at start and from the settings) and applies one (as the patch popup does).
+			CloudPatchHandler.get_new_cloud_data();
+			Assert.True(frames_until(() => available), "the patch was not fetched");
+			Assert.Equal("Sorry", CloudPatchHandler.MessageToUser);
+			var delta = Assert.Single(CloudPatchHandler.CurrencyDelta);
+			Assert.Equal(CurrencyType.Soft, delta.CurrencyType);
+			Assert.Equal(100, delta.Amount);
+			CloudPatchHandler.load();
+			Assert.False(CloudPatchHandler.IsCloudDataAvailable);
+
+			// Applying it posted the cleared state: fetching again finds no patch.
+			available = false;
+			Assert.True(frames_until(() => !CloudPatchHandler.IsRequestingHeader));
+			frames_until(() => false, 30);
+			CloudPatchHandler.get_new_cloud_data();
+			Assert.True(frames_until(() => !CloudPatchHandler.IsRequestingHeader));
+			frames_until(() => available, 60);
+			Assert.False(available);
+		}
+		finally {
+			CloudPatchHandler.on_cloud_patch_available_event -= on_available;
 		}
 	}
 }
