@@ -64,4 +64,36 @@ public class PurchaseTests
 		Assert.Equal(product.Offer.OfferID, validated.sku);
 		Assert.True(IAPManager.Instance.MadePurchaseEver);
 	}
+
+	/// <summary>
+	/// The receipt check: a store purchase token already validated under another receipt comes back
+	/// from the server as a duplicate, the receipt is kept as invalid and the player is marked.
+	/// </summary>
+	[Fact]
+	public void a_receipt_reusing_a_purchase_token_is_refused_and_the_player_marked()
+	{
+		Assert.True(frames_until(() => IAPManager.Instance.ReadyForPurchases), "the store did not become ready");
+		IAPOffer offer = premium_product().Offer;
+		string receipt = "{\"bundle_id\":\"" + AppIDs.PackageBundleID + "\",\"purchase_token\":\"" + Guid.NewGuid().ToString("N") + "\"}";
+		IAPReceipt first = null, second = null;
+		bool first_valid = false, second_valid = true;
+		Action<IAPReceipt, IAPOffer> on_validated = (r, o) => { if (r == first) first_valid = true; if (r == second) second_valid = true; };
+		Action<IAPReceipt> on_invalidated = r => { if (r == second) second_valid = false; };
+		IAPReceiptManager.on_receipt_validated_event += on_validated;
+		IAPReceiptManager.on_receipt_invalidated_event += on_invalidated;
+		try {
+			first = IAPReceiptManager.Instance.create_and_validate_receipt(receipt, offer.OfferID, offer, new Dictionary<string, string>(), null, IAPReceiptValidator.Platforms.Google);
+			Assert.True(frames_until(() => first_valid), "the first receipt was not validated");
+			second = IAPReceiptManager.Instance.create_and_validate_receipt(receipt, offer.OfferID, offer, new Dictionary<string, string>(), null, IAPReceiptValidator.Platforms.Google);
+			Assert.True(frames_until(() => second.validation_status != IAPReceipt.ValidationStatus.Pending), "the second receipt was not answered");
+		}
+		finally {
+			IAPReceiptManager.on_receipt_validated_event -= on_validated;
+			IAPReceiptManager.on_receipt_invalidated_event -= on_invalidated;
+		}
+		Assert.Equal(IAPReceipt.ValidationStatus.Invalid, second.validation_status);
+		Assert.False(second_valid);
+		Assert.Contains(IAPManager.Instance.get_all_invalid_unconsumed_receipt_ids(), id => id == second.receipt_id);
+		Assert.Equal("DuplicateReceipt", LeanplumSDK.LeanplumFactory.SDK.UserAttributes["Cheater"]);
+	}
 }
