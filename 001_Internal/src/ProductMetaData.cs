@@ -33,9 +33,9 @@ public class ProductMetaData
 		Product = product;
 		CouponType = coupon_type;
 		UISource = source;
-		// Amount is the product's premium amount, doubled only when the coupon type's underlying
-		// value is 0; CouponType.Invalid from the two-argument constructor is not doubled unless
-		// it equals 0.
-		Amount = (double)product.get_amount(CurrencyType.Premium, true, true) * (((int)CouponType == 0) ? 2.0 : 1.0);
+		// Amount is the product's premium amount (none without a product, as OfferID is empty then),
+		// doubled only when the coupon type's underlying value is 0; CouponType.Invalid from the
+		// two-argument constructor is not doubled unless it equals 0.
+		Amount = (product == null ? 0.0 : (double)product.get_amount(CurrencyType.Premium, true, true)) * (((int)CouponType == 0) ? 2.0 : 1.0);
 	}
 }
