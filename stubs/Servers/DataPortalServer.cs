@@ -54,11 +54,6 @@ public sealed class DataPortalServer
 	readonly Dictionary<string, string> m_receipt_tokens = new Dictionary<string, string>();
 	readonly Dictionary<string, int> m_receipt_answers = new Dictionary<string, int>();
 
-	/// <summary>The requests answered so far, by path (tests read it).</summary>
-	public int RequestCount { get; private set; }
-
-	public static DataPortalServer Instance { get { return s_instance; } }
-
 	DataPortalServer(TcpListener listener)
 	{
 		m_listener = listener;
@@ -136,7 +131,7 @@ public sealed class DataPortalServer
 	}
 
 	/// <summary>The answer to one request: its target (path and query) and its body.</summary>
-	public string answer_request(string target, string body)
+	string answer_request(string target, string body)
 	{
 		int query_start = target.IndexOf('?');
 		string path = query_start < 0 ? target : target.Substring(0, query_start);
@@ -172,7 +167,6 @@ public sealed class DataPortalServer
 
 		JObject answer;
 		lock (m_lock) {
-			RequestCount++;
 			switch (path.Substring(path.LastIndexOf('/') + 1)) {
 				case "validate_receipt.php": answer = validate_receipt(data); break;
 				case "social_api.php": answer = social_api(data); break;
