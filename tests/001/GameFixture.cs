@@ -4,6 +4,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+// The game and the start program's servers are one per process: no tests run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// The game, started once for the tests that share it, as the start program starts it: the loading
 /// scene, then the main scene with its managers and their scene data, on a fresh data folder, run

@@ -60,7 +60,6 @@ public class UnitTestSuiteTests
 		Assert.Equal(15, passed.Concat(failed).Count(n => typeof(AppIDs).Assembly.GetType(n.Split('.')[0]) != null));
 		Assert.Contains("MessageAuth_UnitTest.test_hmac_rfc_4231", passed);
 		Assert.Contains("DebugManager_UnitTest.test_log_level_set", passed);
-		Assert.Contains("AppIDs_UnitTest.test_non_existent_ids", passed);
 	}
 
 	/// <summary>

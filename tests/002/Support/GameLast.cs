@@ -6,7 +6,7 @@ using System.Linq;
 using Xunit;
 using Xunit.Abstractions;
 
-[assembly: TestCollectionOrderer("GameLast", "tests")]
+[assembly: TestCollectionOrderer("GameLast", "tests002")]
 
 public class GameLast : ITestCollectionOrderer
 {
