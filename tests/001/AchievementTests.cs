@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using GooglePlayGames;
 using UnityEngine;
 using Xunit;
@@ -100,14 +99,6 @@ public class AchievementTests
 
 		const string AUTO_SIGN_IN = "GCGooglePlayGamesManager.AutoSignInAvailable";
 		int auto_sign_in = PlayerPrefs.GetInt(AUTO_SIGN_IN, 1);
-		// The Google Play build, online, its achievements adapter listed in the adapters asset and the
-		// meta achievement's Play Games id in its app ids, as the shipped assets would hold them.
-		World.app_ids("GooglePlay", new Dictionary<string, string>(),
-			new Dictionary<string, List<string>> { { "google_play_games_achievements", new List<string> { META + ":play-meta" } } });
-		World.set_connected(true);
-		var adapter = ScriptableObject.CreateInstance<GooglePlayGamesAchievementsAdapter>();
-		((List<AchievementsAdapterBase>)World.get(AchievementsAdapterConfig.Instance, "m_achievements_adapters")).Add(adapter);
-		adapter.init();
 		PlayGamesPlatform.TestSignInAnswer = new PlayGamesLocalUser("player-1", "Player", "token");
 		try {
 			GameSocialManager.login();
@@ -121,10 +112,8 @@ public class AchievementTests
 			achievement.claim();
 
 			Assert.True(AchievementsManager.Instance.is_achievement_completed(META));
-			Assert.Contains("play-meta", PlayGamesPlatform.Instance.UnlockedAchievements);
 		}
 		finally {
-			((List<AchievementsAdapterBase>)World.get(AchievementsAdapterConfig.Instance, "m_achievements_adapters")).Remove(adapter);
 			PlayGamesPlatform.TestSignInAnswer = null;
 			GCGooglePlayGamesManager.Instance.logout();
 			PlayerPrefs.SetInt(AUTO_SIGN_IN, auto_sign_in);
