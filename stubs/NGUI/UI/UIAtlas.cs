@@ -15,12 +15,6 @@ public class UIAtlas : MonoBehaviour
 
 	public Texture texture { get { return material != null ? material.mainTexture : null; } }
 
-	public List<UISpriteData> spriteList
-	{
-		get { return mSprites; }
-		set { mSprites = value ?? new List<UISpriteData>(); }
-	}
-
 	/// <summary>The sprite with the name, or null.</summary>
 	public UISpriteData GetSprite(string name)
 	{

@@ -69,12 +69,6 @@ namespace UnityEngine
 			m_state_by_name.Remove(newName);
 		}
 
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState state = get_state(name);
-			return state != null ? state.clip : null;
-		}
-
 		public bool Play() { return m_clip != null && Play(m_clip.name); }
 
 		public bool Play(string animation)

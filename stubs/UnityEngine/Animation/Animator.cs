@@ -33,9 +33,6 @@ namespace UnityEngine
 		public bool GetBool(string name) { return get(name) != 0f; }
 		public void SetFloat(string name, float value) { set(name, value, AnimatorControllerParameterType.Float); }
 		public float GetFloat(string name) { return get(name); }
-		public void SetInteger(string name, int value) { set(name, value, AnimatorControllerParameterType.Int); }
-		public int GetInteger(string name) { return (int)get(name); }
 		public void SetTrigger(string name) { set(name, 1f, AnimatorControllerParameterType.Trigger); }
-		public void ResetTrigger(string name) { set(name, 0f, AnimatorControllerParameterType.Trigger); }
 	}
 }

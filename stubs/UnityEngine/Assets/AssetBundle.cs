@@ -31,8 +31,6 @@ namespace UnityEngine
 
 		public bool Contains(string name) { return false; }
 
-		public string[] GetAllAssetNames() { return new string[0]; }
-
 		public Object LoadAsset(string name) { return null; }
 
 		public Object LoadAsset(string name, Type type) { return null; }
@@ -71,6 +69,5 @@ namespace UnityEngine
 
 		public Object asset { get { return m_asset; } }
 
-		public Object[] allAssets { get { return m_asset != null ? new Object[] { m_asset } : new Object[0]; } }
 	}
 }

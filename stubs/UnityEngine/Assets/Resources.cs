@@ -71,13 +71,6 @@ namespace UnityEngine
 
 		public static void UnloadAsset(Object assetToUnload) {}
 
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			AsyncOperation op = new AsyncOperation();
-			op.set_done();
-			return op;
-		}
-
 		private static TextAsset load_text_file(string path)
 		{
 			string root = EngineLoop.ResourcesPath;

@@ -81,7 +81,6 @@ namespace UnityEngine
 		}
 
 		// A one-shot sound does not change what the source reads as playing.
-		public void PlayOneShot(AudioClip clip) { }
 
 		internal override void engine_activate()
 		{

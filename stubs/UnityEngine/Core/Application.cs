@@ -18,23 +18,6 @@ namespace UnityEngine
 		WebGLPlayer = 17
 	}
 
-	public enum NetworkReachability
-	{
-		NotReachable = 0,
-		ReachableViaCarrierDataNetwork = 1,
-		ReachableViaLocalAreaNetwork = 2
-	}
-
-	public enum ApplicationInstallMode
-	{
-		Unknown = 0,
-		Store = 1,
-		DeveloperBuild = 2,
-		Adhoc = 3,
-		Enterprise = 4,
-		Editor = 5
-	}
-
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -66,16 +49,10 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static bool isFocused { get; internal set; } = true;
-		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
 		public static string version { get { return EngineLoop.AppVersion; } }
 		public static string identifier { get { return EngineLoop.BundleIdentifier; } }
-		public static string productName { get { return EngineLoop.BundleIdentifier; } }
-		public static string unityVersion { get { return "stand-in"; } }
-		public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.Store; } }
-		public static NetworkReachability internetReachability { get { return EngineLoop.Reachability; } }
 		public static SystemLanguage systemLanguage { get { return EngineLoop.Language; } }
 
 		public static string persistentDataPath { get { return ensure(EngineLoop.DataPath); } }
@@ -83,7 +60,6 @@ namespace UnityEngine
 
 		/// <summary>Where the player's own files would be: a folder under the data folder.</summary>
 		public static string dataPath { get { return Path.Combine(EngineLoop.DataPath, "player", "assets"); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
 		private static string ensure(string path)
 		{

@@ -19,8 +19,6 @@ namespace UnityEngine
 
 		public static bool isDebugBuild { get { return EngineLoop.IsDebugBuild; } }
 
-		public static bool developerConsoleVisible { get; set; }
-
 		public static void Log(object message) { write(LogType.Log, message, null); }
 		public static void Log(object message, Object context) { write(LogType.Log, message, null); }
 		public static void LogFormat(string format, params object[] args) { write(LogType.Log, string.Format(format, args), null); }
@@ -45,7 +43,6 @@ namespace UnityEngine
 		public static void Assert(bool condition) { if (!condition) write(LogType.Assert, "Assertion failed", null); }
 		public static void Assert(bool condition, object message) { if (!condition) write(LogType.Assert, message, null); }
 		public static void Assert(bool condition, object message, Object context) { if (!condition) write(LogType.Assert, message, null); }
-		public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) write(LogType.Assert, string.Format(format, args), null); }
 
 		/// <summary>Pauses the editor; a player ignores it.</summary>
 		public static void Break() {}

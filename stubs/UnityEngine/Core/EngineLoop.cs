@@ -12,7 +12,7 @@
 //                                  much a frame and realtimeSinceStartup follows it, and frames run flat out
 //                                  unless PaceFrames is set.
 //     EngineLoop.PaceFrames        with FixedFrameTime set: when true, Step sleeps so a frame takes its frame time.
-//     EngineLoop.AppVersion, BundleIdentifier, Reachability, Language, IsDebugBuild: what Application/Debug answer.
+//     EngineLoop.AppVersion, BundleIdentifier, Language, IsDebugBuild: what Application/Debug answer.
 //     EngineLoop.QAToolkitPath     the device's QA toolkit folder (the studio's QA devices hold one); the device's
 //                                  automation plugin reports the toolkit available while that folder exists. Default
 //                                  null: no toolkit, as on a player's device.
@@ -75,7 +75,6 @@ namespace UnityEngine
 
 		public static string BundleIdentifier { get; set; } = "com.example.game";
 
-		public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		public static SystemLanguage Language { get; set; } = SystemLanguage.English;
 

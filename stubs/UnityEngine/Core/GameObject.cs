@@ -49,8 +49,6 @@ namespace UnityEngine
 
 		public bool CompareTag(string tag) { return m_tag == tag; }
 
-		public bool isStatic { get; set; }
-
 		public SceneManagement.Scene scene
 		{
 			get { return new SceneManagement.Scene(m_transform.root.gameObject.m_scene_handle); }
@@ -371,14 +369,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] found = FindGameObjectsWithTag(tag);
-			return found.Length > 0 ? found[0] : null;
-		}
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			List<GameObject> list = new List<GameObject>();
@@ -387,11 +377,6 @@ namespace UnityEngine
 				if (!go.m_destroyed && go.activeInHierarchy && go.m_tag == tag) list.Add(go);
 			}
 			return list.ToArray();
-		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			return new GameObject(type.ToString());
 		}
 
 		internal override void destroy_now()
@@ -438,15 +423,5 @@ namespace UnityEngine
 	{
 		RequireReceiver = 0,
 		DontRequireReceiver = 1
-	}
-
-	public enum PrimitiveType
-	{
-		Sphere = 0,
-		Capsule = 1,
-		Cylinder = 2,
-		Cube = 3,
-		Plane = 4,
-		Quad = 5
 	}
 }

@@ -15,8 +15,6 @@ namespace UnityEngine
 		internal bool m_on_enable_called;
 		internal bool m_started;
 
-		public bool useGUILayout { get; set; } = true;
-
 		// ---- lifecycle ----
 		internal override void engine_activate()
 		{

@@ -10,16 +10,8 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - s_level_load_time; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static int frameCount { get; private set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float fixedUnscaledTime { get { return unscaledTime; } }
 		public static float maximumDeltaTime { get; set; } = 1f / 3f;
-		public static int captureFramerate { get; set; }
-
-		private static float s_level_load_time;
 
 		public static float timeScale
 		{
@@ -33,11 +25,6 @@ namespace UnityEngine
 			get { return EngineLoop.FixedFrameTime > 0f ? (float)s_virtual_realtime : (float)EngineLoop.real_seconds; }
 		}
 
-		public static double realtimeSinceStartupAsDouble
-		{
-			get { return EngineLoop.FixedFrameTime > 0f ? s_virtual_realtime : EngineLoop.real_seconds; }
-		}
-
 		internal static void advance(float dt)
 		{
 			frameCount++;
@@ -46,11 +33,6 @@ namespace UnityEngine
 			deltaTime = dt * s_time_scale;
 			time += deltaTime;
 			s_virtual_realtime += dt;
-		}
-
-		internal static void level_loaded()
-		{
-			s_level_load_time = time;
 		}
 	}
 }

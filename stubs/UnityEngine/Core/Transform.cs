@@ -84,11 +84,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_children.ToArray()) child.SetParent(null, true);
-		}
-
 		public bool IsChildOf(Transform parent)
 		{
 			for (Transform t = this; t != null; t = t.m_parent)
@@ -97,22 +92,6 @@ namespace UnityEngine
 			}
 			return false;
 		}
-
-		public int GetSiblingIndex()
-		{
-			return m_parent != null ? m_parent.m_children.IndexOf(this) : 0;
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if (m_parent == null) return;
-			m_parent.m_children.Remove(this);
-			index = Math.Max(0, Math.Min(index, m_parent.m_children.Count));
-			m_parent.m_children.Insert(index, this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		/// <summary>A descendant by name, or by path "a/b/c" below this transform.</summary>
 		public Transform Find(string n)
@@ -132,8 +111,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-
-		public Transform FindChild(string n) { return Find(n); }
 
 		public IEnumerator GetEnumerator()
 		{
@@ -208,12 +185,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		}
 
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
-		}
-
 		// ---- conversions ----
 		public Vector3 TransformPoint(Vector3 point)
 		{
@@ -232,16 +203,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
-		public Vector3 TransformVector(Vector3 vector) { return rotation * Vector3.Scale(lossyScale, vector); }
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			Vector3 local = Quaternion.Inverse(rotation) * vector;
-			Vector3 s = lossyScale;
-			return new Vector3(div(local.x, s.x), div(local.y, s.y), div(local.z, s.z));
-		}
 
 		// ---- moves ----
 		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }

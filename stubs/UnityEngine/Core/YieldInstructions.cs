@@ -107,8 +107,6 @@ namespace UnityEngine
 
 		public int priority { get; set; }
 
-		public bool allowSceneActivation { get; set; } = true;
-
 		/// <summary>Raised on the frame loop's thread once the operation is done.</summary>
 		public event Action<AsyncOperation> completed
 		{

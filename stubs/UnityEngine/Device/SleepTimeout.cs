@@ -3,7 +3,6 @@ namespace UnityEngine
 {
 	public static class SleepTimeout
 	{
-		public const int NeverSleep = -1;
 		public const int SystemSetting = -2;
 	}
 }

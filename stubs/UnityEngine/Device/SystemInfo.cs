@@ -1,29 +1,12 @@
 // Stand-in for the game engine's SystemInfo: plain values describing an Android phone; the processor
-// count and the unique identifier come from this machine.
+// count comes from this machine.
 using System;
-using System.Security.Cryptography;
-using System.Text;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
 	public static class SystemInfo
 	{
-		static string s_device_unique_identifier;
-
-		public static string deviceUniqueIdentifier
-		{
-			get
-			{
-				if (s_device_unique_identifier == null)
-				{
-					byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
-					s_device_unique_identifier = Convert.ToHexString(hash, 0, 16).ToLowerInvariant();
-				}
-				return s_device_unique_identifier;
-			}
-		}
-
 		public static string deviceModel { get { return "Stand-in Phone"; } }
 		public static string deviceName { get { return "<unknown>"; } }
 		public static DeviceType deviceType { get { return DeviceType.Handheld; } }

@@ -29,7 +29,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && is_this_frame(ref s_mouse_down_frame[button]); }
 		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && is_this_frame(ref s_mouse_up_frame[button]); }
 
-		public static bool GetKey(KeyCode key) { return s_keys_held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return is_this_frame(s_key_down_frame, key); }
 		public static bool GetKeyUp(KeyCode key) { return is_this_frame(s_key_up_frame, key); }
 
@@ -82,17 +81,5 @@ namespace UnityEngine
 		}
 
 		// Lets go of every touch, button and key.
-		public static void ResetInputAxes()
-		{
-			s_touches.Clear();
-			for (int i = 0; i < 3; i++)
-			{
-				s_mouse_held[i] = false;
-				s_mouse_down_frame[i] = s_mouse_up_frame[i] = NONE;
-			}
-			s_keys_held.Clear();
-			s_key_down_frame.Clear();
-			s_key_up_frame.Clear();
-		}
 	}
 }

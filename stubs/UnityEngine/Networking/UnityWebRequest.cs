@@ -47,16 +47,12 @@ namespace UnityEngine.Networking
 		public int timeout { get; set; }
 		public DownloadHandler downloadHandler { get; set; }
 		public UploadHandler uploadHandler { get; set; }
-		public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-		public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
 		public bool isDone { get { return m_job != null && m_job.done; } }
 		public bool isNetworkError { get { return isDone && m_job.network_error != null; } }
-		public bool isHttpError { get { return isDone && m_job.network_error == null && m_job.status_code >= 400; } }
 		public long responseCode { get { return isDone && m_job.network_error == null ? m_job.status_code : 0; } }
 		public float downloadProgress { get { return m_job == null ? 0f : m_job.progress; } }
 		public float uploadProgress { get { return isDone ? 1f : 0f; } }
-		public ulong downloadedBytes { get { return m_job == null ? 0 : (ulong)m_job.received; } }
 
 		public string error
 		{
@@ -70,23 +66,6 @@ namespace UnityEngine.Networking
 		}
 
 		public void SetRequestHeader(string name, string value) { m_headers[name] = value; }
-
-		public string GetRequestHeader(string name)
-		{
-			string v;
-			return m_headers.TryGetValue(name, out v) ? v : null;
-		}
-
-		public string GetResponseHeader(string name)
-		{
-			string v;
-			return isDone && m_job.response_headers.TryGetValue(name, out v) ? v : null;
-		}
-
-		public Dictionary<string, string> GetResponseHeaders()
-		{
-			return isDone ? new Dictionary<string, string>(m_job.response_headers) : null;
-		}
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{

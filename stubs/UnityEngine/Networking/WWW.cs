@@ -47,8 +47,6 @@ namespace UnityEngine
 
 		public float uploadProgress { get { return m_job.done ? 1f : 0f; } }
 
-		public int bytesDownloaded { get { return (int)m_job.received; } }
-
 		/// <summary>Null on success; the network error, or the HTTP status line for a status of 400 and above.</summary>
 		public string error
 		{

@@ -1,5 +1,5 @@
 // Stand-in for the game engine's ParticleSystem: no particles are drawn. A played system reads as
-// playing (on the engine's scaled clock, at its simulation speed) through its start delay, its
+// playing (on the engine's scaled clock) through its start delay, its
 // duration and the life of the last particles it emits; a looping one plays until stopped.
 // Play, Stop, Pause and Clear reach the child systems too, as in the engine.
 namespace UnityEngine
@@ -10,11 +10,9 @@ namespace UnityEngine
 		internal float m_duration = 5f;
 		internal bool m_loop = true;
 		internal bool m_play_on_awake = true;
-		internal float m_simulation_speed = 1f;
 		internal MinMaxCurve m_start_delay = new MinMaxCurve(0f);
 		internal MinMaxCurve m_start_lifetime = new MinMaxCurve(5f);
 		internal MinMaxCurve m_start_size = new MinMaxCurve(1f);
-		internal MinMaxGradient m_start_color = new MinMaxGradient(Color.white);
 		bool m_emitting;
 
 		public MainModule main { get { return new MainModule(this); } }
@@ -51,7 +49,6 @@ namespace UnityEngine
 			{
 				if (system.isStopped) system.m_clock.Position = 0f;
 				system.m_emitting = true;
-				system.m_clock.Rate = system.m_simulation_speed;
 				system.m_clock.Run();
 			}
 		}
@@ -111,13 +108,6 @@ namespace UnityEngine
 			public MinMaxCurve startDelay { get { return m_system.m_start_delay; } set { m_system.m_start_delay = value; } }
 			public MinMaxCurve startLifetime { get { return m_system.m_start_lifetime; } set { m_system.m_start_lifetime = value; } }
 			public MinMaxCurve startSize { get { return m_system.m_start_size; } set { m_system.m_start_size = value; } }
-			public MinMaxGradient startColor { get { return m_system.m_start_color; } set { m_system.m_start_color = value; } }
-
-			public float simulationSpeed
-			{
-				get { return m_system.m_simulation_speed; }
-				set { m_system.m_simulation_speed = value; m_system.m_clock.Rate = value; }
-			}
 		}
 
 		public struct MinMaxCurve
@@ -127,15 +117,6 @@ namespace UnityEngine
 			public float constant { get; set; }
 
 			public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
-		}
-
-		public struct MinMaxGradient
-		{
-			public MinMaxGradient(Color color) { this.color = color; }
-
-			public Color color { get; set; }
-
-			public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
 		}
 	}
 }

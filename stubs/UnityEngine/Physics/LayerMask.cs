@@ -31,11 +31,5 @@ namespace UnityEngine
 			return layer;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			foreach (KeyValuePair<string, int> pair in s_layers)
-				if (pair.Value == layer) return pair.Key;
-			return "";
-		}
 	}
 }

@@ -18,11 +18,7 @@ namespace UnityEngine.SceneManagement
 
 		public int buildIndex { get { return m_Handle > 0 ? m_Handle - 1 : -1; } }
 
-		public bool isLoaded { get { return SceneManager.is_loaded(m_Handle); } }
-
 		public bool IsValid() { return m_Handle >= 0 || m_Handle == SceneManager.DONT_DESTROY_HANDLE; }
-
-		public int rootCount { get { return GetRootGameObjects().Length; } }
 
 		public GameObject[] GetRootGameObjects()
 		{

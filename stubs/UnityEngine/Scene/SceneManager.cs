@@ -42,25 +42,9 @@ namespace UnityEngine.SceneManagement
 			return handle == UNTITLED_HANDLE ? "Untitled" : null;
 		}
 
-		internal static bool is_loaded(int handle)
-		{
-			return handle == DONT_DESTROY_HANDLE || s_loaded.Contains(handle);
-		}
-
 		public static int sceneCount { get { return s_loaded.Count; } }
 
-		public static int sceneCountInBuildSettings { get { return s_scenes.Count; } }
-
 		public static Scene GetActiveScene() { return new Scene(s_active); }
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!s_loaded.Contains(scene.handle)) return false;
-			Scene old = GetActiveScene();
-			s_active = scene.handle;
-			if (old != scene) raise(activeSceneChanged, old, scene);
-			return true;
-		}
 
 		public static Scene GetSceneAt(int index) { return new Scene(s_loaded[index]); }
 
@@ -179,7 +163,6 @@ namespace UnityEngine.SceneManagement
 			{
 				s_building = previous_building;
 			}
-			Time.level_loaded();
 			if (mode == LoadSceneMode.Single && old_active != scene) raise(activeSceneChanged, old_active, scene);
 			raise(sceneLoaded, scene, mode);
 		}
