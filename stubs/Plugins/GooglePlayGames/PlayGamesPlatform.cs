@@ -2,7 +2,7 @@
 // leaderboard and achievement service with no service behind it. It answers as signed out:
 // Authenticate fails, unless a test's own call sets TestSignInAnswer first. While signed in it keeps
 // the scores and achievement progress reported to it (ReportedScores, AchievementSteps,
-// RevealedAchievements, UnlockedAchievements, read by tests); while signed out every report fails.
+// UnlockedAchievements, read by tests); while signed out every report fails.
 // As in the plugin, callbacks run on the next engine frame.
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,6 @@ namespace GooglePlayGames
 
 		private readonly Dictionary<string, List<long>> m_reported_scores = new Dictionary<string, List<long>>();
 		private readonly Dictionary<string, int> m_achievement_steps = new Dictionary<string, int>();
-		private readonly HashSet<string> m_revealed_achievements = new HashSet<string>();
 		private readonly HashSet<string> m_unlocked_achievements = new HashSet<string>();
 
 		private PlayGamesPlatform()
@@ -60,11 +59,6 @@ namespace GooglePlayGames
 		public Dictionary<string, int> AchievementSteps
 		{
 			get { return m_achievement_steps; }
-		}
-
-		public HashSet<string> RevealedAchievements
-		{
-			get { return m_revealed_achievements; }
 		}
 
 		public HashSet<string> UnlockedAchievements
@@ -151,23 +145,18 @@ namespace GooglePlayGames
 		{
 			if (IsAuthenticated())
 			{
-				m_revealed_achievements.Add(achievementID);
 				m_achievement_steps[achievementID] = get_current_progress(achievementID) + steps;
 			}
 
 			answer(callback, IsAuthenticated());
 		}
 
-		/// <summary>A progress of 100 or more unlocks the achievement; less only reveals it.</summary>
+		/// <summary>A progress of 100 or more unlocks the achievement.</summary>
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
-			if (IsAuthenticated())
+			if (IsAuthenticated() && progress >= 100.0)
 			{
-				m_revealed_achievements.Add(achievementID);
-				if (progress >= 100.0)
-				{
-					m_unlocked_achievements.Add(achievementID);
-				}
+				m_unlocked_achievements.Add(achievementID);
 			}
 
 			answer(callback, IsAuthenticated());
@@ -175,10 +164,6 @@ namespace GooglePlayGames
 
 		public void reveal_achievement(string achievementID)
 		{
-			if (IsAuthenticated())
-			{
-				m_revealed_achievements.Add(achievementID);
-			}
 		}
 
 		/// <summary>The steps incremented so far; 0 while signed out or for an unknown achievement.</summary>

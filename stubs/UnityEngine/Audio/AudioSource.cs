@@ -1,5 +1,5 @@
 // Stand-in for the game engine's AudioSource: nothing is heard, but a playing source reads as playing
-// for its clip's length (at its pitch, on the engine's unscaled clock), or for ever when it loops.
+// for its clip's length (on the engine's unscaled clock), or for ever when it loops.
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
@@ -7,7 +7,6 @@ namespace UnityEngine
 		readonly PlaybackClock m_clock = new PlaybackClock(() => Time.unscaledTime);
 		AudioClip m_clip;
 		bool m_paused;
-		float m_pitch = 1f;
 
 		public AudioClip clip
 		{
@@ -19,12 +18,6 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
-
-		public float pitch
-		{
-			get { return m_pitch; }
-			set { m_pitch = value; m_clock.Rate = value; }
-		}
 
 		float clip_length { get { return m_clip != null ? m_clip.length : 0f; } }
 
@@ -62,7 +55,6 @@ namespace UnityEngine
 			// A playing source starts again; a stopped or paused one plays on from its time.
 			if (isPlaying) m_clock.Position = 0f;
 			m_paused = false;
-			m_clock.Rate = m_pitch;
 			m_clock.Run();
 		}
 

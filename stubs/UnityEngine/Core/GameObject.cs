@@ -369,16 +369,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in s_all)
-			{
-				if (!go.m_destroyed && go.activeInHierarchy && go.m_tag == tag) list.Add(go);
-			}
-			return list.ToArray();
-		}
-
 		internal override void destroy_now()
 		{
 			if (m_destroyed) return;

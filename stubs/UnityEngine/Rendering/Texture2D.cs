@@ -1,5 +1,5 @@
-// Stand-in for the game engine's Texture2D: a pixel grid kept in memory, which SetPixels/GetPixels
-// work on. LoadImage reads a PNG's or JPEG's size from its header and gives a blank (transparent)
+// Stand-in for the game engine's Texture2D: a pixel grid kept in memory, which SetPixels
+// works on. LoadImage reads a PNG's or JPEG's size from its header and gives a blank (transparent)
 // image of that size: no image is decoded here (placeholder art).
 using System;
 
@@ -27,8 +27,6 @@ namespace UnityEngine
 			m_height = Math.Max(0, height);
 			m_pixels = new Color[m_width * m_height];
 		}
-
-		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
 
 		public void SetPixels(Color[] colors)
 		{
