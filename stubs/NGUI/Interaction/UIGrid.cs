@@ -73,8 +73,8 @@ public class UIGrid : UIWidgetContainer
 		return list;
 	}
 
-	/// <summary>A stable sort, as the toolkit's own.</summary>
-	static void Sort(List<Transform> list, Comparison<Transform> comparison)
+	/// <summary>A stable sort, as the toolkit's own (UITable sorts with it too).</summary>
+	internal static void Sort(List<Transform> list, Comparison<Transform> comparison)
 	{
 		for (int i = 1; i < list.Count; ++i)
 		{

@@ -24,27 +24,8 @@ public static class NGUIMath
 	public static Bounds CalculateAbsoluteWidgetBounds(Transform trans)
 	{
 		if (trans == null) return new Bounds(Vector3.zero, Vector3.zero);
-		UIWidget[] widgets = trans.GetComponentsInChildren<UIWidget>();
-		bool any = false;
-		Bounds b = new Bounds(Vector3.zero, Vector3.zero);
-
-		for (int i = 0; i < widgets.Length; ++i)
-		{
-			UIWidget w = widgets[i];
-			if (!w.enabled) continue;
-			Vector3[] corners = w.worldCorners;
-			for (int j = 0; j < 4; ++j)
-			{
-				if (!any)
-				{
-					b = new Bounds(corners[j], Vector3.zero);
-					any = true;
-				}
-				else b.Encapsulate(corners[j]);
-			}
-		}
-		if (!any) return new Bounds(trans.position, Vector3.zero);
-		return b;
+		Bounds b;
+		return widget_bounds(trans, null, out b) ? b : new Bounds(trans.position, Vector3.zero);
 	}
 
 	/// <summary>Bounds of the active widgets under the transform, in the transform's own local space.</summary>
@@ -57,9 +38,20 @@ public static class NGUIMath
 	public static Bounds CalculateRelativeWidgetBounds(Transform relativeTo, Transform content)
 	{
 		if (relativeTo == null || content == null) return new Bounds(Vector3.zero, Vector3.zero);
+		Bounds b;
+		widget_bounds(content, relativeTo, out b);
+		return b;
+	}
+
+	/// <summary>
+	/// The bounds of the corners of the enabled widgets under content, in relativeTo's local space
+	/// (world space when relativeTo is null); false, with empty bounds at the origin, when there is none.
+	/// </summary>
+	static bool widget_bounds(Transform content, Transform relativeTo, out Bounds b)
+	{
 		UIWidget[] widgets = content.GetComponentsInChildren<UIWidget>();
 		bool any = false;
-		Bounds b = new Bounds(Vector3.zero, Vector3.zero);
+		b = new Bounds(Vector3.zero, Vector3.zero);
 
 		for (int i = 0; i < widgets.Length; ++i)
 		{
@@ -68,7 +60,7 @@ public static class NGUIMath
 			Vector3[] corners = w.worldCorners;
 			for (int j = 0; j < 4; ++j)
 			{
-				Vector3 v = relativeTo.InverseTransformPoint(corners[j]);
+				Vector3 v = relativeTo != null ? relativeTo.InverseTransformPoint(corners[j]) : corners[j];
 				if (!any)
 				{
 					b = new Bounds(v, Vector3.zero);
@@ -77,7 +69,7 @@ public static class NGUIMath
 				else b.Encapsulate(v);
 			}
 		}
-		return b;
+		return any;
 	}
 
 	/// <summary>The move that brings the rectangle inside the area (or the area inside the rectangle when it is bigger).</summary>

@@ -35,13 +35,6 @@ public class UI2DSprite : UIBasicSprite
 	public override void MakePixelPerfect()
 	{
 		base.MakePixelPerfect();
-		if (mSprite == null) return;
-		Rect rect = mSprite.rect;
-		int w = Mathf.RoundToInt(rect.width);
-		int h = Mathf.RoundToInt(rect.height);
-		if ((w & 1) == 1) ++w;
-		if ((h & 1) == 1) ++h;
-		width = w;
-		height = h;
+		if (mSprite != null) set_pixel_size(Mathf.RoundToInt(mSprite.rect.width), Mathf.RoundToInt(mSprite.rect.height));
 	}
 }

@@ -36,4 +36,13 @@ public abstract class UIBasicSprite : UIWidget
 			}
 		}
 	}
+
+	/// <summary>MakePixelPerfect's size: the picture's pixel size, each side rounded up to even.</summary>
+	protected void set_pixel_size(int w, int h)
+	{
+		if ((w & 1) == 1) ++w;
+		if ((h & 1) == 1) ++h;
+		width = w;
+		height = h;
+	}
 }

@@ -32,8 +32,6 @@ public class UISprite : UIBasicSprite
 		}
 	}
 
-	public bool isValid { get { return GetAtlasSprite() != null; } }
-
 	public UISpriteData GetAtlasSprite()
 	{
 		return mAtlas != null ? mAtlas.GetSprite(mSpriteName) : null;
@@ -59,12 +57,7 @@ public class UISprite : UIBasicSprite
 		if (sp == null) return;
 		if (mType == Type.Simple || mType == Type.Filled || !(sp.borderLeft != 0 || sp.borderRight != 0 || sp.borderTop != 0 || sp.borderBottom != 0))
 		{
-			int w = sp.width + sp.paddingLeft + sp.paddingRight;
-			int h = sp.height + sp.paddingTop + sp.paddingBottom;
-			if ((w & 1) == 1) ++w;
-			if ((h & 1) == 1) ++h;
-			width = w;
-			height = h;
+			set_pixel_size(sp.width + sp.paddingLeft + sp.paddingRight, sp.height + sp.paddingTop + sp.paddingBottom);
 		}
 	}
 }

@@ -57,12 +57,6 @@ public class UITexture : UIBasicSprite
 	{
 		base.MakePixelPerfect();
 		Texture tex = mainTexture;
-		if (tex == null) return;
-		int w = tex.width;
-		int h = tex.height;
-		if ((w & 1) == 1) ++w;
-		if ((h & 1) == 1) ++h;
-		width = w;
-		height = h;
+		if (tex != null) set_pixel_size(tex.width, tex.height);
 	}
 }
