@@ -638,8 +638,8 @@ public class BoardManager : ManagerSingleton<BoardManager>
    /// </summary>
    public static BoardSocket get_empty_socket()
    {
-      // Sockets are weighted by their cached weight (1 when empty, 0 when filled), so the pick
-      // depends on cache_weight having been called recently.
+      // Sockets are weighted by their cached weight (1 when empty, 0 when filled), which the pick
+      // caches first.
       return s_sockets.get_random_weighted_entry();
    }
 

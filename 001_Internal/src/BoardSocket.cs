@@ -18,7 +18,7 @@ public class BoardSocket : IWeightedObject
    public int Index { get; private set; }
 
    /// <summary>
-   /// Stays 0 until cache_weight is called, so it can lag behind IsEmpty.
+   /// Set by cache_weight, which each weighted pick calls first.
    /// </summary>
    public int Weight { get; private set; }
 

@@ -47,10 +47,12 @@ public static class WeightedObjectHelper
 	}
 
 	/// <summary>
-	/// Returns the default (null) when the list is empty or its total weight is zero.
+	/// Returns the default (null) when the list is empty or its total weight is zero. Every entry's
+	/// weight is cached first, from its current state.
 	/// </summary>
 	public static T get_random_weighted_entry<T>(this IList<T> list) where T : IWeightedObject
 	{
+		cache_weights(list);
 		int total = get_total_weight(list);
 		if (total <= 0)
 		{
