@@ -83,7 +83,9 @@ public static class SceneData
 		protected override JsonObjectContract CreateObjectContract(Type type)
 		{
 			var contract = base.CreateObjectContract(type);
-			contract.DefaultCreator = () => Activator.CreateInstance(type, true);
+			// A class without a parameterless constructor is made without running one, as the engine's deserializer does.
+			contract.DefaultCreator = () => type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 			return contract;
 		}
 	}

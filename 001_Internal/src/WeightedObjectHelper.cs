@@ -47,8 +47,8 @@ public static class WeightedObjectHelper
 	}
 
 	/// <summary>
-	/// Returns the default (null) when the list is empty or its total weight is zero. Every entry's
-	/// weight is cached first, from its current state.
+	/// The weights are cached afresh first, since an entry's weight follows the game's state. Returns
+	/// the default (null) when the list is empty or its total weight is zero.
 	/// </summary>
 	public static T get_random_weighted_entry<T>(this IList<T> list) where T : IWeightedObject
 	{
