@@ -45,7 +45,6 @@ public class ZooTests
 	{
 		Egg old = HabitatManager.get_egg(MEADOW);
 		if (old != null) { old.accelerate_hatch(AccelerationType.Product); Assert.NotNull(old.hatch()); GameFixture.frames(1); }
-		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
 		clear_board();
 		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
 		Assert.True(BoardManager.consume(egg, MEADOW));
@@ -228,5 +227,177 @@ public class ZooTests
 		Assert.Equal(tokens - 1, CurrencyManager.get_amount(CurrencyType.TokenGachaBronze));
 		Assert.True(animal.IsInHabitat);
 		Assert.Equal(animal.AnimalType, AnimalGachaManager.SelectedDefinition.AnimalType);
+	}
+
+	// ---- the rules they rest on ----
+
+	[Fact]
+	public void a_habitat_takes_one_egg_and_an_egg_needs_the_habitats_animals_to_incubate()
+	{
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
+		Animal[] animals = (Animal[])HabitatManager.get_animals(MEADOW).Clone();
+		foreach (Animal animal in animals) HabitatManager.remove_animal(animal);
+		Egg egg;
+		try {
+			egg = egg_in_meadow();
+			Assert.Empty(egg.AnimalTypes);
+			Assert.False(egg.start_incubation());
+		}
+		finally { foreach (Animal animal in animals) if (animal != null) HabitatManager.assign_habitat(animal, MEADOW); }
+		Egg second = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
+		Assert.False(HabitatManager.assign_habitat(second, MEADOW));
+		Assert.False(HabitatManager.assign_habitat(second, HabitatType.DesertCactus));
+		Assert.Same(egg, HabitatManager.get_egg(MEADOW));
+
+		Assert.True(egg.start_incubation());
+		Assert.False(egg.start_incubation());
+		Assert.Equal(HabitatManager.get_animal_types_base(MEADOW), egg.AnimalTypes);
+	}
+
+	[Fact]
+	public void a_donated_egg_leaves_the_board_and_an_egg_in_a_habitat_cannot_be_donated()
+	{
+		Egg placed = egg_in_meadow();
+		Assert.False(EggManager.donate_egg(placed));
+		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
+		BoardSocket socket = BoardManager.get_socket(egg);
+
+		Assert.True(EggManager.donate_egg(egg));
+		Assert.True(socket.IsEmpty);
+		GameFixture.frames(1);
+		Assert.DoesNotContain(egg, EggManager.get_eggs());
+		Assert.Contains(placed, EggManager.get_eggs());
+	}
+
+	[Fact]
+	public void random_eggs_unlock_after_candy_purchases_that_follow_a_hatch()
+	{
+		if (!EggManager.IsRandomEggUnlocked) {
+			ProductCandy product = ProductManager.get_first<ProductCandy>();
+			if (!product.IsAvailable) CurrencyManager.add_amount(CurrencyType.XP, 100000, CurrencySource.Debug);
+			Egg egg = egg_in_meadow();
+			egg.accelerate_hatch(AccelerationType.Product);
+			Assert.NotNull(egg.hatch());
+			CandyDefinition definition = CandyManager.get_definition(1);
+			while (!EggManager.IsRandomEggUnlocked) {
+				clear_board();
+				CurrencyManager.add_amount(CurrencyType.Soft, ProductCandy.get_price(definition).Amount, CurrencySource.Debug);
+				int purchases = EggManager.NumPurchaseProductCandy;
+				product.finalize_purchase(definition, CandySource.Product);
+				Assert.Equal(purchases + 1, EggManager.NumPurchaseProductCandy);
+			}
+			Assert.True(EggManager.IsSpawnReady);
+		}
+		clear_board();
+		EggBox box = BoardManager.create_egg_box(EggSource.Random);
+		Assert.NotNull(box);
+		Assert.False(EggManager.IsSpawnReady);
+		Assert.True(EggManager.IsOnCooldown);
+	}
+
+	[Fact]
+	public void the_queue_gives_back_eggs_before_candy_and_a_front_queued_egg_first()
+	{
+		clear_board();
+		int eggs = QueueManager.NumEgg, candy = QueueManager.NumCandy;
+		Assert.True(QueueManager.enqueue(CandyManager.get_definition(3), CandySource.Debug));
+		Assert.True(QueueManager.enqueue(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default));
+		Assert.True(QueueManager.enqueue(EggManager.get_definition(EggType.Hybrid), EggSource.Enqueue));
+		Assert.False(QueueManager.enqueue(CandyManager.get_definition(1), QueueManager.QUEUE_LIMIT, CandySource.Debug));
+		Assert.Equal(eggs + 2, QueueManager.NumEgg);
+		Assert.Equal(3, QueueManager.get_queue_candy().Last.Value.Definition.Level);
+
+		Assert.True(QueueManager.dequeue());
+		Assert.Equal(EggType.Hybrid, BoardManager.find<EggBox>().Definition.EggType);
+		Assert.Equal(candy + 1, QueueManager.NumCandy);
+		while (QueueManager.NumQueued > 0) { clear_board(); Assert.True(QueueManager.dequeue()); }
+		Assert.Equal(3, BoardManager.open_candy_box(BoardManager.find<CandyBox>(), OpenType.Tap).Level);
+		clear_board();
+	}
+
+	[Fact]
+	public void candies_of_different_levels_swap_places_and_merges_in_a_row_end_in_a_combo_bonus()
+	{
+		clear_board();
+		Candy a = candy_on_board(1), b = candy_on_board(2);
+		BoardSocket socket_a = BoardManager.get_socket(a), socket_b = BoardManager.get_socket(b);
+		BoardManager.move_object(a, socket_b);
+		Assert.Same(a, socket_b.BoardObject);
+		Assert.Same(b, socket_a.BoardObject);
+
+		clear_board();
+		double xp = CurrencyManager.get_amount(CurrencyType.XP);
+		int combo = 0;
+		Action<BoardSocket, int, double, int> listener = (socket, length, bonus, level) => combo = length;
+		BoardManager.on_merge_combo_ended_event += listener;
+		try {
+			BoardManager.move_object(candy_on_board(1), BoardManager.get_socket(candy_on_board(1)));
+			BoardManager.move_object(candy_on_board(1), BoardManager.get_socket(candy_on_board(1)));
+			Assert.Equal(2, BoardManager.ComboLength);
+			GameFixture.frames(100);
+		}
+		finally { BoardManager.on_merge_combo_ended_event -= listener; }
+		Assert.Equal(2, combo);
+		Assert.Equal(0, BoardManager.ComboLength);
+		Assert.Equal(xp + BoardManager.get_combo_bonus(2), CurrencyManager.get_amount(CurrencyType.XP));
+	}
+
+	[Fact]
+	public void a_habitat_holds_three_animals_until_its_fourth_socket_is_unlocked()
+	{
+		HabitatType habitat = JUNGLE;
+		if (!HabitatManager.is_unlocked(habitat)) HabitatManager.unlock_habitat(habitat);
+		while (HabitatManager.is_socket_animal_available(habitat)) animal_in(habitat, AnimalType.BearPolar);
+		int sockets = HabitatManager.get_num_sockets_unlocked(habitat);
+		Animal animal = AnimalManager.create_animal(LineageType.Earth, AnimalType.BearPolar, false, AnimalSource.Debug);
+		int outside = AnimalManager.NumAnimalsOutOfHabitat;
+
+		Assert.False(HabitatManager.assign_habitat(animal, habitat));
+		if (sockets < HabitatManager.NUM_SOCKETS_ANIMAL) {
+			Assert.Equal(HabitatManager.NUM_SOCKETS_START, sockets);
+			HabitatManager.unlock_socket(habitat);
+			Assert.Equal(sockets + 1, HabitatManager.get_num_sockets_unlocked(habitat));
+			Assert.True(HabitatManager.assign_habitat(animal, habitat));
+			Assert.Equal(outside - 1, AnimalManager.NumAnimalsOutOfHabitat);
+		}
+		Assert.False(HabitatManager.is_socket_animal_available(habitat));
+	}
+
+	[Fact]
+	public void only_an_animal_outside_a_habitat_and_not_a_favorite_is_donated_for_perk_currency()
+	{
+		Animal animal = animal_in(MEADOW, AnimalType.BearPolar);
+		Assert.False(AnimalManager.donate_animal(animal));
+		HabitatManager.remove_animal(animal);
+		animal.set_favorite(true);
+		Assert.False(AnimalManager.donate_animal(animal));
+		animal.set_favorite(false);
+
+		double perk = CurrencyManager.get_amount(CurrencyType.Perk);
+		int animals = AnimalManager.NumAnimals;
+		Assert.True(AnimalManager.donate_animal(animal));
+		Assert.Equal(perk + 2, CurrencyManager.get_amount(CurrencyType.Perk));
+		Assert.Equal(animals - 1, AnimalManager.NumAnimals);
+		Assert.False(AnimalManager.is_in_collection(animal));
+	}
+
+	[Fact]
+	public void a_perk_branch_opens_once_its_root_is_active()
+	{
+		PerkDefinition root = PerkManager.get_definition("1"), branch = PerkManager.get_definition("2");
+		Assert.True(root.IsAvailable);
+		Assert.Equal(PerkManager.is_active(root), branch.IsAvailable);
+		Assert.Contains(branch, root.Branches);
+		Assert.Same(root, branch.Requirement);
+	}
+
+	[Fact]
+	public void a_lucky_event_left_unclaimed_expires_and_is_counted()
+	{
+		int expired = LuckyEventManager.ExpiredCounter;
+		LuckyEventManager.expire_lucky_event();
+		Assert.Equal(LuckyEventManager.PendingLuckyEvent == null ? expired : expired + 1, LuckyEventManager.ExpiredCounter);
+		Assert.Null(LuckyEventManager.PendingLuckyEvent);
+		Assert.Equal(1.0, LuckyEventManager.get_coefficient(LuckyEventType.MergeComboXP));
 	}
 }
