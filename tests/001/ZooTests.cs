@@ -95,7 +95,8 @@ public class ZooTests
 	public void an_egg_box_that_finds_no_room_waits_in_the_queue_until_a_socket_frees()
 	{
 		clear_board();
-		while (BoardManager.has_empty_socket()) BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
+		for (int i = BoardManager.NumSockets; i > 0; i--) BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
+		Assert.False(BoardManager.has_empty_socket());
 		int queued = QueueManager.NumEgg;
 
 		Assert.Null(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default));
