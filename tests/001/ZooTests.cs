@@ -401,4 +401,20 @@ public class ZooTests
 		Assert.Null(LuckyEventManager.PendingLuckyEvent);
 		Assert.Equal(1.0, LuckyEventManager.get_coefficient(LuckyEventType.MergeComboXP));
 	}
+
+	[Fact]
+	public void the_free_gacha_spin_waits_its_cooldown_after_use()
+	{
+		ProductGacha product = ProductManager.ProductGachaBronze;
+		if (product.IsFreeSpinAvailable) {
+			int animals = AnimalManager.NumAnimals;
+			product.finalize_purchase(PurchaseType.Free);
+			Assert.Equal(animals + 1, AnimalManager.NumAnimals);
+		}
+		Assert.True(product.IsFreeSpinOnCooldown);
+		Assert.True(product.SecondsRemaining > AnimalGachaManager.CooldownFreeSpin - 60);
+		int before = AnimalManager.NumAnimals;
+		product.finalize_purchase(PurchaseType.Free);
+		Assert.Equal(before, AnimalManager.NumAnimals);
+	}
 }
