@@ -376,7 +376,8 @@ public class CurrencyManager : ManagerSingleton<CurrencyManager>
     {
       return false;
     }
-    // Only purchase, debug, unit-test and the VIP-time/VIP source pairs may remove currency.
+    // Only purchase, debug, unit-test, the VIP-time/VIP source pair, and the fortune wheel's and
+    // profit boost's own prices may remove currency.
     if ( !is_valid_for_removal( currency_type, source ) )
     {
       return false;
@@ -569,6 +570,14 @@ public class CurrencyManager : ManagerSingleton<CurrencyManager>
     if ( currency_type == CurrencyType.VIPTime && source == CurrencySource.VIP )
     {
       return true;
+    }
+    switch ( source )
+    {
+      case CurrencySource.FortuneWheel:
+      case CurrencySource.ProfitBoost:
+      case CurrencySource.ProfitBoostUpgradeDuration:
+      case CurrencySource.ProfitBoostUpgradeMultiplier:
+        return true;
     }
     return false;
   }

@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The developer tools: the developer-device gate, functional tests (CSV in, CSV out) and gameplay
+/// automation (the game driven by simulated taps).
+/// </summary>
+[Collection("Game")]
+public class DebugTests
+{
+	[Fact]
+	public void developer_device_is_a_debug_build_or_the_developer_ab_variable()
+	{
+		bool debug_build = EngineLoop.IsDebugBuild;
+		try {
+			EngineLoop.IsDebugBuild = false;
+			Assert.False(DebugManager.IsDeveloperDevice);
+			ABVariables.DEBUG_IS_DEVELOPER_DEVICE.debug_set_value(true);
+			Assert.True(DebugManager.IsDeveloperDevice);
+			ABVariables.DEBUG_IS_DEVELOPER_DEVICE.debug_clear_set_value();
+			Assert.False(DebugManager.IsDeveloperDevice);
+			Assert.Null(UIManager.DebugMenu);
+			EngineLoop.IsDebugBuild = true;
+			Assert.True(DebugManager.IsDeveloperDevice);
+		} finally {
+			ABVariables.DEBUG_IS_DEVELOPER_DEVICE.debug_clear_set_value();
+			EngineLoop.IsDebugBuild = debug_build;
+		}
+	}
+
+	[Fact]
+	public void functional_tests_read_the_csv_run_on_events_and_write_results()
+	{
+		Directory.CreateDirectory("/sdcard");
+		string results = "/sdcard/ZooFunctionalTestResults.csv";
+		File.Delete(results);
+		File.WriteAllLines("/sdcard/ZooFunctionalTests.csv", new[] {
+			"ID,Event,Expression,Requirements,FailFirstExec",
+			"1,on_functional_test_complete,functional_test[TimeStamp] >= 0,,",
+			"2,on_functional_test_complete,functional_test[IsFailFirstExec] == true,,X",
+			"3,on_screen_show,is_active[ScreenMap] == true,,",
+			"4,on_no_such_event,is_active[ScreenMap] == true,,",
+			"5,on_screen_show,is_active[ScreenMap] == true,,",
+		});
+		try {
+			FunctionalTestManager.start();
+			Assert.True(FunctionalTestManager.IsActive);
+			Assert.True(FunctionalTestManager.IsCompiled);
+			// The import stops at the row naming an unknown event: rows 4 and 5 are not read.
+			Assert.Equal(new[] { 1, 2, 3 }, FunctionalTestManager.get_tests(TestState.Pending).ConvertAll(t => t.ID));
+
+			// A test completing anywhere raises the completion event that tests 1 and 2 wait on.
+			var trigger = new FunctionalTest(99, "on_functional_test_complete", "1 == 1", "");
+			trigger.exec();
+			Assert.Equal(TestState.Passed, trigger.TestState);
+
+			FunctionalTestManager.export();
+			Assert.Equal(new[] { "1,Passed", "2,Failed", "3,Pending" }, File.ReadAllLines(results));
+		} finally {
+			FunctionalTestManager.stop();
+			File.Delete("/sdcard/ZooFunctionalTests.csv");
+			File.Delete(results);
+		}
+	}
+
+	[Fact]
+	public void gameplay_automation_bypasses_purchases_only_on_developer_devices_and_stops_on_an_error()
+	{
+		bool debug_build = EngineLoop.IsDebugBuild;
+		try {
+			EngineLoop.IsDebugBuild = true;
+			GameplayAutomation.start();
+			Assert.True(IAPManager.DebugBypassIAP);
+			GameplayAutomation.stop();
+			Assert.False(IAPManager.DebugBypassIAP);
+
+			EngineLoop.IsDebugBuild = false;
+			GameplayAutomation.start();
+			Assert.True(GameplayAutomation.IsActive);
+			Assert.True(automation_object().activeSelf);
+			Assert.False(IAPManager.DebugBypassIAP);
+			GameFixture.frames(30);
+			Assert.True(GameplayAutomation.IsActive);
+
+			// An error reaching the error manager stops the bot (a warning does not).
+			int errors = ErrorManager.NumErrors;
+			Debug.LogWarning("DebugTests: a warning");
+			Assert.True(GameplayAutomation.IsActive);
+			Debug.LogError("DebugTests: an error");
+			Assert.Equal(errors + 2, ErrorManager.NumErrors);
+			Assert.False(GameplayAutomation.IsActive);
+		} finally {
+			GameplayAutomation.stop();
+			EngineLoop.IsDebugBuild = debug_build;
+		}
+		Assert.False(automation_object().activeSelf);
+	}
+
+	[Fact]
+	public void a_qa_toolkit_folder_on_the_device_turns_on_its_systems_and_ab_variable_overrides()
+	{
+		string dir = Path.Combine(GameFixture.DataPath, "QAToolkit");
+		Directory.CreateDirectory(Path.Combine(dir, "ABVariableOverrides"));
+		File.WriteAllText(Path.Combine(dir, "QAToolkit.settings"), "{\"AutomationEnabled\": true, \"ABVariableOverridesEnabled\": true}");
+		File.WriteAllText(Path.Combine(dir, "ABVariableOverrides", "ABVariableOverrides.json"), "{\"Debug.FunctionalTests\": true, \"Time.CheatCount\": 5}");
+		var shared = typeof(Singleton<QAToolkit>).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		object shared_toolkit = shared.GetValue(null);
+		string path = EngineLoop.QAToolkitPath;
+		try {
+			EngineLoop.QAToolkitPath = null;
+			Assert.False(new QAToolkit().IsAvailable);
+
+			EngineLoop.QAToolkitPath = dir;
+			var toolkit = new QAToolkit();
+			Assert.True(toolkit.IsAvailable);
+			Assert.Equal(dir, toolkit.QAToolkitPath);
+			Assert.True(toolkit.is_qatoolkit_system_enabled("AutomationEnabled"));
+			Assert.False(toolkit.is_qatoolkit_system_enabled("OtherSystem"));
+
+			// The A/B variable overrides read the toolkit that the device started with.
+			shared.SetValue(null, toolkit);
+			var overrides = new ABVariableFileOverrides();
+			Assert.True(overrides.get_bool_variable_override("Debug.FunctionalTests"));
+			Assert.Equal(5, overrides.get_int_variable_override("Time.CheatCount"));
+			Assert.Null(overrides.get_bool_variable_override("Debug.DeveloperDevice"));
+		} finally {
+			shared.SetValue(null, shared_toolkit);
+			EngineLoop.QAToolkitPath = path;
+		}
+	}
+
+	static GameObject automation_object()
+	{
+		var data = typeof(ManagerSingleton<GameplayAutomation>).GetField("Data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		return ((GameplayAutomation)data.GetValue(null)).gameObject;
+	}
+}
