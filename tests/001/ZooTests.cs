@@ -52,6 +52,13 @@ public class ZooTests
 		return egg;
 	}
 
+	/// <summary>Raises the player to the level, no further, as playing would.</summary>
+	static void reach_level(int level)
+	{
+		for (int i = 0; i < 20 && PlayerManager.Level < level; i++) CurrencyManager.add_amount(CurrencyType.XP, PlayerManager.get_xp_required(), CurrencySource.Debug);
+		Assert.True(PlayerManager.Level >= level);
+	}
+
 	/// <summary>Runs frames for the given real seconds: the game's clock is the device's.</summary>
 	static void play_for(double seconds)
 	{
@@ -197,7 +204,7 @@ public class ZooTests
 	[Fact]
 	public void a_lucky_event_is_offered_once_unlocked_and_claiming_it_pays_its_reward()
 	{
-		if (!LuckyEventManager.IsUnlocked) CurrencyManager.add_amount(CurrencyType.XP, 100000, CurrencySource.Debug);
+		reach_level(LuckyEventManager.PlayerLevelRequirement);
 		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
 		for (int i = 0; i < 120 && LuckyEventManager.PendingLuckyEvent == null; i++) GameFixture.frames(5);
 		LuckyEvent lucky_event = LuckyEventManager.PendingLuckyEvent;
@@ -275,7 +282,7 @@ public class ZooTests
 	{
 		if (!EggManager.IsRandomEggUnlocked) {
 			ProductCandy product = ProductManager.get_first<ProductCandy>();
-			if (!product.IsAvailable) CurrencyManager.add_amount(CurrencyType.XP, 100000, CurrencySource.Debug);
+			reach_level(product.PlayerLevelRequirement);
 			Egg egg = egg_in_meadow();
 			egg.accelerate_hatch(AccelerationType.Product);
 			Assert.NotNull(egg.hatch());
