@@ -351,7 +351,7 @@ public class ZooTests
 	}
 
 	[Fact]
-	public void a_habitat_holds_three_animals_until_its_fourth_socket_is_unlocked()
+	public void a_habitat_holds_three_animals_until_its_fourth_socket_is_bought()
 	{
 		HabitatType habitat = JUNGLE;
 		if (!HabitatManager.is_unlocked(habitat)) HabitatManager.unlock_habitat(habitat);
@@ -359,16 +359,24 @@ public class ZooTests
 		int sockets = HabitatManager.get_num_sockets_unlocked(habitat);
 		Animal animal = AnimalManager.create_animal(LineageType.Earth, AnimalType.BearPolar, false, AnimalSource.Debug);
 		int outside = AnimalManager.NumAnimalsOutOfHabitat;
-
 		Assert.False(HabitatManager.assign_habitat(animal, habitat));
-		if (sockets < HabitatManager.NUM_SOCKETS_ANIMAL) {
-			Assert.Equal(HabitatManager.NUM_SOCKETS_START, sockets);
-			HabitatManager.unlock_socket(habitat);
-			Assert.Equal(sockets + 1, HabitatManager.get_num_sockets_unlocked(habitat));
-			Assert.True(HabitatManager.assign_habitat(animal, habitat));
-			Assert.Equal(outside - 1, AnimalManager.NumAnimalsOutOfHabitat);
+		ProductHabitatSocket product = ProductManager.get<ProductHabitatSocket>(x => x.HabitatType == habitat);
+		if (sockets == HabitatManager.NUM_SOCKETS_ANIMAL) {
+			Assert.False(product.IsAvailable);
+			return;
 		}
-		Assert.False(HabitatManager.is_socket_animal_available(habitat));
+
+		Assert.Equal(HabitatManager.NUM_SOCKETS_START, sockets);
+		reach_level(5);		// the scene data's habitat upgrade level
+		Assert.True(HabitatManager.IsHabitatUpgradeUnlocked);
+		CurrencyManager.add_amount(CurrencyType.Premium, product.Price.Amount, CurrencySource.Debug);
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		product.finalize_purchase();
+		Assert.Equal(premium - product.Price.Amount, CurrencyManager.get_amount(CurrencyType.Premium));
+		Assert.Equal(sockets + 1, HabitatManager.get_num_sockets_unlocked(habitat));
+		Assert.True(HabitatManager.assign_habitat(animal, habitat));
+		Assert.Equal(outside - 1, AnimalManager.NumAnimalsOutOfHabitat);
+		Assert.False(product.IsAvailable);
 	}
 
 	[Fact]
