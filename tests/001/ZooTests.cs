@@ -88,7 +88,13 @@ public class ZooTests
 		Assert.True(egg.start_incubation());
 		Assert.True(egg.IsIncubating);
 		Assert.Null(egg.hatch());
-		egg.accelerate_hatch(AccelerationType.Product);
+		ProductEggAccelerate product = ProductManager.ProductEggAccelerate;
+		product.assign(egg);
+		CurrencyManager.add_amount(CurrencyType.Premium, product.Price.Amount, CurrencySource.Debug);
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		product.finalize_purchase();
+		Assert.Equal(premium - product.Price.Amount, CurrencyManager.get_amount(CurrencyType.Premium));
+		Assert.True(egg.IsReadyToHatch);
 		Animal animal = egg.hatch();
 		Assert.NotNull(animal);
 		Assert.Equal(animals + 1, AnimalManager.NumAnimals);
