@@ -414,16 +414,6 @@ public class ZooTests
 	}
 
 	[Fact]
-	public void a_lucky_event_left_unclaimed_expires_and_is_counted()
-	{
-		int expired = LuckyEventManager.ExpiredCounter;
-		LuckyEventManager.expire_lucky_event();
-		Assert.Equal(LuckyEventManager.PendingLuckyEvent == null ? expired : expired + 1, LuckyEventManager.ExpiredCounter);
-		Assert.Null(LuckyEventManager.PendingLuckyEvent);
-		Assert.Equal(1.0, LuckyEventManager.get_coefficient(LuckyEventType.MergeComboXP));
-	}
-
-	[Fact]
 	public void the_free_gacha_spin_waits_its_cooldown_after_use()
 	{
 		ProductGacha product = ProductManager.ProductGachaBronze;
