@@ -4,6 +4,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+// The game and the start program's servers are one per process: no tests run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// The game, started once for the tests that share it, as the start program starts it: the loading
 /// scene, then the main scene with its managers and their scene data, on a fresh data folder, run
@@ -20,6 +23,7 @@ public sealed class GameFixture
 		EngineLoop.DataPath = DataPath;
 		EngineLoop.FixedFrameTime = 1f / 30f;
 		NtpServer.start();
+		DataPortalServer.start();
 		Scenes.register();
 		SceneManager.LoadScene(Scenes.LOADING);
 		for (int i = 0; i < 3000 && !Main.IsGamePlayable; i++) {
