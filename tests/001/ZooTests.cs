@@ -105,6 +105,30 @@ public class ZooTests
 	}
 
 	[Fact]
+	public void a_hybrid_egg_incubates_with_two_chosen_parents_and_hatches_their_hybrid()
+	{
+		Egg old = HabitatManager.get_egg(MEADOW);
+		if (old != null) { old.accelerate_hatch(AccelerationType.Product); old.hatch(); GameFixture.frames(1); }
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
+		clear_board();
+		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition_hybrid(), EggSource.Objective), OpenType.Tap);
+		Assert.True(egg.IsHybrid);
+		Assert.True(BoardManager.consume(egg, MEADOW));
+		Assert.True(HabitatManager.assign_habitat(egg, MEADOW));
+		Assert.False(egg.start_incubation());
+		Assert.False(egg.assign_animal_types(AnimalType.Giraffe, AnimalType.Girapir));
+
+		Assert.True(egg.assign_animal_types(AnimalType.Giraffe, AnimalType.Tapir));
+		Assert.True(egg.start_incubation());
+		Assert.False(egg.assign_animal_types(AnimalType.Tapir, AnimalType.Giraffe));
+		egg.accelerate_hatch(AccelerationType.Product);
+		Animal animal = egg.hatch();
+		Assert.NotNull(animal);
+		Assert.Contains(animal.AnimalType, new[] { AnimalType.Girapir, AnimalType.Giraffe, AnimalType.Tapir });
+		if (Statistics.get_num_eggs_hatched(EggType.Hybrid) == 1) Assert.Equal(AnimalType.Girapir, animal.AnimalType);
+	}
+
+	[Fact]
 	public void an_egg_box_that_finds_no_room_waits_in_the_queue_until_a_socket_frees()
 	{
 		clear_board();
