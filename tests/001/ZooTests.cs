@@ -129,6 +129,30 @@ public class ZooTests
 	}
 
 	[Fact]
+	public void hatching_up_to_the_hybrid_requirement_offers_a_hybrid_egg_once_its_parents_are_acquired()
+	{
+		foreach (AnimalType parent in new[] { AnimalType.Giraffe, AnimalType.Tapir }) {
+			if (!AnimalManager.is_acquired(parent)) animal_in(MEADOW, parent);
+		}
+		for (int i = 0; i < 25 && (i == 0 || !EggManager.IsHybridObjectiveComplete); i++) {
+			Egg egg = egg_in_meadow();
+			egg.accelerate_hatch(AccelerationType.Product);
+			Assert.NotNull(egg.hatch());
+			GameFixture.frames(1);
+		}
+		Assert.True(EggManager.IsHybridObjectiveComplete);
+		Assert.True(EggManager.IsHybridUnlocked);
+		Assert.True(EggManager.get_definition(EggSource.Objective).IsHybrid);
+
+		clear_board();
+		EggBox box = BoardManager.create_egg_box(EggSource.Objective);
+		Assert.Equal(EggType.Hybrid, box.Definition.EggType);
+		Assert.False(EggManager.IsHybridObjectiveComplete);
+		Assert.Null(EggManager.get_definition(EggSource.Objective));
+		clear_board();
+	}
+
+	[Fact]
 	public void an_egg_box_that_finds_no_room_waits_in_the_queue_until_a_socket_frees()
 	{
 		clear_board();
