@@ -263,11 +263,16 @@ public class ZooTests
 		for (int i = 0; i < 120 && LuckyEventManager.PendingLuckyEvent == null; i++) GameFixture.frames(5);
 		LuckyEvent lucky_event = LuckyEventManager.PendingLuckyEvent;
 		Assert.NotNull(lucky_event);
-		Assert.True(lucky_event.IsInstant);
 
 		double soft = CurrencyManager.get_amount(CurrencyType.Soft);
 		Assert.True(LuckyEventManager.claim(lucky_event));
-		Assert.Equal(soft + lucky_event.CurrencyDelta.Amount, CurrencyManager.get_amount(CurrencyType.Soft));
+		if (lucky_event.IsInstant) {
+			Assert.Equal(soft + lucky_event.CurrencyDelta.Amount, CurrencyManager.get_amount(CurrencyType.Soft));
+		}
+		else {
+			Assert.Equal(lucky_event.LuckyEventType, LuckyEventManager.ActiveTimedEvent.LuckyEventType);
+			Assert.True(LuckyEventManager.ActiveSecondsRemaining > 0);
+		}
 		Assert.Null(LuckyEventManager.PendingLuckyEvent);
 		Assert.False(LuckyEventManager.claim(lucky_event));
 		GameFixture.frames(60);
