@@ -376,8 +376,8 @@ public class CurrencyManager : ManagerSingleton<CurrencyManager>
     {
       return false;
     }
-    // Only purchase, debug, unit-test, the VIP-time/VIP source pair, and the fortune wheel's and
-    // profit boost's own prices may remove currency.
+    // Only purchase, debug, unit-test, the VIP-time/VIP source pair, a festival clearing its own
+    // currency, and the fortune wheel's and profit boost's own prices may remove currency.
     if ( !is_valid_for_removal( currency_type, source ) )
     {
       return false;
@@ -559,6 +559,11 @@ public class CurrencyManager : ManagerSingleton<CurrencyManager>
 
   private static bool is_valid_for_removal( CurrencyType currency_type, CurrencySource source )
   {
+    // A festival clears its own currency as the next one begins (FestivalManager.clear_data).
+    if ( currency_type.is_currency_festival() && source == EnumHelper.get_currency_source( (FestivalType)( currency_type - CurrencyType.FestivalChristmas ) ) )
+    {
+      return true;
+    }
     if ( source.is_product() )
     {
       return true;
