@@ -80,14 +80,16 @@ public static class NetworkAssets
 		return prefab;
 	}
 
-	/// <summary>The ad system's config: the one ad network the game's placements name, Tapjoy.</summary>
+	/// <summary>The ad system's config: the ad networks the game's placements name (Tapjoy's offer wall, IronSource's videos and interstitials) and the game's own interstitials.</summary>
 	static UnityEngine.Object ad_system_config()
 	{
 		var config = ScriptableObject.CreateInstance<AdSystemConfig>();
 		config.name = AdSystemConfig.ASSET_FILE_NAME;
-		var sdk = ScriptableObject.CreateInstance<TapjoyAdapter>();
-		sdk.name = "TapjoyAdapter";
-		((List<AdWrapperBase>)get(config, "m_ad_sdks")).Add(sdk);
+		var sdks = (List<AdWrapperBase>)get(config, "m_ad_sdks");
+		foreach (var sdk in new AdWrapperBase[] { ScriptableObject.CreateInstance<TapjoyAdapter>(), ScriptableObject.CreateInstance<IronSourceAdapter>(), ScriptableObject.CreateInstance<InternalInterstitialAdapter>() }) {
+			sdk.name = sdk.GetType().Name;
+			sdks.Add(sdk);
+		}
 		return config;
 	}
 

@@ -15,6 +15,7 @@ public static class Scenes
 
 	public static void register()
 	{
+		EngineLoop.ResourcesPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 		register_assets();
 		EngineLoop.RegisterScene(LOADING, build_loading);
 		EngineLoop.RegisterScene(MAIN, build_main);

@@ -891,7 +891,9 @@ public class UIManager : ManagerSingleton<UIManager>
 	/// </summary>
 	static bool inform_incent_redirect_requester(int points = 0)
 	{
+		IncentType pending_incent_type = s_pending_incent_type;
 		stop_incent_timeout();
+		s_pending_incent_type = pending_incent_type;
 		bool found_request = IncentRequester != null && IncentRequester.on_incent_complete(points);
 		IncentRequester = null;
 

@@ -2,7 +2,8 @@
 // no Java here: calls do nothing and answer the type's default (an empty string for a string, an empty
 // array for an array), except that a call answering a Java object answers another stand-in handle, so
 // the callers' chains of calls keep working. The QA automation plugin (com.dalratec.GCAutomation)
-// answers from EngineLoop.QAToolkitPath: available while that folder exists, and its path.
+// answers from EngineLoop.QAToolkitPath: available while that folder exists, and its path. The ad
+// network's plugin (com.dalratec.GCIronSourceAndroid) answers through IronSourceDevicePlugin.
 using System;
 
 namespace UnityEngine
@@ -16,7 +17,10 @@ namespace UnityEngine
 			m_class_name = className;
 		}
 
-		public void Call(string methodName, params object[] args) { }
+		public void Call(string methodName, params object[] args)
+		{
+			if (m_class_name == IronSourceDevicePlugin.INSTANCE) IronSourceDevicePlugin.call(methodName, args);
+		}
 		public T Call<T>(string methodName, params object[] args) { return answer<T>(methodName); }
 		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return answer<T>(methodName); }
@@ -31,6 +35,7 @@ namespace UnityEngine
 				if (member == "is_qatoolkit_available") return (T)(object)(EngineLoop.QAToolkitPath != null && System.IO.Directory.Exists(EngineLoop.QAToolkitPath));
 				if (member == "get_qatoolkit_path") return (T)(object)(EngineLoop.QAToolkitPath ?? string.Empty);
 			}
+			if (m_class_name == IronSourceDevicePlugin.INSTANCE && IronSourceDevicePlugin.answer(member) is T plugin_answer) return plugin_answer;
 			if (typeof(T) == typeof(AndroidJavaClass)) return (T)(object)new AndroidJavaClass(m_class_name + "." + member);
 			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(m_class_name + "." + member);
 			if (typeof(T) == typeof(string)) return (T)(object)string.Empty;
