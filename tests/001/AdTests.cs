@@ -46,4 +46,50 @@ public class AdTests
 		Assert.True(frames_until(() => UIManager.IncentRequester == null));
 		Assert.Equal(videos + 1, IncentivizeManager.NumVideosWatched);
 	}
+
+	/// <summary>The counts of the game's daily caps after one more interstitial (a new 24-hour window when the last one is over).</summary>
+	static int next_count(double seconds_remaining, int count)
+	{
+		return seconds_remaining > 0.0 ? count + 1 : 1;
+	}
+
+	[Fact]
+	public void interstitial_counts_against_the_game_caps_only_when_shown_and_the_profile_limits_the_next()
+	{
+		settle();
+		const string PLACEMENT = "GameStart_External_Internal";
+		int global = AdManager.GlobalFrequencyCapInterstitialsShownCount;
+		int external = AdManager.ExternalFrequencyCapInterstitialsShownCount;
+
+		// No fill: the network fails, then the game's own interstitials (none for this placement).
+		string failed = null;
+		Action<string, string> on_failed = (provider, placement) => failed = placement;
+		AdSystem.OnInterstitialFailedEvent += on_failed;
+		try {
+			Assert.True(AdSystem.show_interstitial(PLACEMENT));
+			Assert.True(frames_until(() => failed != null));
+		}
+		finally {
+			AdSystem.OnInterstitialFailedEvent -= on_failed;
+		}
+		Assert.Equal(PLACEMENT, failed);
+		Assert.Equal("Failed", AdManager.LastStatus);
+		Assert.Equal(global, AdManager.GlobalFrequencyCapInterstitialsShownCount);
+
+		Assert.True(frames_until(() => !AdSystem.IsBusy));
+		int expected_global = next_count(AdManager.GlobalFrequencyCapSecondsRemaining, global);
+		int expected_external = next_count(AdManager.ExternalFrequencyCapSecondsRemaining, external);
+		IronSourceDevicePlugin.TestNextAdFills = true;
+		Assert.True(AdSystem.show_interstitial(PLACEMENT));
+		Assert.True(frames_until(() => AdManager.LastStatus == "Dismissed"));
+		Assert.Equal(expected_global, AdManager.GlobalFrequencyCapInterstitialsShownCount);
+		Assert.Equal(expected_external, AdManager.ExternalFrequencyCapInterstitialsShownCount);
+		Assert.True(AdManager.IsExternalInterstitialOnCooldown);
+
+		// The profile's global limiter allows one interstitial a minute, whatever the placement.
+		Assert.True(frames_until(() => !AdSystem.IsBusy));
+		IronSourceDevicePlugin.TestNextAdFills = true;
+		Assert.False(AdSystem.show_interstitial("ScreenMapShow_External_Internal"));
+		IronSourceDevicePlugin.TestNextAdFills = false;
+	}
 }
