@@ -744,6 +744,10 @@ public class Main : ManagerSingleton<Main>
 
         yield return TimeHelper.WAIT_FOR_DECISECOND;
 
+        AssetBundleManager.setup();
+
+        yield return TimeHelper.WAIT_FOR_DECISECOND;
+
         FacebookRewardManager.setup();
 
         yield return TimeHelper.WAIT_FOR_DECISECOND;
