@@ -92,4 +92,21 @@ public class AdTests
 		Assert.False(AdSystem.show_interstitial("ScreenMapShow_External_Internal"));
 		IronSourceDevicePlugin.TestNextAdFills = false;
 	}
+
+	[Fact]
+	public void failed_free_candy_videos_start_the_cooldown_only_at_the_scene_threshold_of_failures()
+	{
+		const int THRESHOLD = 3; // IncentivizeManager.json
+		Assert.Equal(0.0, IncentivizeManager.SecondsRemainingCooldownVideoFreeCandy);
+		int failures = IncentivizeManager.VideoFailureCounterFreeCandy;
+		for (int i = failures + 1; i < THRESHOLD; i++) {
+			Assert.False(IncentivizeManager.complete(new VideoOfferFreeCandy(null), 0));
+			Assert.Equal(0.0, IncentivizeManager.SecondsRemainingCooldownVideoFreeCandy);
+		}
+		var offer = new VideoOfferFreeCandy(null);
+		Assert.False(IncentivizeManager.complete(offer, 0));
+		Assert.Equal(VideoOfferStatus.Failure, offer.Status);
+		Assert.True(IncentivizeManager.SecondsRemainingCooldownVideoFreeCandy > 0.0);
+		Assert.False(IncentivizeManager.complete(offer, 1));
+	}
 }

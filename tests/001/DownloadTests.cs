@@ -10,7 +10,7 @@ using Xunit;
 /// device holds.
 /// </summary>
 [Collection("Game")]
-public class CrossPromoTests
+public class DownloadTests
 {
 	static bool frames_until(Func<bool> done, int max = 3000)
 	{
