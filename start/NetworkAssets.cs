@@ -11,12 +11,13 @@ public static class NetworkAssets
 {
 	const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-	/// <summary>The app's ids on its platform (Google Play): the store key, the bundle and the maker's app id.</summary>
+	/// <summary>The app's ids on its platform (Google Play): the store key, the ad network's app key, the bundle and the maker's app id.</summary>
 	public static readonly Dictionary<string, string> APP_IDS = new Dictionary<string, string> {
 		{ "package_bundle_id", "com.example.game" },
 		{ "internal_cross_promotion_id", "game" },
 		{ "internal_game_id", "game" },
 		{ "android_public_key", "stand-in" },
+		{ "ironsource_app_key", "stand-in" },
 	};
 
 	/// <summary>The app's id lists: the game's leaderboards as "its name:Google Play Games id".</summary>
