@@ -11,12 +11,13 @@ public static class NetworkAssets
 {
 	const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-	/// <summary>The app's ids on its platform (Google Play): the store key, the bundle and the maker's app id.</summary>
+	/// <summary>The app's ids on its platform (Google Play): the store key, the ad network's app key, the bundle and the maker's app id.</summary>
 	public static readonly Dictionary<string, string> APP_IDS = new Dictionary<string, string> {
 		{ "package_bundle_id", "com.example.game" },
 		{ "internal_cross_promotion_id", "game" },
 		{ "internal_game_id", "game" },
 		{ "android_public_key", "stand-in" },
+		{ "ironsource_app_key", "stand-in" },
 	};
 
 	/// <summary>The app's id lists: the game's leaderboards as "its name:Google Play Games id".</summary>
@@ -80,14 +81,16 @@ public static class NetworkAssets
 		return prefab;
 	}
 
-	/// <summary>The ad system's config: the one ad network the game's placements name, Tapjoy.</summary>
+	/// <summary>The ad system's config: the ad networks the game's placements name (Tapjoy's offer wall, IronSource's videos and interstitials) and the game's own interstitials.</summary>
 	static UnityEngine.Object ad_system_config()
 	{
 		var config = ScriptableObject.CreateInstance<AdSystemConfig>();
 		config.name = AdSystemConfig.ASSET_FILE_NAME;
-		var sdk = ScriptableObject.CreateInstance<TapjoyAdapter>();
-		sdk.name = "TapjoyAdapter";
-		((List<AdWrapperBase>)get(config, "m_ad_sdks")).Add(sdk);
+		var sdks = (List<AdWrapperBase>)get(config, "m_ad_sdks");
+		foreach (var sdk in new AdWrapperBase[] { ScriptableObject.CreateInstance<TapjoyAdapter>(), ScriptableObject.CreateInstance<IronSourceAdapter>(), ScriptableObject.CreateInstance<InternalInterstitialAdapter>() }) {
+			sdk.name = sdk.GetType().Name;
+			sdks.Add(sdk);
+		}
 		return config;
 	}
 
