@@ -29,11 +29,6 @@ public class AchievementTests
 	}
 
 	/// <summary>Runs frames until the condition holds (the manager polls 5 s after setup, then every 2 s).</summary>
-	static void frames_until(Func<bool> condition)
-	{
-		for (int i = 0; i < 400 && !condition(); i++) GameFixture.frames(1);
-	}
-
 	[Fact]
 	public void a_tier_reached_in_play_is_found_by_the_poll_and_its_claim_pays_premium()
 	{
@@ -42,7 +37,7 @@ public class AchievementTests
 		int tier = achievement.TierCurrent;
 
 		CurrencyManager.add_amount(CurrencyType.PremiumVideo, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.VideoIncent);
-		frames_until(() => achievement.IsReady);
+		GameFixture.frames_until(() => achievement.IsReady);
 
 		Assert.True(achievement.IsReady);
 		Assert.True(AchievementManager.NumUnclaimedAchievements >= 1);
@@ -57,13 +52,13 @@ public class AchievementTests
 	public void tiers_passed_at_once_complete_one_a_poll_and_a_claim_with_none_ready_pays_nothing()
 	{
 		Achievement achievement = find("PremiumFromVideos");
-		frames_until(() => polled(achievement));
+		GameFixture.frames_until(() => polled(achievement));
 		claim_ready(achievement);
 		int completed = achievement.TiersCompleted;
 
 		// Past the next three goals at once.
 		CurrencyManager.add_amount(CurrencyType.PremiumVideo, achievement.get_tier(achievement.TierCurrent + 2).GoalValue, CurrencySource.VideoIncent);
-		frames_until(() => achievement.TiersCompleted > completed);
+		GameFixture.frames_until(() => achievement.TiersCompleted > completed);
 		Assert.Equal(completed + 1, achievement.TiersCompleted);
 		GameFixture.frames(61);
 		Assert.Equal(completed + 2, achievement.TiersCompleted);
@@ -81,7 +76,7 @@ public class AchievementTests
 	{
 		// Sessions is Medium: tier 0 pays 10. Its first goal (1 session) is reached from the start.
 		Achievement achievement = find("Sessions");
-		frames_until(() => achievement.IsReady);
+		GameFixture.frames_until(() => achievement.IsReady);
 		Assert.Equal(0, achievement.TierCurrent);
 		Assert.True(achievement.IsReady);
 		Assert.Equal(10d, achievement.NextRewardAmount);
@@ -94,7 +89,7 @@ public class AchievementTests
 	{
 		const string META = "Master of the Universe";
 		Achievement achievement = find("PremiumHeld");
-		frames_until(() => AchievementsManager.Instance.get_current_achievement_status(META) != null);
+		GameFixture.frames_until(() => AchievementsManager.Instance.get_current_achievement_status(META) != null);
 		Assert.False(AchievementsManager.Instance.is_achievement_completed(META));
 
 		const string AUTO_SIGN_IN = "GCGooglePlayGamesManager.AutoSignInAvailable";
@@ -107,7 +102,7 @@ public class AchievementTests
 
 			claim_ready(achievement);
 			CurrencyManager.add_amount(CurrencyType.Premium, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.Debug);
-			frames_until(() => achievement.IsReady);
+			GameFixture.frames_until(() => achievement.IsReady);
 			Assert.True(achievement.IsReady);
 			achievement.claim();
 

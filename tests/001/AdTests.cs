@@ -10,19 +10,11 @@ using Xunit;
 [Collection("Game")]
 public class AdTests
 {
-	static bool frames_until(Func<bool> done, int max = 900)
-	{
-		for (int i = 0; i < max && !done(); i++) {
-			GameFixture.frames(1);
-		}
-		return done();
-	}
-
 	/// <summary>Lets the ad network start (once the game is online) and any request in flight end.</summary>
 	static void settle()
 	{
-		Assert.True(frames_until(() => IronSourceAdapter.IsInitialized), "the ad network did not start");
-		Assert.True(frames_until(() => !AdSystem.IsBusy && UIManager.IncentRequester == null && !AdSystem.is_incentivized_active()));
+		Assert.True(GameFixture.frames_until(() => IronSourceAdapter.IsInitialized), "the ad network did not start");
+		Assert.True(GameFixture.frames_until(() => !AdSystem.IsBusy && UIManager.IncentRequester == null && !AdSystem.is_incentivized_active()));
 	}
 
 	[Fact]
@@ -36,14 +28,14 @@ public class AdTests
 
 		// No fill: the network answers the request failed, the game tells the player no video is ready.
 		UIManager.incent_redirect(screen, IncentType.Video);
-		Assert.True(frames_until(() => UIManager.IncentRequester == null));
+		Assert.True(GameFixture.frames_until(() => UIManager.IncentRequester == null));
 		Assert.True(PopupVideoNotReady.IsPending || PopupManager.is_active(typeof(PopupVideoNotReady)));
 		Assert.Equal(videos, IncentivizeManager.NumVideosWatched);
 
 		settle();
 		IronSourceDevicePlugin.TestNextAdFills = true;
 		UIManager.incent_redirect(screen, IncentType.Video);
-		Assert.True(frames_until(() => UIManager.IncentRequester == null));
+		Assert.True(GameFixture.frames_until(() => UIManager.IncentRequester == null));
 		Assert.Equal(videos + 1, IncentivizeManager.NumVideosWatched);
 	}
 
@@ -67,7 +59,7 @@ public class AdTests
 		AdSystem.OnInterstitialFailedEvent += on_failed;
 		try {
 			Assert.True(AdSystem.show_interstitial(PLACEMENT));
-			Assert.True(frames_until(() => failed != null));
+			Assert.True(GameFixture.frames_until(() => failed != null));
 		}
 		finally {
 			AdSystem.OnInterstitialFailedEvent -= on_failed;
@@ -76,18 +68,18 @@ public class AdTests
 		Assert.Equal("Failed", AdManager.LastStatus);
 		Assert.Equal(global, AdManager.GlobalFrequencyCapInterstitialsShownCount);
 
-		Assert.True(frames_until(() => !AdSystem.IsBusy));
+		Assert.True(GameFixture.frames_until(() => !AdSystem.IsBusy));
 		int expected_global = next_count(AdManager.GlobalFrequencyCapSecondsRemaining, global);
 		int expected_external = next_count(AdManager.ExternalFrequencyCapSecondsRemaining, external);
 		IronSourceDevicePlugin.TestNextAdFills = true;
 		Assert.True(AdSystem.show_interstitial(PLACEMENT));
-		Assert.True(frames_until(() => AdManager.LastStatus == "Dismissed"));
+		Assert.True(GameFixture.frames_until(() => AdManager.LastStatus == "Dismissed"));
 		Assert.Equal(expected_global, AdManager.GlobalFrequencyCapInterstitialsShownCount);
 		Assert.Equal(expected_external, AdManager.ExternalFrequencyCapInterstitialsShownCount);
 		Assert.True(AdManager.IsExternalInterstitialOnCooldown);
 
 		// The profile's global limiter allows one interstitial a minute, whatever the placement.
-		Assert.True(frames_until(() => !AdSystem.IsBusy));
+		Assert.True(GameFixture.frames_until(() => !AdSystem.IsBusy));
 		IronSourceDevicePlugin.TestNextAdFills = true;
 		Assert.False(AdSystem.show_interstitial("ScreenMapShow_External_Internal"));
 		IronSourceDevicePlugin.TestNextAdFills = false;

@@ -12,19 +12,10 @@ using Xunit;
 [Collection("Game")]
 public class DownloadTests
 {
-	static bool frames_until(Func<bool> done, int max = 3000)
-	{
-		for (int i = 0; i < max && !done(); i++) {
-			GameFixture.frames(1);
-			System.Threading.Thread.Sleep(1);
-		}
-		return done();
-	}
-
 	[Fact]
 	public void download_system_starts_with_the_game_and_is_ready_without_its_content_server()
 	{
-		Assert.True(frames_until(() => DownloadManager.Instance.IsSystemReady), "the download system did not start");
+		Assert.True(GameFixture.frames_until(() => DownloadManager.Instance.IsSystemReady), "the download system did not start");
 		Assert.True(Directory.Exists(DownloadManager.Instance.CacheDirectory));
 		Assert.Empty(DownloadManager.Instance.get_available_bundle_ids());
 		Assert.False(AssetBundleManager.is_available_on_disk(AssetBundleType.Tournaments));

@@ -32,6 +32,19 @@ public sealed class GameFixture
 		Assert.True(Main.IsGamePlayable, "the game did not become playable");
 	}
 
+	/// <summary>
+	/// Runs frames until the condition holds, at most the given number; each frame also gives the
+	/// stand-in servers, which answer in real time, a moment. Answers whether it holds.
+	/// </summary>
+	public static bool frames_until(Func<bool> done, int max = 3000)
+	{
+		for (int i = 0; i < max && !done(); i++) {
+			EngineLoop.Step();
+			System.Threading.Thread.Sleep(1);
+		}
+		return done();
+	}
+
 	/// <summary>Runs the engine's frame loop for the given number of frames.</summary>
 	public static void frames(int count)
 	{

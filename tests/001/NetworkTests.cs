@@ -15,15 +15,6 @@ public class NetworkTests
 {
 	const string PLAYER = "1001";
 
-	static bool frames_until(Func<bool> done, int max = 600)
-	{
-		for (int i = 0; i < max && !done(); i++) {
-			GameFixture.frames(1);
-			System.Threading.Thread.Sleep(2);
-		}
-		return done();
-	}
-
 	[Fact]
 	public void facebook_sign_in_tracks_the_login_and_the_cloud_save_round_trips_through_the_server()
 	{
@@ -39,16 +30,16 @@ public class NetworkTests
 		try {
 			// As the Facebook connecting popup does.
 			GCFacebookManager.Instance.login();
-			Assert.True(frames_until(() => CloudSaveHandler.IsAvailable && !CloudSaveHandler.IsRequestingHeader), "the login did not complete");
+			Assert.True(GameFixture.frames_until(() => CloudSaveHandler.IsAvailable && !CloudSaveHandler.IsRequestingHeader), "the login did not complete");
 			Assert.Equal(PLAYER, CloudSaveHandler.PrimaryId);
 			Assert.Contains(LeanplumFactory.SDK.TrackedEvents.Skip(tracked), e => e.Name.Contains("Facebook") && e.Name.Contains("Login"));
 
 			// The settings' cloud save: the game saves and posts its state; fetching it back finds it.
 			Main.IsSavingEnabled = true;
 			Main.save(true, true);
-			Assert.True(frames_until(() => CloudSaveHandler.LastPostedCloudId == PLAYER && !CloudSaveHandler.PendingPost), "the save was not posted");
+			Assert.True(GameFixture.frames_until(() => CloudSaveHandler.LastPostedCloudId == PLAYER && !CloudSaveHandler.PendingPost), "the save was not posted");
 			CloudSaveHandler.get_new_cloud_data();
-			Assert.True(frames_until(() => available), "the posted save did not come back");
+			Assert.True(GameFixture.frames_until(() => available), "the posted save did not come back");
 			Assert.True(CloudSaveHandler.HasCloudData);
 		}
 		finally {
@@ -56,7 +47,7 @@ public class NetworkTests
 			GCFacebookManager.Instance.logout();
 			FB.TestLoginAnswer = null;
 			FB.GraphResponder = null;
-			frames_until(() => !FB.IsLoggedIn);
+			GameFixture.frames_until(() => !FB.IsLoggedIn);
 		}
 	}
 
@@ -72,7 +63,7 @@ public class NetworkTests
 		GooglePlayGames.PlayGamesPlatform.TestSignInAnswer = new GooglePlayGames.PlayGamesLocalUser("g-1", "Player One", "token");
 		try {
 			GameSocialManager.login();
-			Assert.True(frames_until(() => GCGooglePlayGamesManager.Instance.IsLoggedIn), "the sign-in did not complete");
+			Assert.True(GameFixture.frames_until(() => GCGooglePlayGamesManager.Instance.IsLoggedIn), "the sign-in did not complete");
 			Assert.Contains(LeanplumFactory.SDK.TrackedEvents.Skip(tracked), e => e.Name.Contains("SignedIn") && e.Name.Contains("GooglePlayGames"));
 		}
 		finally {
@@ -98,12 +89,12 @@ public class NetworkTests
 			Action on_posted = () => posted = true;
 			GCCloudSaveManager.OnSaveStatePostSuccessEvent += on_posted;
 			GCCloudSaveManager.post_state(player, "CloudPatchZoo", Convert.ToBase64String(patch));
-			Assert.True(frames_until(() => posted), "the patch was not posted");
+			Assert.True(GameFixture.frames_until(() => posted), "the patch was not posted");
 			GCCloudSaveManager.OnSaveStatePostSuccessEvent -= on_posted;
 
 			// The game asks for patches (as at start and from the settings) and applies one (as the patch popup does).
 			CloudPatchHandler.get_new_cloud_data();
-			Assert.True(frames_until(() => available), "the patch was not fetched");
+			Assert.True(GameFixture.frames_until(() => available), "the patch was not fetched");
 			Assert.Equal("Sorry", CloudPatchHandler.MessageToUser);
 			var delta = Assert.Single(CloudPatchHandler.CurrencyDelta);
 			Assert.Equal(CurrencyType.Soft, delta.CurrencyType);
@@ -113,11 +104,11 @@ public class NetworkTests
 
 			// Applying it posted the cleared state: fetching again finds no patch.
 			available = false;
-			Assert.True(frames_until(() => !CloudPatchHandler.IsRequestingHeader));
-			frames_until(() => false, 30);
+			Assert.True(GameFixture.frames_until(() => !CloudPatchHandler.IsRequestingHeader));
+			GameFixture.frames_until(() => false, 30);
 			CloudPatchHandler.get_new_cloud_data();
-			Assert.True(frames_until(() => !CloudPatchHandler.IsRequestingHeader));
-			frames_until(() => available, 60);
+			Assert.True(GameFixture.frames_until(() => !CloudPatchHandler.IsRequestingHeader));
+			GameFixture.frames_until(() => available, 60);
 			Assert.False(available);
 		}
 		finally {

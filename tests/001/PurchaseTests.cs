@@ -17,19 +17,10 @@ public class PurchaseTests
 	}
 
 	/// <summary>Runs frames until the condition holds (the store and the server answer off the frame loop).</summary>
-	static bool frames_until(Func<bool> done, int max = 600)
-	{
-		for (int i = 0; i < max && !done(); i++) {
-			GameFixture.frames(1);
-			System.Threading.Thread.Sleep(2);
-		}
-		return done();
-	}
-
 	[Fact]
 	public void premium_purchase_pays_only_when_the_store_takes_payment_and_its_receipt_validates()
 	{
-		Assert.True(frames_until(() => IAPManager.Instance.ReadyForPurchases), "the store did not become ready");
+		Assert.True(GameFixture.frames_until(() => IAPManager.Instance.ReadyForPurchases), "the store did not become ready");
 		var product = premium_product();
 		Assert.NotNull(product.Offer);
 		double before = CurrencyManager.get_amount(CurrencyType.Premium);
@@ -51,7 +42,7 @@ public class PurchaseTests
 		try {
 			GoogleIAB.TestNextPurchaseSucceeds = true;
 			product.finalize_purchase(PurchaseType.Default);
-			Assert.True(frames_until(() => validated != null), "the receipt was not validated");
+			Assert.True(GameFixture.frames_until(() => validated != null), "the receipt was not validated");
 		}
 		finally {
 			IAPManager.on_receipt_validated_event -= on_validated;
@@ -72,7 +63,7 @@ public class PurchaseTests
 	[Fact]
 	public void a_receipt_reusing_a_purchase_token_is_refused_and_the_player_marked()
 	{
-		Assert.True(frames_until(() => IAPManager.Instance.ReadyForPurchases), "the store did not become ready");
+		Assert.True(GameFixture.frames_until(() => IAPManager.Instance.ReadyForPurchases), "the store did not become ready");
 		IAPOffer offer = premium_product().Offer;
 		string receipt = "{\"bundle_id\":\"" + AppIDs.PackageBundleID + "\",\"purchase_token\":\"" + Guid.NewGuid().ToString("N") + "\"}";
 		IAPReceipt first = null, second = null;
@@ -83,9 +74,9 @@ public class PurchaseTests
 		IAPReceiptManager.on_receipt_invalidated_event += on_invalidated;
 		try {
 			first = IAPReceiptManager.Instance.create_and_validate_receipt(receipt, offer.OfferID, offer, new Dictionary<string, string>(), null, IAPReceiptValidator.Platforms.Google);
-			Assert.True(frames_until(() => first_valid), "the first receipt was not validated");
+			Assert.True(GameFixture.frames_until(() => first_valid), "the first receipt was not validated");
 			second = IAPReceiptManager.Instance.create_and_validate_receipt(receipt, offer.OfferID, offer, new Dictionary<string, string>(), null, IAPReceiptValidator.Platforms.Google);
-			Assert.True(frames_until(() => second.validation_status != IAPReceipt.ValidationStatus.Pending), "the second receipt was not answered");
+			Assert.True(GameFixture.frames_until(() => second.validation_status != IAPReceipt.ValidationStatus.Pending), "the second receipt was not answered");
 		}
 		finally {
 			IAPReceiptManager.on_receipt_validated_event -= on_validated;
