@@ -28,7 +28,6 @@ public class AchievementTests
 		return next == null || !next.IsGoalReached;
 	}
 
-	/// <summary>Runs frames until the condition holds (the manager polls 5 s after setup, then every 2 s).</summary>
 	[Fact]
 	public void a_tier_reached_in_play_is_found_by_the_poll_and_its_claim_pays_premium()
 	{
