@@ -1,5 +1,6 @@
 // The contents of the Resources assets that the game's network parts load: the app's ids (AppIDs), the
-// store's offers on the IAPManager prefab, and the ad system's config (AdSystemConfig), built in code as
+// store's offers on the IAPManager prefab, the ad system's config (AdSystemConfig) and the achievements'
+// adapters (AchievementsAdapterConfig), built in code as
 // the engine would load them. Called from Scenes.register_assets, after the plain assets, which these
 // replace.
 using System;
@@ -20,9 +21,10 @@ public static class NetworkAssets
 		{ "ironsource_app_key", "stand-in" },
 	};
 
-	/// <summary>The app's id lists: the game's leaderboards as "its name:Google Play Games id".</summary>
+	/// <summary>The app's id lists: the game's leaderboards and achievements as "its name:Google Play Games id".</summary>
 	public static readonly Dictionary<string, List<string>> APP_ID_LISTS = new Dictionary<string, List<string>> {
 		{ "google_play_games_leaderboards", new List<string> { "Lifetime Animals Acquired:leaderboard_lifetime_animals_acquired" } },
+		{ "google_play_games_achievements", new List<string> { "Master of the Universe:achievement_master_of_the_universe" } },
 	};
 
 	public const string PLATFORM_NAME = "Android";
@@ -38,6 +40,15 @@ public static class NetworkAssets
 		EngineLoop.RegisterResource(AppIDs.ASSET_FILE_NAME, () => app_ids(PLATFORM_NAME));
 		EngineLoop.RegisterResource(IAPManager.IAP_ASSET_NAME, iap_manager);
 		EngineLoop.RegisterResource(AdSystemConfig.ASSET_FILE_NAME, ad_system_config);
+		EngineLoop.RegisterResource(AchievementsAdapterConfig.ASSET_FILE_NAME, achievements_adapter_config);
+	}
+
+	static UnityEngine.Object achievements_adapter_config()
+	{
+		var asset = ScriptableObject.CreateInstance<AchievementsAdapterConfig>();
+		asset.name = AchievementsAdapterConfig.ASSET_FILE_NAME;
+		((List<AchievementsAdapterBase>)get(asset, "m_achievements_adapters")).Add(ScriptableObject.CreateInstance<GooglePlayGamesAchievementsAdapter>());
+		return asset;
 	}
 
 	/// <summary>The AppIDs asset, with the ids under the given platform, which it answers as its own.</summary>

@@ -106,6 +106,8 @@ public class AchievementTests
 			achievement.claim();
 
 			Assert.True(AchievementsManager.Instance.is_achievement_completed(META));
+			GameFixture.frames(2);
+			Assert.Contains("achievement_master_of_the_universe", PlayGamesPlatform.Instance.UnlockedAchievements);
 		}
 		finally {
 			PlayGamesPlatform.TestSignInAnswer = null;
