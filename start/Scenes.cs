@@ -11,11 +11,15 @@ public static class Scenes
 	public const string LOADING = "Loading";
 	public const string MAIN = "Main";
 
+	/// <summary>How deep the scene references are wired: a screen's scroll view's grid is three objects down.</summary>
+	internal const int DEPTH = 4;
+
 	const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 	public static void register()
 	{
 		register_assets();
+		Prefabs.register();
 		EngineLoop.RegisterScene(LOADING, build_loading);
 		EngineLoop.RegisterScene(MAIN, build_main);
 	}
@@ -56,7 +60,7 @@ public static class Scenes
 			if (!type.IsAbstract && is_manager(type)) {
 				var manager = new GameObject(type.Name).AddComponent(type);
 				SceneData.read(manager);
-				wire(manager, 2);
+				wire(manager, DEPTH);
 			}
 		}
 	}
@@ -78,7 +82,7 @@ public static class Scenes
 
 	static T add<T>() where T : Component
 	{
-		return wire(new GameObject(typeof(T).Name).AddComponent<T>(), 2);
+		return wire(new GameObject(typeof(T).Name).AddComponent<T>(), DEPTH);
 	}
 
 	static void asset<T>(string name, Action<T> fill) where T : ScriptableObject
@@ -95,7 +99,7 @@ public static class Scenes
 	{
 		EngineLoop.RegisterResource(name, () => {
 			var prefab = EngineLoop.CreatePrefab(name);
-			wire(prefab.AddComponent<T>(), 2);
+			wire(prefab.AddComponent<T>(), DEPTH);
 			return prefab;
 		});
 	}
@@ -103,10 +107,13 @@ public static class Scenes
 	/// <summary>
 	/// Gives each serialized scene reference of the component that is still empty (a game object,
 	/// transform or component) a plain child object of its own, named after the field, as the scene
-	/// would hold it; the references of those go the given depth further.
+	/// would hold it; the references of those go the given depth further. A UI component's object
+	/// starts inactive. Each is marked validated, as the editor saves it.
 	/// </summary>
-	static T wire<T>(T component, int depth) where T : Component
+	internal static T wire<T>(T component, int depth) where T : Component
 	{
+		// The editor's validation marks every object saved in a scene or prefab (UIBase shows only those).
+		if (component is ValidationBehavior) set(component, "m_is_validated", true);
 		if (depth <= 0) return component;
 		for (var t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
 			foreach (var f in t.GetFields(FIELDS)) {
@@ -115,7 +122,11 @@ public static class Scenes
 				child.transform.SetParent(component.transform, false);
 				if (f.FieldType == typeof(GameObject)) f.SetValue(component, child);
 				else if (f.FieldType == typeof(Transform)) f.SetValue(component, child.transform);
-				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) f.SetValue(component, wire(child.AddComponent(f.FieldType), depth - 1));
+				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
+					// A UI object (screen, popup, HUD) is saved inactive: its show() activates it.
+					if (typeof(UIBase).IsAssignableFrom(f.FieldType)) child.SetActive(false);
+					f.SetValue(component, wire(child.AddComponent(f.FieldType), depth - 1));
+				}
 				else UnityEngine.Object.Destroy(child);
 			}
 		}
