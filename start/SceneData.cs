@@ -33,7 +33,8 @@ public static class SceneData
 
 	/// <summary>
 	/// A component that the data holds (a product, say) stands on a child object of its own, as in the
-	/// scene; "$component" names its class where the field's type is a base class.
+	/// scene; "$component" names its class where the field's type is a base class, "$active": false
+	/// marks an object saved inactive.
 	/// </summary>
 	class ChildComponents : JsonConverter
 	{
@@ -47,12 +48,15 @@ public static class SceneData
 				type = typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name);
 				data.Remove("$component");
 			}
+			var active = data["$active"];
+			data.Remove("$active");
 			var child = new GameObject(type.Name);
 			child.transform.SetParent(s_owner, false);
+			if (active != null) child.SetActive((bool)active);
 			var component = child.AddComponent(type);
 			var owner = s_owner;
 			s_owner = child.transform;
-			serializer.Populate(data.CreateReader(), component);
+			if (data.HasValues) serializer.Populate(data.CreateReader(), component);
 			s_owner = owner;
 			return component;
 		}

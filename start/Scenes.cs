@@ -108,7 +108,8 @@ public static class Scenes
 	/// Gives each serialized scene reference of the component that is still empty (a game object,
 	/// transform or component) a plain child object of its own, named after the field, as the scene
 	/// would hold it; the references of those go the given depth further. A UI component's object
-	/// starts inactive. Each is marked validated, as the editor saves it.
+	/// starts inactive. A component made so gets its scene data too. Each is marked validated, as the
+	/// editor saves it.
 	/// </summary>
 	internal static T wire<T>(T component, int depth) where T : Component
 	{
@@ -125,7 +126,9 @@ public static class Scenes
 				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
 					// A UI object (screen, popup, HUD) is saved inactive: its show() activates it.
 					if (typeof(UIBase).IsAssignableFrom(f.FieldType)) child.SetActive(false);
-					f.SetValue(component, wire(child.AddComponent(f.FieldType), depth - 1));
+					var reference = child.AddComponent(f.FieldType);
+					SceneData.read(reference);
+					f.SetValue(component, wire(reference, depth - 1));
 				}
 				else UnityEngine.Object.Destroy(child);
 			}
