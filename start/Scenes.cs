@@ -39,6 +39,7 @@ public static class Scenes
 		asset<NotificationManagerSettings>(NotificationManagerSettings.NOTIFICATION_SETTINGS_FILENAME, null);
 		asset<AchievementsAdapterConfig>(AchievementsAdapterConfig.ASSET_FILE_NAME, null);
 		asset<GCGooglePlayGamesManager>(GCGooglePlayGamesManager.GAMES_MANAGER_NAME, null);
+		text("Localization", "Resources/Localization.csv");
 		prefab<IAPManager>(IAPManager.IAP_ASSET_NAME);
 		prefab<GCFacebookManager>(GCFacebookManager.FACEBOOK_MANAGER_NAME);
 	}
@@ -93,6 +94,12 @@ public static class Scenes
 			fill?.Invoke(asset);
 			return asset;
 		});
+	}
+
+	/// <summary>A text asset: a file of the scene data folder.</summary>
+	static void text(string name, string file)
+	{
+		EngineLoop.RegisterResource(name, () => new TextAsset(System.IO.File.ReadAllBytes(System.IO.Path.Combine(SceneData.Folder, file))) { name = name });
 	}
 
 	static void prefab<T>(string name) where T : Component

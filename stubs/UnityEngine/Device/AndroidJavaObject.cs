@@ -1,7 +1,7 @@
 // Stand-in for the game engine's AndroidJavaObject: a handle to a Java object on the device. There is
-// no Java here: calls do nothing and answer the type's default (an empty string for a string), except
-// that a call answering a Java object answers another stand-in handle, so the callers' chains of calls
-// keep working.
+// no Java here: calls do nothing and answer the type's default (an empty string for a string, an empty
+// array for an array: nothing received), except that a call answering a Java object answers another
+// stand-in handle, so the callers' chains of calls keep working.
 using System;
 
 namespace UnityEngine
@@ -29,6 +29,7 @@ namespace UnityEngine
 			if (typeof(T) == typeof(AndroidJavaClass)) return (T)(object)new AndroidJavaClass(m_class_name + "." + member);
 			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(m_class_name + "." + member);
 			if (typeof(T) == typeof(string)) return (T)(object)string.Empty;
+			if (typeof(T).IsArray) return (T)(object)Array.CreateInstance(typeof(T).GetElementType(), 0);
 			return default(T);
 		}
 	}
