@@ -131,7 +131,7 @@ public static class Scenes
 				if (f.FieldType == typeof(GameObject)) f.SetValue(component, child);
 				else if (f.FieldType == typeof(Transform)) f.SetValue(component, child.transform);
 				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
-					// A UI object (screen, popup, HUD) is saved inactive: its show() activates it.
+					// A screen, popup or HUD part waits inactive in the scene until the game shows it (UIBase.show).
 					if (typeof(UIBase).IsAssignableFrom(f.FieldType)) child.SetActive(false);
 					var reference = child.AddComponent(f.FieldType);
 					SceneData.read(reference);
