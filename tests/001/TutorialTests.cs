@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Tutorials: the intro starts with the game, a step completes on its tap and hands on to the next,
+/// and saving opens once the intro is complete.
+/// </summary>
+[Collection("Game")]
+public class TutorialTests
+{
+	[Fact]
+	public void the_intro_runs_from_the_start_and_its_completion_enables_saving()
+	{
+		// The game shows the intro's first step at start, over the map; nothing is saved yet.
+		var intro = TutorialManager.get_active() as TutorialIntro_00;
+		Assert.NotNull(intro);
+		Assert.True(intro.gameObject.activeSelf);
+		Assert.False(Main.IsSavingEnabled);
+
+		// A tap on its text completes it and the next step (choosing the first animal) comes up.
+		intro.on_text_step_click();
+		GameFixture.frames(30);
+		Assert.True(TutorialManager.is_complete<TutorialIntro_00>());
+		Assert.IsType<TutorialIntro_01>(TutorialManager.get_active());
+
+		// The rest of the chain completed (here through the game's own skip of a chain): saving opens
+		// and the game writes its save when it goes to the background.
+		TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
+		GameFixture.frames(30);
+		Assert.Null(TutorialManager.get_active());
+		Assert.True(TutorialManager.is_complete<TutorialIntro_08>());
+		Assert.True(Main.IsSavingEnabled);
+
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		GameFixture.frames(5);
+		Assert.True(File.Exists(Path.Combine(GameFixture.DataPath, "ZooSave.sav")));
+	}
+
+}

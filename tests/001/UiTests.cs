@@ -1,0 +1,73 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The UI flow: screens and popups come up from their prefabs through their managers, stack, and go
+/// back; alerts follow the state they watch.
+/// </summary>
+[Collection("Game")]
+public class UiTests
+{
+	[Fact]
+	public void a_screen_shown_through_the_screen_manager_comes_up_and_back_returns_to_the_map()
+	{
+		ScreenManager.show<ScreenSettings>(UISource.Invalid);
+		GameFixture.frames(10);
+
+		var screen = ScreenManager.get_active();
+		Assert.IsType<ScreenSettings>(screen);
+		Assert.True(screen.gameObject.activeSelf);
+		// A core screen closes the map under it.
+		Assert.False(ScreenManager.is_active<ScreenMap>());
+
+		Assert.True(ScreenManager.navigate_backwards());
+		GameFixture.frames(10);
+		Assert.False(screen.gameObject.activeSelf);
+		Assert.IsType<ScreenMap>(ScreenManager.get_active());
+	}
+
+	[Fact]
+	public void a_popup_over_a_popup_hides_it_until_back_closes_the_top_one()
+	{
+		PopupManager.show<PopupGenericMessage>("TITLE", "MESSAGE");
+		GameFixture.frames(5);
+		var first = PopupManager.get_active();
+		Assert.IsType<PopupGenericMessage>(first);
+
+		PopupManager.show<PopupNoInternet>(UISource.Invalid);
+		GameFixture.frames(5);
+		var second = PopupManager.get_active();
+		Assert.IsType<PopupNoInternet>(second);
+		Assert.True(first.IsTombstoned);
+		Assert.False(first.gameObject.activeSelf);
+
+		PopupManager.navigate_backwards();
+		GameFixture.frames(5);
+		Assert.False(second.gameObject.activeSelf);
+		Assert.Same(first, PopupManager.get_active());
+		Assert.True(first.gameObject.activeSelf);
+
+		PopupManager.navigate_backwards();
+		GameFixture.frames(5);
+		Assert.Null(PopupManager.get_active());
+		Assert.False(PopupManager.is_any_active());
+	}
+
+	[Fact]
+	public void a_popup_asked_for_with_too_few_arguments_stays_hidden()
+	{
+		PopupManager.show<PopupGenericMessage>("TITLE");
+		GameFixture.frames(5);
+		Assert.False(PopupManager.is_active<PopupGenericMessage>());
+	}
+
+	[Fact]
+	public void the_reward_crate_alert_follows_the_crate_keys_held()
+	{
+		int before = AlertManager.get_num_active(AlertType.RewardCrate);
+		CurrencyManager.add_amount(CurrencyType.CrateKey, 1000000, CurrencySource.Debug);
+		int after = AlertManager.get_num_active(AlertType.RewardCrate);
+		Assert.True(after > before, $"alert {before} -> {after}");
+	}
+}
