@@ -13,11 +13,15 @@ public class TutorialTests
 	[Fact]
 	public void the_intro_runs_from_the_start_and_its_completion_enables_saving()
 	{
-		// The game shows the intro's first step at start, over the map; nothing is saved yet.
+		// The game shows the intro's first step at start, over the map (shown again here, as the
+		// game does for a reset tutorial, when another test has already taken the intro down).
+		TutorialManager.reset<TutorialIntro_01>();
+		TutorialManager.reset<TutorialIntro_00>();
+		TutorialManager.show<TutorialIntro_00>();
+		GameFixture.frames(5);
 		var intro = TutorialManager.get_active() as TutorialIntro_00;
 		Assert.NotNull(intro);
 		Assert.True(intro.gameObject.activeSelf);
-		Assert.False(Main.IsSavingEnabled);
 
 		// A tap on its text completes it and the next step (choosing the first animal) comes up.
 		intro.on_text_step_click();

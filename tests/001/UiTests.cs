@@ -63,6 +63,24 @@ public class UiTests
 	}
 
 	[Fact]
+	public void a_toast_comes_up_on_its_side_once_nothing_covers_the_map()
+	{
+		// The toasts wait while a tutorial is up and until the game unlocks the toaster (the perks
+		// tutorial's end); a new membership level then brings up its toast on the right.
+		TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
+		TutorialManager.skip<TutorialPerks_05>();
+		GameFixture.frames(30);
+		Assert.True(Toaster.IsUnlocked);
+
+		CurrencyManager.add_amount(CurrencyType.VIP, 50000, CurrencySource.Debug);
+		Assert.True(VIPManager.IsNewLevel);
+		GameFixture.frames(90);
+		var toast = HUD.Toaster.get_toast_active(Toaster.Side.Right);
+		Assert.IsType<ToastVIPStatus>(toast);
+		Assert.True(toast.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void the_reward_crate_alert_follows_the_crate_keys_held()
 	{
 		int before = AlertManager.get_num_active(AlertType.RewardCrate);
