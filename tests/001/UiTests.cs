@@ -55,6 +55,28 @@ public class UiTests
 	}
 
 	[Fact]
+	public void a_reward_is_claimed_at_once_and_its_popup_queued_until_no_tutorial_covers_the_map()
+	{
+		TutorialManager.reset<TutorialIntro_00>();
+		TutorialManager.show<TutorialIntro_00>();
+		GameFixture.frames(5);
+		Assert.NotNull(TutorialManager.get_active());
+		double keys = CurrencyManager.get_amount(CurrencyType.CrateKey);
+
+		PopupManager.handle_reward(new RewardCurrency(CurrencyType.CrateKey, 5, RewardSource.DailyGift, TierType.Bronze, false), false, UISource.Invalid);
+		Assert.Equal(keys + 5, CurrencyManager.get_amount(CurrencyType.CrateKey));
+		GameFixture.frames(60);
+		Assert.False(PopupManager.is_active<PopupReward>());
+
+		TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
+		GameFixture.frames(60);
+		Assert.True(PopupManager.is_active<PopupReward>());
+		PopupManager.navigate_backwards();
+		GameFixture.frames(10);
+		Assert.False(PopupManager.is_any_active());
+	}
+
+	[Fact]
 	public void a_popup_asked_for_with_too_few_arguments_stays_hidden()
 	{
 		PopupManager.show<PopupGenericMessage>("TITLE");
