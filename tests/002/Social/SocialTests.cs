@@ -35,19 +35,20 @@ public class SocialTests : IDisposable
 		return GCFacebookManager.Instance;
 	}
 
-	private static GCGooglePlayGamesManager play_games()
+	/// <summary>A newly started Google Play Games manager (as loaded from its asset), signed out, with automatic sign-in allowed.</summary>
+	public static GCGooglePlayGamesManager play_games()
 	{
-		if (GCGooglePlayGamesManager.Instance == null)
-		{
-			EngineLoop.RegisterResource(GCGooglePlayGamesManager.GAMES_MANAGER_NAME, ScriptableObject.CreateInstance<GCGooglePlayGamesManager>());
-		}
-
+		PlayGamesPlatform.Instance.SignOut();
+		PlayerPrefs.DeleteKey("GCGooglePlayGamesManager.AutoSignInAvailable");
+		World.set_static(typeof(GCGooglePlayGamesManager), "s_instance", null);
+		EngineLoop.RegisterResource(GCGooglePlayGamesManager.GAMES_MANAGER_NAME, ScriptableObject.CreateInstance<GCGooglePlayGamesManager>());
 		return GCGooglePlayGamesManager.Instance;
 	}
 
 	[Fact]
 	public void facebook_login_fails_while_signed_out_and_loads_the_user_once_signed_in()
 	{
+		World.app_ids("GooglePlay", new Dictionary<string, string> { { "facebook_id", "fb-app" } });
 		GCFacebookManager manager = facebook();
 		Action<string> failed = e => m_events.Add("failed");
 		Action done = () => m_events.Add("logged in");
