@@ -111,9 +111,8 @@ public class WidgetStarRarity : WidgetBase
 		if (m_grid_rarity_stars != null && m_rarity_stars != null)
 		{
 			// The rarity enum's integer value is the star count, clamped to the number of star
-			// slots; e.g. rarity 4 with 6 slots lights 4 and hides 2. Invalid lights none if its
-			// value is zero or below.
-			int num_stars = Mathf.Min((int)m_rarity, m_rarity_stars.Length);
+			// slots; e.g. rarity 4 with 6 slots lights 4 and hides 2. Invalid (-1) lights none.
+			int num_stars = Mathf.Clamp((int)m_rarity, 0, m_rarity_stars.Length);
 			for (int i = 0; i < num_stars; i++)
 			{
 				NGUITools.SetActive(m_rarity_stars[i], true);
