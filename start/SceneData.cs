@@ -21,28 +21,40 @@ public static class SceneData
 
 	static Transform s_owner;
 
-	/// <summary>Reads the component's data file into its serialized fields, where there is one.</summary>
-	public static void read(Component target)
+	/// <summary>
+	/// Reads the component's (or asset's) data file into its serialized fields, where there is one.
+	/// "$children" lists components that stand on child objects of the component's own, which no
+	/// field names (the scene holds them for GetComponentsInChildren).
+	/// </summary>
+	public static void read(UnityEngine.Object target)
 	{
 		string path = Path.Combine(Folder, target.GetType().Name + ".json");
 		if (File.Exists(path)) {
-			s_owner = target.transform;
-			JsonConvert.PopulateObject(File.ReadAllText(path), target, SETTINGS);
+			s_owner = (target as Component)?.transform;
+			var data = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(path));
+			var children = data["$children"];
+			data.Remove("$children");
+			var serializer = JsonSerializer.Create(SETTINGS);
+			if (children != null) {
+				foreach (var child in children) serializer.Deserialize(child.CreateReader(), typeof(Component));
+			}
+			serializer.Populate(data.CreateReader(), target);
 		}
 	}
 
 	/// <summary>
 	/// A component that the data holds (a product, say) stands on a child object of its own, as in the
 	/// scene; "$component" names its class where the field's type is a base class, "$active": false
-	/// marks an object saved inactive.
+	/// marks an object saved inactive. A game object that an asset holds is a prefab with that component.
 	/// </summary>
 	class ChildComponents : JsonConverter
 	{
-		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type); }
+		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject); }
 
 		public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer)
 		{
 			var data = Newtonsoft.Json.Linq.JObject.Load(reader);
+			bool is_game_object = type == typeof(GameObject);
 			var name = (string)data["$component"];
 			if (name != null) {
 				type = typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name);
@@ -50,7 +62,7 @@ public static class SceneData
 			}
 			var active = data["$active"];
 			data.Remove("$active");
-			var child = new GameObject(type.Name);
+			var child = s_owner == null && is_game_object ? EngineLoop.CreatePrefab(type.Name) : new GameObject(type.Name);
 			child.transform.SetParent(s_owner, false);
 			if (active != null) child.SetActive((bool)active);
 			var component = child.AddComponent(type);
@@ -58,7 +70,7 @@ public static class SceneData
 			s_owner = child.transform;
 			if (data.HasValues) serializer.Populate(data.CreateReader(), component);
 			s_owner = owner;
-			return component;
+			return is_game_object ? (object)child : component;
 		}
 
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }

@@ -91,6 +91,7 @@ public static class Scenes
 		EngineLoop.RegisterResource(name, () => {
 			var asset = ScriptableObject.CreateInstance<T>();
 			asset.name = name;
+			SceneData.read(asset);
 			fill?.Invoke(asset);
 			return asset;
 		});
