@@ -28,6 +28,21 @@ public class UiTests
 	}
 
 	[Fact]
+	public void a_screen_with_a_title_loads_behind_the_transition_and_comes_up_once_loaded()
+	{
+		ScreenManager.show<ScreenShop>(UISource.Invalid);
+		Assert.True(ScreenManager.IsInstantiating);
+		Assert.True(ScreenManager.IsTransitionActive);
+		GameFixture.frames(10);
+
+		Assert.False(ScreenManager.IsInstantiating);
+		Assert.IsType<ScreenShop>(ScreenManager.get_active());
+		ScreenManager.navigate_backwards();
+		GameFixture.frames(10);
+		Assert.IsType<ScreenMap>(ScreenManager.get_active());
+	}
+
+	[Fact]
 	public void a_popup_over_a_popup_hides_it_until_back_closes_the_top_one()
 	{
 		PopupManager.show<PopupGenericMessage>("TITLE", "MESSAGE");

@@ -64,8 +64,9 @@ namespace UnityEngine
 
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
+			// As in the engine, an asynchronous load is never done on the frame that asks for it.
 			ResourceRequest request = new ResourceRequest(Load(path, type));
-			request.set_done();
+			EngineLoop.done_next_frame(request);
 			return request;
 		}
 

@@ -85,6 +85,7 @@ namespace UnityEngine
 		private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		private static readonly List<(Object obj, float time)> s_destroys = new List<(Object, float)>();
 		private static readonly ConcurrentQueue<AsyncOperation> s_async_done = new ConcurrentQueue<AsyncOperation>();
+		private static readonly List<AsyncOperation> s_done_next_frame = new List<AsyncOperation>();
 		private static readonly Dictionary<string, Func<Object>> s_resources = new Dictionary<string, Func<Object>>(StringComparer.OrdinalIgnoreCase);
 		private static readonly Dictionary<string, Object> s_loaded_resources = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		private static readonly Stopwatch s_clock = Stopwatch.StartNew();
@@ -208,6 +209,7 @@ namespace UnityEngine
 				}
 
 				s_tick++;
+				complete_next_frame_operations();
 				raise_async_completed();
 				resume_coroutines(false);
 
@@ -413,6 +415,19 @@ namespace UnityEngine
 		internal static void async_done(AsyncOperation op)
 		{
 			s_async_done.Enqueue(op);
+		}
+
+		/// <summary>The operation is done at the start of the next frame.</summary>
+		internal static void done_next_frame(AsyncOperation op)
+		{
+			s_done_next_frame.Add(op);
+		}
+
+		private static void complete_next_frame_operations()
+		{
+			AsyncOperation[] ops = s_done_next_frame.ToArray();
+			s_done_next_frame.Clear();
+			foreach (AsyncOperation op in ops) op.set_done();
 		}
 
 		private static void raise_async_completed()
