@@ -42,6 +42,7 @@ public static class Scenes
 		text("Localization", "Resources/Localization.csv");
 		prefab<IAPManager>(IAPManager.IAP_ASSET_NAME);
 		prefab<GCFacebookManager>(GCFacebookManager.FACEBOOK_MANAGER_NAME);
+		NetworkAssets.register();
 	}
 
 	static void build_loading()
