@@ -15,6 +15,7 @@ public class TutorialTests
 	{
 		// The game shows the intro's first step at start, over the map (shown again here, as the
 		// game does for a reset tutorial, when another test has already taken the intro down).
+		bool saving = Main.IsSavingEnabled;
 		TutorialManager.reset<TutorialIntro_01>();
 		TutorialManager.reset<TutorialIntro_00>();
 		TutorialManager.show<TutorialIntro_00>();
@@ -31,16 +32,24 @@ public class TutorialTests
 
 		// The rest of the chain completed (here through the game's own skip of a chain): saving opens
 		// and the game writes its save when it goes to the background.
-		TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
-		GameFixture.frames(30);
-		Assert.Null(TutorialManager.get_active());
-		Assert.True(TutorialManager.is_complete<TutorialIntro_08>());
-		Assert.True(Main.IsSavingEnabled);
+		try
+		{
+			TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
+			GameFixture.frames(30);
+			Assert.Null(TutorialManager.get_active());
+			Assert.True(TutorialManager.is_complete<TutorialIntro_08>());
+			Assert.True(Main.IsSavingEnabled);
 
-		EngineLoop.Pause(true);
-		EngineLoop.Pause(false);
-		GameFixture.frames(5);
-		Assert.True(File.Exists(Path.Combine(GameFixture.DataPath, "ZooSave.sav")));
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
+			GameFixture.frames(5);
+			Assert.True(File.Exists(Path.Combine(GameFixture.DataPath, "ZooSave.sav")));
+		}
+		finally
+		{
+			// The other tests that share the game keep it as it was.
+			Main.IsSavingEnabled = saving;
+		}
 	}
 
 }

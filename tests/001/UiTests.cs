@@ -9,6 +9,19 @@ using Xunit;
 [Collection("Game")]
 public class UiTests
 {
+	/// <summary>
+	/// Takes the intro down as the game's skip of a chain does (and skips the given tutorial too);
+	/// saving, which the intro's completion opens, is left as it was for the other tests that share
+	/// the game.
+	/// </summary>
+	static void skip_intro(Action skip = null)
+	{
+		bool saving = Main.IsSavingEnabled;
+		TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
+		skip?.Invoke();
+		Main.IsSavingEnabled = saving;
+	}
+
 	[Fact]
 	public void a_screen_shown_through_the_screen_manager_comes_up_and_back_returns_to_the_map()
 	{
@@ -72,8 +85,10 @@ public class UiTests
 	[Fact]
 	public void a_reward_is_claimed_at_once_and_its_popup_queued_until_no_tutorial_covers_the_map()
 	{
+		bool saving = Main.IsSavingEnabled;
 		TutorialManager.reset<TutorialIntro_00>();
 		TutorialManager.show<TutorialIntro_00>();
+		Main.IsSavingEnabled = saving;
 		GameFixture.frames(5);
 		Assert.NotNull(TutorialManager.get_active());
 		double keys = CurrencyManager.get_amount(CurrencyType.CrateKey);
@@ -83,7 +98,7 @@ public class UiTests
 		GameFixture.frames(60);
 		Assert.False(PopupManager.is_active<PopupReward>());
 
-		TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
+		skip_intro();
 		GameFixture.frames(60);
 		Assert.True(PopupManager.is_active<PopupReward>());
 		PopupManager.navigate_backwards();
@@ -104,8 +119,7 @@ public class UiTests
 	{
 		// The toasts wait while a tutorial is up and until the game unlocks the toaster (the perks
 		// tutorial's end); a new membership level then brings up its toast on the right.
-		TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
-		TutorialManager.skip<TutorialPerks_05>();
+		skip_intro(TutorialManager.skip<TutorialPerks_05>);
 		GameFixture.frames(30);
 		Assert.True(Toaster.IsUnlocked);
 
