@@ -106,6 +106,30 @@ public class UiTests
 		Assert.False(PopupManager.is_any_active());
 	}
 
+	static void press_back()
+	{
+		Input.SetKey(KeyCode.Escape, true);
+		GameFixture.frames(1);
+		Input.SetKey(KeyCode.Escape, false);
+		GameFixture.frames(10);
+	}
+
+	[Fact]
+	public void the_back_key_closes_the_top_popup_then_the_screen()
+	{
+		skip_intro();
+		ScreenManager.show<ScreenSettings>(UISource.Invalid);
+		GameFixture.frames(10);
+		PopupManager.show<PopupNoInternet>(UISource.Invalid);
+		GameFixture.frames(5);
+
+		press_back();
+		Assert.False(PopupManager.is_any_active());
+		Assert.IsType<ScreenSettings>(ScreenManager.get_active());
+		press_back();
+		Assert.IsType<ScreenMap>(ScreenManager.get_active());
+	}
+
 	[Fact]
 	public void a_popup_asked_for_with_too_few_arguments_stays_hidden()
 	{
