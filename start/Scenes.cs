@@ -18,6 +18,7 @@ public static class Scenes
 
 	public static void register()
 	{
+		EngineLoop.ResourcesPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 		register_assets();
 		Prefabs.register();
 		EngineLoop.RegisterScene(LOADING, build_loading);
