@@ -26,20 +26,28 @@ public static class SceneData
 	/// "$children" lists components that stand on child objects of the component's own, which no
 	/// field names (the scene holds them for GetComponentsInChildren).
 	/// </summary>
+	/// A base class's file holds what its subclasses share and is read first.
 	public static void read(UnityEngine.Object target)
 	{
-		string path = Path.Combine(Folder, target.GetType().Name + ".json");
-		if (File.Exists(path)) {
-			s_owner = (target as Component)?.transform;
-			var data = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(path));
-			var children = data["$children"];
-			data.Remove("$children");
-			var serializer = JsonSerializer.Create(SETTINGS);
-			if (children != null) {
-				foreach (var child in children) serializer.Deserialize(child.CreateReader(), typeof(Component));
+		var types = new List<Type>();
+		for (var t = target.GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType) types.Insert(0, t);
+		foreach (var type in types) {
+			string path = Path.Combine(Folder, type.Name + ".json");
+			if (File.Exists(path)) {
+				s_owner = (target as Component)?.transform;
+				populate(Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(path)), target, JsonSerializer.Create(SETTINGS));
 			}
-			serializer.Populate(data.CreateReader(), target);
 		}
+	}
+
+	static void populate(Newtonsoft.Json.Linq.JObject data, object target, JsonSerializer serializer)
+	{
+		var children = data["$children"];
+		data.Remove("$children");
+		if (children != null) {
+			foreach (var child in children) Scenes.wire((Component)serializer.Deserialize(child.CreateReader(), typeof(Component)), Scenes.DEPTH - 1);
+		}
+		if (data.HasValues) serializer.Populate(data.CreateReader(), target);
 	}
 
 	/// <summary>
@@ -68,7 +76,7 @@ public static class SceneData
 			var component = child.AddComponent(type);
 			var owner = s_owner;
 			s_owner = child.transform;
-			if (data.HasValues) serializer.Populate(data.CreateReader(), component);
+			populate(data, component, serializer);
 			s_owner = owner;
 			return is_game_object ? (object)child : component;
 		}

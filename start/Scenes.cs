@@ -128,7 +128,14 @@ public static class Scenes
 		if (depth <= 0) return component;
 		for (var t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
 			foreach (var f in t.GetFields(FIELDS)) {
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(component) as UnityEngine.Object != null) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+				var value = f.GetValue(component) as UnityEngine.Object;
+				if (value != null) {
+					// A child that the scene data made has its own references wired as well.
+					var made = value as Component;
+					if (made != null && made.transform.parent == component.transform) wire(made, depth - 1);
+					continue;
+				}
 				var child = new GameObject(f.Name.TrimStart('m', '_'));
 				child.transform.SetParent(component.transform, false);
 				if (f.FieldType == typeof(GameObject)) f.SetValue(component, child);

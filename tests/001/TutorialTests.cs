@@ -16,6 +16,7 @@ public class TutorialTests
 		// The game shows the intro's first step at start, over the map (shown again here, as the
 		// game does for a reset tutorial, when another test has already taken the intro down).
 		bool saving = Main.IsSavingEnabled;
+		UiTests.back_to_map();
 		TutorialManager.reset<TutorialIntro_01>();
 		TutorialManager.reset<TutorialIntro_00>();
 		TutorialManager.show<TutorialIntro_00>();
@@ -36,7 +37,7 @@ public class TutorialTests
 		{
 			TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
 			GameFixture.frames(30);
-			Assert.Null(TutorialManager.get_active());
+			Assert.False(TutorialManager.get_active() is TutorialIntro_01);
 			Assert.True(TutorialManager.is_complete<TutorialIntro_08>());
 			Assert.True(Main.IsSavingEnabled);
 

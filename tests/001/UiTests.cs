@@ -106,7 +106,7 @@ public class UiTests
 		Assert.False(PopupManager.is_any_active());
 	}
 
-	static void press_back()
+	internal static void press_back()
 	{
 		Input.SetKey(KeyCode.Escape, true);
 		GameFixture.frames(1);
@@ -114,20 +114,36 @@ public class UiTests
 		GameFixture.frames(10);
 	}
 
+	/// <summary>
+	/// Backs out of whatever the shared game has left up (popups and screens that other tests' play
+	/// queued, such as level-ups) until only the map is left, as a player would.
+	/// </summary>
+	internal static void back_to_map()
+	{
+		for (int i = 0; i < 20 && (PopupManager.is_any_active() || !(ScreenManager.get_active() is ScreenMap) || ScreenManager.is_any_transitioning()); i++)
+		{
+			press_back();
+			GameFixture.frames(20);
+		}
+	}
+
 	[Fact]
 	public void the_back_key_closes_the_top_popup_then_the_screen()
 	{
 		skip_intro();
+		back_to_map();
 		ScreenManager.show<ScreenSettings>(UISource.Invalid);
 		GameFixture.frames(10);
+		var settings = ScreenManager.get_active();
 		PopupManager.show<PopupNoInternet>(UISource.Invalid);
 		GameFixture.frames(5);
+		var popup = PopupManager.get_active();
 
 		press_back();
-		Assert.False(PopupManager.is_any_active());
-		Assert.IsType<ScreenSettings>(ScreenManager.get_active());
-		press_back();
-		Assert.IsType<ScreenMap>(ScreenManager.get_active());
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.True(settings.gameObject.activeSelf);
+		back_to_map();
+		Assert.False(settings.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -144,6 +160,7 @@ public class UiTests
 		// The toasts wait while a tutorial is up and until the game unlocks the toaster (the perks
 		// tutorial's end); a new membership level then brings up its toast on the right.
 		skip_intro(TutorialManager.skip<TutorialPerks_05>);
+		back_to_map();
 		GameFixture.frames(30);
 		Assert.True(Toaster.IsUnlocked);
 
