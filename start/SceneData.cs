@@ -21,40 +21,64 @@ public static class SceneData
 
 	static Transform s_owner;
 
-	/// <summary>Reads the component's data file into its serialized fields, where there is one.</summary>
-	public static void read(Component target)
+	/// <summary>
+	/// Reads the component's (or asset's) data file into its serialized fields, where there is one.
+	/// "$children" lists components that stand on child objects of the component's own, which no
+	/// field names (the scene holds them for GetComponentsInChildren).
+	/// </summary>
+	/// A base class's file holds what its subclasses share and is read first.
+	public static void read(UnityEngine.Object target)
 	{
-		string path = Path.Combine(Folder, target.GetType().Name + ".json");
-		if (File.Exists(path)) {
-			s_owner = target.transform;
-			JsonConvert.PopulateObject(File.ReadAllText(path), target, SETTINGS);
+		var types = new List<Type>();
+		for (var t = target.GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType) types.Insert(0, t);
+		foreach (var type in types) {
+			string path = Path.Combine(Folder, type.Name + ".json");
+			if (File.Exists(path)) {
+				s_owner = (target as Component)?.transform;
+				populate(Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(path)), target, JsonSerializer.Create(SETTINGS));
+			}
 		}
+	}
+
+	static void populate(Newtonsoft.Json.Linq.JObject data, object target, JsonSerializer serializer)
+	{
+		var children = data["$children"];
+		data.Remove("$children");
+		if (children != null) {
+			foreach (var child in children) Scenes.wire((Component)serializer.Deserialize(child.CreateReader(), typeof(Component)), Scenes.DEPTH - 1);
+		}
+		if (data.HasValues) serializer.Populate(data.CreateReader(), target);
 	}
 
 	/// <summary>
 	/// A component that the data holds (a product, say) stands on a child object of its own, as in the
-	/// scene; "$component" names its class where the field's type is a base class.
+	/// scene; "$component" names its class where the field's type is a base class, "$active": false
+	/// marks an object saved inactive. A game object that an asset holds is a prefab with that component.
 	/// </summary>
 	class ChildComponents : JsonConverter
 	{
-		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type); }
+		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject); }
 
 		public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer)
 		{
 			var data = Newtonsoft.Json.Linq.JObject.Load(reader);
+			bool is_game_object = type == typeof(GameObject);
 			var name = (string)data["$component"];
 			if (name != null) {
 				type = typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name);
 				data.Remove("$component");
 			}
-			var child = new GameObject(type.Name);
+			var active = data["$active"];
+			data.Remove("$active");
+			var child = s_owner == null && is_game_object ? EngineLoop.CreatePrefab(type.Name) : new GameObject(type.Name);
 			child.transform.SetParent(s_owner, false);
+			if (active != null) child.SetActive((bool)active);
 			var component = child.AddComponent(type);
 			var owner = s_owner;
 			s_owner = child.transform;
-			serializer.Populate(data.CreateReader(), component);
+			populate(data, component, serializer);
 			s_owner = owner;
-			return component;
+			return is_game_object ? (object)child : component;
 		}
 
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
