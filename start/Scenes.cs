@@ -11,11 +11,16 @@ public static class Scenes
 	public const string LOADING = "Loading";
 	public const string MAIN = "Main";
 
+	/// <summary>How deep the scene references are wired: a screen's scroll view's grid is three objects down.</summary>
+	internal const int DEPTH = 4;
+
 	const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 	public static void register()
 	{
+		EngineLoop.ResourcesPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 		register_assets();
+		Prefabs.register();
 		EngineLoop.RegisterScene(LOADING, build_loading);
 		EngineLoop.RegisterScene(MAIN, build_main);
 	}
@@ -35,6 +40,7 @@ public static class Scenes
 		asset<NotificationManagerSettings>(NotificationManagerSettings.NOTIFICATION_SETTINGS_FILENAME, null);
 		asset<AchievementsAdapterConfig>(AchievementsAdapterConfig.ASSET_FILE_NAME, null);
 		asset<GCGooglePlayGamesManager>(GCGooglePlayGamesManager.GAMES_MANAGER_NAME, null);
+		text("Localization", "Resources/Localization.csv");
 		prefab<IAPManager>(IAPManager.IAP_ASSET_NAME);
 		prefab<GCFacebookManager>(GCFacebookManager.FACEBOOK_MANAGER_NAME);
 		NetworkAssets.register();
@@ -57,7 +63,7 @@ public static class Scenes
 			if (!type.IsAbstract && is_manager(type)) {
 				var manager = new GameObject(type.Name).AddComponent(type);
 				SceneData.read(manager);
-				wire(manager, 2);
+				wire(manager, DEPTH);
 			}
 		}
 	}
@@ -79,7 +85,7 @@ public static class Scenes
 
 	static T add<T>() where T : Component
 	{
-		return wire(new GameObject(typeof(T).Name).AddComponent<T>(), 2);
+		return wire(new GameObject(typeof(T).Name).AddComponent<T>(), DEPTH);
 	}
 
 	static void asset<T>(string name, Action<T> fill) where T : ScriptableObject
@@ -87,16 +93,23 @@ public static class Scenes
 		EngineLoop.RegisterResource(name, () => {
 			var asset = ScriptableObject.CreateInstance<T>();
 			asset.name = name;
+			SceneData.read(asset);
 			fill?.Invoke(asset);
 			return asset;
 		});
+	}
+
+	/// <summary>A text asset: a file of the scene data folder.</summary>
+	static void text(string name, string file)
+	{
+		EngineLoop.RegisterResource(name, () => new TextAsset(System.IO.File.ReadAllBytes(System.IO.Path.Combine(SceneData.Folder, file))) { name = name });
 	}
 
 	static void prefab<T>(string name) where T : Component
 	{
 		EngineLoop.RegisterResource(name, () => {
 			var prefab = EngineLoop.CreatePrefab(name);
-			wire(prefab.AddComponent<T>(), 2);
+			wire(prefab.AddComponent<T>(), DEPTH);
 			return prefab;
 		});
 	}
@@ -104,14 +117,25 @@ public static class Scenes
 	/// <summary>
 	/// Gives each serialized scene reference of the component that is still empty (a game object,
 	/// transform or component) a plain child object of its own, named after the field, as the scene
-	/// would hold it; the references of those go the given depth further.
+	/// would hold it; the references of those go the given depth further. A UI component's object
+	/// starts inactive. A component made so gets its scene data too. Each is marked validated, as the
+	/// editor saves it.
 	/// </summary>
-	static T wire<T>(T component, int depth) where T : Component
+	internal static T wire<T>(T component, int depth) where T : Component
 	{
+		// The editor's validation marks every object saved in a scene or prefab (UIBase shows only those).
+		if (component is ValidationBehavior) set(component, "m_is_validated", true);
 		if (depth <= 0) return component;
 		for (var t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
 			foreach (var f in t.GetFields(FIELDS)) {
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(component) as UnityEngine.Object != null) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+				var value = f.GetValue(component) as UnityEngine.Object;
+				if (value != null) {
+					// A child that the scene data made has its own references wired as well.
+					var made = value as Component;
+					if (made != null && made.transform.parent == component.transform) wire(made, depth - 1);
+					continue;
+				}
 				var child = new GameObject(f.Name.TrimStart('m', '_'));
 				child.transform.SetParent(component.transform, false);
 				if (f.FieldType == typeof(GameObject)) f.SetValue(component, child);
@@ -119,7 +143,9 @@ public static class Scenes
 				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
 					// A screen, popup or HUD part waits inactive in the scene until the game shows it (UIBase.show).
 					if (typeof(UIBase).IsAssignableFrom(f.FieldType)) child.SetActive(false);
-					f.SetValue(component, wire(child.AddComponent(f.FieldType), depth - 1));
+					var reference = child.AddComponent(f.FieldType);
+					SceneData.read(reference);
+					f.SetValue(component, wire(reference, depth - 1));
 				}
 				else UnityEngine.Object.Destroy(child);
 			}

@@ -1,0 +1,183 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The UI flow: screens and popups come up from their prefabs through their managers, stack, and go
+/// back; alerts follow the state they watch.
+/// </summary>
+[Collection("Game")]
+public class UiTests
+{
+	/// <summary>
+	/// Takes the intro down as the game's skip of a chain does (and skips the given tutorial too);
+	/// saving, which the intro's completion opens, is left as it was for the other tests that share
+	/// the game.
+	/// </summary>
+	static void skip_intro(Action skip = null)
+	{
+		bool saving = Main.IsSavingEnabled;
+		TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
+		skip?.Invoke();
+		Main.IsSavingEnabled = saving;
+	}
+
+	[Fact]
+	public void a_screen_shown_through_the_screen_manager_comes_up_and_back_returns_to_the_map()
+	{
+		ScreenManager.show<ScreenSettings>(UISource.Invalid);
+		GameFixture.frames(10);
+
+		var screen = ScreenManager.get_active();
+		Assert.IsType<ScreenSettings>(screen);
+		Assert.True(screen.gameObject.activeSelf);
+		// A core screen closes the map under it.
+		Assert.False(ScreenManager.is_active<ScreenMap>());
+
+		Assert.True(ScreenManager.navigate_backwards());
+		GameFixture.frames(10);
+		Assert.False(screen.gameObject.activeSelf);
+		Assert.IsType<ScreenMap>(ScreenManager.get_active());
+	}
+
+	[Fact]
+	public void a_screen_with_a_title_loads_behind_the_transition_and_comes_up_once_loaded()
+	{
+		ScreenManager.show<ScreenShop>(UISource.Invalid);
+		Assert.True(ScreenManager.IsInstantiating);
+		Assert.True(ScreenManager.IsTransitionActive);
+		GameFixture.frames(10);
+
+		Assert.False(ScreenManager.IsInstantiating);
+		Assert.IsType<ScreenShop>(ScreenManager.get_active());
+		ScreenManager.navigate_backwards();
+		GameFixture.frames(10);
+		Assert.IsType<ScreenMap>(ScreenManager.get_active());
+	}
+
+	[Fact]
+	public void a_popup_over_a_popup_hides_it_until_back_closes_the_top_one()
+	{
+		PopupManager.show<PopupGenericMessage>("TITLE", "MESSAGE");
+		GameFixture.frames(5);
+		var first = PopupManager.get_active();
+		Assert.IsType<PopupGenericMessage>(first);
+
+		PopupManager.show<PopupNoInternet>(UISource.Invalid);
+		GameFixture.frames(5);
+		var second = PopupManager.get_active();
+		Assert.IsType<PopupNoInternet>(second);
+		Assert.True(first.IsTombstoned);
+		Assert.False(first.gameObject.activeSelf);
+
+		PopupManager.navigate_backwards();
+		GameFixture.frames(5);
+		Assert.False(second.gameObject.activeSelf);
+		Assert.Same(first, PopupManager.get_active());
+		Assert.True(first.gameObject.activeSelf);
+
+		PopupManager.navigate_backwards();
+		GameFixture.frames(5);
+		Assert.Null(PopupManager.get_active());
+		Assert.False(PopupManager.is_any_active());
+	}
+
+	[Fact]
+	public void a_reward_is_claimed_at_once_and_its_popup_queued_until_no_tutorial_covers_the_map()
+	{
+		bool saving = Main.IsSavingEnabled;
+		TutorialManager.reset<TutorialIntro_00>();
+		TutorialManager.show<TutorialIntro_00>();
+		Main.IsSavingEnabled = saving;
+		GameFixture.frames(5);
+		Assert.NotNull(TutorialManager.get_active());
+		double keys = CurrencyManager.get_amount(CurrencyType.CrateKey);
+
+		PopupManager.handle_reward(new RewardCurrency(CurrencyType.CrateKey, 5, RewardSource.DailyGift, TierType.Bronze, false), false, UISource.Invalid);
+		Assert.Equal(keys + 5, CurrencyManager.get_amount(CurrencyType.CrateKey));
+		GameFixture.frames(60);
+		Assert.False(PopupManager.is_active<PopupReward>());
+
+		skip_intro();
+		GameFixture.frames(60);
+		Assert.True(PopupManager.is_active<PopupReward>());
+		PopupManager.navigate_backwards();
+		GameFixture.frames(10);
+		Assert.False(PopupManager.is_any_active());
+	}
+
+	internal static void press_back()
+	{
+		Input.SetKey(KeyCode.Escape, true);
+		GameFixture.frames(1);
+		Input.SetKey(KeyCode.Escape, false);
+		GameFixture.frames(10);
+	}
+
+	/// <summary>
+	/// Backs out of whatever the shared game has left up (popups and screens that other tests' play
+	/// queued, such as level-ups) until only the map is left, as a player would.
+	/// </summary>
+	internal static void back_to_map()
+	{
+		for (int i = 0; i < 20 && (PopupManager.is_any_active() || !(ScreenManager.get_active() is ScreenMap) || ScreenManager.is_any_transitioning()); i++)
+		{
+			press_back();
+			GameFixture.frames(20);
+		}
+	}
+
+	[Fact]
+	public void the_back_key_closes_the_top_popup_then_the_screen()
+	{
+		skip_intro();
+		back_to_map();
+		ScreenManager.show<ScreenSettings>(UISource.Invalid);
+		GameFixture.frames(10);
+		var settings = ScreenManager.get_active();
+		PopupManager.show<PopupNoInternet>(UISource.Invalid);
+		GameFixture.frames(5);
+		var popup = PopupManager.get_active();
+
+		press_back();
+		Assert.False(popup.gameObject.activeSelf);
+		Assert.True(settings.gameObject.activeSelf);
+		back_to_map();
+		Assert.False(settings.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void a_popup_asked_for_with_too_few_arguments_stays_hidden()
+	{
+		PopupManager.show<PopupGenericMessage>("TITLE");
+		GameFixture.frames(5);
+		Assert.False(PopupManager.is_active<PopupGenericMessage>());
+	}
+
+	[Fact]
+	public void a_toast_comes_up_on_its_side_once_nothing_covers_the_map()
+	{
+		// The toasts wait while a tutorial is up and until the game unlocks the toaster (the perks
+		// tutorial's end); a new membership level then brings up its toast on the right.
+		skip_intro(TutorialManager.skip<TutorialPerks_05>);
+		back_to_map();
+		GameFixture.frames(30);
+		Assert.True(Toaster.IsUnlocked);
+
+		CurrencyManager.add_amount(CurrencyType.VIP, 50000, CurrencySource.Debug);
+		Assert.True(VIPManager.IsNewLevel);
+		GameFixture.frames(90);
+		var toast = HUD.Toaster.get_toast_active(Toaster.Side.Right);
+		Assert.IsType<ToastVIPStatus>(toast);
+		Assert.True(toast.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void the_reward_crate_alert_follows_the_crate_keys_held()
+	{
+		int before = AlertManager.get_num_active(AlertType.RewardCrate);
+		CurrencyManager.add_amount(CurrencyType.CrateKey, 1000000, CurrencySource.Debug);
+		int after = AlertManager.get_num_active(AlertType.RewardCrate);
+		Assert.True(after > before, $"alert {before} -> {after}");
+	}
+}

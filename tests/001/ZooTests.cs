@@ -1,0 +1,484 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+
+/// <summary>
+/// The zoo's jobs, through the game's own managers as its screens call them: eggs (spawn, incubate,
+/// hatch, queue), the board (merge), habitats and animals (unlock, populate, profit, level up),
+/// perks, lucky events and the animal gacha; then the rules they rest on.
+/// </summary>
+[Collection("Game")]
+public class ZooTests
+{
+	const HabitatType MEADOW = HabitatType.GrasslandMeadow;
+	const HabitatType JUNGLE = HabitatType.JungleAmazon;
+
+	/// <summary>Takes everything off the board, as playing it would (open, feed, donate).</summary>
+	static void clear_board()
+	{
+		for (int i = 0; i < BoardManager.NumSockets; i++) {
+			BoardObject board_object = BoardManager.get_socket(i).BoardObject;
+			if (board_object is CandyBox) board_object = BoardManager.open_candy_box((CandyBox)board_object, OpenType.Tap);
+			if (board_object is EggBox) board_object = BoardManager.open_egg_box((EggBox)board_object, OpenType.Tap);
+			if (board_object is Candy) BoardManager.consume((Candy)board_object);
+			if (board_object is Egg) BoardManager.consume((Egg)board_object);
+		}
+		GameFixture.frames(1);
+		Assert.Equal(BoardManager.NumSockets, BoardManager.get_num_empty_sockets());
+	}
+
+	/// <summary>A new animal living in the habitat, with a socket made free for it if need be.</summary>
+	static Animal animal_in(HabitatType habitat_type, AnimalType animal_type)
+	{
+		if (!HabitatManager.is_socket_animal_available(habitat_type)) HabitatManager.remove_animal(HabitatManager.get_animal(habitat_type, 0));
+		Animal animal = AnimalManager.create_animal(LineageType.Earth, animal_type, false, AnimalSource.Debug);
+		Assert.True(HabitatManager.assign_habitat(animal, habitat_type));
+		return animal;
+	}
+
+	static Candy candy_on_board(int level)
+	{
+		return BoardManager.open_candy_box(BoardManager.create_candy_box(CandyManager.get_definition(level), CandySource.Debug), OpenType.Tap);
+	}
+
+	static Egg egg_in_meadow()
+	{
+		Egg old = HabitatManager.get_egg(MEADOW);
+		if (old != null) { old.accelerate_hatch(AccelerationType.Product); Assert.NotNull(old.hatch()); GameFixture.frames(1); }
+		clear_board();
+		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
+		Assert.True(BoardManager.consume(egg, MEADOW));
+		Assert.True(HabitatManager.assign_habitat(egg, MEADOW));
+		return egg;
+	}
+
+	/// <summary>Raises the player to the level, no further, as playing would.</summary>
+	static void reach_level(int level)
+	{
+		for (int i = 0; i < 20 && PlayerManager.Level < level; i++) CurrencyManager.add_amount(CurrencyType.XP, PlayerManager.get_xp_required(), CurrencySource.Debug);
+		Assert.True(PlayerManager.Level >= level);
+	}
+
+	/// <summary>Runs frames for the given real seconds: the game's clock is the device's.</summary>
+	static void play_for(double seconds)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+		while (DateTime.UtcNow < end) GameFixture.frames(5);
+	}
+
+	// ---- the jobs ----
+
+	[Fact]
+	public void an_egg_spawns_on_the_board_incubates_in_a_habitat_and_hatches_an_animal()
+	{
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
+		Egg old = HabitatManager.get_egg(MEADOW);
+		if (old != null) { old.accelerate_hatch(AccelerationType.Product); old.hatch(); GameFixture.frames(1); }
+		clear_board();
+		int animals = AnimalManager.NumAnimals;
+
+		EggBox box = BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default);
+		Egg egg = BoardManager.open_egg_box(box, OpenType.Tap);
+		Assert.NotNull(egg);
+		Assert.Same(egg, BoardManager.get_socket(egg).BoardObject);
+		Assert.True(BoardManager.consume(egg, MEADOW));
+		Assert.True(HabitatManager.assign_habitat(egg, MEADOW));
+		Assert.Same(egg, HabitatManager.get_egg(MEADOW));
+
+		Assert.True(egg.start_incubation());
+		Assert.True(egg.IsIncubating);
+		Assert.Null(egg.hatch());
+		ProductEggAccelerate product = ProductManager.ProductEggAccelerate;
+		product.assign(egg);
+		CurrencyManager.add_amount(CurrencyType.Premium, product.Price.Amount, CurrencySource.Debug);
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		product.finalize_purchase();
+		Assert.Equal(premium - product.Price.Amount, CurrencyManager.get_amount(CurrencyType.Premium));
+		Assert.True(egg.IsReadyToHatch);
+		Animal animal = egg.hatch();
+		Assert.NotNull(animal);
+		Assert.Equal(animals + 1, AnimalManager.NumAnimals);
+		Assert.True(AnimalManager.is_unlocked(animal.AnimalType));
+		GameFixture.frames(1);
+		Assert.Null(HabitatManager.get_egg(MEADOW));
+		Assert.DoesNotContain(egg, EggManager.get_eggs());
+	}
+
+	[Fact]
+	public void a_hybrid_egg_incubates_with_two_chosen_parents_and_hatches_their_hybrid()
+	{
+		Egg old = HabitatManager.get_egg(MEADOW);
+		if (old != null) { old.accelerate_hatch(AccelerationType.Product); old.hatch(); GameFixture.frames(1); }
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
+		clear_board();
+		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition_hybrid(), EggSource.Objective), OpenType.Tap);
+		Assert.True(egg.IsHybrid);
+		Assert.True(BoardManager.consume(egg, MEADOW));
+		Assert.True(HabitatManager.assign_habitat(egg, MEADOW));
+		Assert.False(egg.start_incubation());
+		Assert.False(egg.assign_animal_types(AnimalType.Giraffe, AnimalType.Girapir));
+
+		Assert.True(egg.assign_animal_types(AnimalType.Giraffe, AnimalType.Tapir));
+		Assert.True(egg.start_incubation());
+		Assert.False(egg.assign_animal_types(AnimalType.Tapir, AnimalType.Giraffe));
+		egg.accelerate_hatch(AccelerationType.Product);
+		Animal animal = egg.hatch();
+		Assert.NotNull(animal);
+		Assert.Contains(animal.AnimalType, new[] { AnimalType.Girapir, AnimalType.Giraffe, AnimalType.Tapir });
+		if (Statistics.get_num_eggs_hatched(EggType.Hybrid) == 1) Assert.Equal(AnimalType.Girapir, animal.AnimalType);
+	}
+
+	[Fact]
+	public void hatching_up_to_the_hybrid_requirement_offers_a_hybrid_egg_once_its_parents_are_acquired()
+	{
+		foreach (AnimalType parent in new[] { AnimalType.Giraffe, AnimalType.Tapir }) {
+			if (!AnimalManager.is_acquired(parent)) animal_in(MEADOW, parent);
+		}
+		for (int i = 0; i < 25 && (i == 0 || !EggManager.IsHybridObjectiveComplete); i++) {
+			Egg egg = egg_in_meadow();
+			egg.accelerate_hatch(AccelerationType.Product);
+			Assert.NotNull(egg.hatch());
+			GameFixture.frames(1);
+		}
+		Assert.True(EggManager.IsHybridObjectiveComplete);
+		Assert.True(EggManager.IsHybridUnlocked);
+		Assert.True(EggManager.get_definition(EggSource.Objective).IsHybrid);
+
+		clear_board();
+		EggBox box = BoardManager.create_egg_box(EggSource.Objective);
+		Assert.Equal(EggType.Hybrid, box.Definition.EggType);
+		Assert.False(EggManager.IsHybridObjectiveComplete);
+		Assert.Null(EggManager.get_definition(EggSource.Objective));
+		clear_board();
+	}
+
+	[Fact]
+	public void an_egg_box_that_finds_no_room_waits_in_the_queue_until_a_socket_frees()
+	{
+		clear_board();
+		for (int i = BoardManager.NumSockets; i > 0; i--) BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
+		Assert.False(BoardManager.has_empty_socket());
+		int queued = QueueManager.NumEgg;
+
+		Assert.Null(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default));
+		Assert.Equal(queued + 1, QueueManager.NumEgg);
+		Assert.False(QueueManager.dequeue());
+
+		BoardManager.consume(BoardManager.get_egg());
+		Assert.True(QueueManager.dequeue());
+		Assert.Equal(queued, QueueManager.NumEgg);
+		Assert.NotNull(BoardManager.find<EggBox>());
+		clear_board();
+	}
+
+	[Fact]
+	public void two_candies_of_a_level_merge_into_one_of_the_next_level()
+	{
+		clear_board();
+		Candy a = candy_on_board(1), b = candy_on_board(1);
+		BoardSocket target = BoardManager.get_socket(b);
+		CandyMergeData merged = default(CandyMergeData);
+		Action<CandyMergeData> listener = data => merged = data;
+		BoardManager.on_candy_merged_event += listener;
+		try { BoardManager.move_object(a, target); }
+		finally { BoardManager.on_candy_merged_event -= listener; }
+
+		Candy candy = target.BoardObject as Candy;
+		Assert.NotNull(candy);
+		Assert.Equal(2, candy.Level);
+		Assert.Same(candy, merged.CandyNew);
+		Assert.True(CandyManager.CandyLevelReached >= 2);
+		Assert.Equal(BoardManager.NumSockets - 1, BoardManager.get_num_empty_sockets());
+	}
+
+	[Fact]
+	public void a_habitat_bought_with_soft_currency_unlocks_and_its_animals_earn_profit_over_time()
+	{
+		ProductHabitat product = ProductManager.get<ProductHabitat>(x => x.HabitatType == JUNGLE);
+		if (!HabitatManager.is_unlocked(JUNGLE)) {
+			Assert.False(AnimalManager.is_unlocked(AnimalType.MacawBlueYellow));
+			CurrencyManager.add_amount(CurrencyType.Soft, product.Price.Amount, CurrencySource.Debug);
+			double soft = CurrencyManager.get_amount(CurrencyType.Soft);
+			product.finalize_purchase();
+			Assert.Equal(soft - product.Price.Amount, CurrencyManager.get_amount(CurrencyType.Soft));
+			Assert.True(HabitatManager.is_unlocked(JUNGLE));
+		}
+		Assert.True(AnimalManager.is_unlocked(AnimalType.MacawBlueYellow));
+
+		Animal animal = animal_in(JUNGLE, AnimalType.MacawBlueYellow);
+		Assert.Contains(animal, HabitatManager.get_animals(JUNGLE));
+		double before = CurrencyManager.get_amount(CurrencyType.Soft);
+		play_for(1.5);
+		Assert.True(animal.ProfitPerSecond > 0);
+		Assert.True(HabitatManager.get_profit_per_second(JUNGLE) >= animal.ProfitPerSecond);
+		Assert.True(CurrencyManager.get_amount(CurrencyType.Soft) > before);
+	}
+
+	[Fact]
+	public void feeding_an_animal_a_candy_levels_it_up_and_raises_its_profit()
+	{
+		clear_board();
+		Animal animal = animal_in(MEADOW, AnimalType.Tapir);
+		GameFixture.frames(10);
+		double profit = animal.get_profit_per_second(animal.Level);
+		Candy candy = candy_on_board(2);
+
+		Assert.True(animal.feed(candy));
+		Assert.Equal(3, animal.Level);
+		Assert.True(animal.ProfitPerSecond > profit);
+		Assert.Null(BoardManager.get_socket(candy));
+		Assert.False(animal.feed(candy_on_board(1)));
+	}
+
+	[Fact]
+	public void a_perk_bought_with_perk_currency_raises_animal_profit_and_its_branch_adds_a_board_socket()
+	{
+		PerkDefinition root = PerkManager.get_definition("1"), socket = PerkManager.get_definition("3");
+		Animal animal = animal_in(MEADOW, AnimalType.Giraffe);
+		GameFixture.frames(10);
+		if (!PerkManager.is_active(root)) {
+			double profit = animal.ProfitPerSecond;
+			CurrencyManager.add_amount(CurrencyType.Perk, 1, CurrencySource.Debug);
+			ProductManager.ProductPerk.finalize_purchase(root);
+			Assert.True(PerkManager.is_active(root));
+			GameFixture.frames(10);
+			Assert.Equal(profit * 1.5, animal.ProfitPerSecond, 0);
+		}
+		Assert.True(socket.IsAvailable);
+		if (!PerkManager.is_active(socket)) {
+			int sockets = BoardManager.NumSockets;
+			CurrencyManager.add_amount(CurrencyType.Perk, 2, CurrencySource.Debug);
+			double perk = CurrencyManager.get_amount(CurrencyType.Perk);
+			ProductManager.ProductPerk.finalize_purchase(socket);
+			Assert.Equal(perk - 2, CurrencyManager.get_amount(CurrencyType.Perk));
+			Assert.Equal(sockets + 1, BoardManager.NumSockets);
+		}
+	}
+
+	[Fact]
+	public void a_lucky_event_is_offered_once_unlocked_and_claiming_it_pays_its_reward()
+	{
+		reach_level(LuckyEventManager.PlayerLevelRequirement);
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
+		for (int i = 0; i < 120 && LuckyEventManager.PendingLuckyEvent == null; i++) GameFixture.frames(5);
+		LuckyEvent lucky_event = LuckyEventManager.PendingLuckyEvent;
+		Assert.NotNull(lucky_event);
+
+		double soft = CurrencyManager.get_amount(CurrencyType.Soft);
+		Assert.True(LuckyEventManager.claim(lucky_event));
+		if (lucky_event.IsInstant) {
+			Assert.Equal(soft + lucky_event.CurrencyDelta.Amount, CurrencyManager.get_amount(CurrencyType.Soft));
+		}
+		else {
+			Assert.Equal(lucky_event.LuckyEventType, LuckyEventManager.ActiveTimedEvent.LuckyEventType);
+			Assert.True(LuckyEventManager.ActiveSecondsRemaining > 0);
+		}
+		Assert.Null(LuckyEventManager.PendingLuckyEvent);
+		Assert.False(LuckyEventManager.claim(lucky_event));
+		GameFixture.frames(60);
+		Assert.Null(LuckyEventManager.PendingLuckyEvent);
+	}
+
+	[Fact]
+	public void a_gacha_token_spin_awards_an_animal_into_a_habitat()
+	{
+		ProductGacha product = ProductManager.ProductGachaBronze;
+		if (!HabitatManager.is_socket_animal_available(MEADOW)) HabitatManager.remove_animal(HabitatManager.get_animal(MEADOW, 0));
+		CurrencyManager.add_amount(CurrencyType.TokenGachaBronze, 1, CurrencySource.Debug);
+		double tokens = CurrencyManager.get_amount(CurrencyType.TokenGachaBronze);
+		int animals = AnimalManager.NumAnimals;
+
+		product.finalize_purchase(PurchaseType.Token);
+		Animal animal = AnimalGachaManager.AwardedAnimal;
+		Assert.Equal(animals + 1, AnimalManager.NumAnimals);
+		Assert.Equal(tokens - 1, CurrencyManager.get_amount(CurrencyType.TokenGachaBronze));
+		Assert.True(animal.IsInHabitat);
+		Assert.Equal(animal.AnimalType, AnimalGachaManager.SelectedDefinition.AnimalType);
+	}
+
+	// ---- the rules they rest on ----
+
+	[Fact]
+	public void a_habitat_takes_one_egg_and_an_egg_needs_the_habitats_animals_to_incubate()
+	{
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
+		Animal[] animals = (Animal[])HabitatManager.get_animals(MEADOW).Clone();
+		foreach (Animal animal in animals) HabitatManager.remove_animal(animal);
+		Egg egg;
+		try {
+			egg = egg_in_meadow();
+			Assert.Empty(egg.AnimalTypes);
+			Assert.False(egg.start_incubation());
+		}
+		finally { foreach (Animal animal in animals) if (animal != null) HabitatManager.assign_habitat(animal, MEADOW); }
+		Egg second = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
+		Assert.False(HabitatManager.assign_habitat(second, MEADOW));
+		Assert.False(HabitatManager.assign_habitat(second, HabitatType.DesertCactus));
+		Assert.Same(egg, HabitatManager.get_egg(MEADOW));
+
+		Assert.True(egg.start_incubation());
+		Assert.False(egg.start_incubation());
+		Assert.Equal(HabitatManager.get_animal_types_base(MEADOW), egg.AnimalTypes);
+	}
+
+	[Fact]
+	public void a_donated_egg_leaves_the_board_and_an_egg_in_a_habitat_cannot_be_donated()
+	{
+		Egg placed = egg_in_meadow();
+		Assert.False(EggManager.donate_egg(placed));
+		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
+		BoardSocket socket = BoardManager.get_socket(egg);
+
+		Assert.True(EggManager.donate_egg(egg));
+		Assert.True(socket.IsEmpty);
+		GameFixture.frames(1);
+		Assert.DoesNotContain(egg, EggManager.get_eggs());
+		Assert.Contains(placed, EggManager.get_eggs());
+	}
+
+	[Fact]
+	public void random_eggs_unlock_after_candy_purchases_that_follow_a_hatch()
+	{
+		if (!EggManager.IsRandomEggUnlocked) {
+			ProductCandy product = ProductManager.get_first<ProductCandy>();
+			reach_level(product.PlayerLevelRequirement);
+			Egg egg = egg_in_meadow();
+			egg.accelerate_hatch(AccelerationType.Product);
+			Assert.NotNull(egg.hatch());
+			CandyDefinition definition = CandyManager.get_definition(1);
+			while (!EggManager.IsRandomEggUnlocked) {
+				clear_board();
+				CurrencyManager.add_amount(CurrencyType.Soft, ProductCandy.get_price(definition).Amount, CurrencySource.Debug);
+				int purchases = EggManager.NumPurchaseProductCandy;
+				product.finalize_purchase(definition, CandySource.Product);
+				Assert.Equal(purchases + 1, EggManager.NumPurchaseProductCandy);
+			}
+			Assert.True(EggManager.IsSpawnReady);
+		}
+		clear_board();
+		EggBox box = BoardManager.create_egg_box(EggSource.Random);
+		Assert.NotNull(box);
+		Assert.False(EggManager.IsSpawnReady);
+		Assert.True(EggManager.IsOnCooldown);
+	}
+
+	[Fact]
+	public void the_queue_gives_back_eggs_before_candy_and_a_front_queued_egg_first()
+	{
+		clear_board();
+		int eggs = QueueManager.NumEgg, candy = QueueManager.NumCandy;
+		Assert.True(QueueManager.enqueue(CandyManager.get_definition(3), CandySource.Debug));
+		Assert.True(QueueManager.enqueue(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default));
+		Assert.True(QueueManager.enqueue(EggManager.get_definition(EggType.Hybrid), EggSource.Enqueue));
+		Assert.False(QueueManager.enqueue(CandyManager.get_definition(1), QueueManager.QUEUE_LIMIT, CandySource.Debug));
+		Assert.Equal(eggs + 2, QueueManager.NumEgg);
+		Assert.Equal(3, QueueManager.get_queue_candy().Last.Value.Definition.Level);
+
+		Assert.True(QueueManager.dequeue());
+		Assert.Equal(EggType.Hybrid, BoardManager.find<EggBox>().Definition.EggType);
+		Assert.Equal(candy + 1, QueueManager.NumCandy);
+		while (QueueManager.NumQueued > 0) { clear_board(); Assert.True(QueueManager.dequeue()); }
+		Assert.Equal(3, BoardManager.open_candy_box(BoardManager.find<CandyBox>(), OpenType.Tap).Level);
+		clear_board();
+	}
+
+	[Fact]
+	public void candies_of_different_levels_swap_places_and_merges_in_a_row_end_in_a_combo_bonus()
+	{
+		clear_board();
+		Candy a = candy_on_board(1), b = candy_on_board(2);
+		BoardSocket socket_a = BoardManager.get_socket(a), socket_b = BoardManager.get_socket(b);
+		BoardManager.move_object(a, socket_b);
+		Assert.Same(a, socket_b.BoardObject);
+		Assert.Same(b, socket_a.BoardObject);
+
+		clear_board();
+		double xp = CurrencyManager.get_amount(CurrencyType.XP);
+		int combo = 0;
+		Action<BoardSocket, int, double, int> listener = (socket, length, bonus, level) => combo = length;
+		BoardManager.on_merge_combo_ended_event += listener;
+		try {
+			BoardManager.move_object(candy_on_board(1), BoardManager.get_socket(candy_on_board(1)));
+			BoardManager.move_object(candy_on_board(1), BoardManager.get_socket(candy_on_board(1)));
+			Assert.Equal(2, BoardManager.ComboLength);
+			GameFixture.frames(100);
+		}
+		finally { BoardManager.on_merge_combo_ended_event -= listener; }
+		Assert.Equal(2, combo);
+		Assert.Equal(0, BoardManager.ComboLength);
+		Assert.Equal(xp + BoardManager.get_combo_bonus(2), CurrencyManager.get_amount(CurrencyType.XP));
+	}
+
+	[Fact]
+	public void a_habitat_holds_three_animals_until_its_fourth_socket_is_bought()
+	{
+		HabitatType habitat = JUNGLE;
+		if (!HabitatManager.is_unlocked(habitat)) HabitatManager.unlock_habitat(habitat);
+		while (HabitatManager.is_socket_animal_available(habitat)) animal_in(habitat, AnimalType.BearPolar);
+		int sockets = HabitatManager.get_num_sockets_unlocked(habitat);
+		Animal animal = AnimalManager.create_animal(LineageType.Earth, AnimalType.BearPolar, false, AnimalSource.Debug);
+		int outside = AnimalManager.NumAnimalsOutOfHabitat;
+		Assert.False(HabitatManager.assign_habitat(animal, habitat));
+		ProductHabitatSocket product = ProductManager.get<ProductHabitatSocket>(x => x.HabitatType == habitat);
+		if (sockets == HabitatManager.NUM_SOCKETS_ANIMAL) {
+			Assert.False(product.IsAvailable);
+			return;
+		}
+
+		Assert.Equal(HabitatManager.NUM_SOCKETS_START, sockets);
+		reach_level(5);		// the scene data's habitat upgrade level
+		Assert.True(HabitatManager.IsHabitatUpgradeUnlocked);
+		CurrencyManager.add_amount(CurrencyType.Premium, product.Price.Amount, CurrencySource.Debug);
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		product.finalize_purchase();
+		Assert.Equal(premium - product.Price.Amount, CurrencyManager.get_amount(CurrencyType.Premium));
+		Assert.Equal(sockets + 1, HabitatManager.get_num_sockets_unlocked(habitat));
+		Assert.True(HabitatManager.assign_habitat(animal, habitat));
+		Assert.Equal(outside - 1, AnimalManager.NumAnimalsOutOfHabitat);
+		Assert.False(product.IsAvailable);
+	}
+
+	[Fact]
+	public void only_an_animal_outside_a_habitat_and_not_a_favorite_is_donated_for_perk_currency()
+	{
+		Animal animal = animal_in(MEADOW, AnimalType.BearPolar);
+		Assert.False(AnimalManager.donate_animal(animal));
+		HabitatManager.remove_animal(animal);
+		animal.set_favorite(true);
+		Assert.False(AnimalManager.donate_animal(animal));
+		animal.set_favorite(false);
+
+		double perk = CurrencyManager.get_amount(CurrencyType.Perk);
+		int animals = AnimalManager.NumAnimals;
+		Assert.True(AnimalManager.donate_animal(animal));
+		Assert.Equal(perk + 2, CurrencyManager.get_amount(CurrencyType.Perk));
+		Assert.Equal(animals - 1, AnimalManager.NumAnimals);
+		Assert.False(AnimalManager.is_in_collection(animal));
+	}
+
+	[Fact]
+	public void a_perk_branch_opens_once_its_root_is_active()
+	{
+		PerkDefinition root = PerkManager.get_definition("1"), branch = PerkManager.get_definition("2");
+		Assert.True(root.IsAvailable);
+		Assert.Equal(PerkManager.is_active(root), branch.IsAvailable);
+		Assert.Contains(branch, root.Branches);
+		Assert.Same(root, branch.Requirement);
+	}
+
+	[Fact]
+	public void the_free_gacha_spin_waits_its_cooldown_after_use()
+	{
+		ProductGacha product = ProductManager.ProductGachaBronze;
+		if (product.IsFreeSpinAvailable) {
+			int animals = AnimalManager.NumAnimals;
+			product.finalize_purchase(PurchaseType.Free);
+			Assert.Equal(animals + 1, AnimalManager.NumAnimals);
+		}
+		Assert.True(product.IsFreeSpinOnCooldown);
+		Assert.True(product.SecondsRemaining > AnimalGachaManager.CooldownFreeSpin - 60);
+		int before = AnimalManager.NumAnimals;
+		product.finalize_purchase(PurchaseType.Free);
+		Assert.Equal(before, AnimalManager.NumAnimals);
+	}
+}
