@@ -116,11 +116,12 @@ public class UiTests
 
 	/// <summary>
 	/// Backs out of whatever the shared game has left up (popups and screens that other tests' play
-	/// queued, such as level-ups) until only the map is left, as a player would.
+	/// queued, such as level-ups) until only the map is left and done loading (the game ignores the
+	/// back key behind its loading screen), as a player would.
 	/// </summary>
 	internal static void back_to_map()
 	{
-		for (int i = 0; i < 20 && (PopupManager.is_any_active() || !(ScreenManager.get_active() is ScreenMap) || ScreenManager.is_any_transitioning()); i++)
+		for (int i = 0; i < 20 && (PopupManager.is_any_active() || !(ScreenManager.get_active() is ScreenMap) || ScreenManager.is_any_transitioning() || UIManager.IsLoading); i++)
 		{
 			press_back();
 			GameFixture.frames(20);
