@@ -4,8 +4,9 @@
 // (001_Internal/data/<Type>.json) and plain child objects for its empty scene references, as the
 // prefab asset would hold them. Every ResourceID in the scene data names its prefab by the last
 // segment of its path: the class name ("UI/Screens/ScreenSettings"), or the class name and an
-// underscore and a variant ("World/Animals/WorldObjectAnimal_Lion"). A path that names no component
-// class stays unregistered (Resources.Load answers null, as for a missing asset).
+// underscore and a variant ("World/Animals/WorldObjectAnimal_Lion"), whose own data file
+// (001_Internal/data/<Class>_<variant>.json), where there is one, is read after its class's. A path that
+// names no component class stays unregistered (Resources.Load answers null, as for a missing asset).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -59,9 +60,12 @@ public static class Prefabs
 	/// </summary>
 	static GameObject create(string path, Type type)
 	{
-		var prefab = EngineLoop.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
+		string name = path.Substring(path.LastIndexOf('/') + 1);
+		var prefab = EngineLoop.CreatePrefab(name);
 		var component = prefab.AddComponent(type);
 		SceneData.read(component);
+		// A variant's own file holds what that prefab holds beyond its class's (an egg's type, say).
+		if (name != type.Name) SceneData.read(component, name);
 		Scenes.wire(component, Scenes.DEPTH);
 		if (component is UIBase) {
 			prefab.SetActive(false);

@@ -40,6 +40,15 @@ public static class SceneData
 		}
 	}
 
+	/// <summary>Reads the named data file (a prefab variant's, say) into the component's serialized fields, where there is one.</summary>
+	public static void read(Component target, string name)
+	{
+		string path = Path.Combine(Folder, name + ".json");
+		if (!File.Exists(path)) return;
+		s_owner = target.transform;
+		populate(Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(path)), target, JsonSerializer.Create(SETTINGS));
+	}
+
 	static void populate(Newtonsoft.Json.Linq.JObject data, object target, JsonSerializer serializer)
 	{
 		var children = data["$children"];
@@ -54,13 +63,26 @@ public static class SceneData
 	/// A component that the data holds (a product, say) stands on a child object of its own, as in the
 	/// scene; "$component" names its class where the field's type is a base class, "$active": false
 	/// marks an object saved inactive. A game object that an asset holds is a prefab with that component.
+	/// A list of components stands on children of their own, wired as "$children" are; the list
+	/// "$children" is the components of its type that the data already put under the owner (a list
+	/// the editor fills from the prefab's children).
 	/// </summary>
 	class ChildComponents : JsonConverter
 	{
-		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject); }
+		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || (type.IsArray && typeof(Component).IsAssignableFrom(type.GetElementType())); }
 
 		public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer)
 		{
+			if (type.IsArray) {
+				var list = Newtonsoft.Json.Linq.JToken.Load(reader);
+				var element = type.GetElementType();
+				var items = list.Type == Newtonsoft.Json.Linq.JTokenType.String && (string)list == "$children"
+					? s_owner.GetComponentsInChildren(element, true).Cast<object>().ToList()
+					: list.Select(item => (object)Scenes.wire((Component)ReadJson(item.CreateReader(), element, null, serializer), Scenes.DEPTH - 1)).ToList();
+				var array = Array.CreateInstance(element, items.Count);
+				for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+				return array;
+			}
 			var data = Newtonsoft.Json.Linq.JObject.Load(reader);
 			bool is_game_object = type == typeof(GameObject);
 			var name = (string)data["$component"];
