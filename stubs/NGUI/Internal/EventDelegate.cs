@@ -244,40 +244,6 @@ public class EventDelegate
 		return false;
 	}
 
-	public static EventDelegate Set(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return null;
-		EventDelegate del = new EventDelegate(callback);
-		list.Clear();
-		list.Add(del);
-		return del;
-	}
-
-	public static void Set(List<EventDelegate> list, EventDelegate del)
-	{
-		if (list == null) return;
-		list.Clear();
-		list.Add(del);
-	}
-
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback) { return Add(list, callback, false); }
-
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
-	{
-		if (list == null) return null;
-		for (int i = 0, imax = list.Count; i < imax; ++i)
-		{
-			EventDelegate del = list[i];
-			if (del != null && del.Equals(callback)) return del;
-		}
-		EventDelegate ed = new EventDelegate(callback);
-		ed.oneShot = oneShot;
-		list.Add(ed);
-		return ed;
-	}
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev) { Add(list, ev, ev.oneShot); }
-
 	public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
 	{
 		if (list == null) return;
@@ -294,35 +260,5 @@ public class EventDelegate
 		copy.mParameters = ev.mParameters;
 		copy.oneShot = oneShot;
 		list.Add(copy);
-	}
-
-	public static bool Remove(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return false;
-		for (int i = 0, imax = list.Count; i < imax; ++i)
-		{
-			EventDelegate del = list[i];
-			if (del != null && del.Equals(callback))
-			{
-				list.RemoveAt(i);
-				return true;
-			}
-		}
-		return false;
-	}
-
-	public static bool Remove(List<EventDelegate> list, EventDelegate ev)
-	{
-		if (list == null) return false;
-		for (int i = 0, imax = list.Count; i < imax; ++i)
-		{
-			EventDelegate del = list[i];
-			if (del != null && del.Equals(ev))
-			{
-				list.RemoveAt(i);
-				return true;
-			}
-		}
-		return false;
 	}
 }

@@ -128,22 +128,6 @@ public static class NGUITools
 		return go;
 	}
 
-	/// <summary>An instance of the prefab as a child of the parent, at its origin, on its layer.</summary>
-	public static GameObject AddChild(GameObject parent, GameObject prefab)
-	{
-		GameObject go = Object.Instantiate(prefab) as GameObject;
-		if (go != null && parent != null)
-		{
-			Transform t = go.transform;
-			t.parent = parent.transform;
-			t.localPosition = Vector3.zero;
-			t.localRotation = Quaternion.identity;
-			t.localScale = Vector3.one;
-			go.layer = parent.layer;
-		}
-		return go;
-	}
-
 	/// <summary>A new child of the parent holding a new component T; the child is named after T.</summary>
 	public static T AddChild<T>(GameObject parent) where T : Component
 	{

@@ -151,14 +151,6 @@ public abstract class UITweener : MonoBehaviour
 		else Sample(mFactor, false);
 	}
 
-	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
-
-	public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
-
-	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-
-	public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
-
 	protected virtual void OnDisable() { mStarted = false; }
 
 	/// <summary>Applies the tween at the factor (eased by method and curve).</summary>

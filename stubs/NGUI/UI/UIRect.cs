@@ -10,7 +10,6 @@ public abstract class UIRect : MonoBehaviour
 	{
 		public Transform target;
 		public float relative = 0f;
-		public int absolute = 0;
 
 		public AnchorPoint() { }
 		public AnchorPoint(float relative) { this.relative = relative; }

@@ -2,8 +2,8 @@
 // service behind it. Start succeeds on the next engine frame with no content, so every variable
 // keeps its default and no downloads are pending; as in the SDK, a handler added to Started,
 // VariablesChanged or VariablesChangedAndNoDownloadsPending after that runs at once. Tracked
-// events and purchases (TrackedEvents) and states (States) are recorded in order for tests to
-// read, as are the user id and attributes.
+// events and purchases (TrackedEvents) are recorded in order for tests to read, as are the user
+// attributes.
 using System.Collections.Generic;
 
 namespace LeanplumSDK
@@ -33,22 +33,14 @@ namespace LeanplumSDK
 		private bool m_start_called;
 
 		private readonly List<TrackedEvent> m_tracked_events = new List<TrackedEvent>();
-		private readonly List<TrackedEvent> m_states = new List<TrackedEvent>();
 		private readonly Dictionary<string, object> m_user_attributes = new Dictionary<string, object>();
 
 		public bool HasStarted { get; private set; }
-		public string UserId { get; private set; }
 
 		/// <summary>Test hook: every event and purchase recorded so far, oldest first.</summary>
 		public List<TrackedEvent> TrackedEvents
 		{
 			get { return m_tracked_events; }
-		}
-
-		/// <summary>Test hook: every state advanced to so far, oldest first.</summary>
-		public List<TrackedEvent> States
-		{
-			get { return m_states; }
 		}
 
 		public Dictionary<string, object> UserAttributes
@@ -127,18 +119,12 @@ namespace LeanplumSDK
 			}
 
 			m_start_called = true;
-			if (userId != null)
-			{
-				UserId = userId;
-			}
-
 			SetUserAttributes(attributes);
 			PluginFrames.next_frame(finish_start);
 		}
 
 		public virtual void SetUserId(string newUserId)
 		{
-			UserId = newUserId;
 		}
 
 		public virtual void SetUserAttributes(IDictionary<string, object> newAttributes)
@@ -175,7 +161,6 @@ namespace LeanplumSDK
 
 		public virtual void AdvanceTo(string state, string info, IDictionary<string, object> parameters)
 		{
-			m_states.Add(new TrackedEvent(state, 0.0, info, parameters));
 		}
 
 		public virtual void PauseState()
