@@ -26,11 +26,7 @@ public class UIPanel : UIRect
 	public override float alpha
 	{
 		get { return mAlpha; }
-		set
-		{
-			float val = Mathf.Clamp01(value);
-			if (mAlpha != val) mAlpha = val;
-		}
+		set { mAlpha = Mathf.Clamp01(value); }
 	}
 
 	public int depth
