@@ -47,7 +47,7 @@ public static class NetworkAssets
 	{
 		var asset = ScriptableObject.CreateInstance<AchievementsAdapterConfig>();
 		asset.name = AchievementsAdapterConfig.ASSET_FILE_NAME;
-		((List<AchievementsAdapterBase>)get(asset, "m_achievements_adapters")).Add(ScriptableObject.CreateInstance<GooglePlayGamesAchievementsAdapter>());
+		((List<AchievementsAdapterBase>)Scenes.get(asset, "m_achievements_adapters")).Add(ScriptableObject.CreateInstance<GooglePlayGamesAchievementsAdapter>());
 		return asset;
 	}
 
@@ -56,10 +56,10 @@ public static class NetworkAssets
 	{
 		var asset = ScriptableObject.CreateInstance<AppIDs>();
 		asset.name = AppIDs.ASSET_FILE_NAME;
-		set(asset, "m_platform_name", platform);
-		var pairs = (System.Collections.IList)get(asset, "m_platforms_to_app_ids");
+		Scenes.set(asset, "m_platform_name", platform);
+		var pairs = (System.Collections.IList)Scenes.get(asset, "m_platforms_to_app_ids");
 		var pair = Activator.CreateInstance(pairs.GetType().GetGenericArguments()[0], FIELDS, null, new object[] { platform }, null);
-		var collection = get(pair, "m_app_ids");
+		var collection = Scenes.get(pair, "m_app_ids");
 		var add = collection.GetType().GetMethod("add_app_id");
 		foreach (var id in APP_IDS) {
 			var app_id = new AppID(AppID.DataTypes.StringType, id.Key);
@@ -81,13 +81,13 @@ public static class NetworkAssets
 		prefab.AddComponent<IAPManager>();
 		foreach (var o in OFFERS) {
 			var offer = prefab.AddComponent<IAPOffer>();
-			set(offer, "m_name", o.name);
-			set(offer, "m_offer_id", o.sku);
-			set(offer, "m_usd_price", o.usd);
+			Scenes.set(offer, "m_name", o.name);
+			Scenes.set(offer, "m_offer_id", o.sku);
+			Scenes.set(offer, "m_usd_price", o.usd);
 			var action = ScriptableObject.CreateInstance<IAPOfferActionCurrencyPremium>();
 			action.name = o.name;
 			action.initialize(o.premium.ToString());
-			((List<IAPOfferAction>)get(offer, "m_offer_actions")).Add(action);
+			((List<IAPOfferAction>)Scenes.get(offer, "m_offer_actions")).Add(action);
 		}
 		return prefab;
 	}
@@ -97,29 +97,11 @@ public static class NetworkAssets
 	{
 		var config = ScriptableObject.CreateInstance<AdSystemConfig>();
 		config.name = AdSystemConfig.ASSET_FILE_NAME;
-		var sdks = (List<AdWrapperBase>)get(config, "m_ad_sdks");
+		var sdks = (List<AdWrapperBase>)Scenes.get(config, "m_ad_sdks");
 		foreach (var sdk in new AdWrapperBase[] { ScriptableObject.CreateInstance<TapjoyAdapter>(), ScriptableObject.CreateInstance<IronSourceAdapter>(), ScriptableObject.CreateInstance<InternalInterstitialAdapter>() }) {
 			sdk.name = sdk.GetType().Name;
 			sdks.Add(sdk);
 		}
 		return config;
-	}
-
-	static object get(object target, string field)
-	{
-		for (var t = target.GetType(); t != null; t = t.BaseType) {
-			var f = t.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
-			if (f != null) return f.GetValue(target);
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
-	}
-
-	static void set(object target, string field, object value)
-	{
-		for (var t = target.GetType(); t != null; t = t.BaseType) {
-			var f = t.GetField(field, FIELDS | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
 	}
 }

@@ -154,11 +154,22 @@ public static class Scenes
 	}
 
 	/// <summary>Sets a serialized field, as the scene's data would.</summary>
-	static void set(object target, string field, object value)
+	internal static void set(object target, string field, object value)
+	{
+		find(target, field).SetValue(target, value);
+	}
+
+	/// <summary>Reads a serialized field.</summary>
+	internal static object get(object target, string field)
+	{
+		return find(target, field).GetValue(target);
+	}
+
+	static FieldInfo find(object target, string field)
 	{
 		for (var t = target.GetType(); t != null; t = t.BaseType) {
 			var f = t.GetField(field, FIELDS);
-			if (f != null) { f.SetValue(target, value); return; }
+			if (f != null) return f;
 		}
 		throw new MissingFieldException(target.GetType().Name, field);
 	}
