@@ -656,6 +656,12 @@ public class Main : ManagerSingleton<Main>
         {
             FunctionalTestManager.start();
         }
+
+        if ((bool)ABVariables.DEBUG_IS_TEST_SUITE.Value)
+        {
+            UnitTestManager.enter_test_suite();
+            UnitTestManager.run_test_suite();
+        }
     }
 
     private static void setup_global_managers()

@@ -703,6 +703,7 @@ public class UnitTestManager : ManagerSingleton<UnitTestManager>
             s_cleanup_methods[i].Invoke(null, null);
         }
 
+        Debug.Log(string.Format("UnitTestManager: {0} of {1} tests ran, {2} passed, {3} failed", NumTestsRan, NumTestsFound, NumTestsPassed, NumTestsFailed));
         s_coroutine_test_suite = null;
         IsSuiteRunning = false;
     }
