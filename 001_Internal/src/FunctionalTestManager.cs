@@ -316,7 +316,10 @@ public class FunctionalTestManager : ManagerSingleton<FunctionalTestManager> {
         }
 
         // The list is pruned after the loop rather than during it, so the index walk stays valid.
-        tests.RemoveAll(x => x.TestState != TestState.Pending);
+        // When tests finished, the results file is written again with every test's state.
+        if (tests.RemoveAll(x => x.TestState != TestState.Pending) > 0) {
+            export();
+        }
     }
 
     /// <summary>
