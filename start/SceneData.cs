@@ -40,12 +40,12 @@ public static class SceneData
 		}
 	}
 
-	/// <summary>Reads the named data file (a prefab variant's, say) into the component's serialized fields, where there is one.</summary>
-	public static void read(Component target, string name)
+	/// <summary>Reads the named data file (a prefab variant's or an asset's, say) into the component's (or asset's) serialized fields, where there is one.</summary>
+	public static void read(UnityEngine.Object target, string name)
 	{
 		string path = Path.Combine(Folder, name + ".json");
 		if (!File.Exists(path)) return;
-		s_owner = target.transform;
+		s_owner = (target as Component)?.transform;
 		populate(Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(path)), target, JsonSerializer.Create(SETTINGS));
 	}
 

@@ -37,6 +37,7 @@ public static class Scenes
 		asset<AdSystemConfig>(AdSystemConfig.ASSET_FILE_NAME, null);
 		asset<URLData>(URLData.ASSET_FILE_NAME, null);
 		asset<AppIDs>(AppIDs.ASSET_FILE_NAME, null);
+		asset<AppIDs>(AppIDs_UnitTest.ASSET_FILE_NAME, ids => SceneData.read(ids, AppIDs_UnitTest.ASSET_FILE_NAME));
 		asset<NotificationManagerSettings>(NotificationManagerSettings.NOTIFICATION_SETTINGS_FILENAME, null);
 		asset<AchievementsAdapterConfig>(AchievementsAdapterConfig.ASSET_FILE_NAME, null);
 		asset<GCGooglePlayGamesManager>(GCGooglePlayGamesManager.GAMES_MANAGER_NAME, null);

@@ -84,12 +84,14 @@ public class AppIDs_UnitTest : TestCase
         if (m_unit_test_ids == null) {
             m_unit_test_ids = AppIDs.load_asset(ASSET_FILE_NAME);
         }
+        AppIDs.set_instance(m_unit_test_ids);
     }
 
     public override void class_shutdown() {
         // This unloads the asset that class_setup stored. The field is left set, so a later
         // class_setup on the same instance will not reload it.
         Resources.UnloadAsset(m_unit_test_ids);
+        AppIDs.set_instance(null);
     }
 
     [DeviceUnitTestMethod]
