@@ -87,6 +87,7 @@ namespace UnityEngine
 		private static readonly List<Component> s_build_components = new List<Component>();
 		private static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
+		private static Coroutine s_running;
 		private static readonly List<(Object obj, float time)> s_destroys = new List<(Object, float)>();
 		private static readonly ConcurrentQueue<AsyncOperation> s_async_done = new ConcurrentQueue<AsyncOperation>();
 		private static readonly List<AsyncOperation> s_done_next_frame = new List<AsyncOperation>();
@@ -322,7 +323,13 @@ namespace UnityEngine
 			c.m_done = true;
 			c.m_stack.Clear();
 			c.m_wait = null;
-			// Coroutines that yielded this one go on at once.
+			// Coroutines that yielded this one go on at once; when it is stopped while it runs,
+			// once the step it is running has ended (as it stops at its yield).
+			if (c != s_running) resume_waiters(c);
+		}
+
+		private static void resume_waiters(Coroutine c)
+		{
 			foreach (Coroutine waiter in s_coroutines.ToArray())
 			{
 				if (!waiter.m_done && waiter.m_wait == (object)c) advance(waiter);
@@ -376,17 +383,25 @@ namespace UnityEngine
 				}
 				IEnumerator top = c.m_stack.Peek();
 				bool more;
+				Coroutine running = s_running;
+				s_running = c;
 				try
 				{
 					more = top.MoveNext();
 				}
 				catch (Exception e)
 				{
+					s_running = running;
 					Debug.LogException(e, c.m_owner);
 					finish(c);
 					return;
 				}
-				if (c.m_done) return;
+				s_running = running;
+				if (c.m_done)
+				{
+					resume_waiters(c);
+					return;
+				}
 				if (!more)
 				{
 					c.m_stack.Pop();
