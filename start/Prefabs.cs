@@ -1,8 +1,8 @@
 // The prefabs that the game loads through ResourceManager by a ResourceID's file path (screens,
 // popups, toasts, flyoffs, widgets, tutorials, world objects). There is no art: each prefab is a
 // blank placeholder, a game object with the component its path names, that component's scene data
-// (001_Internal/data/<Type>.json) and plain child objects for its empty scene references, as the
-// prefab asset would hold them. Every ResourceID in the scene data names its prefab by the last
+// (001_Internal/data/<Type>.json), plain child objects for its empty scene references and the buttons
+// that call its click handlers, as the prefab asset would hold them. Every ResourceID in the scene data names its prefab by the last
 // segment of its path: the class name ("UI/Screens/ScreenSettings"), or the class name and an
 // underscore and a variant ("World/Animals/WorldObjectAnimal_Lion"), whose own data file
 // (001_Internal/data/<Class>_<variant>.json), where there is one, is read after its class's. A path that
@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -19,6 +20,9 @@ public static class Prefabs
 	static readonly Dictionary<string, Type> s_components = typeof(Main).Assembly.GetTypes()
 		.Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition)
 		.ToDictionary(t => t.Name);
+
+	/// <summary>The row of each prefab's buttons on the screen, in the order the prefabs are made.</summary>
+	static readonly Dictionary<string, int> s_rows = new Dictionary<string, int>();
 
 	/// <summary>Registers a prefab for each ResourceID path held in the scene data.</summary>
 	public static void register()
@@ -67,9 +71,45 @@ public static class Prefabs
 		// A variant's own file holds what that prefab holds beyond its class's (an egg's type, say).
 		if (name != type.Name) SceneData.read(component, name);
 		Scenes.wire(component, Scenes.DEPTH);
+		add_buttons(name, (MonoBehaviour)component);
 		if (component is UIBase) {
 			prefab.SetActive(false);
 		}
 		return prefab;
+	}
+
+	/// <summary>
+	/// The prefab's buttons: one for each public on_..._click handler that the component's class
+	/// declares, or where it declares none, that the nearest class above it declares of its own
+	/// (TutorialBase's text tap; not UIBase's social, offer-wall and video handlers, which only the
+	/// classes that override them have buttons for); a screen or popup also closes with
+	/// on_dismiss_click. Each is a UIButton (the class's m_button_X field for on_X_click, where it
+	/// has one) whose onClick calls the handler (and onUnavailableClick on_X_unavailable_click),
+	/// with a BoxCollider that a touch through UICamera hits. Nothing is drawn: each prefab's
+	/// buttons stand in a row of their own, 0.06 apart from the top of the main camera's view (10
+	/// high), apart from every other prefab's.
+	/// </summary>
+	static void add_buttons(string name, MonoBehaviour component)
+	{
+		var handlers = new List<string>();
+		for (var t = component.GetType(); handlers.Count == 0 && t != typeof(UIBase) && t.Assembly == typeof(Main).Assembly; t = t.BaseType) {
+			handlers.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)
+				.Where(m => m.Name.StartsWith("on_") && m.Name.EndsWith("_click") && m.GetParameters().Length == 0
+					&& (t == component.GetType() || m.GetBaseDefinition().DeclaringType != typeof(UIBase)))
+				.Select(m => m.Name));
+		}
+		if ((component is ScreenBase || component is PopupBase) && !handlers.Contains("on_dismiss_click")) handlers.Add("on_dismiss_click");
+		var clicks = handlers.Where(h => !h.EndsWith("_unavailable_click")).ToList();
+		if (clicks.Count > 0 && !s_rows.ContainsKey(name)) s_rows[name] = s_rows.Count;
+		for (int i = 0; i < clicks.Count; i++) {
+			FieldInfo field = null;
+			for (var t = component.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField("m_button_" + clicks[i].Substring(3, Math.Max(0, clicks[i].Length - 9)), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			var button = field?.GetValue(component) as UIButton ?? new GameObject(clicks[i]).AddComponent<UIButton>();
+			if (button.transform.parent == null) button.transform.SetParent(component.transform, false);
+			button.transform.position = component.transform.TransformPoint(new Vector3(-2.7f + 0.27f * i, 4.9f - 0.06f * s_rows[name], 0f));
+			button.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.25f, 0.05f, 1f);
+			button.onClick.Add(new EventDelegate(component, clicks[i]));
+			if (handlers.Contains(clicks[i].Replace("_click", "_unavailable_click"))) button.onUnavailableClick.Add(new EventDelegate(component, clicks[i].Replace("_click", "_unavailable_click")));
+		}
 	}
 }

@@ -81,6 +81,8 @@ public static class Scenes
 	{
 		var camera = add<Camera>();
 		camera.gameObject.tag = "MainCamera";
+		// The scene's camera turns touches into the UI's presses and clicks.
+		camera.gameObject.AddComponent<UICamera>();
 		return camera;
 	}
 
