@@ -316,10 +316,9 @@ public class FunctionalTestManager : ManagerSingleton<FunctionalTestManager> {
         }
 
         // The list is pruned after the loop rather than during it, so the index walk stays valid.
-        // When tests finished, the results file is written again with every test's state.
-        if (tests.RemoveAll(x => x.TestState != TestState.Pending) > 0) {
-            export();
-        }
+        tests.RemoveAll(x => x.TestState != TestState.Pending);
+        // The results file is written again with every test's state once the event's tests have run.
+        export();
     }
 
     /// <summary>

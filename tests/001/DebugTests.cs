@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -51,12 +52,11 @@ public class DebugTests
 			// The import stops at the row naming an unknown event: rows 4 and 5 are not read.
 			Assert.Equal(new[] { 1, 2, 3 }, FunctionalTestManager.get_tests(TestState.Pending).ConvertAll(t => t.ID));
 
-			// A test completing anywhere raises the completion event that tests 1 and 2 wait on.
+			// A test completing anywhere raises the completion event that tests 1 and 2 wait on; when
+			// they finish, the results file is written.
 			var trigger = new FunctionalTest(99, "on_functional_test_complete", "1 == 1", "");
 			trigger.exec();
 			Assert.Equal(TestState.Passed, trigger.TestState);
-
-			FunctionalTestManager.export();
 			Assert.Equal(new[] { "1,Passed", "2,Failed", "3,Pending" }, File.ReadAllLines(results));
 		} finally {
 			FunctionalTestManager.stop();
@@ -96,6 +96,33 @@ public class DebugTests
 			EngineLoop.IsDebugBuild = debug_build;
 		}
 		Assert.False(automation_object().activeSelf);
+	}
+
+	[Fact]
+	public void gameplay_automation_taps_the_intros_first_step_by_a_touch()
+	{
+		bool saving = Main.IsSavingEnabled;
+		UiTests.back_to_map();
+		TutorialManager.reset<TutorialIntro_01>();
+		TutorialManager.reset<TutorialIntro_00>();
+		TutorialManager.show<TutorialIntro_00>();
+		GameFixture.frames(5);
+		Assert.IsType<TutorialIntro_00>(TutorialManager.get_active());
+		var touched = new List<string>();
+		UICamera.VoidDelegate on_click = go => touched.Add(go.GetComponent<UIButton>().onClick[0].ToString());
+		UICamera.onClick += on_click;
+		try {
+			GameplayAutomation.start();
+			Assert.True(GameFixture.frames_until(() => TutorialManager.get_active() is TutorialIntro_01, 600));
+		} finally {
+			GameplayAutomation.stop();
+			UICamera.onClick -= on_click;
+			TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
+			Main.IsSavingEnabled = saving;
+		}
+		// The bot's touch went through the UI camera to the text step's button, as a player's tap.
+		Assert.Equal(new[] { "TutorialIntro_00/on_text_step_click" }, touched);
+		Assert.True(TutorialManager.is_complete<TutorialIntro_00>());
 	}
 
 	[Fact]

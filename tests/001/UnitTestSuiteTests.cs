@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -17,29 +16,35 @@ public class UnitTestSuiteTests
 	const BindingFlags ANY = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
 	[Fact]
-	public void the_game_suite_runs_its_timing_checks_and_passes()
+	public void debug_test_suite_runs_the_game_suite_to_its_end_and_logs_its_counts()
 	{
 		bool was_enabled = Main.IsSavingEnabled;
+		var log = new List<string>();
+		Application.LogCallback collect = (message, stack, type) => log.Add(message);
 		Main.IsSavingEnabled = false;
+		ABVariables.DEBUG_IS_TEST_SUITE.debug_set_value(true);
+		Application.logMessageReceived += collect;
 		try {
-			UnitTestManager.enter_test_suite();
-			Assert.True(UnitTestManager.IsTestSuiteEnabled);
-			UnitTestManager.run_test_suite();
+			// What a developer device starts once the game is up.
+			typeof(Main).GetMethod("setup_developer_options", ANY).Invoke(null, null);
+			Assert.True(UnitTestManager.IsSuiteRunning);
 			for (int i = 0; i < 3000 && UnitTestManager.IsSuiteRunning; i++) GameFixture.frames(1);
 		} finally {
+			Application.logMessageReceived -= collect;
+			ABVariables.DEBUG_IS_TEST_SUITE.debug_clear_set_value();
 			Main.IsSavingEnabled = was_enabled;
 		}
 		Assert.False(UnitTestManager.IsSuiteRunning);
-		Assert.Equal(UnitTestManager.NumTestsFound, UnitTestManager.NumTestsRan);
-		Assert.True(UnitTestManager.NumTestsRan >= UnitTestManager.TIMES.Count);
-		Assert.Equal(0, UnitTestManager.NumTestsFailed);
-		Assert.Equal(UnitTestManager.NumTestsRan, UnitTestManager.NumTestsPassed);
+		int ran = UnitTestManager.NumTestsRan;
+		Assert.True(ran >= UnitTestManager.TIMES.Count);
+		Assert.Equal(UnitTestManager.NumTestsFound, ran);
+		Assert.Equal(ran, UnitTestManager.NumTestsPassed);
+		Assert.Contains(string.Format("UnitTestManager: {0} of {0} tests ran, {0} passed, 0 failed", ran), log);
 	}
 
 	[Fact]
 	public void the_library_suite_runs_every_test_case_and_reports_once()
 	{
-		register_app_ids_unit_test_asset();
 		LogLevel level = DebugManager.LogLevel;
 		var results = new List<UnitTest.TestResult>();
 		Action<UnitTest.TestReporter, UnitTest.TestResult> done = (r, res) => results.Add(res);
@@ -60,35 +65,9 @@ public class UnitTestSuiteTests
 		Assert.Equal(15, passed.Concat(failed).Count(n => typeof(AppIDs).Assembly.GetType(n.Split('.')[0]) != null));
 		Assert.Contains("MessageAuth_UnitTest.test_hmac_rfc_4231", passed);
 		Assert.Contains("DebugManager_UnitTest.test_log_level_set", passed);
-	}
-
-	/// <summary>
-	/// The asset that AppIDs_UnitTest.class_setup loads from Resources ("AppIDs_UnitTest"), made from
-	/// the test case's own constants as the editor generates it.
-	/// </summary>
-	static void register_app_ids_unit_test_asset()
-	{
-		Func<string, object> test_const = name => typeof(AppIDs_UnitTest).GetField(name, ANY).GetValue(null);
-		string platform = (string)test_const("TEST_PLATFORM");
-		AppIDs asset = ScriptableObject.CreateInstance<AppIDs>();
-		asset.name = AppIDs_UnitTest.ASSET_FILE_NAME;
-		typeof(AppIDs).GetField("m_platform_name", ANY).SetValue(asset, platform);
-		typeof(AppIDs).GetField("m_spreadsheet_name", ANY).SetValue(asset, AppIDs_UnitTest.SPREADSHEET_NAME);
-
-		Type pair_type = typeof(AppIDs).GetNestedType("GDataKeyValuePair", ANY);
-		object pair = Activator.CreateInstance(pair_type, ANY, null, new object[] { platform }, null);
-		object ids = pair_type.GetField("m_app_ids", ANY).GetValue(pair);
-		MethodInfo add = ids.GetType().GetMethod("add_app_id", ANY);
-		Action<AppID.DataTypes, string, object> add_id = (type, name, value) => {
-			var id = new AppID(type, name);
-			if (value is string s) id.StringID = s; else id.StringListID = new List<string>((List<string>)value);
-			add.Invoke(ids, new object[] { id });
-		};
-		add_id(AppID.DataTypes.StringType, AppIDs.get_app_id_name_by_enum(ValidAppIDs.MarketplaceURL), test_const("MARKETPLACE_URL"));
-		add_id(AppID.DataTypes.StringListType, AppIDs.get_app_id_name_by_enum(ValidAppIDs.GooglePlayGamesAchievements), test_const("GOOGLE_PLAY_GAMES_ACHIEVEMENTS"));
-		add_id(AppID.DataTypes.StringType, (string)test_const("CUSTOM_ID_STRING_KEY"), test_const("CUSTOM_ID_STRING_VALUE"));
-		add_id(AppID.DataTypes.StringListType, (string)test_const("CUSTOM_ID_STRING_LIST_KEY"), test_const("CUSTOM_ID_STRING_LIST_VALUE"));
-		((IList)typeof(AppIDs).GetField("m_platforms_to_app_ids", ANY).GetValue(asset)).Add(pair);
-		EngineLoop.RegisterResource(AppIDs_UnitTest.ASSET_FILE_NAME, asset);
+		// The AppIDs checks read the AppIDs_UnitTest asset that ships with the game; the game's own
+		// AppIDs is back after them.
+		Assert.Equal(5, passed.Count(n => n.StartsWith("AppIDs_UnitTest.")));
+		Assert.Equal(NetworkAssets.PLATFORM_NAME, AppIDs.Instance.PlatformName);
 	}
 }
