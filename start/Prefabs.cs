@@ -101,12 +101,15 @@ public static class Prefabs
 		if ((component is ScreenBase || component is PopupBase) && !handlers.Contains("on_dismiss_click")) handlers.Add("on_dismiss_click");
 		var clicks = handlers.Where(h => !h.EndsWith("_unavailable_click")).ToList();
 		if (clicks.Count > 0 && !s_rows.ContainsKey(name)) s_rows[name] = s_rows.Count;
+		// What stands on the map (its widgets and world objects, which move and scale) is behind the
+		// UI: the raycast takes the nearest of the colliders under a touch.
+		float z = component is WidgetMap || component is WorldObjectBase ? 10f : 0f;
 		for (int i = 0; i < clicks.Count; i++) {
 			FieldInfo field = null;
 			for (var t = component.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField("m_button_" + clicks[i].Substring(3, Math.Max(0, clicks[i].Length - 9)), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
 			var button = field?.GetValue(component) as UIButton ?? new GameObject(clicks[i]).AddComponent<UIButton>();
 			if (button.transform.parent == null) button.transform.SetParent(component.transform, false);
-			button.transform.position = component.transform.TransformPoint(new Vector3(-2.7f + 0.27f * i, 4.9f - 0.035f * s_rows[name], 0f));
+			button.transform.position = component.transform.TransformPoint(new Vector3(-2.7f + 0.27f * i, 4.9f - 0.035f * s_rows[name], z));
 			button.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.25f, 0.03f, 1f);
 			button.onClick.Add(new EventDelegate(component, clicks[i]));
 			if (handlers.Contains(clicks[i].Replace("_click", "_unavailable_click"))) button.onUnavailableClick.Add(new EventDelegate(component, clicks[i].Replace("_click", "_unavailable_click")));
