@@ -71,7 +71,8 @@ public static class Prefabs
 		// A variant's own file holds what that prefab holds beyond its class's (an egg's type, say).
 		if (name != type.Name) SceneData.read(component, name);
 		Scenes.wire(component, Scenes.DEPTH);
-		add_buttons(name, (MonoBehaviour)component);
+		// A world object's handlers are called by the UI event fields of its model, not by buttons.
+		if (!(component is WorldObjectBase)) add_buttons(name, (MonoBehaviour)component);
 		if (component is UIBase) {
 			prefab.SetActive(false);
 		}
@@ -101,9 +102,9 @@ public static class Prefabs
 		if ((component is ScreenBase || component is PopupBase) && !handlers.Contains("on_dismiss_click")) handlers.Add("on_dismiss_click");
 		var clicks = handlers.Where(h => !h.EndsWith("_unavailable_click")).ToList();
 		if (clicks.Count > 0 && !s_rows.ContainsKey(name)) s_rows[name] = s_rows.Count;
-		// What stands on the map (its widgets and world objects, which move and scale) is behind the
-		// UI: the raycast takes the nearest of the colliders under a touch.
-		float z = component is WidgetMap || component is WorldObjectBase ? 10f : 0f;
+		// The map's widgets (which move and scale with what they stand on) are behind the UI: the
+		// raycast takes the nearest of the colliders under a touch.
+		float z = component is WidgetMap ? 10f : 0f;
 		for (int i = 0; i < clicks.Count; i++) {
 			FieldInfo field = null;
 			for (var t = component.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField("m_button_" + clicks[i].Substring(3, Math.Max(0, clicks[i].Length - 9)), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
