@@ -103,6 +103,11 @@ public class DebugTests
 	{
 		bool saving = Main.IsSavingEnabled;
 		UiTests.back_to_map();
+		// A step of another chain that the shared game has up goes first.
+		for (int i = 0; i < 5 && TutorialManager.get_active() != null && !(TutorialManager.get_active() is TutorialIntro_00); i++) {
+			TutorialManager.get_active().dismiss(UISource.Invalid);
+			GameFixture.frames(30);
+		}
 		TutorialManager.reset<TutorialIntro_01>();
 		TutorialManager.reset<TutorialIntro_00>();
 		TutorialManager.show<TutorialIntro_00>();
