@@ -1,8 +1,8 @@
 // The start program: does the engine's part and nothing more. It builds the objects that the loading
 // scene and the main scene hold, as the scenes would, loads the loading scene, and runs frames through
 // the engine stand-in (printing the game's log) until the game quits or the frame count is reached;
-// then it quits the application, as closing the app does. It also runs the stand-in of the NTP time
-// servers, whose host names start/hosts points at this machine.
+// then it quits the application, as closing the app does. It also runs the stand-ins of the outside
+// servers (stubs/Servers), whose host names start/hosts points at this machine.
 //   start [--frames N] [--data DIR]
 using System;
 using UnityEngine;
@@ -29,6 +29,9 @@ public static class Program
 		EngineLoop.FixedFrameTime = 1f / 30f;
 		NtpServer.start();
 		DataPortalServer.start();
+		ContentServer.start();
+		CrossPromoServer.start();
+		MailServer.start();
 		Scenes.register();
 		SceneManager.LoadScene(Scenes.LOADING);
 		int run_frames = EngineLoop.Run(frames);

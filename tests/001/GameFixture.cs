@@ -24,6 +24,9 @@ public sealed class GameFixture
 		EngineLoop.FixedFrameTime = 1f / 30f;
 		NtpServer.start();
 		DataPortalServer.start();
+		ContentServer.start();
+		CrossPromoServer.start();
+		MailServer.start();
 		Scenes.register();
 		SceneManager.LoadScene(Scenes.LOADING);
 		for (int i = 0; i < 3000 && !Main.IsGamePlayable; i++) {

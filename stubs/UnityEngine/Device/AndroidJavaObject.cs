@@ -3,7 +3,9 @@
 // array for an array), except that a call answering a Java object answers another stand-in handle, so
 // the callers' chains of calls keep working. The QA automation plugin (com.dalratec.GCAutomation)
 // answers from EngineLoop.QAToolkitPath: available while that folder exists, and its path. The ad
-// network's plugin (com.dalratec.GCIronSourceAndroid) answers through IronSourceDevicePlugin.
+// network's plugin (com.dalratec.GCIronSourceAndroid) answers through IronSourceDevicePlugin. The
+// maker's device plugin (com.dalratec.DeviceUtilities) answers whether a folder's disk has the room
+// asked for from this machine's disk.
 using System;
 
 namespace UnityEngine
@@ -21,16 +23,19 @@ namespace UnityEngine
 		{
 			if (m_class_name == IronSourceDevicePlugin.INSTANCE) IronSourceDevicePlugin.call(methodName, args);
 		}
-		public T Call<T>(string methodName, params object[] args) { return answer<T>(methodName); }
+		public T Call<T>(string methodName, params object[] args) { return answer<T>(methodName, args); }
 		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return answer<T>(methodName); }
-		public T Get<T>(string fieldName) { return answer<T>(fieldName); }
-		public T GetStatic<T>(string fieldName) { return answer<T>(fieldName); }
+		public T CallStatic<T>(string methodName, params object[] args) { return answer<T>(methodName, args); }
+		public T Get<T>(string fieldName) { return answer<T>(fieldName, null); }
+		public T GetStatic<T>(string fieldName) { return answer<T>(fieldName, null); }
 
 		public void Dispose() { }
 
-		T answer<T>(string member)
+		T answer<T>(string member, object[] args)
 		{
+			if (m_class_name == "com.dalratec.DeviceUtilities" && member == "is_enough_space_available") {
+				return (T)(object)(new System.IO.DriveInfo(System.IO.Path.GetFullPath((string)args[0])).AvailableFreeSpace >= (long)args[1]);
+			}
 			if (m_class_name == "com.dalratec.GCAutomation") {
 				if (member == "is_qatoolkit_available") return (T)(object)(EngineLoop.QAToolkitPath != null && System.IO.Directory.Exists(EngineLoop.QAToolkitPath));
 				if (member == "get_qatoolkit_path") return (T)(object)(EngineLoop.QAToolkitPath ?? string.Empty);
