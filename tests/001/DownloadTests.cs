@@ -4,9 +4,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Downloads (the festival and tournament asset bundles) through the game's own path: the game starts
-/// the download system once online (AssetBundleManager.setup from Main's network start), which asks
-/// the content server (its stand-in) for the manifest and fetches the bundles it lists.
+/// Downloads (the festival and tournament asset bundles) and cross promotion through the game's own
+/// path: the game starts the download system once online (AssetBundleManager.setup from Main's
+/// network start), which asks the content server (its stand-in) for the manifest and fetches the
+/// bundles it lists; cross promotion (CrossPromo.setup there too) reads the campaigns that the A/B
+/// values name from the cross-promotion CDN (its stand-in), and the toaster holds a toast for a ready one.
 /// </summary>
 [Collection("Game")]
 public class DownloadTests
@@ -28,6 +30,33 @@ public class DownloadTests
 		}
 		finally {
 			AssetBundleManager.delete_asset_bundle(AssetBundleType.Tournaments);
+		}
+	}
+
+	[Fact]
+	public void a_cross_promotion_campaign_in_the_ab_values_gets_ready_for_its_toast()
+	{
+		FeatureSetup.returning_player(9);
+		// The campaign list arrives with the A/B values; its first campaign is not on the CDN.
+		FeatureSetup.set_ab(ABVariables.CROSS_PROMO_VERSION, "1");
+		ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.debug_set_value(new object[] { "summer", "farm" });
+		try {
+			Assert.True(GameFixture.frames_until(() => CrossPromo.IsCrossPromotionReady), "no campaign got ready");
+			Assert.Equal("farm", CrossPromo.CampaignName);
+			Assert.Equal(256, CrossPromo.DownloadedTextures[ToastCrossPromo.PLACEMENT].width);
+
+			// The toaster holds its cross-promotion toast on the right, where the game shows it; past its
+			// cooldown from the player's first eligible moment, the ready campaign makes it one to show.
+			var toast = HUD.Toaster.get<ToastCrossPromo>();
+			Assert.Equal(Toaster.Side.Right, toast.Side);
+			SaveSystem.set_double("ToastCrossPromo::TimeDismissed", Main.CurrentTime - 60);
+			Assert.False(toast.IsOnCooldown);
+			Assert.True(toast.is_relevant());
+		}
+		finally {
+			FeatureSetup.restore_player();
+			FeatureSetup.set_ab(ABVariables.CROSS_PROMO_VERSION, null);
+			ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.debug_clear_set_value();
 		}
 	}
 }
