@@ -136,6 +136,98 @@ public class UIPrefabReferences : ManagerSingleton<UIPrefabReferences> {
 	[SerializeField]
 	ResourceID m_popup_welcome_back = null;
 	[SerializeField]
+	ResourceID m_popup_animal_tournament = null;
+	[SerializeField]
+	ResourceID m_popup_asset_bundle = null;
+	[SerializeField]
+	ResourceID m_popup_cloud_save_confirmation = null;
+	[SerializeField]
+	ResourceID m_popup_cloud_save_restore = null;
+	[SerializeField]
+	ResourceID m_popup_cloud_save_restore_complete = null;
+	[SerializeField]
+	ResourceID m_popup_cloud_save_restore_confirmation = null;
+	[SerializeField]
+	ResourceID m_popup_currency_premium_refund = null;
+	[SerializeField]
+	ResourceID m_popup_currency_premium_sale = null;
+	[SerializeField]
+	ResourceID m_popup_currency_premium_subscription_collect = null;
+	[SerializeField]
+	ResourceID m_popup_currency_premium_subscription_offer = null;
+	[SerializeField]
+	ResourceID m_popup_daily_gift = null;
+	[SerializeField]
+	ResourceID m_popup_facebook_connected = null;
+	[SerializeField]
+	ResourceID m_popup_facebook_connecting = null;
+	[SerializeField]
+	ResourceID m_popup_facebook_disconnected = null;
+	[SerializeField]
+	ResourceID m_popup_facebook_info = null;
+	[SerializeField]
+	ResourceID m_popup_facebook_info_cloud_save = null;
+	[SerializeField]
+	ResourceID m_popup_facebook_invite = null;
+	[SerializeField]
+	ResourceID m_popup_facebook_limit_reached = null;
+	[SerializeField]
+	ResourceID m_popup_fast_travel = null;
+	[SerializeField]
+	ResourceID m_popup_festival_crates = null;
+	[SerializeField]
+	ResourceID m_popup_festival_state = null;
+	[SerializeField]
+	ResourceID m_popup_festival_video = null;
+	[SerializeField]
+	ResourceID m_popup_game_social = null;
+	[SerializeField]
+	ResourceID m_popup_google_play_sign_out = null;
+	[SerializeField]
+	ResourceID m_popup_new_content = null;
+	[SerializeField]
+	ResourceID m_popup_not_enough_crate_key = null;
+	[SerializeField]
+	ResourceID m_popup_notification_reward_currency_premium = null;
+	[SerializeField]
+	ResourceID m_popup_notifications_declined = null;
+	[SerializeField]
+	ResourceID m_popup_notifications_enabled = null;
+	[SerializeField]
+	ResourceID m_popup_notifications_reminder = null;
+	[SerializeField]
+	ResourceID m_popup_offer_wall_rewards = null;
+	[SerializeField]
+	ResourceID m_popup_player_level_up = null;
+	[SerializeField]
+	ResourceID m_popup_product_coupon = null;
+	[SerializeField]
+	ResourceID m_popup_profit_boost = null;
+	[SerializeField]
+	ResourceID m_popup_profit_boost_product = null;
+	[SerializeField]
+	ResourceID m_popup_profit_boost_upgrades = null;
+	[SerializeField]
+	ResourceID m_popup_rate_us = null;
+	[SerializeField]
+	ResourceID m_popup_remove_ads = null;
+	[SerializeField]
+	ResourceID m_popup_reward_vault = null;
+	[SerializeField]
+	ResourceID m_popup_starter_pack = null;
+	[SerializeField]
+	ResourceID m_popup_tournament_state = null;
+	[SerializeField]
+	ResourceID m_popup_tournament_user_name = null;
+	[SerializeField]
+	ResourceID m_popup_version_update = null;
+	[SerializeField]
+	ResourceID m_popup_video_event_state = null;
+	[SerializeField]
+	ResourceID m_popup_video_incent = null;
+	[SerializeField]
+	ResourceID m_popup_video_vip = null;
+	[SerializeField]
 	ResourceID m_screen_animal_collection = null;
 	[SerializeField]
 	ResourceID m_screen_animal_gacha = null;
@@ -167,6 +259,32 @@ public class UIPrefabReferences : ManagerSingleton<UIPrefabReferences> {
 	ResourceID m_screen_settings = null;
 	[SerializeField]
 	ResourceID m_screen_shop = null;
+	[SerializeField]
+	ResourceID m_screen_achievements = null;
+	[SerializeField]
+	ResourceID m_screen_facebook_inbox = null;
+	[SerializeField]
+	ResourceID m_screen_facebook_request = null;
+	[SerializeField]
+	ResourceID m_screen_festival_launcher = null;
+	[SerializeField]
+	ResourceID m_screen_festival_objectives = null;
+	[SerializeField]
+	ResourceID m_screen_fortune_wheel = null;
+	[SerializeField]
+	ResourceID m_screen_quests = null;
+	[SerializeField]
+	ResourceID m_screen_reward_crates = null;
+	[SerializeField]
+	ResourceID m_screen_stats = null;
+	[SerializeField]
+	ResourceID m_screen_tournament_launcher = null;
+	[SerializeField]
+	ResourceID m_screen_tournament_leaderboard = null;
+	[SerializeField]
+	ResourceID m_screen_tournament_rewards = null;
+	[SerializeField]
+	ResourceID m_screen_vip = null;
 	[SerializeField]
 	ResourceID m_tutorial_intro_00 = null;
 	[SerializeField]
@@ -254,6 +372,74 @@ public class UIPrefabReferences : ManagerSingleton<UIPrefabReferences> {
 	[SerializeField]
 	ResourceID m_tutorial_quick_buy_00 = null;
 	[SerializeField]
+	ResourceID m_tutorial_achievement_00 = null;
+	[SerializeField]
+	ResourceID m_tutorial_achievement_01 = null;
+	[SerializeField]
+	ResourceID m_tutorial_egg_hybrid_06 = null;
+	[SerializeField]
+	ResourceID m_tutorial_festival_00 = null;
+	[SerializeField]
+	ResourceID m_tutorial_festival_01 = null;
+	[SerializeField]
+	ResourceID m_tutorial_festival_02 = null;
+	[SerializeField]
+	ResourceID m_tutorial_festival_03 = null;
+	[SerializeField]
+	ResourceID m_tutorial_festival_04 = null;
+	[SerializeField]
+	ResourceID m_tutorial_festival_05 = null;
+	[SerializeField]
+	ResourceID m_tutorial_fortune_wheel_00 = null;
+	[SerializeField]
+	ResourceID m_tutorial_fortune_wheel_01 = null;
+	[SerializeField]
+	ResourceID m_tutorial_fortune_wheel_02 = null;
+	[SerializeField]
+	ResourceID m_tutorial_iron_source_00 = null;
+	[SerializeField]
+	ResourceID m_tutorial_iron_source_01 = null;
+	[SerializeField]
+	ResourceID m_tutorial_profit_boost_00 = null;
+	[SerializeField]
+	ResourceID m_tutorial_profit_boost_01 = null;
+	[SerializeField]
+	ResourceID m_tutorial_profit_boost_02 = null;
+	[SerializeField]
+	ResourceID m_tutorial_reward_crates_00 = null;
+	[SerializeField]
+	ResourceID m_tutorial_reward_crates_01 = null;
+	[SerializeField]
+	ResourceID m_tutorial_reward_crates_02 = null;
+	[SerializeField]
+	ResourceID m_tutorial_reward_crates_03 = null;
+	[SerializeField]
+	ResourceID m_tutorial_reward_crates_04 = null;
+	[SerializeField]
+	ResourceID m_tutorial_reward_crates_05 = null;
+	[SerializeField]
+	ResourceID m_tutorial_reward_crates_06 = null;
+	[SerializeField]
+	ResourceID m_tutorial_reward_crates_07 = null;
+	[SerializeField]
+	ResourceID m_tutorial_reward_crates_08 = null;
+	[SerializeField]
+	ResourceID m_tutorial_tapjoy_00 = null;
+	[SerializeField]
+	ResourceID m_tutorial_tapjoy_01 = null;
+	[SerializeField]
+	ResourceID m_tutorial_tournament_00 = null;
+	[SerializeField]
+	ResourceID m_tutorial_tournament_01 = null;
+	[SerializeField]
+	ResourceID m_tutorial_tournament_02 = null;
+	[SerializeField]
+	ResourceID m_tutorial_tournament_03 = null;
+	[SerializeField]
+	ResourceID m_tutorial_tournament_04 = null;
+	[SerializeField]
+	ResourceID m_tutorial_tournament_05 = null;
+	[SerializeField]
 	ResourceID m_widget_candy = null;
 	[SerializeField]
 	ResourceID m_widget_candy_box = null;
@@ -305,6 +491,26 @@ public class UIPrefabReferences : ManagerSingleton<UIPrefabReferences> {
 	ResourceID m_widget_scrollable_shop_animal = null;
 	[SerializeField]
 	ResourceID m_widget_scrollable_shop_pack = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_quest_event = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_quest_festival = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_quest_locked = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_quest_rare_bronze = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_quest_rare_gold = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_quest_rare_platinum = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_quest_rare_silver = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_quest_refresh = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_quest_standard = null;
+	[SerializeField]
+	ResourceID m_widget_scrollable_quest_story = null;
 	#endregion
 
 	#region static.
@@ -466,6 +672,52 @@ public class UIPrefabReferences : ManagerSingleton<UIPrefabReferences> {
 		dict.Add(typeof(PopupReward), m_popup_reward);
 		dict.Add(typeof(PopupVideoNotReady), m_popup_video_not_ready);
 		dict.Add(typeof(PopupWelcomeBack), m_popup_welcome_back);
+		dict.Add(typeof(PopupAnimalTournament), m_popup_animal_tournament);
+		dict.Add(typeof(PopupAssetBundle), m_popup_asset_bundle);
+		dict.Add(typeof(PopupCloudSaveConfirmation), m_popup_cloud_save_confirmation);
+		dict.Add(typeof(PopupCloudSaveRestore), m_popup_cloud_save_restore);
+		dict.Add(typeof(PopupCloudSaveRestoreComplete), m_popup_cloud_save_restore_complete);
+		dict.Add(typeof(PopupCloudSaveRestoreConfirmation), m_popup_cloud_save_restore_confirmation);
+		dict.Add(typeof(PopupCurrencyPremiumRefund), m_popup_currency_premium_refund);
+		dict.Add(typeof(PopupCurrencyPremiumSale), m_popup_currency_premium_sale);
+		dict.Add(typeof(PopupCurrencyPremiumSubscriptionCollect), m_popup_currency_premium_subscription_collect);
+		dict.Add(typeof(PopupCurrencyPremiumSubscriptionOffer), m_popup_currency_premium_subscription_offer);
+		dict.Add(typeof(PopupDailyGift), m_popup_daily_gift);
+		dict.Add(typeof(PopupFacebookConnected), m_popup_facebook_connected);
+		dict.Add(typeof(PopupFacebookConnecting), m_popup_facebook_connecting);
+		dict.Add(typeof(PopupFacebookDisconnected), m_popup_facebook_disconnected);
+		dict.Add(typeof(PopupFacebookInfo), m_popup_facebook_info);
+		dict.Add(typeof(PopupFacebookInfoCloudSave), m_popup_facebook_info_cloud_save);
+		dict.Add(typeof(PopupFacebookInvite), m_popup_facebook_invite);
+		dict.Add(typeof(PopupFacebookLimitReached), m_popup_facebook_limit_reached);
+		dict.Add(typeof(PopupFastTravel), m_popup_fast_travel);
+		dict.Add(typeof(PopupFestivalCrates), m_popup_festival_crates);
+		dict.Add(typeof(PopupFestivalState), m_popup_festival_state);
+		dict.Add(typeof(PopupFestivalVideo), m_popup_festival_video);
+		dict.Add(typeof(PopupGameSocial), m_popup_game_social);
+		dict.Add(typeof(PopupGooglePlaySignOut), m_popup_google_play_sign_out);
+		dict.Add(typeof(PopupNewContent), m_popup_new_content);
+		dict.Add(typeof(PopupNotEnoughCrateKey), m_popup_not_enough_crate_key);
+		dict.Add(typeof(PopupNotificationRewardCurrencyPremium), m_popup_notification_reward_currency_premium);
+		dict.Add(typeof(PopupNotificationsDeclined), m_popup_notifications_declined);
+		dict.Add(typeof(PopupNotificationsEnabled), m_popup_notifications_enabled);
+		dict.Add(typeof(PopupNotificationsReminder), m_popup_notifications_reminder);
+		dict.Add(typeof(PopupOfferWallRewards), m_popup_offer_wall_rewards);
+		dict.Add(typeof(PopupPlayerLevelUp), m_popup_player_level_up);
+		dict.Add(typeof(PopupProductCoupon), m_popup_product_coupon);
+		dict.Add(typeof(PopupProfitBoost), m_popup_profit_boost);
+		dict.Add(typeof(PopupProfitBoostProduct), m_popup_profit_boost_product);
+		dict.Add(typeof(PopupProfitBoostUpgrades), m_popup_profit_boost_upgrades);
+		dict.Add(typeof(PopupRateUs), m_popup_rate_us);
+		dict.Add(typeof(PopupRemoveAds), m_popup_remove_ads);
+		dict.Add(typeof(PopupRewardVault), m_popup_reward_vault);
+		dict.Add(typeof(PopupStarterPack), m_popup_starter_pack);
+		dict.Add(typeof(PopupTournamentState), m_popup_tournament_state);
+		dict.Add(typeof(PopupTournamentUserName), m_popup_tournament_user_name);
+		dict.Add(typeof(PopupVersionUpdate), m_popup_version_update);
+		dict.Add(typeof(PopupVideoEventState), m_popup_video_event_state);
+		dict.Add(typeof(PopupVideoIncent), m_popup_video_incent);
+		dict.Add(typeof(PopupVideoVIP), m_popup_video_vip);
 		dict.Add(typeof(ScreenAnimalCollection), m_screen_animal_collection);
 		dict.Add(typeof(ScreenAnimalGacha), m_screen_animal_gacha);
 		dict.Add(typeof(ScreenAnimalInfo), m_screen_animal_info);
@@ -482,6 +734,19 @@ public class UIPrefabReferences : ManagerSingleton<UIPrefabReferences> {
 		dict.Add(typeof(ScreenSendFeedback), m_screen_send_feedback);
 		dict.Add(typeof(ScreenSettings), m_screen_settings);
 		dict.Add(typeof(ScreenShop), m_screen_shop);
+		dict.Add(typeof(ScreenAchievements), m_screen_achievements);
+		dict.Add(typeof(ScreenFacebookInbox), m_screen_facebook_inbox);
+		dict.Add(typeof(ScreenFacebookRequest), m_screen_facebook_request);
+		dict.Add(typeof(ScreenFestivalLauncher), m_screen_festival_launcher);
+		dict.Add(typeof(ScreenFestivalObjectives), m_screen_festival_objectives);
+		dict.Add(typeof(ScreenFortuneWheel), m_screen_fortune_wheel);
+		dict.Add(typeof(ScreenQuests), m_screen_quests);
+		dict.Add(typeof(ScreenRewardCrates), m_screen_reward_crates);
+		dict.Add(typeof(ScreenStats), m_screen_stats);
+		dict.Add(typeof(ScreenTournamentLauncher), m_screen_tournament_launcher);
+		dict.Add(typeof(ScreenTournamentLeaderboard), m_screen_tournament_leaderboard);
+		dict.Add(typeof(ScreenTournamentRewards), m_screen_tournament_rewards);
+		dict.Add(typeof(ScreenVIP), m_screen_vip);
 		dict.Add(typeof(TutorialAnimalGacha_00), m_tutorial_animal_gacha_00);
 		dict.Add(typeof(TutorialAnimalGacha_01), m_tutorial_animal_gacha_01);
 		dict.Add(typeof(TutorialAnimalGacha_02), m_tutorial_animal_gacha_02);
@@ -525,6 +790,40 @@ public class UIPrefabReferences : ManagerSingleton<UIPrefabReferences> {
 		dict.Add(typeof(TutorialProductCandy_00), m_tutorial_product_candy_00);
 		dict.Add(typeof(TutorialProductCandy_01), m_tutorial_product_candy_01);
 		dict.Add(typeof(TutorialQuickBuy_00), m_tutorial_quick_buy_00);
+		dict.Add(typeof(TutorialAchievement_00), m_tutorial_achievement_00);
+		dict.Add(typeof(TutorialAchievement_01), m_tutorial_achievement_01);
+		dict.Add(typeof(TutorialEggHybrid_06), m_tutorial_egg_hybrid_06);
+		dict.Add(typeof(TutorialFestival_00), m_tutorial_festival_00);
+		dict.Add(typeof(TutorialFestival_01), m_tutorial_festival_01);
+		dict.Add(typeof(TutorialFestival_02), m_tutorial_festival_02);
+		dict.Add(typeof(TutorialFestival_03), m_tutorial_festival_03);
+		dict.Add(typeof(TutorialFestival_04), m_tutorial_festival_04);
+		dict.Add(typeof(TutorialFestival_05), m_tutorial_festival_05);
+		dict.Add(typeof(TutorialFortuneWheel_00), m_tutorial_fortune_wheel_00);
+		dict.Add(typeof(TutorialFortuneWheel_01), m_tutorial_fortune_wheel_01);
+		dict.Add(typeof(TutorialFortuneWheel_02), m_tutorial_fortune_wheel_02);
+		dict.Add(typeof(TutorialIronSource_00), m_tutorial_iron_source_00);
+		dict.Add(typeof(TutorialIronSource_01), m_tutorial_iron_source_01);
+		dict.Add(typeof(TutorialProfitBoost_00), m_tutorial_profit_boost_00);
+		dict.Add(typeof(TutorialProfitBoost_01), m_tutorial_profit_boost_01);
+		dict.Add(typeof(TutorialProfitBoost_02), m_tutorial_profit_boost_02);
+		dict.Add(typeof(TutorialRewardCrates_00), m_tutorial_reward_crates_00);
+		dict.Add(typeof(TutorialRewardCrates_01), m_tutorial_reward_crates_01);
+		dict.Add(typeof(TutorialRewardCrates_02), m_tutorial_reward_crates_02);
+		dict.Add(typeof(TutorialRewardCrates_03), m_tutorial_reward_crates_03);
+		dict.Add(typeof(TutorialRewardCrates_04), m_tutorial_reward_crates_04);
+		dict.Add(typeof(TutorialRewardCrates_05), m_tutorial_reward_crates_05);
+		dict.Add(typeof(TutorialRewardCrates_06), m_tutorial_reward_crates_06);
+		dict.Add(typeof(TutorialRewardCrates_07), m_tutorial_reward_crates_07);
+		dict.Add(typeof(TutorialRewardCrates_08), m_tutorial_reward_crates_08);
+		dict.Add(typeof(TutorialTapjoy_00), m_tutorial_tapjoy_00);
+		dict.Add(typeof(TutorialTapjoy_01), m_tutorial_tapjoy_01);
+		dict.Add(typeof(TutorialTournament_00), m_tutorial_tournament_00);
+		dict.Add(typeof(TutorialTournament_01), m_tutorial_tournament_01);
+		dict.Add(typeof(TutorialTournament_02), m_tutorial_tournament_02);
+		dict.Add(typeof(TutorialTournament_03), m_tutorial_tournament_03);
+		dict.Add(typeof(TutorialTournament_04), m_tutorial_tournament_04);
+		dict.Add(typeof(TutorialTournament_05), m_tutorial_tournament_05);
 		dict.Add(typeof(WidgetCandy), m_widget_candy);
 		dict.Add(typeof(WidgetCandyBox), m_widget_candy_box);
 		dict.Add(typeof(WidgetEgg), m_widget_egg);
@@ -551,6 +850,16 @@ public class UIPrefabReferences : ManagerSingleton<UIPrefabReferences> {
 		dict.Add(typeof(WidgetScrollableShopIAP), m_widget_scrollable_shop_iap);
 		dict.Add(typeof(WidgetScrollableShopAnimal), m_widget_scrollable_shop_animal);
 		dict.Add(typeof(WidgetScrollableShopPack), m_widget_scrollable_shop_pack);
+		dict.Add(typeof(WidgetScrollableQuestEvent), m_widget_scrollable_quest_event);
+		dict.Add(typeof(WidgetScrollableQuestFestival), m_widget_scrollable_quest_festival);
+		dict.Add(typeof(WidgetScrollableQuestLocked), m_widget_scrollable_quest_locked);
+		dict.Add(typeof(WidgetScrollableQuestRareBronze), m_widget_scrollable_quest_rare_bronze);
+		dict.Add(typeof(WidgetScrollableQuestRareGold), m_widget_scrollable_quest_rare_gold);
+		dict.Add(typeof(WidgetScrollableQuestRarePlatinum), m_widget_scrollable_quest_rare_platinum);
+		dict.Add(typeof(WidgetScrollableQuestRareSilver), m_widget_scrollable_quest_rare_silver);
+		dict.Add(typeof(WidgetScrollableQuestRefresh), m_widget_scrollable_quest_refresh);
+		dict.Add(typeof(WidgetScrollableQuestStandard), m_widget_scrollable_quest_standard);
+		dict.Add(typeof(WidgetScrollableQuestStory), m_widget_scrollable_quest_story);
 		dict.Add(typeof(DebugMenu), m_debug_menu);
 		// The static table is published only after every Add succeeds. Readers never see a
 		// half-filled table.
