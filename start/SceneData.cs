@@ -62,8 +62,8 @@ public static class SceneData
 	/// <summary>
 	/// A component that the data holds (a product, say) stands on a child object of its own, as in the
 	/// scene; "$component" names its class where the field's type is a base class, "$active": false
-	/// marks an object saved inactive. A game object that an asset holds is a prefab with that component.
-	/// A list of components stands on children of their own, wired as "$children" are; the list
+	/// marks an object saved inactive (a game object field may hold just that). A game object that an
+	/// asset holds is a prefab with that component. A list of components stands on children of their own, wired as "$children" are; the list
 	/// "$children" is the components of its type that the data already put under the owner (a list
 	/// the editor fills from the prefab's children).
 	/// </summary>
@@ -95,7 +95,8 @@ public static class SceneData
 			var child = s_owner == null && is_game_object ? EngineLoop.CreatePrefab(type.Name) : new GameObject(type.Name);
 			child.transform.SetParent(s_owner, false);
 			if (active != null) child.SetActive((bool)active);
-			var component = child.AddComponent(type);
+			// A plain game object (one that names no component) is only the object.
+			var component = is_game_object && name == null ? null : child.AddComponent(type);
 			var owner = s_owner;
 			s_owner = child.transform;
 			populate(data, component, serializer);
