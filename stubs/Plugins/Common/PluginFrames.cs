@@ -1,6 +1,7 @@
 // Part of the vendor stand-ins (not an SDK): runs the callbacks that a stand-in SDK delivers later
-// on the next engine frame, from the Update of a hidden host object kept across scene loads, as
-// the SDKs' native parts post their results back to the engine.
+// on the next engine frame (or once some seconds of game time have passed), from the Update of a
+// hidden host object kept across scene loads, as the SDKs' native parts post their results back to
+// the engine.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,6 +20,14 @@ internal sealed class PluginFrames : MonoBehaviour
 			UnityEngine.Object.DontDestroyOnLoad(host);
 			s_host = host.AddComponent<PluginFrames>();
 		}
+	}
+
+	internal static void after(float seconds, Action action)
+	{
+		float due = Time.time + seconds;
+		Action wait = null;
+		wait = () => { if (Time.time < due) next_frame(wait); else action(); };
+		next_frame(wait);
 	}
 
 	private void Update()

@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity.FB): a sign-in service with no network.
 // It answers as signed out: logins come back cancelled, dialogs cancelled, graph calls with an
 // error. Only a test's own call signs a user in (TestLoginAnswer, or AccessToken.CurrentAccessToken),
-// and only a test's GraphResponder answers graph calls. Callbacks run before the call returns.
+// and only a test's GraphResponder answers graph calls. A login answers a second later, when the
+// player comes back from the SDK's login activity; the other callbacks run before the call returns.
 using System;
 using System.Collections.Generic;
 
@@ -10,6 +11,7 @@ namespace Facebook.Unity
 	public static class FB
 	{
 		private const string CANCELLED_RAW_RESULT = "{\"cancelled\":true}";
+		private const float LOGIN_ACTIVITY_SECONDS = 1f;
 
 		/// <summary>Test hook: when set, a login signs in with this token and answers success.</summary>
 		public static AccessToken TestLoginAnswer { get; set; }
@@ -43,21 +45,23 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
-			Result result;
-			if (TestLoginAnswer != null)
-			{
-				AccessToken.CurrentAccessToken = TestLoginAnswer;
-				result = new Result(null, "{\"access_token\":\"" + escape(TestLoginAnswer.TokenString) + "\",\"user_id\":\"" + escape(TestLoginAnswer.UserId) + "\"}");
-			}
-			else
-			{
-				result = new Result(null, CANCELLED_RAW_RESULT);
-			}
+			PluginFrames.after(LOGIN_ACTIVITY_SECONDS, () => {
+				Result result;
+				if (TestLoginAnswer != null)
+				{
+					AccessToken.CurrentAccessToken = TestLoginAnswer;
+					result = new Result(null, "{\"access_token\":\"" + escape(TestLoginAnswer.TokenString) + "\",\"user_id\":\"" + escape(TestLoginAnswer.UserId) + "\"}");
+				}
+				else
+				{
+					result = new Result(null, CANCELLED_RAW_RESULT);
+				}
 
-			if (callback != null)
-			{
-				callback(result);
-			}
+				if (callback != null)
+				{
+					callback(result);
+				}
+			});
 		}
 
 		public static void LogOut()

@@ -70,7 +70,7 @@ public class SocialTests : IDisposable
 			FB.GraphResponder = (query, method) => query.StartsWith("/me?")
 				? "{\"id\":\"fb-1\",\"name\":\"Ann Lee\",\"first_name\":\"Ann\",\"last_name\":\"Lee\"}" : null;
 			manager.login();
-			World.frames(2);
+			World.seconds(1.5f);
 			Assert.Equal("logged in", m_events[m_events.Count - 1]);
 			Assert.True(manager.IsLoggedIn);
 			Assert.Equal("fb-1", manager.UserID);
