@@ -117,19 +117,31 @@ public static class Scenes
 	/// <summary>
 	/// Gives each serialized scene reference of the component that is still empty (a game object,
 	/// transform or component) a plain child object of its own, named after the field, as the scene
-	/// would hold it; the references of those go the given depth further. A UI component's object
-	/// starts inactive. A component made so gets its scene data too. Each is marked validated, as the
-	/// editor saves it.
+	/// would hold it; the references of those go the given depth further. A serializable class that
+	/// the component nests (the engine's serializer fills those too) has its references wired the
+	/// same way, on the component's object. A UI component's object starts inactive. A component
+	/// made so gets its scene data too. Each is marked validated, as the editor saves it.
 	/// </summary>
 	internal static T wire<T>(T component, int depth) where T : Component
 	{
 		// The editor's validation marks every object saved in a scene or prefab (UIBase shows only those).
 		if (component is ValidationBehavior) set(component, "m_is_validated", true);
 		if (depth <= 0) return component;
-		for (var t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+		wire(component, component, depth);
+		return component;
+	}
+
+	static void wire(Component component, object target, int depth)
+	{
+		for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType) {
 			foreach (var f in t.GetFields(FIELDS)) {
 				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
-				var value = f.GetValue(component) as UnityEngine.Object;
+				var nested = f.GetValue(target);
+				if (nested != null && is_nested_class(f.FieldType)) {
+					wire(component, nested, depth);
+					continue;
+				}
+				var value = nested as UnityEngine.Object;
 				if (value != null) {
 					// A child that the scene data made has its own references wired as well.
 					var made = value as Component;
@@ -138,19 +150,25 @@ public static class Scenes
 				}
 				var child = new GameObject(f.Name.TrimStart('m', '_'));
 				child.transform.SetParent(component.transform, false);
-				if (f.FieldType == typeof(GameObject)) f.SetValue(component, child);
-				else if (f.FieldType == typeof(Transform)) f.SetValue(component, child.transform);
+				if (f.FieldType == typeof(GameObject)) f.SetValue(target, child);
+				else if (f.FieldType == typeof(Transform)) f.SetValue(target, child.transform);
 				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
 					// A screen, popup or HUD part waits inactive in the scene until the game shows it (UIBase.show).
 					if (typeof(UIBase).IsAssignableFrom(f.FieldType)) child.SetActive(false);
 					var reference = child.AddComponent(f.FieldType);
 					SceneData.read(reference);
-					f.SetValue(component, wire(reference, depth - 1));
+					f.SetValue(target, wire(reference, depth - 1));
 				}
 				else UnityEngine.Object.Destroy(child);
 			}
 		}
-		return component;
+	}
+
+	/// <summary>A serializable class of the game's own (not an engine object or a list), which the engine's serializer fills in place.</summary>
+	static bool is_nested_class(Type type)
+	{
+		return type.IsClass && type.IsSerializable && !type.IsArray && !typeof(UnityEngine.Object).IsAssignableFrom(type)
+			&& (type.Assembly == typeof(Main).Assembly || type.Assembly == typeof(AppInfo).Assembly);
 	}
 
 	/// <summary>Sets a serialized field, as the scene's data would.</summary>
