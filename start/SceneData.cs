@@ -95,7 +95,8 @@ public static class SceneData
 			var child = s_owner == null && is_game_object ? EngineLoop.CreatePrefab(type.Name) : new GameObject(type.Name);
 			child.transform.SetParent(s_owner, false);
 			if (active != null) child.SetActive((bool)active);
-			var component = child.AddComponent(type);
+			// A transform is the child object's own (the engine adds none beside it).
+			var component = type == typeof(Transform) ? child.transform : child.AddComponent(type);
 			var owner = s_owner;
 			s_owner = child.transform;
 			populate(data, component, serializer);
