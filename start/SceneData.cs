@@ -95,8 +95,9 @@ public static class SceneData
 			var child = s_owner == null && is_game_object ? EngineLoop.CreatePrefab(type.Name) : new GameObject(type.Name);
 			child.transform.SetParent(s_owner, false);
 			if (active != null) child.SetActive((bool)active);
-			// A plain game object (one that names no component) is only the object.
-			var component = is_game_object && name == null ? null : child.AddComponent(type);
+			// A transform is the child object's own (the engine adds none beside it); a plain game
+			// object (one that names no component) is only the object.
+			var component = type == typeof(Transform) ? child.transform : is_game_object && name == null ? null : child.AddComponent(type);
 			var owner = s_owner;
 			s_owner = child.transform;
 			populate(data, component, serializer);
