@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 /// <summary>
@@ -294,6 +295,69 @@ public class ZooTests
 		Assert.Equal(tokens - 1, CurrencyManager.get_amount(CurrencyType.TokenGachaBronze));
 		Assert.True(animal.IsInHabitat);
 		Assert.Equal(animal.AnimalType, AnimalGachaManager.SelectedDefinition.AnimalType);
+	}
+
+	// ---- played through the screens ----
+
+	/// <summary>Back to the map through the HUD's map button, as a player leaves a screen.</summary>
+	static void back_to_map()
+	{
+		Func<bool> on_map = () => ScreenManager.get_active() is ScreenMap && !ScreenManager.is_any_transitioning() && !UIManager.IsLoading;
+		for (int i = 0; i < 3 && !on_map(); i++) {
+			HUD.Bottom.on_map_click();
+			GameFixture.frames_until(on_map, 100);
+		}
+		Assert.True(on_map());
+	}
+
+	[Fact]
+	public void a_perk_tapped_in_the_perk_tree_and_bought_from_its_info_becomes_active()
+	{
+		PerkDefinition root = PerkManager.get_definition("1");
+		PerkDefinition perk = new[] { "1", "3", "2" }.Select(PerkManager.get_definition).FirstOrDefault(x => !PerkManager.is_active(x) && x.IsAvailable);
+		if (perk == null) return;
+		animal_in(MEADOW, AnimalType.Giraffe);
+		back_to_map();
+		CurrencyManager.add_amount(CurrencyType.Perk, perk.Price.Amount, CurrencySource.Debug);
+		double profit = HabitatManager.get_profit_per_second(MEADOW);
+
+		HUD.Bottom.on_perks_click();
+		GameFixture.frames(30);
+		ScreenPerks screen = ScreenManager.get<ScreenPerks>();
+		WidgetPerk widget = screen.get_widget_perk(perk);
+		Assert.NotNull(widget);
+		widget.on_show_info_click();
+		GameFixture.frames(10);
+		Assert.Same(perk, screen.WidgetPerkInfo.Definition);
+		screen.WidgetPerkInfo.WidgetProduct.on_purchase_click();
+		GameFixture.frames(10);
+		Assert.True(PerkManager.is_active(perk));
+		if (perk == root) Assert.True(HabitatManager.get_profit_per_second(MEADOW) > profit);
+		PopupManager.get<PopupPerkActivated>().on_dismiss_click();
+		GameFixture.frames(10);
+		back_to_map();
+	}
+
+	[Fact]
+	public void the_collection_lists_the_owned_animals_and_a_tapped_one_opens_its_info()
+	{
+		animal_in(MEADOW, AnimalType.Giraffe);
+		back_to_map();
+		HUD.Bottom.on_animal_collection_click();
+		GameFixture.frames(30);
+		Assert.IsType<ScreenAnimalCollection>(ScreenManager.get_active());
+
+		WidgetAnimalCollection[] cards = Array.FindAll(UnityEngine.Object.FindObjectsOfType<WidgetAnimalCollection>(), x => x.Animal != null);
+		Assert.NotEmpty(cards);
+		Assert.All(cards, x => Assert.Contains(x.Animal, AnimalManager.get_animal_collection()));
+		cards[0].on_click();
+		GameFixture.frames(30);
+		Assert.IsType<ScreenAnimalInfo>(ScreenManager.get_active());
+		Assert.Same(cards[0].Animal, ScreenManager.get<ScreenAnimalInfo>().Animal);
+		ScreenManager.get<ScreenAnimalInfo>().on_back_click();
+		GameFixture.frames(30);
+		Assert.IsType<ScreenAnimalCollection>(ScreenManager.get_active());
+		back_to_map();
 	}
 
 	// ---- the rules they rest on ----
