@@ -27,17 +27,33 @@ public static class NetworkAssets
 		{ "google_play_games_achievements", new List<string> { "Master of the Universe:achievement_master_of_the_universe" } },
 	};
 
-	public const string PLATFORM_NAME = "Android";
+	/// <summary>The ids that the Amazon build reads (the Google store key and the Play Games lists are read only on Google Play): the ad network's app key and the maker's app id.</summary>
+	public static readonly Dictionary<string, string> APP_IDS_AMAZON = new Dictionary<string, string> {
+		{ "internal_cross_promotion_id", "game" },
+		{ "internal_game_id", "game" },
+		{ "ironsource_app_key", "stand-in" },
+	};
 
-	/// <summary>The store's offers: name (the product type the game asks for), store SKU, USD price, premium currency.</summary>
+	public const string PLATFORM_NAME = "Android";
+	public const string PLATFORM_NAME_AMAZON = "Amazon";
+
+	/// <summary>The store build that the AppIDs asset is made for (the start program's --store): Google Play ("google", the default) or Amazon ("amazon").</summary>
+	public static string Store = "google";
+
+	/// <summary>The store's offers: name (the product type the game asks for), store SKU, USD price, premium currency (none for a pack that gives only its gifts).</summary>
 	public static readonly (string name, string sku, string usd, int premium)[] OFFERS = {
 		("CurrencyPremium50_USD01", "currencypremium50_usd01", "0.99", 50),
 		("CurrencyPremium300_USD05", "currencypremium300_usd05", "4.99", 300),
+		("CurrencyPremium720_USD10", "currencypremium720_usd10", "9.99", 720),
+		("CurrencyPremium1500_USD20", "currencypremium1500_usd20", "19.99", 1500),
+		("CurrencyPremium4000_USD50", "currencypremium4000_usd50", "49.99", 4000),
+		("CurrencyPremium10000_USD100", "currencypremium10000_usd100", "99.99", 10000),
+		("PackFortuneWheel", "packfortunewheel", "1.99", 0),
 	};
 
 	public static void register()
 	{
-		EngineLoop.RegisterResource(AppIDs.ASSET_FILE_NAME, () => app_ids(PLATFORM_NAME));
+		EngineLoop.RegisterResource(AppIDs.ASSET_FILE_NAME, () => Store == "amazon" ? app_ids(PLATFORM_NAME_AMAZON, APP_IDS_AMAZON, new Dictionary<string, List<string>>()) : app_ids(PLATFORM_NAME, APP_IDS, APP_ID_LISTS));
 		EngineLoop.RegisterResource(IAPManager.IAP_ASSET_NAME, iap_manager);
 		EngineLoop.RegisterResource(AdSystemConfig.ASSET_FILE_NAME, ad_system_config);
 		EngineLoop.RegisterResource(AchievementsAdapterConfig.ASSET_FILE_NAME, achievements_adapter_config);
@@ -52,7 +68,7 @@ public static class NetworkAssets
 	}
 
 	/// <summary>The AppIDs asset, with the ids under the given platform, which it answers as its own.</summary>
-	public static AppIDs app_ids(string platform)
+	public static AppIDs app_ids(string platform, Dictionary<string, string> ids, Dictionary<string, List<string>> id_lists)
 	{
 		var asset = ScriptableObject.CreateInstance<AppIDs>();
 		asset.name = AppIDs.ASSET_FILE_NAME;
@@ -61,12 +77,12 @@ public static class NetworkAssets
 		var pair = Activator.CreateInstance(pairs.GetType().GetGenericArguments()[0], FIELDS, null, new object[] { platform }, null);
 		var collection = Scenes.get(pair, "m_app_ids");
 		var add = collection.GetType().GetMethod("add_app_id");
-		foreach (var id in APP_IDS) {
+		foreach (var id in ids) {
 			var app_id = new AppID(AppID.DataTypes.StringType, id.Key);
 			app_id.StringID = id.Value;
 			add.Invoke(collection, new object[] { app_id });
 		}
-		foreach (var id in APP_ID_LISTS) {
+		foreach (var id in id_lists) {
 			var app_id = new AppID(AppID.DataTypes.StringListType, id.Key);
 			app_id.StringListID = id.Value;
 			add.Invoke(collection, new object[] { app_id });
@@ -84,6 +100,7 @@ public static class NetworkAssets
 			Scenes.set(offer, "m_name", o.name);
 			Scenes.set(offer, "m_offer_id", o.sku);
 			Scenes.set(offer, "m_usd_price", o.usd);
+			if (o.premium == 0) continue;
 			var action = ScriptableObject.CreateInstance<IAPOfferActionCurrencyPremium>();
 			action.name = o.name;
 			action.initialize(o.premium.ToString());

@@ -3,7 +3,8 @@
 // the engine stand-in (printing the game's log) until the game quits or the frame count is reached;
 // then it quits the application, as closing the app does. It also runs the stand-in of the NTP time
 // servers, whose host names start/hosts points at this machine.
-//   start [--frames N] [--data DIR]
+//   start [--frames N] [--data DIR] [--store google|amazon]
+// --store amazon starts the Amazon store build (the AppIDs asset under the "Amazon" platform); Google Play is the default.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,6 +18,7 @@ public static class Program
 		for (int i = 0; i + 1 < args.Length; i += 2) {
 			if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
 			else if (args[i] == "--data") data = args[i + 1];
+			else if (args[i] == "--store") NetworkAssets.Store = args[i + 1];
 		}
 		run(data, frames);
 		return 0;

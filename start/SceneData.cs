@@ -56,6 +56,17 @@ public static class SceneData
 		if (children != null) {
 			foreach (var child in children) Scenes.wire((Component)serializer.Deserialize(child.CreateReader(), typeof(Component)), Scenes.DEPTH - 1);
 		}
+		// "$components" stand on the component's own object beside it (what GetComponents reads there, a product's gifts).
+		var components = data["$components"];
+		data.Remove("$components");
+		if (components != null) {
+			foreach (Newtonsoft.Json.Linq.JObject other in components) {
+				var component = ((Component)target).gameObject.AddComponent(ChildComponents.type((string)other["$component"]));
+				other.Remove("$component");
+				populate(other, component, serializer);
+				Scenes.wire(component, Scenes.DEPTH - 1);
+			}
+		}
 		if (data.HasValues) serializer.Populate(data.CreateReader(), target);
 	}
 
@@ -69,6 +80,9 @@ public static class SceneData
 	/// </summary>
 	class ChildComponents : JsonConverter
 	{
+		/// <summary>The class a "$component" names, in the game, its library or the UI toolkit (a tween, say).</summary>
+		internal static Type type(string name) { return typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name) ?? typeof(UIWidget).Assembly.GetType(name); }
+
 		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || (type.IsArray && typeof(Component).IsAssignableFrom(type.GetElementType())); }
 
 		public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer)
@@ -87,7 +101,7 @@ public static class SceneData
 			bool is_game_object = type == typeof(GameObject);
 			var name = (string)data["$component"];
 			if (name != null) {
-				type = typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name);
+				type = ChildComponents.type(name);
 				data.Remove("$component");
 			}
 			var active = data["$active"];

@@ -137,6 +137,12 @@ public class WidgetProductGacha : WidgetProductStandard {
 	//Overridden Protected Methods
 
 	protected override void confirm_purchase(CurrencyDelta price) {
+		// The free spin is a free purchase: it skips the balance check, which its price of 0 (no
+		// valid delta) can't pass.
+		if(m_purchase_type_pending == PurchaseType.Free) {
+			purchase();
+			return;
+		}
 		// Rarity from get_rarity_min is shown as 1 plus the enum value; a value of 2 is displayed
 		// as 3.
 		int rarity = 1 + (int)AnimalGachaManager.get_rarity_min(Product.TierType);
