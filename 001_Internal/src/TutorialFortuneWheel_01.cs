@@ -65,6 +65,8 @@ public class TutorialFortuneWheel_01 : TutorialInteractionHighlight
     private void on_screen_fortune_wheel_spin_start_listener()
     {
         tombstone();
+        // Tombstoning drops the listeners, and the spin's completion still has to dismiss the step.
+        ScreenFortuneWheel.on_screen_fortune_wheel_spin_complete_event += on_screen_fortune_wheel_spin_complete_listener;
     }
 
     private void on_screen_fortune_wheel_spin_complete_listener()
