@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity.FB): a sign-in service with no network.
 // It answers as signed out: logins come back cancelled, dialogs cancelled, graph calls with an
 // error. Only a test's own call signs a user in (TestLoginAnswer, or AccessToken.CurrentAccessToken),
-// and only a test's GraphResponder answers graph calls. A login answers a second later, when the
+// and only a test's GraphResponder answers graph calls. A login answers half a second later, when the
 // player comes back from the SDK's login activity; the other callbacks run before the call returns.
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ namespace Facebook.Unity
 	public static class FB
 	{
 		private const string CANCELLED_RAW_RESULT = "{\"cancelled\":true}";
-		private const float LOGIN_ACTIVITY_SECONDS = 1f;
+		private const float LOGIN_ACTIVITY_SECONDS = 0.5f;
 
 		/// <summary>Test hook: when set, a login signs in with this token and answers success.</summary>
 		public static AccessToken TestLoginAnswer { get; set; }
