@@ -74,16 +74,17 @@ public static class SceneData
 	/// A component that the data holds (a product, say) stands on a child object of its own, as in the
 	/// scene; "$component" names its class where the field's type is a base class, "$active": false
 	/// marks an object saved inactive (a game object field may hold just that). A game object that an
-	/// asset holds is a prefab with that component. A list of components stands on children of their own, wired as "$children" are; the list
-	/// "$children" is the components of its type that the data already put under the owner (a list
-	/// the editor fills from the prefab's children).
+	/// asset holds is a prefab with that component. A list of components (or game objects) stands on
+	/// children of their own, wired as "$children" are; the list "$children" is the components of its
+	/// type that the data already put under the owner (a list the editor fills from the prefab's
+	/// children).
 	/// </summary>
 	class ChildComponents : JsonConverter
 	{
 		/// <summary>The class a "$component" names, in the game, its library or the UI toolkit (a tween, say).</summary>
 		internal static Type type(string name) { return typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name) ?? typeof(UIWidget).Assembly.GetType(name); }
 
-		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || (type.IsArray && typeof(Component).IsAssignableFrom(type.GetElementType())); }
+		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || (type.IsArray && (typeof(Component).IsAssignableFrom(type.GetElementType()) || type.GetElementType() == typeof(GameObject))); }
 
 		public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer)
 		{
@@ -92,7 +93,7 @@ public static class SceneData
 				var element = type.GetElementType();
 				var items = list.Type == Newtonsoft.Json.Linq.JTokenType.String && (string)list == "$children"
 					? s_owner.GetComponentsInChildren(element, true).Cast<object>().ToList()
-					: list.Select(item => (object)Scenes.wire((Component)ReadJson(item.CreateReader(), element, null, serializer), Scenes.DEPTH - 1)).ToList();
+					: list.Select(item => ReadJson(item.CreateReader(), element, null, serializer)).Select(item => item is Component ? Scenes.wire((Component)item, Scenes.DEPTH - 1) : item).ToList();
 				var array = Array.CreateInstance(element, items.Count);
 				for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
 				return array;
