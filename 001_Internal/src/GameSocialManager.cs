@@ -62,8 +62,8 @@ public static class GameSocialManager
 	}
 		
 	/// <summary>
-	/// Listeners are added before Game Center initializes so a sign-in result raised during
-	/// initialize is not missed.
+	/// Listeners are added before Game Center or Google Play Games initializes so a sign-in result
+	/// raised during initialize is not missed.
 	/// </summary>
 	public static void setup()
 	{
@@ -72,6 +72,10 @@ public static class GameSocialManager
 		if(Platforms.IsiOS)
 		{
 			GCGameCenterManager.initialize(IsAutoLoginEnabled);
+		}
+		else if(!Platforms.IsAmazon)
+		{
+			GCGooglePlayGamesManager.Instance.initialize(IsAutoLoginEnabled);
 		}
 	}
 

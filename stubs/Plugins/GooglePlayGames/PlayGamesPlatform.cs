@@ -2,7 +2,8 @@
 // leaderboard and achievement service with no service behind it. It answers as signed out:
 // Authenticate fails, unless a test's own call sets TestSignInAnswer first. While signed in it keeps
 // the scores and achievement progress reported to it (ReportedScores, AchievementSteps,
-// UnlockedAchievements, read by tests); while signed out every report fails.
+// UnlockedAchievements, read by tests) and the screens it showed (ShownUI); while signed out every
+// report fails and no screen shows. Activate makes it the engine's active social platform.
 // As in the plugin, callbacks run on the next engine frame.
 using System;
 using System.Collections.Generic;
@@ -11,7 +12,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames
 {
-	public class PlayGamesPlatform
+	public class PlayGamesPlatform : ISocialPlatform
 	{
 		private static PlayGamesPlatform s_instance;
 
@@ -21,6 +22,7 @@ namespace GooglePlayGames
 		private readonly Dictionary<string, List<long>> m_reported_scores = new Dictionary<string, List<long>>();
 		private readonly Dictionary<string, int> m_achievement_steps = new Dictionary<string, int>();
 		private readonly HashSet<string> m_unlocked_achievements = new HashSet<string>();
+		private readonly List<string> m_shown_ui = new List<string>();
 
 		private PlayGamesPlatform()
 		{
@@ -66,12 +68,19 @@ namespace GooglePlayGames
 			get { return m_unlocked_achievements; }
 		}
 
+		/// <summary>The plugin's screens shown, in order: "leaderboards", "leaderboard:&lt;id&gt;", "achievements".</summary>
+		public List<string> ShownUI
+		{
+			get { return m_shown_ui; }
+		}
+
 		public static void InitializeInstance(PlayGamesClientConfiguration configuration)
 		{
 		}
 
 		public static PlayGamesPlatform Activate()
 		{
+			UnityEngine.Social.Active = Instance;
 			return Instance;
 		}
 
@@ -131,14 +140,17 @@ namespace GooglePlayGames
 
 		public void ShowLeaderboardUI()
 		{
+			show("leaderboards");
 		}
 
 		public void ShowLeaderboardUI(string leaderboardId)
 		{
+			show("leaderboard:" + leaderboardId);
 		}
 
 		public void ShowAchievementsUI()
 		{
+			show("achievements");
 		}
 
 		public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
@@ -176,6 +188,14 @@ namespace GooglePlayGames
 			}
 
 			return steps;
+		}
+
+		private void show(string screen)
+		{
+			if (IsAuthenticated())
+			{
+				m_shown_ui.Add(screen);
+			}
 		}
 
 		private static void answer(Action<bool> callback, bool success)
