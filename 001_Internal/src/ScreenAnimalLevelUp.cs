@@ -116,6 +116,7 @@ public class ScreenAnimalLevelUp : ScreenBase
 		}
 
 		FlyoffManager.prep_currency_flyoffs(this, CurrencyType.XP);
+		m_is_skipped = false;
 		NGUITools.SetActive(m_button_dismiss, false);
 		NGUITools.SetActive(m_display_max, false);
 		NGUITools.SetActive(m_widget_animal_info, false);
