@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>The start program, run as it is started: the game's log lines, and a second run on the same data folder.</summary>
 public class StartTests
 {
-	static string run(string data, int frames)
+	internal static string run(string data, int frames)
 	{
 		var start = new ProcessStartInfo("dotnet", $"\"{typeof(Program).Assembly.Location}\" --frames {frames} --data \"{data}\"") {
 			RedirectStandardOutput = true,
