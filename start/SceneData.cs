@@ -107,11 +107,13 @@ public static class SceneData
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
 	}
 
-	/// <summary>The fields the engine serializes: public ones and those marked SerializeField.</summary>
+	/// <summary>The fields the engine serializes: public ones and those marked SerializeField (of an engine value, its public members).</summary>
 	class SerializedFields : DefaultContractResolver
 	{
 		protected override List<MemberInfo> GetSerializableMembers(Type type)
 		{
+			// An engine value (a curve and its keys, say) is held by its public members.
+			if (type.Assembly == typeof(MonoBehaviour).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(type)) return base.GetSerializableMembers(type);
 			var members = new List<MemberInfo>();
 			for (var t = type; t != null && t != typeof(object) && t.Assembly != typeof(MonoBehaviour).Assembly && t.Assembly != typeof(UIWidget).Assembly; t = t.BaseType) {
 				members.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)

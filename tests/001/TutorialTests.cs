@@ -97,11 +97,12 @@ public class TutorialTests
 			step<TutorialIntro_02>().on_text_step_click();
 			step<TutorialIntro_03>();
 			quick_buy();
-			// The candy dropped far from the animal stays on the board; dropped on it, it is eaten.
+			// The candy dropped far from the animal goes back to its socket; dropped on it, it is eaten.
 			WorldObjectAnimal animal = step<TutorialIntro_04>().GetComponentInChildren<WidgetAnimalInfo>(true).WorldObjectAnimal;
 			Candy candy = BoardManager.find<Candy>(0);
 			drag(candy, animal.transform.position + new Vector3(0f, 0.8f, 0f));
 			Assert.True(candy.IsOnBoard);
+			Assert.True(Vector3.Distance(HUD.Bottom.get_widget_board_socket(candy).Center, HUD.Bottom.get_widget_candy(candy).transform.position) < 0.001f);
 			Assert.IsType<TutorialIntro_04>(TutorialManager.get_active());
 			drag(candy, animal.transform.position);
 			Assert.False(candy.IsOnBoard);

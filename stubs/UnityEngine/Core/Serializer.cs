@@ -1,8 +1,8 @@
 // Part of the engine stand-in: what the engine's serializer does to a script's fields.
 // init_fields: on AddComponent/CreateInstance, null serialized arrays and List<> become empty,
 // null strings become "", null [Serializable] class fields get an instance.
-// copy: on Instantiate, serialized fields are deep-copied, with references to objects of the
-// cloned tree remapped to their clones.
+// copy: on Instantiate, serialized fields are deep-copied (an engine class such as a curve whole),
+// with references to objects of the cloned tree remapped to their clones.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -150,7 +150,9 @@ namespace UnityEngine
 
 		private static void copy_fields(object source, object clone, Dictionary<Object, Object> map, int depth)
 		{
-			foreach (FieldInfo f in serialized_fields(source.GetType()))
+			// An engine class a script holds (a curve, say) is copied whole, as the engine copies its own state.
+			Type type = source.GetType();
+			foreach (FieldInfo f in type.Assembly == s_engine ? engine_fields(type) : serialized_fields(type))
 			{
 				if (!is_serializable(f.FieldType)) continue;
 				object v = deep_copy(f.GetValue(source), f.FieldType, map, depth);
