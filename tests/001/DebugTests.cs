@@ -108,6 +108,8 @@ public class DebugTests
 			TutorialManager.get_active().dismiss(UISource.Invalid);
 			GameFixture.frames(30);
 		}
+		// So does a level-up screen that waited behind it.
+		UiTests.back_to_map();
 		TutorialManager.reset<TutorialIntro_01>();
 		TutorialManager.reset<TutorialIntro_00>();
 		TutorialManager.show<TutorialIntro_00>();
