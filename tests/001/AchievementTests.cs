@@ -84,7 +84,7 @@ public class AchievementTests
 	}
 
 	[Fact]
-	public void once_signed_in_a_claim_completes_the_meta_achievement_on_the_platform()
+	public void once_signed_in_a_claim_on_the_achievements_screen_completes_the_meta_achievement_on_the_platform()
 	{
 		const string META = "Master of the Universe";
 		Achievement achievement = find("PremiumHeld");
@@ -103,17 +103,32 @@ public class AchievementTests
 			CurrencyManager.add_amount(CurrencyType.Premium, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.Debug);
 			GameFixture.frames_until(() => achievement.IsReady);
 			Assert.True(achievement.IsReady);
-			achievement.claim();
 
+			// The achievements screen, as the achievement toast's tap opens it; the ready row's tap
+			// claims the tier.
+			UiTests.skip_intro();
+			UiTests.back_to_map();
+			UiTests.tap_tutorials_away();
+			ScreenManager.show<ScreenAchievements>(UISource.ToastAchievement);
+			GameFixture.frames(30);
+			var screen = Assert.IsType<ScreenAchievements>(ScreenManager.get_active());
+			var row = Array.Find(screen.GetComponentsInChildren<WidgetScrollableAchievement>(), w => ((WidgetScrollableAchievement.WidgetData)w.Data).Achievement == achievement);
+			row.on_click();
+
+			Assert.False(achievement.IsReady);
 			Assert.True(AchievementsManager.Instance.is_achievement_completed(META));
 			GameFixture.frames(2);
 			Assert.Contains("achievement_master_of_the_universe", PlayGamesPlatform.Instance.UnlockedAchievements);
+			UiTests.press_back();
+			GameFixture.frames(20);
+			Assert.IsType<ScreenMap>(ScreenManager.get_active());
 		}
 		finally {
 			PlayGamesPlatform.TestSignInAnswer = null;
 			GCGooglePlayGamesManager.Instance.logout();
 			PlayerPrefs.SetInt(AUTO_SIGN_IN, auto_sign_in);
 			GameFixture.frames(2);
+			UiTests.back_to_map();
 		}
 	}
 }

@@ -15,39 +15,69 @@ public class NetworkTests
 {
 	const string PLAYER = "1001";
 
+	/// <summary>Opens the settings screen from the HUD's game menu, as a player does.</summary>
+	static ScreenSettings settings()
+	{
+		UiTests.back_to_map();
+		UiTests.tap_tutorials_away();
+		HUD.Bottom.on_menu_click();
+		GameFixture.frames(10);
+		HUD.Bottom.GetComponentInChildren<WidgetGameMenu>().on_settings_click();
+		GameFixture.frames(30);
+		return Assert.IsType<ScreenSettings>(ScreenManager.get_active());
+	}
+
+	static T popup<T>() where T : PopupBase
+	{
+		Assert.True(GameFixture.frames_until(() => PopupManager.get_active() is T && !PopupManager.is_any_transitioning(), 300), typeof(T).Name + " did not come up");
+		return (T)PopupManager.get_active();
+	}
+
 	[Fact]
-	public void facebook_sign_in_tracks_the_login_and_the_cloud_save_round_trips_through_the_server()
+	public void facebook_connects_from_the_settings_and_the_cloud_save_is_made_and_restored_through_the_server()
 	{
 		GameFixture.frames(1);
 		Assert.False(FB.IsLoggedIn);
-		Assert.False(CloudSaveHandler.IsAvailable);
 		int tracked = LeanplumFactory.SDK.TrackedEvents.Count;
-		bool available = false;
-		Action on_available = () => available = true;
-		CloudSaveHandler.on_cloud_save_available_event += on_available;
+		bool saving = Main.IsSavingEnabled;
 		FB.TestLoginAnswer = new AccessToken("token", PLAYER);
 		FB.GraphResponder = (query, method) => query.StartsWith("me") || query.StartsWith("/me") ? "{\"id\":\"" + PLAYER + "\",\"name\":\"Player One\"}" : "{\"data\":[]}";
 		try {
-			// As the Facebook connecting popup does.
-			GCFacebookManager.Instance.login();
+			// The settings' Facebook button: the connecting popup, then the connected one once the login is back.
+			settings().on_facebook_click();
+			popup<PopupFacebookConnecting>();
+			popup<PopupFacebookConnected>();
 			Assert.True(GameFixture.frames_until(() => CloudSaveHandler.IsAvailable && !CloudSaveHandler.IsRequestingHeader), "the login did not complete");
 			Assert.Equal(PLAYER, CloudSaveHandler.PrimaryId);
 			Assert.Contains(LeanplumFactory.SDK.TrackedEvents.Skip(tracked), e => e.Name.Contains("Facebook") && e.Name.Contains("Login"));
 
-			// The settings' cloud save: the game saves and posts its state; fetching it back finds it.
+			// The settings' cloud save: confirmed, the game saves and posts its state to the server.
 			Main.IsSavingEnabled = true;
-			Main.save(true, true);
+			settings().on_cloud_save_click();
+			var confirmation = popup<PopupCloudSaveConfirmation>();
+			GameFixture.frames_until(() => !confirmation.IsInputDisabled, 300);
+			confirmation.on_confirm_click();
 			Assert.True(GameFixture.frames_until(() => CloudSaveHandler.LastPostedCloudId == PLAYER && !CloudSaveHandler.PendingPost), "the save was not posted");
-			CloudSaveHandler.get_new_cloud_data();
-			Assert.True(GameFixture.frames_until(() => available), "the posted save did not come back");
-			Assert.True(CloudSaveHandler.HasCloudData);
+
+			// The settings' cloud load: the restore popup fetches the posted save; taking the cloud's, confirmed, loads it.
+			settings().on_cloud_load_click();
+			var restore = popup<PopupCloudSaveRestore>();
+			Assert.True(GameFixture.frames_until(() => CloudSaveHandler.HasCloudData), "the posted save did not come back");
+			restore.on_cloud_click();
+			var restore_confirmation = popup<PopupCloudSaveRestoreConfirmation>();
+			GameFixture.frames_until(() => !restore_confirmation.IsInputDisabled, 300);
+			restore_confirmation.on_confirm_click();
+			popup<PopupCloudSaveRestoreComplete>();
 		}
 		finally {
-			CloudSaveHandler.on_cloud_save_available_event -= on_available;
+			// The restore's popup asks the player to restart the game; the shared game goes on.
+			PopupManager.dismiss_all();
+			Main.IsSavingEnabled = saving;
 			GCFacebookManager.Instance.logout();
 			FB.TestLoginAnswer = null;
 			FB.GraphResponder = null;
 			GameFixture.frames_until(() => !FB.IsLoggedIn);
+			UiTests.back_to_map();
 		}
 	}
 
@@ -69,6 +99,45 @@ public class NetworkTests
 		finally {
 			GooglePlayGames.PlayGamesPlatform.TestSignInAnswer = null;
 			GCGooglePlayGamesManager.Instance.logout();
+		}
+	}
+
+	[Fact]
+	public void the_achievements_google_play_button_signs_in_and_its_popup_opens_the_leaderboards_and_achievements()
+	{
+		UiTests.skip_intro();
+		UiTests.back_to_map();
+		UiTests.tap_tutorials_away();
+		GCGooglePlayGamesManager.Instance.logout();
+		GameFixture.frames(2);
+		// The achievements screen, as the achievement toast's tap opens it.
+		ScreenManager.show<ScreenAchievements>(UISource.ToastAchievement);
+		GameFixture.frames(30);
+		var screen = Assert.IsType<ScreenAchievements>(ScreenManager.get_active());
+		GooglePlayGames.PlayGamesPlatform.TestSignInAnswer = new GooglePlayGames.PlayGamesLocalUser("g-2", "Player Two", "token");
+		try {
+			// The Google Play button signs in (the stand-in's sign-in answer) and then opens the game-social popup.
+			screen.on_game_social_click();
+			var social = popup<PopupGameSocial>();
+			Assert.True(GameSocialManager.IsLoggedIn);
+			var shown = GooglePlayGames.PlayGamesPlatform.Instance.ShownUI;
+			int before = shown.Count;
+			social.on_leaderboards_click();
+			social.on_achievements_click();
+			GameFixture.frames(5);
+			Assert.Equal(new[] { "leaderboards", "achievements" }, shown.Skip(before));
+			// Signed in, the popup stays up until back closes it, and back then leaves the achievements screen.
+			Assert.Same(social, PopupManager.get_active());
+			UiTests.press_back();
+			Assert.False(PopupManager.is_any_active());
+			UiTests.press_back();
+			GameFixture.frames(20);
+			Assert.IsType<ScreenMap>(ScreenManager.get_active());
+		}
+		finally {
+			GooglePlayGames.PlayGamesPlatform.TestSignInAnswer = null;
+			GCGooglePlayGamesManager.Instance.logout();
+			UiTests.back_to_map();
 		}
 	}
 

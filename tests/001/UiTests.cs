@@ -14,7 +14,7 @@ public class UiTests
 	/// saving, which the intro's completion opens, is left as it was for the other tests that share
 	/// the game.
 	/// </summary>
-	static void skip_intro(Action skip = null)
+	internal static void skip_intro(Action skip = null)
 	{
 		bool saving = Main.IsSavingEnabled;
 		TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
@@ -128,6 +128,34 @@ public class UiTests
 		}
 	}
 
+	/// <summary>
+	/// Takes down the tutorials that the shared game's state brought up over the map (a candy shop's
+	/// or a reward crate's highlight), as a player does: a tap on the step's text closes it and
+	/// completes it.
+	/// </summary>
+	/// <summary>
+	/// Runs frames until the condition holds, tapping away (as tap_tutorials_away) any tutorial
+	/// that comes up over the map meanwhile.
+	/// </summary>
+	internal static bool frames_until_tapping_tutorials_away(Func<bool> done, int max)
+	{
+		return GameFixture.frames_until(() => {
+			if (done()) return true;
+			var up = TutorialManager.get_active();
+			if (up != null && up.IsIdle) up.on_text_step_click();
+			return false;
+		}, max);
+	}
+
+	internal static void tap_tutorials_away()
+	{
+		for (int i = 0; i < 10 && TutorialManager.get_active() != null; i++)
+		{
+			TutorialManager.get_active().on_text_step_click();
+			GameFixture.frames(30);
+		}
+	}
+
 	[Fact]
 	public void the_back_key_closes_the_top_popup_then_the_screen()
 	{
@@ -145,6 +173,60 @@ public class UiTests
 		Assert.True(settings.gameObject.activeSelf);
 		back_to_map();
 		Assert.False(settings.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void the_hud_s_quests_and_fast_travel_taps_open_their_screen_and_popup_and_back_closes_them()
+	{
+		skip_intro();
+		back_to_map();
+		tap_tutorials_away();
+
+		// The quests button: the quests screen comes up over the map, and back returns to the map.
+		HUD.Bottom.on_quests_click();
+		GameFixture.frames(30);
+		Assert.IsType<ScreenQuests>(ScreenManager.get_active());
+		Assert.False(ScreenManager.IsInstantiating);
+		press_back();
+		GameFixture.frames(20);
+		Assert.IsType<ScreenMap>(ScreenManager.get_active());
+
+		// The fast travel button: the popup lists the lineage's habitats, and back closes it.
+		HUD.Bottom.on_fast_travel_click();
+		GameFixture.frames(10);
+		var popup = Assert.IsType<PopupFastTravel>(PopupManager.get_active());
+		Assert.Contains(popup.GetComponentsInChildren<WidgetFastTravelHabitat>(true), w => w.gameObject.activeSelf);
+		press_back();
+		Assert.False(PopupManager.is_any_active());
+	}
+
+	[Fact]
+	public void the_reward_crates_tutorial_comes_up_over_the_map_once_a_crate_key_unlocks_the_crates()
+	{
+		skip_intro();
+		back_to_map();
+		tap_tutorials_away();
+		TutorialManager.reset<TutorialRewardCrates_00>();
+		// A tutorial waits while a save is due, and the game saves once its intro is complete.
+		bool saving = Main.IsSavingEnabled;
+		Main.IsSavingEnabled = true;
+		try
+		{
+			// A crate key, from a reward, unlocks the reward crates.
+			PopupManager.handle_reward(new RewardCurrency(CurrencyType.CrateKey, 1, RewardSource.DailyGift, TierType.Bronze, false), false, UISource.Invalid);
+			Assert.True(GameFixture.frames_until(() => PopupManager.is_active<PopupReward>(), 300));
+			back_to_map();
+			Assert.True(FacebookRewardManager.IsAvailable);
+			// Other tutorials that the shared game's state brings up first are tapped away.
+			Assert.True(frames_until_tapping_tutorials_away(() => TutorialManager.get_active() is TutorialRewardCrates_00, 3000), "the reward crates tutorial did not come up");
+			Assert.True(TutorialManager.get_active().gameObject.activeInHierarchy);
+		}
+		finally
+		{
+			TutorialManager.skip_tutorial_chain<TutorialRewardCrates_00>();
+			tap_tutorials_away();
+			Main.IsSavingEnabled = saving;
+		}
 	}
 
 	[Fact]
