@@ -161,6 +161,8 @@ public class ScreenPlayerLevelUp : ScreenBase
 	{
 		// Rewards and systems are fetched before base.show, because on_show_start starts the
 		// reveal that reads them.
+		LevelPrevious = level_previous;
+		LevelNew = level_new;
 		PlayerManager.get_rewards(level_previous, level_new, ref m_rewards);
 		PlayerManager.get_systems(level_previous, level_new, ref m_systems);
 

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -14,9 +16,57 @@ public class EconomyTests
 		CurrencyManager.add_amount(type, amount, CurrencySource.Debug);
 	}
 
-	[Fact]
-	public void xp_raises_the_player_level_and_pays_its_rewards()
+	/// <summary>The live component of the type that is up (active in the scene) and matches.</summary>
+	internal static T up<T>(System.Func<T, bool> match = null) where T : Component
 	{
+		return Object.FindObjectsOfType<T>().FirstOrDefault(x => x.gameObject.activeInHierarchy && (match == null || match(x)));
+	}
+
+	/// <summary>
+	/// The intro taken down as the game's chain skip does (saving left as it was for the other tests)
+	/// and the text of any other step tapped away, as a player moves on.
+	/// </summary>
+	internal static void clear_tutorials()
+	{
+		bool saving = Main.IsSavingEnabled;
+		TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
+		Main.IsSavingEnabled = saving;
+		for (int i = 0; i < 5 && TutorialManager.get_active() != null; i++) {
+			TutorialManager.get_active().on_text_step_click();
+			GameFixture.frames(30);
+		}
+	}
+
+	/// <summary>The fortune wheel as its toast opens it, with a token to spin.</summary>
+	internal static ScreenFortuneWheel open_wheel()
+	{
+		UiTests.back_to_map();
+		clear_tutorials();
+		give(CurrencyType.TokenFortuneWheel, 1);
+		HUD.Toaster.get<ToastFortuneWheel>().on_click();
+		GameFixture.frames(30);
+		return up<ScreenFortuneWheel>();
+	}
+
+	/// <summary>Taps spin and waits for the wheel to stop and pay.</summary>
+	static void spin(ScreenFortuneWheel wheel)
+	{
+		bool complete = false;
+		System.Action on_complete = () => complete = true;
+		ScreenFortuneWheel.on_screen_fortune_wheel_spin_complete_event += on_complete;
+		try {
+			wheel.on_spin_click();
+			Assert.True(GameFixture.frames_until(() => complete, 900), "the wheel did not stop");
+		} finally {
+			ScreenFortuneWheel.on_screen_fortune_wheel_spin_complete_event -= on_complete;
+		}
+	}
+
+	[Fact]
+	public void xp_raises_the_player_level_and_its_screen_shows_the_rewards_it_pays()
+	{
+		UiTests.back_to_map();
+		clear_tutorials();
 		int level = PlayerManager.Level;
 		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
 		int raised = 0;
@@ -30,9 +80,19 @@ public class EconomyTests
 		Assert.Equal(level + 1, PlayerManager.Level);
 		Assert.Equal(level + 1, raised);
 		if (level == 1) {
-			// level 2's reward in the scene data: 5 premium
+			// level 2's reward in the scene data: 5 premium (and a fortune wheel token)
 			Assert.Equal(premium + 5, CurrencyManager.get_amount(CurrencyType.Premium));
 		}
+
+		// the screen shows every level gained since it last showed, with their rewards
+		Assert.True(GameFixture.frames_until(() => up<ScreenPlayerLevelUp>()?.LevelNew > level, 600), "no level-up screen");
+		var screen = up<ScreenPlayerLevelUp>();
+		var rewards = new List<RewardBase>();
+		PlayerManager.get_rewards(screen.LevelPrevious, screen.LevelNew, ref rewards);
+		Assert.True(GameFixture.frames_until(() => screen.GetComponentsInChildren<WidgetReward>().Length == rewards.Count, 300), "the rewards were not shown");
+		screen.on_screen_click();
+		screen.on_screen_click();
+		UiTests.back_to_map();
 	}
 
 	[Fact]
@@ -243,5 +303,153 @@ public class EconomyTests
 		double before = CurrencyManager.get_amount(prize.CurrencyType);
 		Assert.True(prize.claim());
 		Assert.True(CurrencyManager.get_amount(prize.CurrencyType) > before);
+	}
+
+	[Fact]
+	public void a_shop_row_sells_its_product_for_premium_and_short_of_premium_shows_the_popup()
+	{
+		UiTests.back_to_map();
+		FeatureSetup.returning_player(System.Math.Max(ABVariables.PRODUCTS_NOT_ENOUGH_CURRENCY_LEVEL_REQUIREMENT.Value, AnimalGachaManager.PlayerLevelRequirement));
+		try {
+			CurrencyManager.remove_amount_currency_premium(CurrencyManager.get_amount(CurrencyType.Premium), CurrencySource.Debug);
+			HUD.Bottom.on_shop_click();
+			GameFixture.frames(30);
+			var row = up<WidgetProductStandard>(w => w.Product is ProductTokenGacha);
+			row.on_purchase_click();
+			GameFixture.frames(10);
+			Assert.True(PopupManager.is_active<PopupNotEnoughCurrencyPremium>());
+			PopupManager.navigate_backwards();
+			GameFixture.frames(10);
+
+			double tokens = CurrencyManager.get_amount(CurrencyType.TokenGachaBronze);
+			give(CurrencyType.Premium, row.Product.Price.Amount);
+			row.on_purchase_click();
+			Assert.Equal(tokens + 1, CurrencyManager.get_amount(CurrencyType.TokenGachaBronze));
+			Assert.Equal(0, CurrencyManager.get_amount(CurrencyType.Premium));
+		} finally {
+			FeatureSetup.restore_player();
+			UiTests.back_to_map();
+		}
+	}
+
+	[Fact]
+	public void the_free_gacha_spin_tapped_on_the_gacha_screen_gives_an_animal()
+	{
+		UiTests.back_to_map();
+		SaveSystem.set_double("ProductGacha::TimeAvailable", 0);
+		CurrencyManager.remove_all(CurrencyType.TokenGachaBronze, CurrencySource.Debug);
+		HUD.Bottom.on_gacha_click();
+		GameFixture.frames(30);
+		var screen = up<ScreenAnimalGacha>();
+		var bronze = up<WidgetProductGacha>(w => w.Product == ProductManager.ProductGachaBronze);
+		Assert.Equal(PurchaseType.Free, bronze.Product.get_active_purchase_type());
+		int animals = AnimalManager.NumAnimals;
+
+		bronze.on_purchase_click();
+		Assert.Equal(animals + 1, AnimalManager.NumAnimals);
+		Assert.True(bronze.Product.IsFreeSpinOnCooldown);
+		GameFixture.frames(150);
+		screen.on_screen_click();
+		GameFixture.frames(60);
+		screen.on_spin_again_cancel_click();
+		GameFixture.frames(90);
+		UiTests.back_to_map();
+	}
+
+	[Fact]
+	public void the_fortune_wheel_opened_from_its_toast_spins_a_token_into_its_prize()
+	{
+		var wheel = open_wheel();
+		var rewards = FortuneWheelManager.get_rewards();
+		var before = rewards.Select(r => r.CurrencyType).Distinct().ToDictionary(t => t, t => CurrencyManager.get_amount(t));
+		double tokens = CurrencyManager.get_amount(CurrencyType.TokenFortuneWheel);
+
+		spin(wheel);
+		Assert.Equal(tokens - 1, CurrencyManager.get_amount(CurrencyType.TokenFortuneWheel));
+		CurrencyType prize = rewards[FortuneWheelManager.IndexOfReward].CurrencyType;
+		Assert.True(CurrencyManager.get_amount(prize) > before[prize]);
+		wheel.on_dismiss_click();
+		GameFixture.frames(30);
+		Assert.IsType<ScreenMap>(ScreenManager.get_active());
+	}
+
+	/// <summary>The wheel's spin step tombstones itself as the spin starts; the spin's end closes it.</summary>
+	[Fact]
+	public void the_wheels_spin_tutorial_step_closes_once_the_spin_completes()
+	{
+		var wheel = open_wheel();
+		TutorialManager.reset<TutorialFortuneWheel_01>();
+		TutorialManager.show<TutorialFortuneWheel_01>();
+		GameFixture.frames(10);
+		Assert.IsType<TutorialFortuneWheel_01>(TutorialManager.get_active());
+
+		spin(wheel);
+		GameFixture.frames(10);
+		Assert.True(TutorialManager.is_complete<TutorialFortuneWheel_01>());
+		Assert.False(TutorialManager.get_active() is TutorialFortuneWheel_01);
+		wheel.on_dismiss_click();
+		UiTests.back_to_map();
+	}
+
+	[Fact]
+	public void a_reward_crate_bought_on_the_crates_screen_opens_to_its_reward()
+	{
+		UiTests.back_to_map();
+		ScreenManager.show<ScreenRewardCrates>(UISource.ScreenFestivalLauncherButtonRewardCrates);
+		GameFixture.frames(30);
+		var widget = up<WidgetProductRewardCrate>(w => ((ProductRewardCrate)w.Data).TierType == TierType.Bronze);
+		var crate = (ProductRewardCrate)widget.Data;
+		give(CurrencyType.CrateKey, crate.Price.Amount);
+		int counter = crate.PurchaseCounter;
+
+		widget.on_purchase_click();
+		Assert.Equal(counter + 1, crate.PurchaseCounter);
+		// the reward is claimed at once; its popup shows when nothing covers the screen
+		Assert.True(PopupReward.PendingReward != null || PopupManager.is_active<PopupReward>());
+		Assert.True(PopupReward.PendingReward == null || PopupReward.PendingReward.IsClaimed);
+		UiTests.back_to_map();
+	}
+
+	[Fact]
+	public void the_vip_screen_opened_from_the_shop_lists_the_levels_ahead()
+	{
+		UiTests.back_to_map();
+		HUD.Bottom.on_shop_click();
+		GameFixture.frames(30);
+		up<ScreenShop>().on_vip_click();
+		GameFixture.frames(30);
+		var levels = Object.FindObjectsOfType<WidgetScrollableVIP>().Where(w => w.gameObject.activeInHierarchy).Select(w => ((WidgetScrollableVIP.WidgetData)w.Data).Level).OrderBy(x => x);
+		int first = System.Math.Max(1, VIPManager.Level);
+		Assert.Equal(Enumerable.Range(first, VIPManager.MaxLevel - first + 1), levels);
+
+		up<ScreenVIP>().on_dismiss_click();
+		GameFixture.frames(30);
+		Assert.IsType<ScreenMap>(ScreenManager.get_active());
+	}
+
+	[Fact]
+	public void the_profit_boost_popup_activates_a_boost_for_its_price()
+	{
+		UiTests.back_to_map();
+		HUD.Top.on_profit_boost_click();
+		GameFixture.frames(30);
+		var price = ProfitBoostManager.get_activation_price();
+		give(price.CurrencyType, price.Amount);
+		double remaining = ProfitBoostManager.get_seconds_remaining(LineageType.Earth);
+
+		up<PopupProfitBoost>().on_purchase_click();
+		Assert.True(ProfitBoostManager.get_seconds_remaining(LineageType.Earth) > remaining);
+		UiTests.back_to_map();
+	}
+
+	[Fact]
+	public void the_message_popup_shows_its_message()
+	{
+		PopupManager.show<PopupGenericMessage>("TITLE_ERROR", "ERROR_NO_INTERNET");
+		GameFixture.frames(10);
+		var message = up<PopupGenericMessage>().GetComponentsInChildren<UILabel>().Select(l => l.text);
+		Assert.Contains("ERROR_NO_INTERNET", message);
+		PopupManager.navigate_backwards();
+		GameFixture.frames(10);
 	}
 }

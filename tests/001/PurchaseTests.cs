@@ -16,9 +16,36 @@ public class PurchaseTests
 		return ProductManager.get_product(ProductTypeIAP.CurrencyPremium50_USD01);
 	}
 
-	/// <summary>Runs frames until the condition holds (the store and the server answer off the frame loop).</summary>
+	/// <summary>Taps the product's row in the shop, as opened from the premium currency's plus button.</summary>
+	static void tap_in_shop(ProductCurrencyPremium product)
+	{
+		if (!ScreenManager.is_active<ScreenShop>()) {
+			UiTests.back_to_map();
+			HUD.Top.on_add_currency_premium_click();
+			GameFixture.frames(30);
+		}
+		EconomyTests.up<WidgetProductIAP>(w => w.Product == product).on_purchase_click();
+	}
+
+	/// <summary>Buys the product through its widget, paid through the billing stand-in's hook; answers the validated receipt.</summary>
+	static IAPReceipt buy_paid(System.Action tap)
+	{
+		IAPReceipt validated = null;
+		Action<IAPReceipt, IAPOffer> on_validated = (receipt, offer) => validated = receipt;
+		IAPManager.on_receipt_validated_event += on_validated;
+		try {
+			GoogleIAB.TestNextPurchaseSucceeds = true;
+			tap();
+			Assert.True(GameFixture.frames_until(() => validated != null), "the receipt was not validated");
+		}
+		finally {
+			IAPManager.on_receipt_validated_event -= on_validated;
+		}
+		return validated;
+	}
+
 	[Fact]
-	public void premium_purchase_pays_only_when_the_store_takes_payment_and_its_receipt_validates()
+	public void a_premium_pack_tapped_in_the_shop_pays_only_when_the_store_takes_payment_and_its_receipt_validates()
 	{
 		Assert.True(GameFixture.frames_until(() => IAPManager.Instance.ReadyForPurchases), "the store did not become ready");
 		var product = premium_product();
@@ -28,32 +55,43 @@ public class PurchaseTests
 		string failure = null;
 		Action<string> on_failed = reason => failure = reason;
 		IAPHelper.on_iap_purchase_failed_event += on_failed;
-		product.finalize_purchase(PurchaseType.Default);
+		tap_in_shop(product);
 		IAPHelper.on_iap_purchase_failed_event -= on_failed;
 		Assert.NotNull(failure);
 		Assert.Equal(before, CurrencyManager.get_amount(CurrencyType.Premium));
 
-		IAPReceipt validated = null;
 		ProductCurrencyPremium purchased = null;
-		Action<IAPReceipt, IAPOffer> on_validated = (receipt, offer) => validated = receipt;
 		Action<ProductCurrencyPremium, ValidationBehavior> on_purchased = (p, source) => purchased = p;
-		IAPManager.on_receipt_validated_event += on_validated;
 		ProductCurrencyPremium.on_product_currency_premium_purchased_event += on_purchased;
+		IAPReceipt validated;
 		try {
-			GoogleIAB.TestNextPurchaseSucceeds = true;
-			product.finalize_purchase(PurchaseType.Default);
-			Assert.True(GameFixture.frames_until(() => validated != null), "the receipt was not validated");
+			validated = buy_paid(() => tap_in_shop(product));
 		}
 		finally {
-			IAPManager.on_receipt_validated_event -= on_validated;
 			ProductCurrencyPremium.on_product_currency_premium_purchased_event -= on_purchased;
 		}
 		Assert.Same(product, purchased);
-		// The store's premium currency counts where the game's currencies hold it (CurrencyManager's data).
-		double paid = CurrencyManager.is_valid(CurrencyType.PremiumIAP) ? product.get_amount(CurrencyType.Premium, false, true) : 0;
-		Assert.Equal(before + paid, CurrencyManager.get_amount(CurrencyType.Premium));
+		Assert.Equal(before + product.get_amount(CurrencyType.Premium, false, true), CurrencyManager.get_amount(CurrencyType.Premium));
 		Assert.Equal(product.Offer.OfferID, validated.sku);
 		Assert.True(IAPManager.Instance.MadePurchaseEver);
+		UiTests.back_to_map();
+	}
+
+	[Fact]
+	public void the_fortune_wheels_pack_bought_on_the_wheel_gives_its_tokens()
+	{
+		Assert.True(GameFixture.frames_until(() => IAPManager.Instance.ReadyForPurchases), "the store did not become ready");
+		var wheel = EconomyTests.open_wheel();
+		var pack = EconomyTests.up<WidgetProductIAP>(w => w.Product == ProductManager.ProductFortuneWheel);
+		double tokens = CurrencyManager.get_amount(CurrencyType.TokenFortuneWheel);
+
+		buy_paid(pack.on_purchase_click);
+		Assert.Equal(tokens + ProductManager.ProductFortuneWheel.get_amount(CurrencyType.TokenFortuneWheel), CurrencyManager.get_amount(CurrencyType.TokenFortuneWheel));
+		Assert.True(ProductManager.ProductFortuneWheel.get_amount(CurrencyType.TokenFortuneWheel) > 0);
+		PopupManager.navigate_backwards();
+		GameFixture.frames(10);
+		wheel.on_dismiss_click();
+		UiTests.back_to_map();
 	}
 
 	/// <summary>
