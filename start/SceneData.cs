@@ -19,7 +19,7 @@ public static class SceneData
 		Converters = { new ChildComponents() },
 	};
 
-	static Transform s_owner;
+	static Transform s_owner, s_root;
 
 	/// <summary>
 	/// Reads the component's (or asset's) data file into its serialized fields, where there is one.
@@ -34,7 +34,7 @@ public static class SceneData
 		foreach (var type in types) {
 			string path = Path.Combine(Folder, type.Name + ".json");
 			if (File.Exists(path)) {
-				s_owner = (target as Component)?.transform;
+				s_owner = s_root = (target as Component)?.transform;
 				populate(Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(path)), target, JsonSerializer.Create(SETTINGS));
 			}
 		}
@@ -45,7 +45,7 @@ public static class SceneData
 	{
 		string path = Path.Combine(Folder, name + ".json");
 		if (!File.Exists(path)) return;
-		s_owner = target.transform;
+		s_owner = s_root = target.transform;
 		populate(Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(path)), target, JsonSerializer.Create(SETTINGS));
 	}
 
@@ -65,7 +65,9 @@ public static class SceneData
 	/// marks an object saved inactive. A game object that an asset holds is a prefab with that component.
 	/// A list of components stands on children of their own, wired as "$children" are; the list
 	/// "$children" is the components of its type that the data already put under the owner (a list
-	/// the editor fills from the prefab's children).
+	/// the editor fills from the prefab's children). "$component" may name a UI toolkit class too. A
+	/// string in place of a component names an object that the data file's owner already holds (its
+	/// path under the owner): a reference to an object that is not the referrer's own child.
 	/// </summary>
 	class ChildComponents : JsonConverter
 	{
@@ -83,11 +85,12 @@ public static class SceneData
 				for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
 				return array;
 			}
+			if (reader.TokenType == JsonToken.String) return s_root.Find((string)reader.Value).GetComponent(type);
 			var data = Newtonsoft.Json.Linq.JObject.Load(reader);
 			bool is_game_object = type == typeof(GameObject);
 			var name = (string)data["$component"];
 			if (name != null) {
-				type = typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name);
+				type = typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name) ?? typeof(UIPanel).Assembly.GetType(name);
 				data.Remove("$component");
 			}
 			var active = data["$active"];

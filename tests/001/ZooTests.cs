@@ -265,15 +265,28 @@ public class ZooTests
 		LuckyEvent lucky_event = LuckyEventManager.PendingLuckyEvent;
 		Assert.NotNull(lucky_event);
 
-		double soft = CurrencyManager.get_amount(CurrencyType.Soft);
-		Assert.True(LuckyEventManager.claim(lucky_event));
-		if (lucky_event.IsInstant) {
-			Assert.Equal(soft + lucky_event.CurrencyDelta.Amount, CurrencyManager.get_amount(CurrencyType.Soft));
+		back_to_map();
+		// Claimed as the player does: the toast's tap opens the popup, whose claim pays.
+		var errors = new List<string>();
+		UnityEngine.Application.LogCallback listener = (text, trace, type) => { if (type == UnityEngine.LogType.Error || type == UnityEngine.LogType.Exception) errors.Add(text); };
+		UnityEngine.Application.logMessageReceived += listener;
+		try {
+			HUD.Toaster.get<ToastLuckyEvent>().on_click();
+			GameFixture.frames(30);
+			double soft = CurrencyManager.get_amount(CurrencyType.Soft);
+			PopupManager.get<PopupLuckyEvent>().on_claim_click();
+			if (lucky_event.IsInstant) {
+				Assert.Equal(soft + lucky_event.CurrencyDelta.Amount, CurrencyManager.get_amount(CurrencyType.Soft));
+			}
+			else {
+				Assert.Equal(lucky_event.LuckyEventType, LuckyEventManager.ActiveTimedEvent.LuckyEventType);
+				Assert.True(LuckyEventManager.ActiveSecondsRemaining > 0);
+			}
+			GameFixture.frames(60);
 		}
-		else {
-			Assert.Equal(lucky_event.LuckyEventType, LuckyEventManager.ActiveTimedEvent.LuckyEventType);
-			Assert.True(LuckyEventManager.ActiveSecondsRemaining > 0);
-		}
+		finally { UnityEngine.Application.logMessageReceived -= listener; }
+		Assert.Empty(errors);
+		Assert.False(PopupManager.is_active<PopupLuckyEvent>());
 		Assert.Null(LuckyEventManager.PendingLuckyEvent);
 		Assert.False(LuckyEventManager.claim(lucky_event));
 		GameFixture.frames(60);
