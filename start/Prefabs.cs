@@ -67,6 +67,8 @@ public static class Prefabs
 		// A variant's own file holds what that prefab holds beyond its class's (an egg's type, say).
 		if (name != type.Name) SceneData.read(component, name);
 		Scenes.wire(component, Scenes.DEPTH);
+		// A UI prefab lies on the UI layer, a world object's on the map layer, as the assets are saved.
+		NGUITools.SetLayer(prefab, LayerMask.NameToLayer(path.StartsWith("UI/") ? "UI" : "Map"));
 		if (component is UIBase) {
 			prefab.SetActive(false);
 		}

@@ -64,6 +64,9 @@ public static class Scenes
 				var manager = new GameObject(type.Name).AddComponent(type);
 				SceneData.read(manager);
 				wire(manager, DEPTH);
+				// The scene's objects stand under its UI root, on the UI layer (whose camera the game
+				// measures screen positions with: a drag above the board, say).
+				NGUITools.SetLayer(manager.gameObject, LayerMask.NameToLayer("UI"));
 			}
 		}
 	}

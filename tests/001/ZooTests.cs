@@ -373,6 +373,53 @@ public class ZooTests
 		back_to_map();
 	}
 
+	/// <summary>
+	/// A drag of a board widget as the drag-drop item runs it: start, its center moved to each point
+	/// in turn, drop.
+	/// </summary>
+	static void drag(WidgetDragDrop widget, IWidgetBoardObject board_object, params Func<UnityEngine.Vector3>[] points)
+	{
+		widget.SendMessage("on_drag_drop_start");
+		GameFixture.frames(5);
+		foreach (var point in points) {
+			widget.transform.position += point() - board_object.Center;
+			GameFixture.frames(10);
+		}
+		widget.SendMessage("on_drag_drop_end");
+		GameFixture.frames(30);
+	}
+
+	/// <summary>A point just above the board's top on the map, inside the collider.</summary>
+	static UnityEngine.Vector3 above_board(UnityEngine.BoxCollider2D collider)
+	{
+		return collider.bounds.center + new UnityEngine.Vector3(0, collider.bounds.extents.y / 2, 0);
+	}
+
+	[Fact]
+	public void an_egg_dragged_from_the_board_onto_its_habitat_is_placed_there_and_incubated_from_the_egg_menu()
+	{
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
+		foreach (Egg old in EggManager.get_eggs().ToArray()) if (old != null && (old.IsIncubating || old.HabitatType == MEADOW)) { old.accelerate_hatch(AccelerationType.Product); old.hatch(); }
+		clear_board();
+		back_to_map();
+		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
+		Assert.True(GameFixture.frames_until(() => HUD.Bottom.get_widget_egg(egg) != null, 300));
+		WidgetEgg widget = HUD.Bottom.get_widget_egg(egg);
+		WidgetMapSocketEgg nest = ScreenManager.get<ScreenMap>().get_socket_egg(MEADOW);
+
+		// Dragged up over the meadow, the habitat offers its nest; dropped onto it, the egg is placed.
+		drag(widget, widget, () => nest.transform.position + new UnityEngine.Vector3(0, 0.25f, 0), () => {
+			Assert.True(ScreenMap.IsEggMode);
+			WidgetMapEggAssign assign = Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapEggAssign>(), x => x.HabitatType == MEADOW);
+			return above_board((UnityEngine.BoxCollider2D)typeof(WidgetMapEggAssign).GetField("m_collider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(assign));
+		});
+		Assert.Same(egg, HabitatManager.get_egg(MEADOW));
+		Assert.Null(BoardManager.get_socket(egg));
+
+		HUD.Bottom.WidgetEggMenu.on_incubate_click();
+		Assert.True(egg.IsIncubating);
+	}
+
 	// ---- the rules they rest on ----
 
 	[Fact]
