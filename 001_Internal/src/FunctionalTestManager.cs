@@ -317,6 +317,8 @@ public class FunctionalTestManager : ManagerSingleton<FunctionalTestManager> {
 
         // The list is pruned after the loop rather than during it, so the index walk stays valid.
         tests.RemoveAll(x => x.TestState != TestState.Pending);
+        // The results file is written again with every test's state once the event's tests have run.
+        export();
     }
 
     /// <summary>
