@@ -5,8 +5,9 @@ using Xunit;
 
 /// <summary>
 /// Currencies and player level, shop products bought with game currency, rewards and crates, daily
-/// gift, VIP, profit boost and fortune wheel: each through the game's own managers, on the game as
-/// the start program starts it.
+/// gift, VIP, profit boost, fortune wheel, gacha and the message popup: each job through the handlers
+/// a player taps (the shop's rows, the screens' buttons, a toast), then the rules under them through
+/// the game's own managers, on the game as the start program starts it.
 /// </summary>
 [Collection("Game")]
 public class EconomyTests
