@@ -265,15 +265,28 @@ public class ZooTests
 		LuckyEvent lucky_event = LuckyEventManager.PendingLuckyEvent;
 		Assert.NotNull(lucky_event);
 
-		double soft = CurrencyManager.get_amount(CurrencyType.Soft);
-		Assert.True(LuckyEventManager.claim(lucky_event));
-		if (lucky_event.IsInstant) {
-			Assert.Equal(soft + lucky_event.CurrencyDelta.Amount, CurrencyManager.get_amount(CurrencyType.Soft));
+		back_to_map();
+		// Claimed as the player does: the toast's tap opens the popup, whose claim pays.
+		var errors = new List<string>();
+		UnityEngine.Application.LogCallback listener = (text, trace, type) => { if (type == UnityEngine.LogType.Error || type == UnityEngine.LogType.Exception) errors.Add(text); };
+		UnityEngine.Application.logMessageReceived += listener;
+		try {
+			HUD.Toaster.get<ToastLuckyEvent>().on_click();
+			GameFixture.frames(30);
+			double soft = CurrencyManager.get_amount(CurrencyType.Soft);
+			PopupManager.get<PopupLuckyEvent>().on_claim_click();
+			if (lucky_event.IsInstant) {
+				Assert.Equal(soft + lucky_event.CurrencyDelta.Amount, CurrencyManager.get_amount(CurrencyType.Soft));
+			}
+			else {
+				Assert.Equal(lucky_event.LuckyEventType, LuckyEventManager.ActiveTimedEvent.LuckyEventType);
+				Assert.True(LuckyEventManager.ActiveSecondsRemaining > 0);
+			}
+			GameFixture.frames(60);
 		}
-		else {
-			Assert.Equal(lucky_event.LuckyEventType, LuckyEventManager.ActiveTimedEvent.LuckyEventType);
-			Assert.True(LuckyEventManager.ActiveSecondsRemaining > 0);
-		}
+		finally { UnityEngine.Application.logMessageReceived -= listener; }
+		Assert.Empty(errors);
+		Assert.False(PopupManager.is_active<PopupLuckyEvent>());
 		Assert.Null(LuckyEventManager.PendingLuckyEvent);
 		Assert.False(LuckyEventManager.claim(lucky_event));
 		GameFixture.frames(60);
@@ -358,6 +371,53 @@ public class ZooTests
 		GameFixture.frames(30);
 		Assert.IsType<ScreenAnimalCollection>(ScreenManager.get_active());
 		back_to_map();
+	}
+
+	/// <summary>
+	/// A drag of a board widget as the drag-drop item runs it: start, its center moved to each point
+	/// in turn, drop.
+	/// </summary>
+	static void drag(WidgetDragDrop widget, IWidgetBoardObject board_object, params Func<UnityEngine.Vector3>[] points)
+	{
+		widget.SendMessage("on_drag_drop_start");
+		GameFixture.frames(5);
+		foreach (var point in points) {
+			widget.transform.position += point() - board_object.Center;
+			GameFixture.frames(10);
+		}
+		widget.SendMessage("on_drag_drop_end");
+		GameFixture.frames(30);
+	}
+
+	/// <summary>A point just above the board's top on the map, inside the collider.</summary>
+	static UnityEngine.Vector3 above_board(UnityEngine.BoxCollider2D collider)
+	{
+		return collider.bounds.center + new UnityEngine.Vector3(0, collider.bounds.extents.y / 2, 0);
+	}
+
+	[Fact]
+	public void an_egg_dragged_from_the_board_onto_its_habitat_is_placed_there_and_incubated_from_the_egg_menu()
+	{
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
+		foreach (Egg old in EggManager.get_eggs().ToArray()) if (old != null && (old.IsIncubating || old.HabitatType == MEADOW)) { old.accelerate_hatch(AccelerationType.Product); old.hatch(); }
+		clear_board();
+		back_to_map();
+		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
+		Assert.True(GameFixture.frames_until(() => HUD.Bottom.get_widget_egg(egg) != null, 300));
+		WidgetEgg widget = HUD.Bottom.get_widget_egg(egg);
+		WidgetMapSocketEgg nest = ScreenManager.get<ScreenMap>().get_socket_egg(MEADOW);
+
+		// Dragged up over the meadow, the habitat offers its nest; dropped onto it, the egg is placed.
+		drag(widget, widget, () => nest.transform.position + new UnityEngine.Vector3(0, 0.25f, 0), () => {
+			Assert.True(ScreenMap.IsEggMode);
+			WidgetMapEggAssign assign = Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapEggAssign>(), x => x.HabitatType == MEADOW);
+			return above_board((UnityEngine.BoxCollider2D)typeof(WidgetMapEggAssign).GetField("m_collider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(assign));
+		});
+		Assert.Same(egg, HabitatManager.get_egg(MEADOW));
+		Assert.Null(BoardManager.get_socket(egg));
+
+		HUD.Bottom.WidgetEggMenu.on_incubate_click();
+		Assert.True(egg.IsIncubating);
 	}
 
 	// ---- the rules they rest on ----
