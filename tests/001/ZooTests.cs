@@ -329,7 +329,7 @@ public class ZooTests
 		PerkDefinition root = PerkManager.get_definition("1");
 		PerkDefinition perk = new[] { "1", "3", "2" }.Select(PerkManager.get_definition).FirstOrDefault(x => !PerkManager.is_active(x) && x.IsAvailable);
 		if (perk == null) return;
-		animal_in(MEADOW, AnimalType.Giraffe);
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
 		back_to_map();
 		CurrencyManager.add_amount(CurrencyType.Perk, perk.Price.Amount, CurrencySource.Debug);
 		double profit = HabitatManager.get_profit_per_second(MEADOW);
@@ -354,7 +354,7 @@ public class ZooTests
 	[Fact]
 	public void the_collection_lists_the_owned_animals_and_a_tapped_one_opens_its_info()
 	{
-		animal_in(MEADOW, AnimalType.Giraffe);
+		if (AnimalManager.NumAnimals == 0) animal_in(MEADOW, AnimalType.Giraffe);
 		back_to_map();
 		HUD.Bottom.on_animal_collection_click();
 		GameFixture.frames(30);
@@ -418,6 +418,31 @@ public class ZooTests
 
 		HUD.Bottom.WidgetEggMenu.on_incubate_click();
 		Assert.True(egg.IsIncubating);
+	}
+
+	[Fact]
+	public void a_candy_dragged_from_the_board_onto_an_animal_on_the_map_feeds_it_and_levels_it_up()
+	{
+		clear_board();
+		back_to_map();
+		// The least grown animal of the meadow (a new one only if none can eat a candy of the board).
+		Animal animal = HabitatManager.get_animals(MEADOW).Where(x => x != null).OrderBy(x => x.Level).FirstOrDefault();
+		if (animal == null || animal.Level >= CandyManager.NumCandyDefinitions) animal = animal_in(MEADOW, AnimalType.Tapir);
+		Func<WidgetMapSocketAnimal> socket = () => Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapSocketAnimal>(), x => x.Animal == animal);
+		Assert.True(GameFixture.frames_until(() => socket() != null && socket().WorldObjectAnimal != null, 300));
+		int level = animal.Level;
+		Candy candy = candy_on_board(level);
+		Assert.True(GameFixture.frames_until(() => HUD.Bottom.get_widget_candy(candy) != null, 300));
+		WidgetCandy widget = HUD.Bottom.get_widget_candy(candy);
+
+		// Dragged up over the animal, the map offers it to be fed; dropped onto it, the animal eats.
+		drag(widget, widget, () => socket().transform.position + new UnityEngine.Vector3(0, 0.25f, 0), () => {
+			Assert.True(ScreenMap.IsFeedMode);
+			return above_board((UnityEngine.BoxCollider2D)typeof(WidgetMapAnimalFeed).GetField("m_collider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(socket().WidgetMapAnimalFeed));
+		});
+		Assert.Equal(level + 1, animal.Level);
+		Assert.Null(BoardManager.get_socket(candy));
+		back_to_map();
 	}
 
 	// ---- the rules they rest on ----
