@@ -374,6 +374,21 @@ public class ZooTests
 	}
 
 	/// <summary>
+	/// Hatches the egg that incubates and the meadow's egg, and donates what hatches (the shared
+	/// game's collection stays as full as it was): the meadow's nest is free and no egg incubates.
+	/// </summary>
+	static void free_the_incubator()
+	{
+		foreach (Egg egg in EggManager.get_eggs().ToArray()) {
+			if (egg == null || !(egg.IsIncubating || egg.HabitatType == MEADOW)) continue;
+			egg.accelerate_hatch(AccelerationType.Product);
+			Animal animal = egg.hatch();
+			if (animal != null) { HabitatManager.remove_animal(animal); AnimalManager.donate_animal(animal); }
+		}
+		GameFixture.frames(1);
+	}
+
+	/// <summary>
 	/// A drag of a board widget as the drag-drop item runs it: start, its center moved to each point
 	/// in turn, drop.
 	/// </summary>
@@ -399,7 +414,7 @@ public class ZooTests
 	public void an_egg_dragged_from_the_board_onto_its_habitat_is_placed_there_and_incubated_from_the_egg_menu()
 	{
 		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
-		foreach (Egg old in EggManager.get_eggs().ToArray()) if (old != null && (old.IsIncubating || old.HabitatType == MEADOW)) { old.accelerate_hatch(AccelerationType.Product); old.hatch(); }
+		free_the_incubator();
 		clear_board();
 		back_to_map();
 		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
@@ -418,6 +433,7 @@ public class ZooTests
 
 		HUD.Bottom.WidgetEggMenu.on_incubate_click();
 		Assert.True(egg.IsIncubating);
+		free_the_incubator();
 	}
 
 	[Fact]
@@ -443,6 +459,36 @@ public class ZooTests
 		Assert.Equal(level + 1, animal.Level);
 		Assert.Null(BoardManager.get_socket(candy));
 		back_to_map();
+	}
+
+	[Fact]
+	public void a_hybrid_eggs_parents_are_chosen_on_its_screen_and_confirming_incubates_it()
+	{
+		foreach (AnimalType parent in new[] { AnimalType.Giraffe, AnimalType.Tapir }) if (!AnimalManager.is_acquired(parent)) animal_in(MEADOW, parent);
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
+		free_the_incubator();
+		clear_board();
+		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition_hybrid(), EggSource.Objective), OpenType.Tap);
+		Assert.True(BoardManager.consume(egg, MEADOW));
+		Assert.True(HabitatManager.assign_habitat(egg, MEADOW));
+		back_to_map();
+
+		// The nest's tap brings up the egg menu; its incubate button opens the parents' screen.
+		ScreenManager.get<ScreenMap>().get_socket_egg(MEADOW).on_click();
+		GameFixture.frames(10);
+		HUD.Bottom.WidgetEggMenu.on_incubate_click();
+		Assert.True(GameFixture.frames_until(() => ScreenManager.get_active() is ScreenEggHybrid && !ScreenManager.is_any_transitioning(), 300));
+		ScreenEggHybrid screen = ScreenManager.get<ScreenEggHybrid>();
+		screen.get_widget<WidgetAnimalSelect>(AnimalType.Giraffe).on_click();
+		GameFixture.frames(5);
+		screen.get_widget<WidgetAnimalSelect>(AnimalType.Tapir).on_click();
+		GameFixture.frames(5);
+		screen.on_confirm_click();
+		GameFixture.frames(30);
+		Assert.True(egg.IsIncubating);
+		Assert.Equal(new[] { AnimalType.Giraffe, AnimalType.Tapir }, egg.AnimalTypes.OrderBy(x => x.ToString()));
+		back_to_map();
+		free_the_incubator();
 	}
 
 	// ---- the rules they rest on ----
