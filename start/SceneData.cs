@@ -56,22 +56,37 @@ public static class SceneData
 		if (children != null) {
 			foreach (var child in children) Scenes.wire((Component)serializer.Deserialize(child.CreateReader(), typeof(Component)), Scenes.DEPTH - 1);
 		}
+		// "$components" stand on the component's own object beside it (what GetComponents reads there, a product's gifts).
+		var components = data["$components"];
+		data.Remove("$components");
+		if (components != null) {
+			foreach (Newtonsoft.Json.Linq.JObject other in components) {
+				var component = ((Component)target).gameObject.AddComponent(ChildComponents.type((string)other["$component"]));
+				other.Remove("$component");
+				populate(other, component, serializer);
+				Scenes.wire(component, Scenes.DEPTH - 1);
+			}
+		}
 		if (data.HasValues) serializer.Populate(data.CreateReader(), target);
 	}
 
 	/// <summary>
 	/// A component that the data holds (a product, say) stands on a child object of its own, as in the
 	/// scene; "$component" names its class where the field's type is a base class, "$active": false
-	/// marks an object saved inactive. A game object that an asset holds is a prefab with that component.
-	/// A list of components stands on children of their own, wired as "$children" are; the list
-	/// "$children" is the components of its type that the data already put under the owner (a list
-	/// the editor fills from the prefab's children). "$component" may name a UI toolkit class too. A
-	/// string in place of a component names an object that the data file's owner already holds (its
-	/// path under the owner): a reference to an object that is not the referrer's own child.
+	/// marks an object saved inactive (a game object field may hold just that). A game object that an
+	/// asset holds is a prefab with that component. A list of components (or game objects) stands on
+	/// children of their own, wired as "$children" are; the list "$children" is the components of its
+	/// type that the data already put under the owner (a list the editor fills from the prefab's
+	/// children). A string in place of a component names an object that the data file's owner
+	/// already holds (its path under the owner): a reference to an object that is not the referrer's
+	/// own child.
 	/// </summary>
 	class ChildComponents : JsonConverter
 	{
-		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || (type.IsArray && typeof(Component).IsAssignableFrom(type.GetElementType())); }
+		/// <summary>The class a "$component" names, in the game, its library or the UI toolkit (a tween, say).</summary>
+		internal static Type type(string name) { return typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name) ?? typeof(UIWidget).Assembly.GetType(name); }
+
+		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || (type.IsArray && (typeof(Component).IsAssignableFrom(type.GetElementType()) || type.GetElementType() == typeof(GameObject))); }
 
 		public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer)
 		{
@@ -80,7 +95,7 @@ public static class SceneData
 				var element = type.GetElementType();
 				var items = list.Type == Newtonsoft.Json.Linq.JTokenType.String && (string)list == "$children"
 					? s_owner.GetComponentsInChildren(element, true).Cast<object>().ToList()
-					: list.Select(item => (object)Scenes.wire((Component)ReadJson(item.CreateReader(), element, null, serializer), Scenes.DEPTH - 1)).ToList();
+					: list.Select(item => ReadJson(item.CreateReader(), element, null, serializer)).Select(item => item is Component ? Scenes.wire((Component)item, Scenes.DEPTH - 1) : item).ToList();
 				var array = Array.CreateInstance(element, items.Count);
 				for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
 				return array;
@@ -90,7 +105,7 @@ public static class SceneData
 			bool is_game_object = type == typeof(GameObject);
 			var name = (string)data["$component"];
 			if (name != null) {
-				type = typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name) ?? typeof(UIPanel).Assembly.GetType(name);
+				type = ChildComponents.type(name);
 				data.Remove("$component");
 			}
 			var active = data["$active"];
@@ -98,8 +113,9 @@ public static class SceneData
 			var child = s_owner == null && is_game_object ? EngineLoop.CreatePrefab(type.Name) : new GameObject(type.Name);
 			child.transform.SetParent(s_owner, false);
 			if (active != null) child.SetActive((bool)active);
-			// A transform is the child object's own (the engine adds none beside it).
-			var component = type == typeof(Transform) ? child.transform : child.AddComponent(type);
+			// A transform is the child object's own (the engine adds none beside it); a plain game
+			// object (one that names no component) is only the object.
+			var component = type == typeof(Transform) ? child.transform : is_game_object && name == null ? null : child.AddComponent(type);
 			var owner = s_owner;
 			s_owner = child.transform;
 			populate(data, component, serializer);
