@@ -62,6 +62,10 @@ public class SessionTests
 	public void resume_counts_a_time_cheat_only_for_a_clock_turned_back_a_day()
 	{
 		int count = Main.TimeCheatCounter;
+		// A save on the pause writes the log-out date that the test sets; the shared game saves once
+		// its intro is done and a tutorial completes after it.
+		bool saving = Main.IsSavingEnabled;
+		Main.IsSavingEnabled = false;
 		try {
 			// Last log-out half an hour ahead of the device clock: not a cheat.
 			SaveSystem.set_date(SAVE_KEY_LOG_OUT, DateTime.UtcNow.AddMinutes(30));
@@ -86,6 +90,7 @@ public class SessionTests
 			SaveSystem.set_int("Main::TimeCheatCount", count);
 			SaveSystem.delete_key(SAVE_KEY_LOG_OUT);
 			resume();
+			Main.IsSavingEnabled = saving;
 		}
 		Assert.False(Main.IsTimeCheater);
 		Assert.True(Math.Abs((Main.Date - DateTime.UtcNow).TotalHours) < 1.0);
