@@ -329,7 +329,7 @@ public class ZooTests
 		PerkDefinition root = PerkManager.get_definition("1");
 		PerkDefinition perk = new[] { "1", "3", "2" }.Select(PerkManager.get_definition).FirstOrDefault(x => !PerkManager.is_active(x) && x.IsAvailable);
 		if (perk == null) return;
-		animal_in(MEADOW, AnimalType.Giraffe);
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
 		back_to_map();
 		CurrencyManager.add_amount(CurrencyType.Perk, perk.Price.Amount, CurrencySource.Debug);
 		double profit = HabitatManager.get_profit_per_second(MEADOW);
@@ -354,7 +354,7 @@ public class ZooTests
 	[Fact]
 	public void the_collection_lists_the_owned_animals_and_a_tapped_one_opens_its_info()
 	{
-		animal_in(MEADOW, AnimalType.Giraffe);
+		if (AnimalManager.NumAnimals == 0) animal_in(MEADOW, AnimalType.Giraffe);
 		back_to_map();
 		HUD.Bottom.on_animal_collection_click();
 		GameFixture.frames(30);
@@ -371,6 +371,21 @@ public class ZooTests
 		GameFixture.frames(30);
 		Assert.IsType<ScreenAnimalCollection>(ScreenManager.get_active());
 		back_to_map();
+	}
+
+	/// <summary>
+	/// Hatches the egg that incubates and the meadow's egg, and donates what hatches (the shared
+	/// game's collection stays as full as it was): the meadow's nest is free and no egg incubates.
+	/// </summary>
+	static void free_the_incubator()
+	{
+		foreach (Egg egg in EggManager.get_eggs().ToArray()) {
+			if (egg == null || !(egg.IsIncubating || egg.HabitatType == MEADOW)) continue;
+			egg.accelerate_hatch(AccelerationType.Product);
+			Animal animal = egg.hatch();
+			if (animal != null) { HabitatManager.remove_animal(animal); AnimalManager.donate_animal(animal); }
+		}
+		GameFixture.frames(1);
 	}
 
 	/// <summary>
@@ -399,7 +414,7 @@ public class ZooTests
 	public void an_egg_dragged_from_the_board_onto_its_habitat_is_placed_there_and_incubated_from_the_egg_menu()
 	{
 		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
-		foreach (Egg old in EggManager.get_eggs().ToArray()) if (old != null && (old.IsIncubating || old.HabitatType == MEADOW)) { old.accelerate_hatch(AccelerationType.Product); old.hatch(); }
+		free_the_incubator();
 		clear_board();
 		back_to_map();
 		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
@@ -418,6 +433,62 @@ public class ZooTests
 
 		HUD.Bottom.WidgetEggMenu.on_incubate_click();
 		Assert.True(egg.IsIncubating);
+		free_the_incubator();
+	}
+
+	[Fact]
+	public void a_candy_dragged_from_the_board_onto_an_animal_on_the_map_feeds_it_and_levels_it_up()
+	{
+		clear_board();
+		back_to_map();
+		// The least grown animal of the meadow (a new one only if none can eat a candy of the board).
+		Animal animal = HabitatManager.get_animals(MEADOW).Where(x => x != null).OrderBy(x => x.Level).FirstOrDefault();
+		if (animal == null || animal.Level >= CandyManager.NumCandyDefinitions) animal = animal_in(MEADOW, AnimalType.Tapir);
+		Func<WidgetMapSocketAnimal> socket = () => Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapSocketAnimal>(), x => x.Animal == animal);
+		Assert.True(GameFixture.frames_until(() => socket() != null && socket().WorldObjectAnimal != null, 300));
+		int level = animal.Level;
+		Candy candy = candy_on_board(level);
+		Assert.True(GameFixture.frames_until(() => HUD.Bottom.get_widget_candy(candy) != null, 300));
+		WidgetCandy widget = HUD.Bottom.get_widget_candy(candy);
+
+		// Dragged up over the animal, the map offers it to be fed; dropped onto it, the animal eats.
+		drag(widget, widget, () => socket().transform.position + new UnityEngine.Vector3(0, 0.25f, 0), () => {
+			Assert.True(ScreenMap.IsFeedMode);
+			return above_board((UnityEngine.BoxCollider2D)typeof(WidgetMapAnimalFeed).GetField("m_collider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(socket().WidgetMapAnimalFeed));
+		});
+		Assert.Equal(level + 1, animal.Level);
+		Assert.Null(BoardManager.get_socket(candy));
+		back_to_map();
+	}
+
+	[Fact]
+	public void a_hybrid_eggs_parents_are_chosen_on_its_screen_and_confirming_incubates_it()
+	{
+		foreach (AnimalType parent in new[] { AnimalType.Giraffe, AnimalType.Tapir }) if (!AnimalManager.is_acquired(parent)) animal_in(MEADOW, parent);
+		if (HabitatManager.get_num_animals(MEADOW) == 0) animal_in(MEADOW, AnimalType.Giraffe);
+		free_the_incubator();
+		clear_board();
+		Egg egg = BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition_hybrid(), EggSource.Objective), OpenType.Tap);
+		Assert.True(BoardManager.consume(egg, MEADOW));
+		Assert.True(HabitatManager.assign_habitat(egg, MEADOW));
+		back_to_map();
+
+		// The nest's tap brings up the egg menu; its incubate button opens the parents' screen.
+		ScreenManager.get<ScreenMap>().get_socket_egg(MEADOW).on_click();
+		GameFixture.frames(10);
+		HUD.Bottom.WidgetEggMenu.on_incubate_click();
+		Assert.True(GameFixture.frames_until(() => ScreenManager.get_active() is ScreenEggHybrid && !ScreenManager.is_any_transitioning(), 300));
+		ScreenEggHybrid screen = ScreenManager.get<ScreenEggHybrid>();
+		screen.get_widget<WidgetAnimalSelect>(AnimalType.Giraffe).on_click();
+		GameFixture.frames(5);
+		screen.get_widget<WidgetAnimalSelect>(AnimalType.Tapir).on_click();
+		GameFixture.frames(5);
+		screen.on_confirm_click();
+		GameFixture.frames(30);
+		Assert.True(egg.IsIncubating);
+		Assert.Equal(new[] { AnimalType.Giraffe, AnimalType.Tapir }, egg.AnimalTypes.OrderBy(x => x.ToString()));
+		back_to_map();
+		free_the_incubator();
 	}
 
 	// ---- the rules they rest on ----
