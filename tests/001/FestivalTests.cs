@@ -45,30 +45,43 @@ public class FestivalTests : IDisposable
 		start(-2, -1, 1, 2);
 		Assert.Equal(FeatureState.Active, FestivalManager.FeatureState);
 		Assert.Equal(CurrencyType.FestivalEaster, FestivalManager.ActiveCurrencyType);
+		// Its tutorial steps are another job: taken down so none is left up in the shared game.
+		TutorialManager.skip_tutorial_chain<TutorialFestival_00>();
+		UiTests.back_to_map();
 
 		int available = 0;
 		Action<bool> on_available = x => available++;
 		FestivalManager.on_festival_reward_available_event += on_available;
 		try {
+			// The festival's timer toast, on top, is its door: the launcher, then the objectives.
+			var toast = HUD.Toaster.get<ToastFestivalTimer>();
+			Assert.Equal(Toaster.Side.Top, toast.Side);
+			toast.on_click();
+			GameFixture.frames(30);
+			ScreenManager.get<ScreenFestivalLauncher>().on_festival_objectives_click();
+			GameFixture.frames(30);
 			FestivalObjective.SubObjective first = FestivalManager.get_objectives()[0].SubObjectives[0];
+			var row = ScreenManager.get<ScreenFestivalObjectives>().get_sorted_component_list<WidgetScrollableFestivalObjective>()[0];
+			var goal = row.get_sorted_component_list<WidgetFestivalSubObjective>()[0];
+
+			// A bronze reward built while the festival runs brings 5 of its currency besides.
+			double festival = CurrencyManager.get_amount(CurrencyType.FestivalEaster);
+			RewardCurrency.create(CurrencyType.Premium, 1, TierType.Bronze, 1).build(RewardSource.Quest).claim();
+			Assert.Equal(festival + 5, CurrencyManager.get_amount(CurrencyType.FestivalEaster));
 			earn(first.Goal - CurrencyManager.get_amount(CurrencyType.FestivalEaster));
 			Assert.True(first.IsRewardReady);
 			Assert.Equal(1, FestivalManager.NumUnclaimedRewards);
 			Assert.Equal(1, available);
 
 			double premium = CurrencyManager.get_amount(CurrencyType.Premium);
-			Assert.True(first.Reward.claim());
+			goal.on_claim_click();
+			Assert.True(GameFixture.frames_until(() => first.IsClaimed), "the goal's reward was not claimed");
 			Assert.Equal(premium + 1, CurrencyManager.get_amount(CurrencyType.Premium));
-			Assert.True(first.IsClaimed);
 			Assert.Equal(0, FestivalManager.NumUnclaimedRewards);
-
-			// A bronze reward built while the festival runs brings 5 of its currency besides.
-			double festival = CurrencyManager.get_amount(CurrencyType.FestivalEaster);
-			RewardCurrency.create(CurrencyType.Premium, 1, TierType.Bronze, 1).build(RewardSource.Quest).claim();
-			Assert.Equal(festival + 5, CurrencyManager.get_amount(CurrencyType.FestivalEaster));
 		}
 		finally {
 			FestivalManager.on_festival_reward_available_event -= on_available;
+			UiTests.back_to_map();
 		}
 	}
 
