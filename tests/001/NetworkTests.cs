@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Facebook.Unity;
 using LeanplumSDK;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -73,6 +75,15 @@ public class NetworkTests
 			// The restore's popup asks the player to restart the game; the shared game goes on.
 			PopupManager.dismiss_all();
 			Main.IsSavingEnabled = saving;
+			// The load paused the game and dropped its resume listener until that restart: the shared
+			// game gets the listener back, as a restart subscribes it, and comes back to the foreground.
+			if (Main.IsPaused) {
+				SessionManager.OnApplicationResumeEvent += (Action<bool>)Delegate.CreateDelegate(typeof(Action<bool>), typeof(Main).GetMethod("on_application_resume_listener", BindingFlags.NonPublic | BindingFlags.Static));
+				EngineLoop.Pause(true);
+				GameFixture.frames(2);
+				EngineLoop.Pause(false);
+				GameFixture.frames(2);
+			}
 			GCFacebookManager.Instance.logout();
 			FB.TestLoginAnswer = null;
 			FB.GraphResponder = null;
