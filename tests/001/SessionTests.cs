@@ -63,15 +63,14 @@ public class SessionTests
 	{
 		int count = Main.TimeCheatCounter;
 		try {
-			// Last log-out half an hour ahead of the device clock: not a cheat.
-			SaveSystem.set_date(SAVE_KEY_LOG_OUT, DateTime.UtcNow.AddMinutes(30));
-			resume();
+			// Last log-out half an hour ahead of the device clock (set while in the background, after
+			// the game saved its own there): not a cheat.
+			resume(() => SaveSystem.set_date(SAVE_KEY_LOG_OUT, DateTime.UtcNow.AddMinutes(30)));
 			Assert.Equal(count, Main.TimeCheatCounter);
 			Assert.False(Main.IsTimeCheater);
 
 			// Two days ahead (the device clock was turned back): counted, and this session is a cheat.
-			SaveSystem.set_date(SAVE_KEY_LOG_OUT, DateTime.UtcNow.AddDays(2));
-			resume();
+			resume(() => SaveSystem.set_date(SAVE_KEY_LOG_OUT, DateTime.UtcNow.AddDays(2)));
 			Assert.Equal(count + 1, Main.TimeCheatCounter);
 			Assert.True(Main.IsTimeCheater);
 			Assert.True(Main.SecondsOutOfSync >= 364.0 * 24.0 * 60.0 * 60.0);
@@ -147,10 +146,11 @@ public class SessionTests
 		return condition();
 	}
 
-	static void resume()
+	static void resume(Action in_background = null)
 	{
 		EngineLoop.Pause(true);
 		GameFixture.frames(2);
+		in_background?.Invoke();
 		EngineLoop.Pause(false);
 		GameFixture.frames(2);
 	}
