@@ -89,8 +89,8 @@ public static class Prefabs
 	/// on_dismiss_click. Each is a UIButton (the class's m_button_X field for on_X_click, where it
 	/// has one) whose onClick calls the handler (and onUnavailableClick on_X_unavailable_click),
 	/// with a BoxCollider that a touch through UICamera hits. Nothing is drawn: each prefab's
-	/// buttons stand in a row of their own, 0.035 apart from the top of the main camera's view (10
-	/// high), apart from every other prefab's.
+	/// buttons stand in a row of their own, 0.007 apart from the top of the UI's screen (y -1..1,
+	/// where the game keeps a tutorial's highlighted target), apart from every other prefab's.
 	/// </summary>
 	static void add_buttons(string name, MonoBehaviour component)
 	{
@@ -112,8 +112,8 @@ public static class Prefabs
 			for (var t = component.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField("m_button_" + clicks[i].Substring(3, Math.Max(0, clicks[i].Length - 9)), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
 			var button = field?.GetValue(component) as UIButton ?? new GameObject(clicks[i]).AddComponent<UIButton>();
 			if (button.transform.parent == null) button.transform.SetParent(component.transform, false);
-			button.transform.position = component.transform.TransformPoint(new Vector3(-2.7f + 0.27f * i, 4.9f - 0.035f * s_rows[name], z));
-			button.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.25f, 0.03f, 1f);
+			button.transform.position = component.transform.TransformPoint(new Vector3(-0.54f + 0.054f * i, 0.98f - 0.007f * s_rows[name], z));
+			button.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.006f, 1f);
 			button.onClick.Add(new EventDelegate(component, clicks[i]));
 			if (handlers.Contains(clicks[i].Replace("_click", "_unavailable_click"))) button.onUnavailableClick.Add(new EventDelegate(component, clicks[i].Replace("_click", "_unavailable_click")));
 		}

@@ -383,10 +383,6 @@ public class EconomyTests
 		clear_tutorials();
 		GameFixture.frames(10);
 		TutorialManager.reset<TutorialFortuneWheel_01>();
-		// The highlight closes a step whose target lies off the UI's screen (y outside -1..1): the blank
-		// prefab's spin button is put where the screen shows it.
-		Vector3 position = wheel.TransformButtonSpin.position;
-		wheel.TransformButtonSpin.position = Vector3.zero;
 		TutorialManager.show<TutorialFortuneWheel_01>();
 		GameFixture.frames(10);
 		Assert.IsType<TutorialFortuneWheel_01>(TutorialManager.get_active());
@@ -395,7 +391,6 @@ public class EconomyTests
 		GameFixture.frames(10);
 		Assert.True(TutorialManager.is_complete<TutorialFortuneWheel_01>());
 		Assert.False(TutorialManager.get_active() is TutorialFortuneWheel_01);
-		wheel.TransformButtonSpin.position = position;
 		wheel.on_dismiss_click();
 		UiTests.back_to_map();
 	}
