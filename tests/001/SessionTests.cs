@@ -62,10 +62,6 @@ public class SessionTests
 	public void resume_counts_a_time_cheat_only_for_a_clock_turned_back_a_day()
 	{
 		int count = Main.TimeCheatCounter;
-		// A save on the pause writes the log-out date that the test sets; the shared game saves once
-		// its intro is done and a tutorial completes after it.
-		bool saving = Main.IsSavingEnabled;
-		Main.IsSavingEnabled = false;
 		try {
 			// Last log-out half an hour ahead of the device clock (set while in the background, after
 			// the game saved its own there): not a cheat.
@@ -89,7 +85,6 @@ public class SessionTests
 			SaveSystem.set_int("Main::TimeCheatCount", count);
 			SaveSystem.delete_key(SAVE_KEY_LOG_OUT);
 			resume();
-			Main.IsSavingEnabled = saving;
 		}
 		Assert.False(Main.IsTimeCheater);
 		Assert.True(Math.Abs((Main.Date - DateTime.UtcNow).TotalHours) < 1.0);
