@@ -154,14 +154,18 @@ public class ZooTests
 	}
 
 	[Fact]
-	public void an_egg_box_that_finds_no_room_waits_in_the_queue_until_a_socket_frees()
+	public void a_lucky_events_egg_that_finds_no_room_on_a_board_of_eggs_waits_in_the_queue_until_a_socket_frees()
 	{
 		clear_board();
 		for (int i = BoardManager.NumSockets; i > 0; i--) BoardManager.open_egg_box(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default), OpenType.Tap);
 		Assert.False(BoardManager.has_empty_socket());
 		int queued = QueueManager.NumEgg;
 
-		Assert.Null(BoardManager.create_egg_box(EggManager.get_definition(EggType.Basic_01_02), EggSource.Default));
+		// Random eggs spawn only where a candy can be pushed off the board; an egg the board is given
+		// (the scene's lucky-event egg) waits in the queue.
+		var data = typeof(ManagerSingleton<LuckyEventManager>).GetField("Data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		var definitions = (LuckyEventDefinition[])typeof(LuckyEventManager).GetField("m_definitions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(data);
+		Assert.True(new LuckyEvent(definitions.Single(x => x.LuckyEventType == LuckyEventType.EggSingle), LineageType.Earth).claim());
 		Assert.Equal(queued + 1, QueueManager.NumEgg);
 		Assert.False(QueueManager.dequeue());
 
@@ -274,8 +278,12 @@ public class ZooTests
 			HUD.Toaster.get<ToastLuckyEvent>().on_click();
 			GameFixture.frames(30);
 			double soft = CurrencyManager.get_amount(CurrencyType.Soft);
+			int eggs = QueueManager.NumEgg;
 			PopupManager.get<PopupLuckyEvent>().on_claim_click();
-			if (lucky_event.IsInstant) {
+			if (lucky_event.IsEgg) {
+				Assert.True(BoardManager.get_egg_box(EggSource.LuckyEvent) != null || QueueManager.NumEgg > eggs);
+			}
+			else if (lucky_event.IsInstant) {
 				Assert.Equal(soft + lucky_event.CurrencyDelta.Amount, CurrencyManager.get_amount(CurrencyType.Soft));
 			}
 			else {
