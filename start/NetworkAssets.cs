@@ -12,10 +12,11 @@ public static class NetworkAssets
 {
 	const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-	/// <summary>The app's ids on its platform (Google Play): the store key, the ad network's app key, the bundle and the maker's app id.</summary>
+	/// <summary>The app's ids on its platform (Google Play): the store key, the ad network's app key, the bundle, the maker's app id and the cross promotion's attribution token.</summary>
 	public static readonly Dictionary<string, string> APP_IDS = new Dictionary<string, string> {
 		{ "package_bundle_id", "com.example.game" },
 		{ "internal_cross_promotion_id", "game" },
+		{ "crosspromo_attribution_token", "stand-in" },
 		{ "internal_game_id", "game" },
 		{ "android_public_key", "stand-in" },
 		{ "ironsource_app_key", "stand-in" },
@@ -27,9 +28,10 @@ public static class NetworkAssets
 		{ "google_play_games_achievements", new List<string> { "Master of the Universe:achievement_master_of_the_universe" } },
 	};
 
-	/// <summary>The ids that the Amazon build reads (the Google store key and the Play Games lists are read only on Google Play): the ad network's app key and the maker's app id.</summary>
+	/// <summary>The ids that the Amazon build reads (the Google store key and the Play Games lists are read only on Google Play): the ad network's app key, the maker's app id and the cross promotion's attribution token.</summary>
 	public static readonly Dictionary<string, string> APP_IDS_AMAZON = new Dictionary<string, string> {
 		{ "internal_cross_promotion_id", "game" },
+		{ "crosspromo_attribution_token", "stand-in" },
 		{ "internal_game_id", "game" },
 		{ "ironsource_app_key", "stand-in" },
 	};
