@@ -249,10 +249,47 @@ public class UiTests
 
 		CurrencyManager.add_amount(CurrencyType.VIP, 50000, CurrencySource.Debug);
 		Assert.True(VIPManager.IsNewLevel);
-		GameFixture.frames(90);
+		// A lower toast up on the right (the shared game's player is past Tapjoy's level) gives way,
+		// and the side's cooldown (5 s of the device's clock) runs from its dismissal.
+		GameFixture.frames_until(() => HUD.Toaster.get_toast_active(Toaster.Side.Right) is ToastVIPStatus, 3000);
 		var toast = HUD.Toaster.get_toast_active(Toaster.Side.Right);
 		Assert.IsType<ToastVIPStatus>(toast);
 		Assert.True(toast.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void the_tapjoy_toast_s_tap_leads_through_its_tutorial_s_video_step_to_the_reward_vault_and_then_to_the_offer_wall()
+	{
+		skip_intro();
+		back_to_map();
+		tap_tutorials_away();
+		double keys = CurrencyManager.get_amount(CurrencyType.CrateKey);
+		try
+		{
+			// The first tap on the toast runs the Tapjoy tutorial's video step instead of the offer wall.
+			HUD.Toaster.get<ToastTapjoy>().on_click();
+			GameFixture.frames(30);
+			var step = Assert.IsType<TutorialTapjoy_01>(TutorialManager.get_active());
+
+			// The network has no video to fill: the vault comes up with the step's point.
+			step.on_watch_video_click();
+			Assert.True(GameFixture.frames_until(() => PopupManager.get_active() is PopupRewardVault && !PopupManager.is_any_transitioning(), 300), "the reward vault did not come up");
+			Assert.Equal(1, IncentivizeManager.get_points(IncentType.Tapjoy));
+			((PopupRewardVault)PopupManager.get_active()).on_collect_click();
+			Assert.Equal(keys + 1, CurrencyManager.get_amount(CurrencyType.CrateKey));
+			press_back();
+			Assert.False(PopupManager.is_any_active());
+
+			// Once the tutorial is done the toast opens Tapjoy's offer wall, which has no content: the
+			// game hears so (else it holds its level-up screens while it waits for the wall).
+			HUD.Toaster.get<ToastTapjoy>().on_click();
+			Assert.True(GameFixture.frames_until(() => UIManager.IncentRequester == null, 300), "the offer wall's answer never reached the game");
+		}
+		finally
+		{
+			TutorialManager.reset<TutorialTapjoy_01>();
+			back_to_map();
+		}
 	}
 
 	[Fact]
