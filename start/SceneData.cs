@@ -67,6 +67,12 @@ public static class SceneData
 				Scenes.wire(component, Scenes.DEPTH - 1);
 			}
 		}
+		// An Animation's clips (the engine's serialized m_Animations) are its states, each under its clip's name.
+		var clips = data["m_Animations"];
+		data.Remove("m_Animations");
+		if (clips != null) {
+			foreach (var clip in clips.ToObject<AnimationClip[]>(serializer)) ((Animation)target).AddClip(clip, clip.name);
+		}
 		if (data.HasValues) serializer.Populate(data.CreateReader(), target);
 	}
 
@@ -126,13 +132,13 @@ public static class SceneData
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
 	}
 
-	/// <summary>The fields the engine serializes: public ones and those marked SerializeField (of an engine value, its public members).</summary>
+	/// <summary>The fields the engine serializes: public ones and those marked SerializeField (of an engine value or asset, its public members).</summary>
 	class SerializedFields : DefaultContractResolver
 	{
 		protected override List<MemberInfo> GetSerializableMembers(Type type)
 		{
-			// An engine value (a curve and its keys, say) is held by its public members.
-			if (type.Assembly == typeof(MonoBehaviour).Assembly && !typeof(UnityEngine.Object).IsAssignableFrom(type)) return base.GetSerializableMembers(type);
+			// An engine value (a curve and its keys, say) or asset (a clip's name and length) is held by its public members.
+			if (type.Assembly == typeof(MonoBehaviour).Assembly && !typeof(Component).IsAssignableFrom(type)) return base.GetSerializableMembers(type);
 			var members = new List<MemberInfo>();
 			for (var t = type; t != null && t != typeof(object) && t.Assembly != typeof(MonoBehaviour).Assembly && t.Assembly != typeof(UIWidget).Assembly; t = t.BaseType) {
 				members.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)

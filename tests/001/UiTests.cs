@@ -201,6 +201,24 @@ public class UiTests
 	}
 
 	[Fact]
+	public void a_fast_travel_habitat_tap_snaps_the_map_behind_the_aperture_and_gives_input_back()
+	{
+		skip_intro();
+		back_to_map();
+		tap_tutorials_away();
+		var map = ScreenManager.get<ScreenMap>();
+		HUD.Bottom.on_fast_travel_click();
+		GameFixture.frames(10);
+		PopupManager.get<PopupFastTravel>().on_habitat_click(map.HabitatTypeVisible == HabitatType.GrasslandMeadow ? HabitatType.JungleAmazon : HabitatType.GrasslandMeadow);
+		GameFixture.frames(10);
+		Assert.True(map.IsApertureShowing);
+		GameFixture.frames(60);
+		Assert.False(map.IsApertureShowing);
+		Assert.False(HUD.Bottom.IsInputDisabled);
+		Assert.False(PopupManager.is_any_active());
+	}
+
+	[Fact]
 	public void the_reward_crates_tutorial_comes_up_over_the_map_once_a_crate_key_unlocks_the_crates()
 	{
 		skip_intro();
