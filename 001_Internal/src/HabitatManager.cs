@@ -505,8 +505,7 @@ public class HabitatManager : ManagerSingleton<HabitatManager> {
 
     /// <summary>Get the overall maximum habitat unlocked across all lineages.</summary>
     public static HabitatType get_max_habitat_unlocked() {
-        // The cache is filled lazily on first use and never refreshed here, so habitats unlocked
-        // later are not reflected unless the cache is cleared.
+        // The cache is filled lazily on first use and again when a habitat is unlocked.
         if (s_max_habitat_types_lineage.is_null_or_empty()) {
             get_max_habitats();
         }
@@ -1041,6 +1040,7 @@ public class HabitatManager : ManagerSingleton<HabitatManager> {
         }
 
         count_sockets();
+        get_max_habitats();
 
         NumHabitats = get_num_habitats_unlocked(LineageManager.ActiveLineageType);
 
@@ -1212,7 +1212,7 @@ public class HabitatManager : ManagerSingleton<HabitatManager> {
             var habitat_type = EnumList.HABITAT_TYPE[i];
             var lineage_type = habitat_type.get_lineage_type();
             if (habitat_type == HabitatType.ComingSoon ||  !is_unlocked(habitat_type)) { continue; }
-            s_max_habitat_types_lineage[lineage_type] = (HabitatType)Mathf.Max((int)habitat_type, (int)s_max_habitat_types_lineage[lineage_type]);
+            if (LineageManager.get_index_in_lineage(habitat_type) > LineageManager.get_index_in_lineage(s_max_habitat_types_lineage[lineage_type])) { s_max_habitat_types_lineage[lineage_type] = habitat_type; }
         }
 
         // Invalid gets an explicit entry so lookups for it hit the cache and return Invalid.
