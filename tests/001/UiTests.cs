@@ -219,6 +219,31 @@ public class UiTests
 	}
 
 	[Fact]
+	public void a_bought_habitat_makes_fast_travel_available_and_its_popup_lists_it()
+	{
+		skip_intro();
+		back_to_map();
+		tap_tutorials_away();
+		// The jungle, bought with soft currency as ZooTests buys it (the shared game keeps it).
+		if (!HabitatManager.is_unlocked(HabitatType.JungleAmazon))
+		{
+			ProductHabitat product = ProductManager.get<ProductHabitat>(x => x.HabitatType == HabitatType.JungleAmazon && x.ProductType == ProductType.HabitatSoft);
+			CurrencyManager.add_amount(CurrencyType.Soft, product.Price.Amount, CurrencySource.Debug);
+			product.finalize_purchase();
+			GameFixture.frames(60);
+			back_to_map();
+			tap_tutorials_away();
+		}
+		Assert.True(PopupFastTravel.IsAvailable);
+		HUD.Bottom.on_fast_travel_click();
+		GameFixture.frames(10);
+		var popup = Assert.IsType<PopupFastTravel>(PopupManager.get_active());
+		Assert.Contains(popup.GetComponentsInChildren<WidgetFastTravelHabitat>(), w => w.HabitatType == HabitatType.JungleAmazon);
+		press_back();
+		Assert.False(PopupManager.is_any_active());
+	}
+
+	[Fact]
 	public void the_reward_crates_tutorial_comes_up_over_the_map_once_a_crate_key_unlocks_the_crates()
 	{
 		skip_intro();
