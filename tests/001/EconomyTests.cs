@@ -365,7 +365,15 @@ public class EconomyTests
 		var before = rewards.Select(r => r.CurrencyType).Distinct().ToDictionary(t => t, t => CurrencyManager.get_amount(t));
 		double tokens = CurrencyManager.get_amount(CurrencyType.TokenFortuneWheel);
 
-		spin(wheel);
+		var errors = new List<string>();
+		Application.LogCallback listener = (text, trace, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+		Application.logMessageReceived += listener;
+		try {
+			spin(wheel);
+			GameFixture.frames(60);
+		}
+		finally { Application.logMessageReceived -= listener; }
+		Assert.Empty(errors);
 		Assert.Equal(tokens - 1, CurrencyManager.get_amount(CurrencyType.TokenFortuneWheel));
 		CurrencyType prize = rewards[FortuneWheelManager.IndexOfReward].CurrencyType;
 		Assert.True(CurrencyManager.get_amount(prize) > before[prize]);
