@@ -129,11 +129,6 @@ public class UiTests
 	}
 
 	/// <summary>
-	/// Takes down the tutorials that the shared game's state brought up over the map (a candy shop's
-	/// or a reward crate's highlight), as a player does: a tap on the step's text closes it and
-	/// completes it.
-	/// </summary>
-	/// <summary>
 	/// Runs frames until the condition holds, tapping away (as tap_tutorials_away) any tutorial
 	/// that comes up over the map meanwhile.
 	/// </summary>
@@ -147,6 +142,11 @@ public class UiTests
 		}, max);
 	}
 
+	/// <summary>
+	/// Takes down the tutorials that the shared game's state brought up over the map (a candy shop's
+	/// or a reward crate's highlight), as a player does: a tap on the step's text closes it and
+	/// completes it.
+	/// </summary>
 	internal static void tap_tutorials_away()
 	{
 		for (int i = 0; i < 10 && TutorialManager.get_active() != null; i++)
