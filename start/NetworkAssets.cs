@@ -22,13 +22,18 @@ public static class NetworkAssets
 		{ "ironsource_app_key", "stand-in" },
 	};
 
-	/// <summary>The app's id lists: the game's leaderboards and achievements as "its name:Google Play Games id".</summary>
+	/// <summary>The app's id lists: the game's leaderboards and achievements as "its name:Google Play Games id", and the partner milestones that the game sends (player levels, animals acquired, the lineage's habitats unlocked) as "milestone:Tapjoy pay-per-action id".</summary>
 	public static readonly Dictionary<string, List<string>> APP_ID_LISTS = new Dictionary<string, List<string>> {
 		{ "google_play_games_leaderboards", new List<string> { "Lifetime Animals Acquired:leaderboard_lifetime_animals_acquired" } },
 		{ "google_play_games_achievements", new List<string> { "Master of the Universe:achievement_master_of_the_universe" } },
+		{ "tapjoy_pay_per_action_ids", new List<string> {
+			"PlayerLevel_03:action_player_level_03", "PlayerLevel_04:action_player_level_04", "PlayerLevel_05:action_player_level_05", "PlayerLevel_10:action_player_level_10", "PlayerLevel_25:action_player_level_25",
+			"AnimalsAcquired_03:action_animals_acquired_03", "AnimalsAcquired_04:action_animals_acquired_04", "AnimalsAcquired_05:action_animals_acquired_05", "AnimalsAcquired_20:action_animals_acquired_20", "AnimalsAcquired_30:action_animals_acquired_30",
+			"HabitatUnlocked_1:action_habitat_unlocked_1", "HabitatUnlocked_2:action_habitat_unlocked_2", "HabitatUnlocked_3:action_habitat_unlocked_3", "HabitatUnlocked_4:action_habitat_unlocked_4",
+			"HabitatUnlocked_5:action_habitat_unlocked_5", "HabitatUnlocked_6:action_habitat_unlocked_6", "HabitatUnlocked_7:action_habitat_unlocked_7", "HabitatUnlocked_8:action_habitat_unlocked_8" } },
 	};
 
-	/// <summary>The ids that the Amazon build reads (the Google store key and the Play Games lists are read only on Google Play): the ad network's app key, the maker's app id and the cross promotion's attribution token.</summary>
+	/// <summary>The ids that the Amazon build reads (the Google store key and the id lists, Play Games' and Tapjoy's milestones, are read only on Google Play): the ad network's app key, the maker's app id and the cross promotion's attribution token.</summary>
 	public static readonly Dictionary<string, string> APP_IDS_AMAZON = new Dictionary<string, string> {
 		{ "internal_cross_promotion_id", "game" },
 		{ "crosspromo_attribution_token", "stand-in" },

@@ -282,6 +282,7 @@ public class TapjoyAdapter : AdWrapperBase, IIncentivized
         TJPlacement.OnRewardRequest += on_reward_request_listener;
         refresh_additional_data_metrics();
         load_lifetime_total();
+        IsInitialized = true;
     }
 
     private void refresh_additional_data_metrics()

@@ -10,7 +10,8 @@ using Xunit;
 /// <summary>
 /// The game's network jobs from the start: Facebook sign-in (signed out until the test signs in),
 /// the cloud save through the data portal's stand-in that follows it, and the metrics that the
-/// game's MetricsManager sends on through Metrics to the Leanplum stand-in.
+/// game's MetricsManager sends on through Metrics to the Leanplum stand-in and its partner
+/// milestones to the Tapjoy stand-in.
 /// </summary>
 [Collection("Game")]
 public class NetworkTests
@@ -150,6 +151,15 @@ public class NetworkTests
 			GCGooglePlayGamesManager.Instance.logout();
 			UiTests.back_to_map();
 		}
+	}
+
+	[Fact]
+	public void reaching_player_level_3_sends_its_milestone_to_tapjoy_by_its_pay_per_action_id()
+	{
+		// A level at a time, as playing would: the level reached now or by an earlier test sent it.
+		for (int i = 0; i < 5 && PlayerManager.Level < 3; i++) CurrencyManager.add_amount(CurrencyType.XP, PlayerManager.get_xp_required(), CurrencySource.Debug);
+		Assert.True(GameFixture.frames_until(() => TapjoyUnity.Tapjoy.CompletedActions.Contains("action_player_level_03"), 300), "Tapjoy did not get PlayerLevel_03");
+		UiTests.back_to_map();
 	}
 
 	[Fact]

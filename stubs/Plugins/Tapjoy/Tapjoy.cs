@@ -1,8 +1,10 @@
 // Stand-in for the Tapjoy SDK for Unity's static API (TapjoyUnity.Tapjoy), an offer-wall ad service
 // with no service behind it. Connect succeeds; there is never content to show and no currency
 // service, so placement requests fail and balance and spend requests answer with a failure. As in
-// the SDK, results arrive on the next engine frame through the events.
+// the SDK, results arrive on the next engine frame through the events. The pay-per-action ids that
+// the game completes are kept in order (CompletedActions), for a test or play to read.
 using System;
+using System.Collections.Generic;
 
 namespace TapjoyUnity
 {
@@ -33,6 +35,8 @@ namespace TapjoyUnity
 		public static event OnSpendCurrencyResponseFailureHandler OnSpendCurrencyResponseFailure;
 
 		public static bool IsConnected { get; private set; }
+
+		public static readonly List<string> CompletedActions = new List<string>();
 
 		public static void Connect(string sdkKey)
 		{
@@ -68,6 +72,7 @@ namespace TapjoyUnity
 
 		public static void ActionComplete(string actionID)
 		{
+			CompletedActions.Add(actionID);
 		}
 
 		public static string GetSupportURL()
