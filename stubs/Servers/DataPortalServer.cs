@@ -8,7 +8,8 @@
 //   answer:   {"data":{...},"server_time":"...","key":"<13 chars>"}, the key the crypt of data's keys and
 //             the MD5 of the answer without its key; or {"err":{"code":n,"msg":"..."}}.
 // The host name the game uses, dataportal.example, is pointed at this machine by the hosts setting
-// (start/hosts). Player data and receipts are kept in memory for the life of the process.
+// (start/hosts). Player data and receipts are kept in dataportal.json beside the program, written after
+// each request and read again when the server starts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,21 +43,24 @@ public sealed class DataPortalServer
 	public const int RECEIPT_INVALID = 1;
 	public const int RECEIPT_DUPLICATE = 3;
 
+	public static readonly string Store = Path.Combine(AppContext.BaseDirectory, "dataportal.json");
+
 	static DataPortalServer s_instance;
 
 	readonly TcpListener m_listener;
 	readonly object m_lock = new object();
 	// Save states: player -> save type -> save id -> data.
-	readonly Dictionary<string, Dictionary<string, SortedDictionary<int, string>>> m_save_states = new Dictionary<string, Dictionary<string, SortedDictionary<int, string>>>();
+	[JsonProperty] readonly Dictionary<string, Dictionary<string, SortedDictionary<int, string>>> m_save_states = new Dictionary<string, Dictionary<string, SortedDictionary<int, string>>>();
 	// Other player data: player -> data type -> value.
-	readonly Dictionary<string, JObject> m_user_data = new Dictionary<string, JObject>();
+	[JsonProperty] readonly Dictionary<string, JObject> m_user_data = new Dictionary<string, JObject>();
 	// Purchase token -> receipt id it was first validated with, and that receipt's answer.
-	readonly Dictionary<string, string> m_receipt_tokens = new Dictionary<string, string>();
-	readonly Dictionary<string, int> m_receipt_answers = new Dictionary<string, int>();
+	[JsonProperty] readonly Dictionary<string, string> m_receipt_tokens = new Dictionary<string, string>();
+	[JsonProperty] readonly Dictionary<string, int> m_receipt_answers = new Dictionary<string, int>();
 
 	DataPortalServer(TcpListener listener)
 	{
 		m_listener = listener;
+		if (File.Exists(Store)) JsonConvert.PopulateObject(File.ReadAllText(Store), this);
 		new Thread(serve) { IsBackground = true, Name = "DataPortalServer" }.Start();
 	}
 
@@ -173,6 +177,7 @@ public sealed class DataPortalServer
 				case "clear_players.php": answer = clear_players(data); break;
 				default: return error(ERROR_MISSING_DATA, "no such api: " + path);
 			}
+			File.WriteAllText(Store, JsonConvert.SerializeObject(this));
 		}
 		return signed(answer);
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Facebook.Unity;
@@ -90,6 +91,25 @@ public class NetworkTests
 			GameFixture.frames_until(() => !FB.IsLoggedIn);
 			UiTests.back_to_map();
 		}
+	}
+
+	/// <summary>A cloud save outlives the run that made it: what the server takes is kept in its file beside the program, which its next start reads.</summary>
+	[Fact]
+	public void a_save_state_posted_to_the_server_is_kept_beside_it_for_its_next_start()
+	{
+		GameFixture.frames(1);
+		string player = "kept-" + Guid.NewGuid().ToString("N");
+		bool posted = false;
+		Action on_posted = () => posted = true;
+		GCCloudSaveManager.OnSaveStatePostSuccessEvent += on_posted;
+		try {
+			GCCloudSaveManager.post_state(player, "CloudSaveZoo", Convert.ToBase64String(new byte[] { 1, 2, 3 }));
+			Assert.True(GameFixture.frames_until(() => posted), "the save was not posted");
+		}
+		finally {
+			GCCloudSaveManager.OnSaveStatePostSuccessEvent -= on_posted;
+		}
+		Assert.Contains(player, File.ReadAllText(DataPortalServer.Store));
 	}
 
 	[Fact]
