@@ -86,13 +86,14 @@ public static class Prefabs
 	/// declares, or where it declares none, that the nearest class above it declares of its own
 	/// (TutorialBase's text tap; not UIBase's social, offer-wall and video handlers, which only the
 	/// classes that override them have buttons for); a screen or popup also closes with
-	/// on_dismiss_click. Each is a UIButton (the class's m_button_X field for on_X_click, where it
-	/// has one) whose onClick calls the handler (and onUnavailableClick on_X_unavailable_click),
-	/// with a BoxCollider that a touch through UICamera hits. Nothing is drawn: each prefab's
-	/// buttons stand in a row of their own, 0.007 apart from the top of the UI's screen (y -1..1,
-	/// where the game keeps a tutorial's highlighted target), apart from every other prefab's.
+	/// on_dismiss_click. Each is a UIButton (the class's m_button_X field for on_X_click, or the
+	/// button of the widget that field holds, where it has one) whose onClick calls the handler
+	/// (and onUnavailableClick on_X_unavailable_click), with a BoxCollider that a touch through
+	/// UICamera hits. Nothing is drawn: each prefab's buttons stand in a row of their own, 0.007
+	/// apart from the top of the UI's screen (y -1..1, where the game keeps a tutorial's
+	/// highlighted target), apart from every other prefab's (a scene object's, under its path).
 	/// </summary>
-	static void add_buttons(string name, MonoBehaviour component)
+	internal static void add_buttons(string name, MonoBehaviour component)
 	{
 		var handlers = new List<string>();
 		for (var t = component.GetType(); handlers.Count == 0 && t != typeof(UIBase) && t.Assembly == typeof(Main).Assembly; t = t.BaseType) {
@@ -110,7 +111,7 @@ public static class Prefabs
 		for (int i = 0; i < clicks.Count; i++) {
 			FieldInfo field = null;
 			for (var t = component.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField("m_button_" + clicks[i].Substring(3, Math.Max(0, clicks[i].Length - 9)), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			var button = field?.GetValue(component) as UIButton ?? new GameObject(clicks[i]).AddComponent<UIButton>();
+			var button = (field?.GetValue(component) as Component)?.GetComponentInChildren<UIButton>(true) ?? new GameObject(clicks[i]).AddComponent<UIButton>();
 			if (button.transform.parent == null) button.transform.SetParent(component.transform, false);
 			button.transform.position = component.transform.TransformPoint(new Vector3(-0.54f + 0.054f * i, 0.98f - 0.007f * s_rows[name], z));
 			button.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.006f, 1f);

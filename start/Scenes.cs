@@ -68,6 +68,12 @@ public static class Scenes
 				// The scene's objects stand under its UI root, on the UI layer (whose camera the game
 				// measures screen positions with: a drag above the board, say).
 				NGUITools.SetLayer(manager.gameObject, LayerMask.NameToLayer("UI"));
+				// The HUD (its widgets, the game menu, the Toaster's toasts) and the welcome-back popup hold their buttons, as a blank prefab does.
+				if (manager is UIManager || manager is PopupManager) {
+					foreach (var ui in manager.GetComponentsInChildren<MonoBehaviour>(true)) {
+						if (ui is UIBase || ui is WidgetBase) Prefabs.add_buttons(ui.get_hierarchy(), ui);
+					}
+				}
 			}
 		}
 	}

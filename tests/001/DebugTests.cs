@@ -133,6 +133,37 @@ public class DebugTests
 	}
 
 	[Fact]
+	public void gameplay_automation_buys_the_candy_of_the_intros_quick_buy_step_by_a_touch_on_the_huds_widget()
+	{
+		bool saving = Main.IsSavingEnabled;
+		UiTests.back_to_map();
+		EconomyTests.clear_tutorials();
+		// (A dismissed step's object goes a second later; till then the game makes no other.)
+		GameFixture.frames_until(() => !TutorialManager.is_any_active(), 300);
+		GameFixture.frames(45);
+		ZooTests.clear_board();
+		TutorialManager.reset<TutorialIntro_03>();
+		TutorialManager.show<TutorialIntro_03>();
+		GameFixture.frames(5);
+		Assert.IsType<TutorialIntro_03>(TutorialManager.get_active());
+		var touched = new List<string>();
+		UICamera.VoidDelegate on_click = go => touched.Add(go.GetComponent<UIButton>().onClick[0].ToString());
+		UICamera.onClick += on_click;
+		try {
+			GameplayAutomation.start();
+			// (Stopped between two touches: a touch the bot leaves pressed holds every later bot back.)
+			Assert.True(GameFixture.frames_until(() => TutorialManager.is_complete<TutorialIntro_03>() && UICamera.DebugTouch == null, 900));
+		} finally {
+			GameplayAutomation.stop();
+			UICamera.onClick -= on_click;
+			TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
+			Main.IsSavingEnabled = saving;
+		}
+		// The step points at the bottom HUD's quick-buy (a scene object): the bot's touch reached its purchase button.
+		Assert.Contains("WidgetProductCandyQuickBuy/on_purchase_click", touched);
+	}
+
+	[Fact]
 	public void a_qa_toolkit_folder_on_the_device_turns_on_its_systems_and_ab_variable_overrides()
 	{
 		string dir = Path.Combine(GameFixture.DataPath, "QAToolkit");

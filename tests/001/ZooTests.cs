@@ -15,7 +15,7 @@ public class ZooTests
 	const HabitatType JUNGLE = HabitatType.JungleAmazon;
 
 	/// <summary>Takes everything off the board, as playing it would (open, feed, donate).</summary>
-	static void clear_board()
+	internal static void clear_board()
 	{
 		for (int i = 0; i < BoardManager.NumSockets; i++) {
 			BoardObject board_object = BoardManager.get_socket(i).BoardObject;
