@@ -1078,10 +1078,10 @@ public class ScreenMap : ScreenScrollable
         // Re-enable input to prevent screen from stuck
         enable_input(this);
 
+        yield return null;
+
         // Cleanup
         ScreenMap.IsLoading = false;
-
-        yield return null;
 
         invoke_on_show_callback();
         ScreenMap.on_screen_map_load_complete_event();

@@ -336,6 +336,46 @@ public class UiTests
 	}
 
 	[Fact]
+	public void a_level_up_pending_on_another_screen_comes_up_once_the_map_has_reloaded_and_its_loading_screen_goes()
+	{
+		skip_intro();
+		back_to_map();
+		tap_tutorials_away();
+		var map = ScreenManager.get<ScreenMap>();
+		ScreenManager.show<ScreenSettings>(UISource.Invalid);
+		GameFixture.frames(10);
+		// The player's last level-up, pending as ScreenManager's level listener leaves it for a level
+		// gained here (one is gained only if there is none: the shared game keeps its levels).
+		for (int i = 0; i < 5 && PlayerManager.Level < 2; i++) CurrencyManager.add_amount(CurrencyType.XP, PlayerManager.get_xp_required(), CurrencySource.Debug);
+		ScreenPlayerLevelUp.set_pending(PlayerManager.Level - 1, PlayerManager.Level);
+		// The map reloads on its return, as it does when its habitats' animals changed meanwhile.
+		map.set_dirty();
+		bool loaded = false;
+		Action on_loaded = () => loaded = true;
+		ScreenMap.on_screen_map_load_complete_event += on_loaded;
+		try
+		{
+			ScreenManager.navigate_backwards();
+			Assert.True(GameFixture.frames_until(() => ScreenMap.IsLoading, 60));
+			// The pending level-up waits on the map's load flag alone, and covering the map stops the
+			// map's coroutines: once the flag drops, the load must be complete.
+			Assert.True(GameFixture.frames_until(() => !ScreenMap.IsLoading, 120));
+			Assert.True(loaded, "the map's load flag dropped before its load completed");
+		}
+		finally
+		{
+			ScreenMap.on_screen_map_load_complete_event -= on_loaded;
+		}
+		Assert.True(frames_until_tapping_tutorials_away(() => EconomyTests.up<ScreenPlayerLevelUp>() != null, 300), "no level-up screen");
+		var screen = EconomyTests.up<ScreenPlayerLevelUp>();
+		// The first tap skips the reveal, the next closes the screen.
+		screen.on_screen_click();
+		GameFixture.frames(30);
+		screen.on_screen_click();
+		Assert.True(GameFixture.frames_until(() => ScreenManager.get_active() is ScreenMap && !UIManager.IsLoading, 120), "the map did not come back, or its loading screen stayed up: " + ScreenManager.get_active() + ", loading " + UIManager.IsLoading);
+	}
+
+	[Fact]
 	public void the_reward_crate_alert_follows_the_crate_keys_held()
 	{
 		int before = AlertManager.get_num_active(AlertType.RewardCrate);
