@@ -499,12 +499,13 @@ public static class CloudSaveHandler
 
 	private static void on_header_info_load_success_listener()
 	{
+		// Set for every header loaded, the patch's too: the restore popup reads it on each one.
+		IsHeaderUsable = GCCloudSaveManager.get_available_save_states(SAVE_TYPE).Count > 0;
+
 		if (!IsRequestingHeader)
 		{
 			return;
 		}
-
-		IsHeaderUsable = GCCloudSaveManager.get_available_save_states(SAVE_TYPE).Count > 0;
 
 		if (IsHeaderUsable)
 		{

@@ -225,4 +225,45 @@ public class NetworkTests
 			CloudPatchHandler.on_cloud_patch_available_event -= on_available;
 		}
 	}
+
+	/// <summary>The restore popup opened while the patch's header is still on its way (the settings' dismiss asks for it once the player has sent feedback) shows the save made this session.</summary>
+	[Fact]
+	public void the_cloud_load_of_a_first_save_waits_out_the_patchs_header_and_shows_the_save()
+	{
+		GameFixture.frames(1);
+		string player = "first-" + Guid.NewGuid().ToString("N");
+		bool saving = Main.IsSavingEnabled;
+		FB.TestLoginAnswer = new AccessToken("token", player);
+		FB.GraphResponder = (query, method) => query.StartsWith("me") || query.StartsWith("/me") ? "{\"id\":\"" + player + "\",\"name\":\"Player Two\"}" : "{\"data\":[]}";
+		try {
+			settings().on_facebook_click();
+			Assert.True(GameFixture.frames_until(() => CloudSaveHandler.IsAvailable && !CloudSaveHandler.IsRequestingHeader), "the login did not complete");
+			Main.IsSavingEnabled = true;
+			settings().on_cloud_save_click();
+			var confirmation = popup<PopupCloudSaveConfirmation>();
+			GameFixture.frames_until(() => !confirmation.IsInputDisabled, 300);
+			confirmation.on_confirm_click();
+			Assert.True(GameFixture.frames_until(() => CloudSaveHandler.LastPostedCloudId == player && !CloudSaveHandler.PendingPost), "the save was not posted");
+
+			// The server answers the patch's header only once the popup is up, as one over a network does.
+			var settings_screen = settings();
+			lock (typeof(DataPortalServer).GetField("m_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DataPortalServer.start())) {
+				CloudPatchHandler.get_new_cloud_data();
+				settings_screen.on_cloud_load_click();
+				GameFixture.frames(10);
+			}
+			GameFixture.frames_until(() => CloudSaveHandler.HasCloudData || PopupManager.get_active() is PopupGenericMessage);
+			Assert.IsType<PopupCloudSaveRestore>(PopupManager.get_active());
+			Assert.True(CloudSaveHandler.HasCloudData);
+		}
+		finally {
+			PopupManager.dismiss_all();
+			Main.IsSavingEnabled = saving;
+			GCFacebookManager.Instance.logout();
+			FB.TestLoginAnswer = null;
+			FB.GraphResponder = null;
+			GameFixture.frames_until(() => !FB.IsLoggedIn);
+			UiTests.back_to_map();
+		}
+	}
 }
