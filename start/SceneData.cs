@@ -140,7 +140,7 @@ public static class SceneData
 			// An engine value (a curve and its keys, say) or asset (a clip's name and length) is held by its public members.
 			if (type.Assembly == typeof(MonoBehaviour).Assembly && !typeof(Component).IsAssignableFrom(type)) return base.GetSerializableMembers(type);
 			var members = new List<MemberInfo>();
-			for (var t = type; t != null && t != typeof(object) && t.Assembly != typeof(MonoBehaviour).Assembly && t.Assembly != typeof(UIWidget).Assembly; t = t.BaseType) {
+			for (var t = type; t != null && t != typeof(object) && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType) {
 				members.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField))));
 			}
