@@ -219,6 +219,24 @@ public class UiTests
 	}
 
 	[Fact]
+	public void a_fast_travel_tap_lands_the_map_on_the_tapped_habitat_and_another_brings_it_back()
+	{
+		skip_intro();
+		if (!HabitatManager.is_unlocked(HabitatType.JungleAmazon)) HabitatManager.unlock_habitat(HabitatType.JungleAmazon);
+		back_to_map();
+		tap_tutorials_away();
+		var map = ScreenManager.get<ScreenMap>();
+		foreach (var habitat in new[] { HabitatType.JungleAmazon, HabitatType.GrasslandMeadow })
+		{
+			HUD.Bottom.on_fast_travel_click();
+			GameFixture.frames(10);
+			PopupManager.get<PopupFastTravel>().on_habitat_click(habitat);
+			GameFixture.frames(70);
+			Assert.Equal(habitat, map.HabitatTypeVisible);
+		}
+	}
+
+	[Fact]
 	public void a_bought_habitat_makes_fast_travel_available_and_its_popup_lists_it()
 	{
 		skip_intro();
