@@ -334,7 +334,7 @@ public class UiTests
 
 			// The network has no video to fill: the vault comes up with the step's point.
 			step.on_watch_video_click();
-			Assert.True(GameFixture.frames_until(() => PopupManager.get_active() is PopupRewardVault && !PopupManager.is_any_transitioning(), 300), "the reward vault did not come up");
+			Assert.True(frames_until_tapping_tutorials_away(() => PopupManager.get_active() is PopupRewardVault && !PopupManager.is_any_transitioning(), 300), "the reward vault did not come up");
 			Assert.Equal(1, IncentivizeManager.get_points(IncentType.Tapjoy));
 			((PopupRewardVault)PopupManager.get_active()).on_collect_click();
 			Assert.Equal(keys + 1, CurrencyManager.get_amount(CurrencyType.CrateKey));
