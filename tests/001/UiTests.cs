@@ -219,6 +219,24 @@ public class UiTests
 	}
 
 	[Fact]
+	public void a_fast_travel_tap_lands_the_map_on_the_tapped_habitat_and_another_brings_it_back()
+	{
+		skip_intro();
+		if (!HabitatManager.is_unlocked(HabitatType.JungleAmazon)) HabitatManager.unlock_habitat(HabitatType.JungleAmazon);
+		back_to_map();
+		tap_tutorials_away();
+		var map = ScreenManager.get<ScreenMap>();
+		foreach (var habitat in new[] { HabitatType.JungleAmazon, HabitatType.GrasslandMeadow })
+		{
+			HUD.Bottom.on_fast_travel_click();
+			GameFixture.frames(10);
+			PopupManager.get<PopupFastTravel>().on_habitat_click(habitat);
+			GameFixture.frames(70);
+			Assert.Equal(habitat, map.HabitatTypeVisible);
+		}
+	}
+
+	[Fact]
 	public void a_bought_habitat_makes_fast_travel_available_and_its_popup_lists_it()
 	{
 		skip_intro();
@@ -316,7 +334,7 @@ public class UiTests
 
 			// The network has no video to fill: the vault comes up with the step's point.
 			step.on_watch_video_click();
-			Assert.True(GameFixture.frames_until(() => PopupManager.get_active() is PopupRewardVault && !PopupManager.is_any_transitioning(), 300), "the reward vault did not come up");
+			Assert.True(frames_until_tapping_tutorials_away(() => PopupManager.get_active() is PopupRewardVault && !PopupManager.is_any_transitioning(), 300), "the reward vault did not come up");
 			Assert.Equal(1, IncentivizeManager.get_points(IncentType.Tapjoy));
 			((PopupRewardVault)PopupManager.get_active()).on_collect_click();
 			Assert.Equal(keys + 1, CurrencyManager.get_amount(CurrencyType.CrateKey));
