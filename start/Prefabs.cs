@@ -74,7 +74,11 @@ public static class Prefabs
 		// A UI prefab lies on the UI layer, a world object's on the map layer, as the assets are saved.
 		NGUITools.SetLayer(prefab, LayerMask.NameToLayer(path.StartsWith("UI/") ? "UI" : "Map"));
 		// A world object's handlers are called by the UI event fields of its model, not by buttons.
-		if (!(component is WorldObjectBase)) add_buttons(name, (MonoBehaviour)component);
+		// The widgets that the data makes under the component (a shop row's products) hold theirs after its own.
+		if (!(component is WorldObjectBase)) {
+			int slot = 0;
+			foreach (var ui in prefab.GetComponentsInChildren<MonoBehaviour>(true)) if (ui == component || ui is UIBase || ui is WidgetBase) slot = add_buttons(name, ui, slot);
+		}
 		if (component is UIBase) {
 			prefab.SetActive(false);
 		}
@@ -92,8 +96,10 @@ public static class Prefabs
 	/// UICamera hits. Nothing is drawn: each prefab's buttons stand in a row of their own, 0.007
 	/// apart from the top of the UI's screen (y -1..1, where the game keeps a tutorial's
 	/// highlighted target), apart from every other prefab's (a scene object's, under its path).
+	/// The buttons of the widgets under the prefab's component take the slots after its own (from
+	/// slot), twenty to a row; answers the next free slot.
 	/// </summary>
-	internal static void add_buttons(string name, MonoBehaviour component)
+	internal static int add_buttons(string name, MonoBehaviour component, int slot = 0)
 	{
 		var handlers = new List<string>();
 		for (var t = component.GetType(); handlers.Count == 0 && t != typeof(UIBase) && t.Assembly == typeof(Main).Assembly; t = t.BaseType) {
@@ -104,19 +110,21 @@ public static class Prefabs
 		}
 		if ((component is ScreenBase || component is PopupBase) && !handlers.Contains("on_dismiss_click")) handlers.Add("on_dismiss_click");
 		var clicks = handlers.Where(h => !h.EndsWith("_unavailable_click")).ToList();
-		if (clicks.Count > 0 && !s_rows.ContainsKey(name)) s_rows[name] = s_rows.Count;
 		// The map's widgets (which move and scale with what they stand on) are behind the UI: the
 		// raycast takes the nearest of the colliders under a touch.
 		float z = component is WidgetMap ? 10f : 0f;
-		for (int i = 0; i < clicks.Count; i++) {
+		for (int i = 0; i < clicks.Count; i++, slot++) {
+			string row = slot < 20 ? name : name + "/" + slot / 20;
+			if (!s_rows.ContainsKey(row)) s_rows[row] = s_rows.Count;
 			FieldInfo field = null;
 			for (var t = component.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField("m_button_" + clicks[i].Substring(3, Math.Max(0, clicks[i].Length - 9)), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
 			var button = (field?.GetValue(component) as Component)?.GetComponentInChildren<UIButton>(true) ?? new GameObject(clicks[i]).AddComponent<UIButton>();
 			if (button.transform.parent == null) button.transform.SetParent(component.transform, false);
-			button.transform.position = component.transform.TransformPoint(new Vector3(-0.54f + 0.054f * i, 0.98f - 0.007f * s_rows[name], z));
+			button.transform.position = component.transform.TransformPoint(new Vector3(-0.54f + 0.054f * (slot % 20), 0.98f - 0.007f * s_rows[row], z));
 			button.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.05f, 0.006f, 1f);
 			button.onClick.Add(new EventDelegate(component, clicks[i]));
 			if (handlers.Contains(clicks[i].Replace("_click", "_unavailable_click"))) button.onUnavailableClick.Add(new EventDelegate(component, clicks[i].Replace("_click", "_unavailable_click")));
 		}
+		return slot;
 	}
 }

@@ -164,6 +164,30 @@ public class DebugTests
 	}
 
 	[Fact]
+	public void gameplay_automation_touches_a_row_that_the_achievements_screens_data_makes()
+	{
+		UiTests.back_to_map();
+		EconomyTests.clear_tutorials();
+		GameFixture.frames_until(() => !TutorialManager.is_any_active(), 300);
+		ScreenManager.show<ScreenAchievements>(UISource.ToastAchievement);
+		GameFixture.frames(30);
+		Assert.IsType<ScreenAchievements>(ScreenManager.get_active());
+		var touched = new List<string>();
+		UICamera.VoidDelegate on_click = go => touched.Add(go.GetComponent<UIButton>().onClick[0].ToString());
+		UICamera.onClick += on_click;
+		try {
+			GameplayAutomation.start();
+			// The bot's screen step touches a row, or closes the screen where it finds none.
+			Assert.True(GameFixture.frames_until(() => (touched.Count > 0 || !(ScreenManager.get_active() is ScreenAchievements)) && UICamera.DebugTouch == null, 600));
+		} finally {
+			GameplayAutomation.stop();
+			UICamera.onClick -= on_click;
+			UiTests.back_to_map();
+		}
+		Assert.Contains("WidgetScrollableAchievement/on_click", touched);
+	}
+
+	[Fact]
 	public void a_qa_toolkit_folder_on_the_device_turns_on_its_systems_and_ab_variable_overrides()
 	{
 		string dir = Path.Combine(GameFixture.DataPath, "QAToolkit");
