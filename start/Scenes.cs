@@ -171,7 +171,7 @@ public static class Scenes
 					SceneData.read(reference);
 					f.SetValue(target, wire(reference, depth - 1));
 				}
-				else UnityEngine.Object.Destroy(child);
+				else UnityEngine.Object.DestroyImmediate(child);
 			}
 		}
 	}
