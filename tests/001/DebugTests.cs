@@ -98,6 +98,20 @@ public class DebugTests
 		Assert.False(automation_object().activeSelf);
 	}
 
+	/// <summary>Runs the bot until the condition holds (or max frames), then stops it; touched gets the handler that each of its touches reached through the UI camera.</summary>
+	static bool bot_until(Func<bool> done, int max, List<string> touched)
+	{
+		UICamera.VoidDelegate on_click = go => touched.Add(go.GetComponent<UIButton>().onClick[0].ToString());
+		UICamera.onClick += on_click;
+		try {
+			GameplayAutomation.start();
+			return GameFixture.frames_until(done, max);
+		} finally {
+			GameplayAutomation.stop();
+			UICamera.onClick -= on_click;
+		}
+	}
+
 	[Fact]
 	public void gameplay_automation_taps_the_intros_first_step_by_a_touch()
 	{
@@ -116,14 +130,9 @@ public class DebugTests
 		GameFixture.frames(5);
 		Assert.IsType<TutorialIntro_00>(TutorialManager.get_active());
 		var touched = new List<string>();
-		UICamera.VoidDelegate on_click = go => touched.Add(go.GetComponent<UIButton>().onClick[0].ToString());
-		UICamera.onClick += on_click;
 		try {
-			GameplayAutomation.start();
-			Assert.True(GameFixture.frames_until(() => TutorialManager.get_active() is TutorialIntro_01, 600));
+			Assert.True(bot_until(() => TutorialManager.get_active() is TutorialIntro_01, 600, touched));
 		} finally {
-			GameplayAutomation.stop();
-			UICamera.onClick -= on_click;
 			TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
 			Main.IsSavingEnabled = saving;
 		}
@@ -147,15 +156,10 @@ public class DebugTests
 		GameFixture.frames(5);
 		Assert.IsType<TutorialIntro_03>(TutorialManager.get_active());
 		var touched = new List<string>();
-		UICamera.VoidDelegate on_click = go => touched.Add(go.GetComponent<UIButton>().onClick[0].ToString());
-		UICamera.onClick += on_click;
 		try {
-			GameplayAutomation.start();
 			// (Stopped between two touches: a touch the bot leaves pressed holds every later bot back.)
-			Assert.True(GameFixture.frames_until(() => TutorialManager.is_complete<TutorialIntro_03>() && UICamera.DebugTouch == null, 900));
+			Assert.True(bot_until(() => TutorialManager.is_complete<TutorialIntro_03>() && UICamera.DebugTouch == null, 900, touched));
 		} finally {
-			GameplayAutomation.stop();
-			UICamera.onClick -= on_click;
 			TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
 			Main.IsSavingEnabled = saving;
 		}
@@ -173,15 +177,10 @@ public class DebugTests
 		GameFixture.frames(30);
 		Assert.IsType<ScreenAchievements>(ScreenManager.get_active());
 		var touched = new List<string>();
-		UICamera.VoidDelegate on_click = go => touched.Add(go.GetComponent<UIButton>().onClick[0].ToString());
-		UICamera.onClick += on_click;
 		try {
-			GameplayAutomation.start();
 			// The bot's screen step touches a row, or closes the screen where it finds none.
-			Assert.True(GameFixture.frames_until(() => (touched.Count > 0 || !(ScreenManager.get_active() is ScreenAchievements)) && UICamera.DebugTouch == null, 600));
+			Assert.True(bot_until(() => (touched.Count > 0 || !(ScreenManager.get_active() is ScreenAchievements)) && UICamera.DebugTouch == null, 600, touched));
 		} finally {
-			GameplayAutomation.stop();
-			UICamera.onClick -= on_click;
 			UiTests.back_to_map();
 		}
 		Assert.Contains("WidgetScrollableAchievement/on_click", touched);

@@ -31,6 +31,17 @@ public class NetworkTests
 		return Assert.IsType<ScreenSettings>(ScreenManager.get_active());
 	}
 
+	/// <summary>The settings' cloud save, confirmed: the game saves and posts its state to the server under the player's id.</summary>
+	static void save_to_cloud(string player)
+	{
+		Main.IsSavingEnabled = true;
+		settings().on_cloud_save_click();
+		var confirmation = popup<PopupCloudSaveConfirmation>();
+		GameFixture.frames_until(() => !confirmation.IsInputDisabled, 300);
+		confirmation.on_confirm_click();
+		Assert.True(GameFixture.frames_until(() => CloudSaveHandler.LastPostedCloudId == player && !CloudSaveHandler.PendingPost), "the save was not posted");
+	}
+
 	static T popup<T>() where T : PopupBase
 	{
 		Assert.True(GameFixture.frames_until(() => PopupManager.get_active() is T && !PopupManager.is_any_transitioning(), 300), typeof(T).Name + " did not come up");
@@ -56,12 +67,7 @@ public class NetworkTests
 			Assert.Contains(LeanplumFactory.SDK.TrackedEvents.Skip(tracked), e => e.Name.Contains("Facebook") && e.Name.Contains("Login"));
 
 			// The settings' cloud save: confirmed, the game saves and posts its state to the server.
-			Main.IsSavingEnabled = true;
-			settings().on_cloud_save_click();
-			var confirmation = popup<PopupCloudSaveConfirmation>();
-			GameFixture.frames_until(() => !confirmation.IsInputDisabled, 300);
-			confirmation.on_confirm_click();
-			Assert.True(GameFixture.frames_until(() => CloudSaveHandler.LastPostedCloudId == PLAYER && !CloudSaveHandler.PendingPost), "the save was not posted");
+			save_to_cloud(PLAYER);
 
 			// The settings' cloud load: the restore popup fetches the posted save; taking the cloud's, confirmed, loads it.
 			settings().on_cloud_load_click();
@@ -238,12 +244,7 @@ public class NetworkTests
 		try {
 			settings().on_facebook_click();
 			Assert.True(GameFixture.frames_until(() => CloudSaveHandler.IsAvailable && !CloudSaveHandler.IsRequestingHeader), "the login did not complete");
-			Main.IsSavingEnabled = true;
-			settings().on_cloud_save_click();
-			var confirmation = popup<PopupCloudSaveConfirmation>();
-			GameFixture.frames_until(() => !confirmation.IsInputDisabled, 300);
-			confirmation.on_confirm_click();
-			Assert.True(GameFixture.frames_until(() => CloudSaveHandler.LastPostedCloudId == player && !CloudSaveHandler.PendingPost), "the save was not posted");
+			save_to_cloud(player);
 
 			// The server answers the patch's header only once the popup is up, as one over a network does.
 			var settings_screen = settings();
