@@ -90,7 +90,7 @@ public static class SceneData
 	class ChildComponents : JsonConverter
 	{
 		/// <summary>The class a "$component" names, in the game, its library or the UI toolkit (a tween, say).</summary>
-		internal static Type type(string name) { return typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name) ?? typeof(UIWidget).Assembly.GetType(name); }
+		internal static Type type(string name) { return typeof(Main).Assembly.GetType(name) ?? typeof(AppInfo).Assembly.GetType(name) ?? typeof(UIWidget).Assembly.GetType(name) ?? typeof(Component).Assembly.GetType("UnityEngine." + name); }
 
 		public override bool CanConvert(Type type) { return typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || (type.IsArray && (typeof(Component).IsAssignableFrom(type.GetElementType()) || type.GetElementType() == typeof(GameObject))); }
 
@@ -116,9 +116,12 @@ public static class SceneData
 			}
 			var active = data["$active"];
 			data.Remove("$active");
+			var position = data["$position"];
+			data.Remove("$position");
 			var child = s_owner == null && is_game_object ? EngineLoop.CreatePrefab(type.Name) : new GameObject(type.Name);
 			child.transform.SetParent(s_owner, false);
 			if (active != null) child.SetActive((bool)active);
+			if (position != null) child.transform.localPosition = position.ToObject<Vector3>(serializer);
 			// A transform is the child object's own (the engine adds none beside it); a plain game
 			// object (one that names no component) is only the object.
 			var component = type == typeof(Transform) ? child.transform : is_game_object && name == null ? null : child.AddComponent(type);
@@ -137,8 +140,8 @@ public static class SceneData
 	{
 		protected override List<MemberInfo> GetSerializableMembers(Type type)
 		{
-			// An engine value (a curve and its keys, say) or asset (a clip's name and length) is held by its public members.
-			if (type.Assembly == typeof(MonoBehaviour).Assembly && !typeof(Component).IsAssignableFrom(type)) return base.GetSerializableMembers(type);
+			// An engine value (a curve and its keys, say), asset (a clip's name and length) or component (a collider's size) is held by its public members.
+			if (type.Assembly == typeof(MonoBehaviour).Assembly && !typeof(MonoBehaviour).IsAssignableFrom(type)) return base.GetSerializableMembers(type);
 			var members = new List<MemberInfo>();
 			for (var t = type; t != null && t != typeof(object) && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType) {
 				members.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
