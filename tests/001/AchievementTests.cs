@@ -28,6 +28,21 @@ public class AchievementTests
 		return next == null || !next.IsGoalReached;
 	}
 
+	/// <summary>A finger put down on the screen at from, moved to to in ten steps and lifted, through the UI camera.</summary>
+	static void finger(Vector2 from, Vector2 to)
+	{
+		Input.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began });
+		GameFixture.frames(1);
+		for (int i = 1; i <= 10; i++) {
+			Input.SetTouches(new Touch { fingerId = 0, position = Vector2.Lerp(from, to, i / 10f), phase = TouchPhase.Moved });
+			GameFixture.frames(1);
+		}
+		Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
+		GameFixture.frames(1);
+		Input.SetTouches();
+		GameFixture.frames(30);
+	}
+
 	[Fact]
 	public void a_tier_reached_in_play_is_found_by_the_poll_and_its_claim_pays_premium()
 	{
@@ -128,6 +143,42 @@ public class AchievementTests
 			GCGooglePlayGamesManager.Instance.logout();
 			PlayerPrefs.SetInt(AUTO_SIGN_IN, auto_sign_in);
 			GameFixture.frames(2);
+			UiTests.back_to_map();
+		}
+	}
+
+	[Fact]
+	public void a_drag_on_the_achievements_list_brings_its_last_row_on_screen_and_a_touch_on_the_row_claims_it()
+	{
+		Achievement achievement = find("PremiumHeld");
+		claim_ready(achievement);
+		CurrencyManager.add_amount(CurrencyType.Premium, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.Debug);
+		GameFixture.frames_until(() => achievement.IsReady);
+		int tier = achievement.TierCurrent;
+
+		UiTests.skip_intro();
+		UiTests.back_to_map();
+		UiTests.tap_tutorials_away();
+		ScreenManager.show<ScreenAchievements>(UISource.ToastAchievement);
+		GameFixture.frames(30);
+		var screen = Assert.IsType<ScreenAchievements>(ScreenManager.get_active());
+		try {
+			// PremiumHeld's row is the list's last; its claim button is the row's touchable button.
+			var row = Array.Find(screen.GetComponentsInChildren<WidgetScrollableAchievement>(), w => ((WidgetScrollableAchievement.WidgetData)w.Data).Achievement == achievement);
+			var claim = Array.Find(row.GetComponentsInChildren<UIButton>(), b => b.onClick.Count > 0);
+			Func<Vector2> at = () => UIManager.Camera2D.WorldToScreenPoint(claim.transform.position);
+			Func<bool> on_screen = () => at().x >= 0 && at().x <= Screen.width && at().y >= 0 && at().y <= Screen.height;
+			var middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
+
+			// Dragged down to the list's top: the last row stands below the screen.
+			finger(middle, middle - new Vector2(0, 4000));
+			Assert.False(on_screen());
+			// Dragged up: it comes on screen, and a touch on it claims its tier.
+			finger(middle, middle + new Vector2(0, 4000));
+			Assert.True(on_screen());
+			finger(at(), at());
+			Assert.Equal(tier + 1, achievement.TierCurrent);
+		} finally {
 			UiTests.back_to_map();
 		}
 	}
