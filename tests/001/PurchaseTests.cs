@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -91,6 +92,51 @@ public class PurchaseTests
 		PopupManager.navigate_backwards();
 		GameFixture.frames(10);
 		wheel.on_dismiss_click();
+		UiTests.back_to_map();
+	}
+
+	/// <summary>A finger's tap on the button through the UI camera and UICamera; answers whether its click reached the button.</summary>
+	static bool touch(UIButton button)
+	{
+		Vector3 p = UIManager.Camera2D.WorldToScreenPoint(button.GetComponent<BoxCollider>().bounds.center);
+		int clicks = 0;
+		UICamera.VoidDelegate on_click = go => { if (go == button.gameObject) clicks++; };
+		UICamera.onClick += on_click;
+		try {
+			Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(p.x, p.y), phase = TouchPhase.Began });
+			GameFixture.frames(2);
+			Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(p.x, p.y), phase = TouchPhase.Ended });
+			GameFixture.frames(1);
+		}
+		finally {
+			Input.SetTouches();
+			UICamera.onClick -= on_click;
+		}
+		return clicks > 0;
+	}
+
+	/// <summary>
+	/// The shop's list scrolls up and down in its panel: its soft-currency section button, tapped with
+	/// the shop opened on the premium currency's first row, brings the soft currency's row from below
+	/// the UI's screen onto it, where a finger's touch reaches its product's purchase button.
+	/// </summary>
+	[Fact]
+	public void the_shops_soft_currency_button_brings_its_row_on_screen_where_a_touch_reaches_its_product()
+	{
+		UiTests.back_to_map();
+		EconomyTests.clear_tutorials();
+		HUD.Top.on_add_currency_premium_click();
+		GameFixture.frames(30);
+		var shop = Assert.IsType<ScreenShop>(ScreenManager.get_active());
+		var product = ProductManager.get_product(ProductType.CurrencySoft_00);
+		var button = EconomyTests.up<WidgetProductStandard>(w => w.Product == product).GetComponentsInChildren<UIButton>(true)
+			.First(b => b.onClick.Any(d => d.methodName == "on_purchase_click"));
+		Assert.False(button.IsOnScreen);
+
+		shop.on_currency_soft_click();
+		GameFixture.frames(60);
+		Assert.True(button.IsOnScreen, "the soft currency's row is off the UI's screen");
+		Assert.True(touch(button), "the touch did not reach the soft currency's purchase button");
 		UiTests.back_to_map();
 	}
 
