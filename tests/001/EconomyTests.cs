@@ -464,4 +464,57 @@ public class EconomyTests
 		PopupManager.navigate_backwards();
 		GameFixture.frames(10);
 	}
+
+	/// <summary>
+	/// A drag of the candy's widget as the drag-drop item runs it: start, its center moved to the
+	/// point (taken while the drag is up), drop.
+	/// </summary>
+	static void drag(WidgetCandy widget, System.Func<Vector3> point)
+	{
+		widget.SendMessage("on_drag_drop_start");
+		GameFixture.frames(5);
+		widget.transform.position += point() - widget.Center;
+		GameFixture.frames(10);
+		widget.SendMessage("on_drag_drop_end");
+		GameFixture.frames(30);
+	}
+
+	/// <summary>A candy of level 1 opened on the board, its widget resting in its socket.</summary>
+	static Candy candy_on_board()
+	{
+		Candy candy = BoardManager.open_candy_box(BoardManager.create_candy_box(CandyManager.get_definition(1), CandySource.Debug), OpenType.Tap);
+		Assert.True(GameFixture.frames_until(() => HUD.Bottom.get_widget_candy(candy)?.State == WidgetBoardObjectState.Resting, 300));
+		return candy;
+	}
+
+	[Fact]
+	public void a_candy_dropped_on_the_huds_sell_zone_is_sold_and_one_dropped_at_the_maps_centre_goes_back()
+	{
+		UiTests.back_to_map();
+		clear_tutorials();
+		ZooTests.clear_board();
+		Candy candy = candy_on_board();
+		int socket = candy.SocketIndex;
+		var sold = new List<CurrencyDelta>();
+		System.Action<Candy, CurrencyDelta> listener = (c, delta) => sold.Add(delta);
+		CandyManager.on_candy_sold_event += listener;
+		try {
+			// Dropped at the middle of the screen, where the map centres its row (the board line): back in its socket.
+			drag(HUD.Bottom.get_widget_candy(candy), () => UIManager.Camera2D.ScreenToWorldPoint(new Vector3(Screen.width / 2f, Screen.height / 2f, 0)));
+			Assert.Empty(sold);
+			Assert.True(GameFixture.frames_until(() => HUD.Bottom.get_widget_candy(candy)?.State == WidgetBoardObjectState.Resting, 300));
+			Assert.Equal(socket, candy.SocketIndex);
+
+			// Dropped onto the sell zone that the HUD shows while it is dragged: sold for soft currency
+			// (the zoo's profit adds to soft meanwhile).
+			double soft = CurrencyManager.get_amount(CurrencyType.Soft);
+			drag(HUD.Bottom.get_widget_candy(candy), () => ((BoxCollider2D)typeof(WidgetCandySell).GetField("m_collider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(up<WidgetCandySell>())).bounds.center);
+			Assert.Single(sold);
+			Assert.True(CurrencyManager.get_amount(CurrencyType.Soft) >= soft + sold[0].Amount);
+			Assert.Null(BoardManager.get_socket(candy));
+		} finally {
+			CandyManager.on_candy_sold_event -= listener;
+		}
+		UiTests.back_to_map();
+	}
 }
