@@ -470,6 +470,57 @@ public class ZooTests
 	}
 
 	[Fact]
+	public void a_candy_dropped_on_an_animal_of_the_centred_meadow_feeds_that_animal_and_is_not_sold()
+	{
+		UiTests.skip_intro();
+		clear_board();
+		// Two animals of the meadow that a candy can still grow (a grown one makes room for a new one).
+		Func<Animal[]> growing = () => HabitatManager.get_animals(MEADOW).Where(x => x != null && x.Level < CandyManager.NumCandyDefinitions).ToArray();
+		foreach (AnimalType type in new[] { AnimalType.Tapir, AnimalType.Appaloosa }) {
+			if (growing().Length >= 2) break;
+			Animal grown = HabitatManager.get_animals(MEADOW).FirstOrDefault(x => x != null && x.Level >= CandyManager.NumCandyDefinitions);
+			if (grown != null) HabitatManager.remove_animal(grown);
+			animal_in(MEADOW, type);
+		}
+		Animal animal = growing()[1], other = growing()[0];
+		int level = animal.Level, level_other = other.Level;
+		UiTests.back_to_map();
+		UiTests.tap_tutorials_away();
+		ScreenMap map = ScreenManager.get<ScreenMap>();
+		map.scroll_to_habitat(MEADOW, null);
+		Assert.True(GameFixture.frames_until(() => map.HabitatTypeVisible == MEADOW, 300));
+		GameFixture.frames(60);
+		Func<WidgetMapSocketAnimal> socket = () => Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapSocketAnimal>(), x => x.Animal == animal);
+		Assert.True(GameFixture.frames_until(() => socket() != null && socket().WorldObjectAnimal != null, 300));
+		Candy candy = candy_on_board(level);
+		Assert.True(GameFixture.frames_until(() => HUD.Bottom.get_widget_candy(candy) != null, 300));
+		WidgetCandy widget = HUD.Bottom.get_widget_candy(candy);
+		int sold = 0;
+		Action<Candy, CurrencyDelta> on_sold = (c, delta) => sold++;
+		CandyManager.on_candy_sold_event += on_sold;
+		try {
+			// Dropped where the animal stands on the map: that animal eats it, the other one does not.
+			drag(widget, widget, () => socket().WorldObjectAnimal.Center);
+		}
+		finally {
+			CandyManager.on_candy_sold_event -= on_sold;
+		}
+		Assert.Equal(level + 1, animal.Level);
+		Assert.Equal(level_other, other.Level);
+		Assert.Null(BoardManager.get_socket(candy));
+		Assert.Equal(0, sold);
+		// The level-up screen that the meal brings up (after the popups that the shared game left
+		// pending, closed by the back key), closed by a tap as the player closes it.
+		Assert.True(UiTests.frames_until_tapping_tutorials_away(() => {
+			if (PopupManager.is_any_active() && !PopupManager.is_any_transitioning()) UiTests.press_back();
+			return ScreenManager.get_active() is ScreenAnimalLevelUp && !ScreenManager.get_active().IsInputDisabled;
+		}, 600));
+		((ScreenAnimalLevelUp)ScreenManager.get_active()).on_screen_click();
+		GameFixture.frames(30);
+		UiTests.back_to_map();
+	}
+
+	[Fact]
 	public void a_hybrid_eggs_parents_are_chosen_on_its_screen_and_confirming_incubates_it()
 	{
 		foreach (AnimalType parent in new[] { AnimalType.Giraffe, AnimalType.Tapir }) if (!AnimalManager.is_acquired(parent)) animal_in(MEADOW, parent);
