@@ -236,13 +236,55 @@ public class UiTests
 		}
 	}
 
+	/// <summary>
+	/// A finger on the map through UICamera: pressed on the shown habitat's row (its right side, clear
+	/// of its sockets), moved by dy pixels in ten frames, released; then the map is left to stop.
+	/// </summary>
+	static void drag_map(ScreenMap map, float dy)
+	{
+		var row = Array.Find(map.GetComponentsInChildren<WidgetScrollableMap>(), w => w.HabitatType == map.HabitatTypeVisible);
+		var bounds = ((BoxCollider)typeof(WidgetScrollableMap).GetField("m_collider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(row)).bounds;
+		Vector2 p = UICamera.mainCamera.WorldToScreenPoint(new Vector3(bounds.max.x - 0.3f, bounds.center.y, 0f));
+		var touch = new DebugTouch { fingerId = 7, position = p, phase = TouchPhase.Began };
+		UICamera.DebugTouch = touch;
+		GameFixture.frames(1);
+		for (int i = 1; i <= 10; i++)
+		{
+			touch.position = p + new Vector2(0f, dy * i / 10f);
+			touch.phase = TouchPhase.Moved;
+			GameFixture.frames(1);
+		}
+		touch.phase = TouchPhase.Ended;
+		GameFixture.frames(90);
+	}
+
 	[Fact]
-	public void a_bought_habitat_makes_fast_travel_available_and_its_popup_lists_it()
+	public void a_finger_dragged_on_the_map_brings_the_next_habitat_to_the_centre_and_back()
 	{
 		skip_intro();
+		// The map lists the habitats beyond the first from the player level that opens them.
+		for (int i = 0; i < 20 && !HabitatManager.IsMultiHabitatUnlocked; i++) CurrencyManager.add_amount(CurrencyType.XP, PlayerManager.get_xp_required(), CurrencySource.Debug);
 		back_to_map();
 		tap_tutorials_away();
-		// The jungle, bought with soft currency as ZooTests buys it (the shared game keeps it).
+		buy_the_jungle();
+		var map = ScreenManager.get<ScreenMap>();
+		map.scroll_to_habitat(HabitatType.GrasslandMeadow, null);
+		Assert.True(GameFixture.frames_until(() => map.HabitatTypeVisible == HabitatType.GrasslandMeadow, 300));
+		GameFixture.frames(60);
+		var centre = ((UIScrollableBase)typeof(ScreenMap).GetField("m_scrollable_base", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(map)).Center;
+		// The jungle stands above the meadow: a finger drawn down the screen brings it down to the
+		// centre, one drawn up takes it back; each settles with its habitat's bottom on the centre.
+		foreach (var (dy, habitat) in new[] { (-400f, HabitatType.JungleAmazon), (400f, HabitatType.GrasslandMeadow) })
+		{
+			drag_map(map, dy);
+			Assert.Equal(habitat, map.HabitatTypeVisible);
+			Assert.Equal(centre.position.y, map.get_widget_habitat_info(habitat).TransformBottom.position.y, 2);
+		}
+	}
+
+	/// <summary>The jungle, bought with soft currency as ZooTests buys it (the shared game keeps it); the map lists it.</summary>
+	static void buy_the_jungle()
+	{
 		if (!HabitatManager.is_unlocked(HabitatType.JungleAmazon))
 		{
 			ProductHabitat product = ProductManager.get<ProductHabitat>(x => x.HabitatType == HabitatType.JungleAmazon && x.ProductType == ProductType.HabitatSoft);
@@ -252,6 +294,15 @@ public class UiTests
 			back_to_map();
 			tap_tutorials_away();
 		}
+	}
+
+	[Fact]
+	public void a_bought_habitat_makes_fast_travel_available_and_its_popup_lists_it()
+	{
+		skip_intro();
+		back_to_map();
+		tap_tutorials_away();
+		buy_the_jungle();
 		Assert.True(PopupFastTravel.IsAvailable);
 		HUD.Bottom.on_fast_travel_click();
 		GameFixture.frames(10);
