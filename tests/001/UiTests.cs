@@ -143,6 +143,18 @@ public class UiTests
 	}
 
 	/// <summary>
+	/// Skips the tutorials that the shared game's earlier tests leave due (an achievement's tier
+	/// complete, a crate key held), which come up over the idle map at their heartbeat: in the middle
+	/// of a test, the back key would go to them first.
+	/// </summary>
+	internal static void skip_due_tutorials()
+	{
+		TutorialManager.skip<TutorialAchievement_00>();
+		TutorialManager.skip<TutorialAchievement_01>();
+		TutorialManager.skip_tutorial_chain<TutorialRewardCrates_00>();
+	}
+
+	/// <summary>
 	/// Takes down the tutorials that the shared game's state brought up over the map (a candy shop's
 	/// or a reward crate's highlight), as a player does: a tap on the step's text closes it and
 	/// completes it.
@@ -178,7 +190,7 @@ public class UiTests
 	[Fact]
 	public void the_hud_s_quests_and_fast_travel_taps_open_their_screen_and_popup_and_back_closes_them()
 	{
-		skip_intro();
+		skip_intro(skip_due_tutorials);
 		back_to_map();
 		tap_tutorials_away();
 
@@ -261,7 +273,7 @@ public class UiTests
 	[Fact]
 	public void a_finger_dragged_on_the_map_brings_the_next_habitat_to_the_centre_and_back()
 	{
-		skip_intro();
+		skip_intro(skip_due_tutorials);
 		// The map lists the habitats beyond the first from the player level that opens them.
 		for (int i = 0; i < 20 && !HabitatManager.IsMultiHabitatUnlocked; i++) CurrencyManager.add_amount(CurrencyType.XP, PlayerManager.get_xp_required(), CurrencySource.Debug);
 		back_to_map();
@@ -354,7 +366,7 @@ public class UiTests
 	{
 		// The toasts wait while a tutorial is up and until the game unlocks the toaster (the perks
 		// tutorial's end); a new membership level then brings up its toast on the right.
-		skip_intro(TutorialManager.skip<TutorialPerks_05>);
+		skip_intro(() => { TutorialManager.skip<TutorialPerks_05>(); skip_due_tutorials(); });
 		back_to_map();
 		GameFixture.frames(30);
 		Assert.True(Toaster.IsUnlocked);
