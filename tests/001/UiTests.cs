@@ -279,6 +279,9 @@ public class UiTests
 		back_to_map();
 		tap_tutorials_away();
 		buy_the_jungle();
+		// The level-up screens come up once the map is back, and go with the back key.
+		GameFixture.frames(60);
+		back_to_map();
 		var map = ScreenManager.get<ScreenMap>();
 		map.scroll_to_habitat(HabitatType.GrasslandMeadow, null);
 		Assert.True(GameFixture.frames_until(() => map.HabitatTypeVisible == HabitatType.GrasslandMeadow, 300));
