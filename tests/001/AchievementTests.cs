@@ -21,26 +21,31 @@ public class AchievementTests
 		while (achievement.IsReady) achievement.claim();
 	}
 
+	/// <summary>Claims what is ready, then holds the premium that readies the premium achievement's next tier.</summary>
+	static void ready_premium_tier(Achievement achievement)
+	{
+		claim_ready(achievement);
+		CurrencyManager.add_amount(CurrencyType.Premium, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.Debug);
+		GameFixture.frames_until(() => achievement.IsReady);
+	}
+
+	/// <summary>The achievements screen over the map, as the achievement toast's tap opens it, and the achievement's row on it.</summary>
+	static WidgetScrollableAchievement show_row(Achievement achievement)
+	{
+		UiTests.skip_intro();
+		UiTests.back_to_map();
+		UiTests.tap_tutorials_away();
+		ScreenManager.show<ScreenAchievements>(UISource.ToastAchievement);
+		GameFixture.frames(30);
+		var screen = Assert.IsType<ScreenAchievements>(ScreenManager.get_active());
+		return Array.Find(screen.GetComponentsInChildren<WidgetScrollableAchievement>(), w => ((WidgetScrollableAchievement.WidgetData)w.Data).Achievement == achievement);
+	}
+
 	/// <summary>Whether the manager's poll has counted every tier whose goal is reached.</summary>
 	static bool polled(Achievement achievement)
 	{
 		AchievementTier next = achievement.get_tier(achievement.TiersCompleted);
 		return next == null || !next.IsGoalReached;
-	}
-
-	/// <summary>A finger put down on the screen at from, moved to to in ten steps and lifted, through the UI camera.</summary>
-	static void finger(Vector2 from, Vector2 to)
-	{
-		Input.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began });
-		GameFixture.frames(1);
-		for (int i = 1; i <= 10; i++) {
-			Input.SetTouches(new Touch { fingerId = 0, position = Vector2.Lerp(from, to, i / 10f), phase = TouchPhase.Moved });
-			GameFixture.frames(1);
-		}
-		Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
-		GameFixture.frames(1);
-		Input.SetTouches();
-		GameFixture.frames(30);
 	}
 
 	[Fact]
@@ -114,21 +119,12 @@ public class AchievementTests
 			GameFixture.frames(5);
 			Assert.True(GameSocialManager.IsLoggedIn);
 
-			claim_ready(achievement);
-			CurrencyManager.add_amount(CurrencyType.Premium, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.Debug);
-			GameFixture.frames_until(() => achievement.IsReady);
+			ready_premium_tier(achievement);
 			Assert.True(achievement.IsReady);
 
 			// The achievements screen, as the achievement toast's tap opens it; the ready row's tap
 			// claims the tier.
-			UiTests.skip_intro();
-			UiTests.back_to_map();
-			UiTests.tap_tutorials_away();
-			ScreenManager.show<ScreenAchievements>(UISource.ToastAchievement);
-			GameFixture.frames(30);
-			var screen = Assert.IsType<ScreenAchievements>(ScreenManager.get_active());
-			var row = Array.Find(screen.GetComponentsInChildren<WidgetScrollableAchievement>(), w => ((WidgetScrollableAchievement.WidgetData)w.Data).Achievement == achievement);
-			row.on_click();
+			show_row(achievement).on_click();
 
 			Assert.False(achievement.IsReady);
 			Assert.True(AchievementsManager.Instance.is_achievement_completed(META));
@@ -151,32 +147,24 @@ public class AchievementTests
 	public void a_drag_on_the_achievements_list_brings_its_last_row_on_screen_and_a_touch_on_the_row_claims_it()
 	{
 		Achievement achievement = find("PremiumHeld");
-		claim_ready(achievement);
-		CurrencyManager.add_amount(CurrencyType.Premium, Math.Max(1, achievement.TierGoal - achievement.TierProgress), CurrencySource.Debug);
-		GameFixture.frames_until(() => achievement.IsReady);
+		ready_premium_tier(achievement);
 		int tier = achievement.TierCurrent;
 
-		UiTests.skip_intro();
-		UiTests.back_to_map();
-		UiTests.tap_tutorials_away();
-		ScreenManager.show<ScreenAchievements>(UISource.ToastAchievement);
-		GameFixture.frames(30);
-		var screen = Assert.IsType<ScreenAchievements>(ScreenManager.get_active());
+		var row = show_row(achievement);
 		try {
 			// PremiumHeld's row is the list's last; its claim button is the row's touchable button.
-			var row = Array.Find(screen.GetComponentsInChildren<WidgetScrollableAchievement>(), w => ((WidgetScrollableAchievement.WidgetData)w.Data).Achievement == achievement);
 			var claim = Array.Find(row.GetComponentsInChildren<UIButton>(), b => b.onClick.Count > 0);
 			Func<Vector2> at = () => UIManager.Camera2D.WorldToScreenPoint(claim.transform.position);
 			Func<bool> on_screen = () => at().x >= 0 && at().x <= Screen.width && at().y >= 0 && at().y <= Screen.height;
 			var middle = new Vector2(Screen.width / 2f, Screen.height / 2f);
 
 			// Dragged down to the list's top: the last row stands below the screen.
-			finger(middle, middle - new Vector2(0, 4000));
+			UiTests.finger(middle, middle - new Vector2(0, 4000));
 			Assert.False(on_screen());
 			// Dragged up: it comes on screen, and a touch on it claims its tier.
-			finger(middle, middle + new Vector2(0, 4000));
+			UiTests.finger(middle, middle + new Vector2(0, 4000));
 			Assert.True(on_screen());
-			finger(at(), at());
+			UiTests.finger(at(), at());
 			Assert.Equal(tier + 1, achievement.TierCurrent);
 		} finally {
 			UiTests.back_to_map();

@@ -103,13 +103,9 @@ public class PurchaseTests
 		UICamera.VoidDelegate on_click = go => { if (go == button.gameObject) clicks++; };
 		UICamera.onClick += on_click;
 		try {
-			Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(p.x, p.y), phase = TouchPhase.Began });
-			GameFixture.frames(2);
-			Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(p.x, p.y), phase = TouchPhase.Ended });
-			GameFixture.frames(1);
+			UiTests.finger(p, p);
 		}
 		finally {
-			Input.SetTouches();
 			UICamera.onClick -= on_click;
 		}
 		return clicks > 0;

@@ -248,26 +248,32 @@ public class UiTests
 		}
 	}
 
+	/// <summary>A finger put down on the screen at from, moved to to in ten steps and lifted, through the UI camera.</summary>
+	internal static void finger(Vector2 from, Vector2 to)
+	{
+		Input.SetTouches(new Touch { fingerId = 0, position = from, phase = TouchPhase.Began });
+		GameFixture.frames(1);
+		for (int i = 1; i <= 10; i++) {
+			Input.SetTouches(new Touch { fingerId = 0, position = Vector2.Lerp(from, to, i / 10f), phase = TouchPhase.Moved });
+			GameFixture.frames(1);
+		}
+		Input.SetTouches(new Touch { fingerId = 0, position = to, phase = TouchPhase.Ended });
+		GameFixture.frames(1);
+		Input.SetTouches();
+		GameFixture.frames(30);
+	}
+
 	/// <summary>
-	/// A finger on the map through UICamera: pressed on the shown habitat's row (its right side, clear
-	/// of its sockets), moved by dy pixels in ten frames, released; then the map is left to stop.
+	/// A finger on the map: pressed on the shown habitat's row (its right side, clear of its sockets),
+	/// moved by dy pixels in ten frames, released; then the map is left to stop.
 	/// </summary>
 	static void drag_map(ScreenMap map, float dy)
 	{
 		var row = Array.Find(map.GetComponentsInChildren<WidgetScrollableMap>(), w => w.HabitatType == map.HabitatTypeVisible);
 		var bounds = ((BoxCollider)typeof(WidgetScrollableMap).GetField("m_collider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(row)).bounds;
 		Vector2 p = UICamera.mainCamera.WorldToScreenPoint(new Vector3(bounds.max.x - 0.3f, bounds.center.y, 0f));
-		var touch = new DebugTouch { fingerId = 7, position = p, phase = TouchPhase.Began };
-		UICamera.DebugTouch = touch;
-		GameFixture.frames(1);
-		for (int i = 1; i <= 10; i++)
-		{
-			touch.position = p + new Vector2(0f, dy * i / 10f);
-			touch.phase = TouchPhase.Moved;
-			GameFixture.frames(1);
-		}
-		touch.phase = TouchPhase.Ended;
-		GameFixture.frames(90);
+		finger(p, p + new Vector2(0f, dy));
+		GameFixture.frames(60);
 	}
 
 	[Fact]
