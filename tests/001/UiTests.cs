@@ -248,6 +248,31 @@ public class UiTests
 		}
 	}
 
+	[Fact]
+	public void a_finger_on_each_fast_travel_row_lands_the_map_on_its_habitat()
+	{
+		skip_intro();
+		// The map lists the habitats beyond the first from the player level that opens them.
+		for (int i = 0; i < 20 && !HabitatManager.IsMultiHabitatUnlocked; i++) CurrencyManager.add_amount(CurrencyType.XP, PlayerManager.get_xp_required(), CurrencySource.Debug);
+		back_to_map();
+		tap_tutorials_away();
+		buy_the_jungle();
+		GameFixture.frames(60);
+		back_to_map();
+		var map = ScreenManager.get<ScreenMap>();
+		// The jungle's and the meadow's rows stand below the first (the locked savannah's), each touched where its button stands.
+		foreach (var habitat in new[] { HabitatType.JungleAmazon, HabitatType.GrasslandMeadow })
+		{
+			HUD.Bottom.on_fast_travel_click();
+			GameFixture.frames(10);
+			var row = Array.Find(PopupManager.get<PopupFastTravel>().GetComponentsInChildren<WidgetFastTravelHabitat>(), w => w.HabitatType == habitat);
+			Vector2 p = UICamera.mainCamera.WorldToScreenPoint(row.GetComponentInChildren<UIButton>().transform.position);
+			finger(p, p);
+			GameFixture.frames(60);
+			Assert.Equal(habitat, map.HabitatTypeVisible);
+		}
+	}
+
 	/// <summary>A finger put down on the screen at from, moved to to in ten steps and lifted, through the UI camera.</summary>
 	internal static void finger(Vector2 from, Vector2 to)
 	{
