@@ -189,10 +189,11 @@ public class AnimalManager : ManagerSingleton<AnimalManager>
 		}
 	}
 	
-	// Removes an Animal from the collection in exchange for perk currency
+	// Removes an Animal from its habitat and the collection in exchange for perk currency
 	public static bool donate_animal(Animal animal)
 	{
-		if (!is_able_to_donate(animal)) { return false; }
+		if (!is_in_collection(animal)) { return false; }
+		HabitatManager.remove_animal(animal);
 		
 		CurrencyDelta currency_delta = get_donation(animal);
 		CurrencyManager.add_amount(currency_delta);
@@ -504,7 +505,7 @@ public class AnimalManager : ManagerSingleton<AnimalManager>
 		return is_able_to_donate(animal, out error_message);
 	}
 	
-	// Only owned Animals outside a habitat that are not favorites can be donated
+	// Only owned Animals outside a habitat that are not favorites can be donated from the collection and the info screen
 	public static bool is_able_to_donate(Animal animal, out string error_message)
 	{
 		error_message = string.Empty;

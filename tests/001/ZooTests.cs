@@ -470,6 +470,32 @@ public class ZooTests
 	}
 
 	[Fact]
+	public void an_animal_donated_from_its_radial_menu_on_the_map_leaves_its_habitat_for_perk_currency()
+	{
+		UiTests.skip_intro(UiTests.skip_due_tutorials);
+		Animal animal = animal_in(MEADOW, AnimalType.BearPolar);
+		back_to_map();
+		UiTests.tap_tutorials_away();
+		Assert.True(GameFixture.frames_until(() => ScreenManager.get<ScreenMap>().get_socket(animal).WorldObjectAnimal != null, 300));
+		double perk = CurrencyManager.get_amount(CurrencyType.Perk), donation = AnimalManager.get_donation(animal).Amount, profit = HabitatManager.get_profit_per_second(MEADOW);
+		int animals = AnimalManager.NumAnimals;
+
+		// The animal's tap on the map opens its radial menu, whose donate is tapped at once (a candy box
+		// spawning on the board closes the menu); the popup it opens is confirmed.
+		ScreenManager.get<ScreenMap>().get_socket(animal).on_click();
+		Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapAnimalRadial>(), x => x.Animal == animal).on_donate_click();
+		GameFixture.frames(10);
+		PopupManager.get<PopupAnimalDonate>().on_confirm_click();
+		GameFixture.frames_until(() => !AnimalManager.is_in_collection(animal), 300);
+		Assert.Equal(animals - 1, AnimalManager.NumAnimals);
+		Assert.Equal(perk + donation, CurrencyManager.get_amount(CurrencyType.Perk));
+		Assert.False(animal.IsInHabitat);
+		Assert.True(HabitatManager.get_profit_per_second(MEADOW) < profit);
+		GameFixture.frames(60);
+		back_to_map();
+	}
+
+	[Fact]
 	public void a_candy_dropped_on_an_animal_of_the_centred_meadow_feeds_that_animal_and_is_not_sold()
 	{
 		UiTests.skip_intro();
@@ -693,13 +719,13 @@ public class ZooTests
 	}
 
 	[Fact]
-	public void only_an_animal_outside_a_habitat_and_not_a_favorite_is_donated_for_perk_currency()
+	public void only_an_animal_outside_a_habitat_and_not_a_favorite_is_able_to_donate_for_perk_currency()
 	{
 		Animal animal = animal_in(MEADOW, AnimalType.BearPolar);
-		Assert.False(AnimalManager.donate_animal(animal));
+		Assert.False(AnimalManager.is_able_to_donate(animal));
 		HabitatManager.remove_animal(animal);
 		animal.set_favorite(true);
-		Assert.False(AnimalManager.donate_animal(animal));
+		Assert.False(AnimalManager.is_able_to_donate(animal));
 		animal.set_favorite(false);
 
 		double perk = CurrencyManager.get_amount(CurrencyType.Perk);
