@@ -137,6 +137,91 @@ public class PurchaseTests
 	}
 
 	/// <summary>
+	/// The offer that a not-enough popup shows, touched by a finger with its price in premium given
+	/// (a price of 30 or more confirmed): answers the premium it cost.
+	/// </summary>
+	static double touch_offer(double price)
+	{
+		var offer = EconomyTests.up<WidgetProductCurrency>(w => w is WidgetProductCurrencyPerkExchange || w is WidgetProductCurrencySoftExchange);
+		Assert.True(offer != null, "the popup offers nothing");
+		CurrencyManager.add_amount(CurrencyType.Premium, price, CurrencySource.Debug);
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		Assert.True(touch(offer.GetComponentsInChildren<UIButton>(true).First(b => b.onClick.Any(d => d.methodName == "on_purchase_click"))), "the touch did not reach the offer");
+		(PopupManager.get_active() as PopupConfirmation)?.on_confirm_click();
+		GameFixture.frames(10);
+		return premium - CurrencyManager.get_amount(CurrencyType.Premium);
+	}
+
+	/// <summary>
+	/// Short of perk currency for a perk, its not-enough popup offers the shortfall for premium; the
+	/// offer touched pays its price and the perk is bought.
+	/// </summary>
+	[Fact]
+	public void short_of_perk_currency_a_perks_popup_offers_the_shortfall_for_premium_and_its_touch_buys_the_perk()
+	{
+		UiTests.skip_intro(() => { TutorialManager.skip<TutorialPerks_05>(); UiTests.skip_due_tutorials(); });
+		UiTests.back_to_map();
+		FeatureSetup.returning_player(ABVariables.PRODUCTS_NOT_ENOUGH_CURRENCY_LEVEL_REQUIREMENT.Value);
+		var perk = new[] { "1", "3", "2" }.Select(PerkManager.get_definition).FirstOrDefault(x => !PerkManager.is_active(x) && x.IsAvailable);
+		// All bought by the shared game's tests: the save of a player who has not bought the last one.
+		if (perk == null) SaveSystem.set_bool((perk = PerkManager.get_definition("2")).UniqueID, false);
+		try {
+			CurrencyManager.remove_amount(CurrencyType.Perk, CurrencyManager.get_amount(CurrencyType.Perk), CurrencySource.Debug);
+			HUD.Bottom.on_perks_click();
+			GameFixture.frames(30);
+			var screen = ScreenManager.get<ScreenPerks>();
+			screen.get_widget_perk(perk).on_show_info_click();
+			GameFixture.frames(10);
+			screen.WidgetPerkInfo.WidgetProduct.on_purchase_click();
+			GameFixture.frames(10);
+			Assert.True(PopupManager.is_active<PopupNotEnoughCurrencyPerk>());
+
+			double shortfall = ProductPerk.get_price(perk).Amount, price = ProductCurrencyPerkExchange.get_currency_premium_conversion(shortfall);
+			Assert.Equal(price, touch_offer(price));
+			Assert.Equal(shortfall, ProductManager.ProductCurrencyPerkExchange.Shortfall);
+			Assert.True(PerkManager.is_active(perk));
+			Assert.Equal(0, CurrencyManager.get_amount(CurrencyType.Perk));
+		} finally {
+			FeatureSetup.restore_player();
+			UiTests.back_to_map();
+		}
+	}
+
+	/// <summary>
+	/// Short of soft currency for the perks screen's soft offer of perk currency, the soft popup
+	/// offers the shortfall for premium; the offer touched pays its price and the perk currency is
+	/// bought.
+	/// </summary>
+	[Fact]
+	public void short_of_soft_currency_the_soft_popup_offers_the_shortfall_for_premium_and_its_touch_buys_the_product()
+	{
+		UiTests.skip_intro(() => { TutorialManager.skip<TutorialPerks_05>(); UiTests.skip_due_tutorials(); });
+		UiTests.back_to_map();
+		FeatureSetup.returning_player(ABVariables.PRODUCTS_NOT_ENOUGH_CURRENCY_LEVEL_REQUIREMENT.Value);
+		double soft = 0;
+		try {
+			HUD.Bottom.on_perks_click();
+			GameFixture.frames(30);
+			var product = ProductManager.ProductCurrencyPerkSoft;
+			double perk = CurrencyManager.get_amount(CurrencyType.Perk), granted = product.Delta.Amount, shortfall = product.Price.Amount;
+			CurrencyManager.remove_amount(CurrencyType.Soft, soft = CurrencyManager.get_amount(CurrencyType.Soft), CurrencySource.Debug);
+			EconomyTests.up<WidgetProductCurrencyPerk>(w => w.Product == product).on_purchase_click();
+			GameFixture.frames(10);
+			Assert.True(PopupManager.is_active<PopupNotEnoughCurrencySoft>());
+
+			double price = ProductCurrencySoftExchange.get_currency_premium_conversion(shortfall);
+			Assert.Equal(price, touch_offer(price));
+			Assert.Equal(shortfall, ProductManager.ProductCurrencySoftExchange.Shortfall);
+			Assert.Equal(perk + granted, CurrencyManager.get_amount(CurrencyType.Perk));
+		} finally {
+			// The shared game's soft given back.
+			CurrencyManager.add_amount(CurrencyType.Soft, soft, CurrencySource.Debug);
+			FeatureSetup.restore_player();
+			UiTests.back_to_map();
+		}
+	}
+
+	/// <summary>
 	/// The receipt check: a store purchase token already validated under another receipt comes back
 	/// from the server as a duplicate, the receipt is kept as invalid and the player is marked.
 	/// </summary>
