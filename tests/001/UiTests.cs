@@ -303,6 +303,26 @@ public class UiTests
 		}
 	}
 
+	[Fact]
+	public void a_touch_on_an_animal_of_the_centred_row_opens_its_radial_menu()
+	{
+		skip_intro(skip_due_tutorials);
+		if (!Array.Exists(HabitatManager.get_animals(HabitatType.GrasslandMeadow), a => a != null)) HabitatManager.assign_habitat(AnimalManager.create_animal(LineageType.Earth, AnimalType.Tapir, false, AnimalSource.Debug), HabitatType.GrasslandMeadow);
+		back_to_map();
+		tap_tutorials_away();
+		var map = ScreenManager.get<ScreenMap>();
+		map.scroll_to_habitat(HabitatType.GrasslandMeadow, null);
+		Assert.True(GameFixture.frames_until(() => map.HabitatTypeVisible == HabitatType.GrasslandMeadow, 300));
+		GameFixture.frames(60);
+		var socket = Array.Find(map.GetComponentsInChildren<WidgetMapSocketAnimal>(), s => s.HabitatType == HabitatType.GrasslandMeadow && s.Animal != null);
+		Vector2 p = UICamera.mainCamera.WorldToScreenPoint(socket.Center);
+		finger(p, p);
+		var radial = Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapAnimalRadial>(), r => r.gameObject.activeInHierarchy && r.Animal == socket.Animal);
+		Assert.NotNull(radial);
+		radial.on_dismiss_click();
+		GameFixture.frames(30);
+	}
+
 	/// <summary>The jungle, bought with soft currency as ZooTests buys it (the shared game keeps it); the map lists it.</summary>
 	static void buy_the_jungle()
 	{
