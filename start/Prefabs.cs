@@ -79,6 +79,8 @@ public static class Prefabs
 			int slot = 0;
 			foreach (var ui in prefab.GetComponentsInChildren<MonoBehaviour>(true)) if (ui == component || ui is UIBase || ui is WidgetBase) slot = add_buttons(name, ui, slot);
 		}
+		// The move mode's overlay stands in front of its socket's collider: its own collider holds its on_click button, where a touch on the socket lands, and a UIDragScrollView (the map's scroll view above it, found once it shows) that takes a drag begun there to the map.
+		if (component is WidgetMapOverlay) { var collider = ((Component)Scenes.get(component, "m_collider")).gameObject; collider.AddComponent<UIButton>().onClick.Add(new EventDelegate((MonoBehaviour)component, "on_click")); collider.AddComponent<UIDragScrollView>(); }
 		if (component is UIBase) {
 			prefab.SetActive(false);
 		}

@@ -323,6 +323,29 @@ public class UiTests
 		GameFixture.frames(30);
 	}
 
+	[Fact]
+	public void a_touch_on_an_empty_unlocked_socket_in_move_mode_places_the_basket_animal()
+	{
+		skip_intro(skip_due_tutorials);
+		if (!Array.Exists(HabitatManager.get_animals(HabitatType.GrasslandMeadow), a => a != null)) HabitatManager.assign_habitat(AnimalManager.create_animal(LineageType.Earth, AnimalType.Tapir, false, AnimalSource.Debug), HabitatType.GrasslandMeadow);
+		back_to_map();
+		tap_tutorials_away();
+		var map = ScreenManager.get<ScreenMap>();
+		map.scroll_to_habitat(HabitatType.GrasslandMeadow, null);
+		Assert.True(GameFixture.frames_until(() => map.HabitatTypeVisible == HabitatType.GrasslandMeadow, 300));
+		GameFixture.frames(60);
+		// The radial's basket button: the animal goes to the basket, its socket is left empty and the map is in move mode.
+		var socket = Array.Find(map.GetComponentsInChildren<WidgetMapSocketAnimal>(), s => s.HabitatType == HabitatType.GrasslandMeadow && s.Animal != null);
+		var animal = socket.Animal;
+		HUD.Bottom.add_to_basket(animal, HabitatType.GrasslandMeadow);
+		GameFixture.frames(30);
+		Assert.Null(socket.Animal);
+		Vector2 p = UICamera.mainCamera.WorldToScreenPoint(socket.Center);
+		finger(p, p);
+		Assert.Equal(HabitatType.GrasslandMeadow, animal.HabitatType);
+		Assert.Null(HUD.Bottom.BasketAnimal);
+	}
+
 	/// <summary>The jungle, bought with soft currency as ZooTests buys it (the shared game keeps it); the map lists it.</summary>
 	static void buy_the_jungle()
 	{
