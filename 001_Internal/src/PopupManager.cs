@@ -441,8 +441,8 @@ public class PopupManager : ManagerSingleton<PopupManager> {
         } else {
             show_pending_popups(UISource.PopupManagerPending);
         }
-        // Fires the callback when a dismiss-on-confirm popup closes without any decision.
-        if (popup_confirmation != null && popup_confirmation.DismissOnConfirm && popup_confirmation.DecisionState == PopupConfirmation.State.Invalid) {
+        // A dismiss-on-confirm popup's callback runs once the popup beneath is back (none without a decision).
+        if (popup_confirmation != null && popup_confirmation.DismissOnConfirm) {
             popup_confirmation.invoke_callback();
         }
         GC.Collect();

@@ -496,6 +496,35 @@ public class ZooTests
 	}
 
 	[Fact]
+	public void a_favourite_donated_from_its_radial_menu_pays_once_the_second_confirmation_is_confirmed()
+	{
+		UiTests.skip_intro(UiTests.skip_due_tutorials);
+		Animal animal = animal_in(MEADOW, AnimalType.BearPolar);
+		animal.set_favorite(true);
+		// Level-ups that the shared game queued come up once the map is back, and go with the back key.
+		back_to_map();
+		GameFixture.frames(60);
+		UiTests.back_to_map();
+		UiTests.tap_tutorials_away();
+		Assert.True(GameFixture.frames_until(() => ScreenManager.get<ScreenMap>().get_socket(animal).WorldObjectAnimal != null, 300));
+		double perk = CurrencyManager.get_amount(CurrencyType.Perk), donation = AnimalManager.get_donation(animal).Amount;
+		int animals = AnimalManager.NumAnimals;
+
+		// A favourite's donate popup, confirmed, asks again; that confirmation, confirmed, donates.
+		ScreenManager.get<ScreenMap>().get_socket(animal).on_click();
+		Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapAnimalRadial>(), x => x.Animal == animal).on_donate_click();
+		GameFixture.frames(10);
+		PopupManager.get<PopupAnimalDonate>().on_confirm_click();
+		GameFixture.frames(10);
+		((PopupConfirmation)PopupManager.get_active()).on_confirm_click();
+		GameFixture.frames_until(() => !AnimalManager.is_in_collection(animal) && !PopupManager.is_any_active(true) && !PopupManager.is_any_transitioning(), 300);
+		Assert.Equal(animals - 1, AnimalManager.NumAnimals);
+		Assert.Equal(perk + donation, CurrencyManager.get_amount(CurrencyType.Perk));
+		Assert.False(PopupManager.is_any_active(true));
+		back_to_map();
+	}
+
+	[Fact]
 	public void a_candy_dropped_on_an_animal_of_the_centred_meadow_feeds_that_animal_and_is_not_sold()
 	{
 		UiTests.skip_intro();
