@@ -148,7 +148,7 @@ public class PurchaseTests
 		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
 		Assert.True(touch(offer.GetComponentsInChildren<UIButton>(true).First(b => b.onClick.Any(d => d.methodName == "on_purchase_click"))), "the touch did not reach the offer");
 		(PopupManager.get_active() as PopupConfirmation)?.on_confirm_click();
-		GameFixture.frames(10);
+		GameFixture.frames_until(() => CurrencyManager.get_amount(CurrencyType.Premium) < premium, 300);
 		return premium - CurrencyManager.get_amount(CurrencyType.Premium);
 	}
 
@@ -209,9 +209,11 @@ public class PurchaseTests
 			GameFixture.frames(10);
 			Assert.True(PopupManager.is_active<PopupNotEnoughCurrencySoft>());
 
-			double price = ProductCurrencySoftExchange.get_currency_premium_conversion(shortfall);
+			// The zoo's profit may have come in since the soft was taken, so the shortfall is at most the price.
+			double offered = ProductManager.ProductCurrencySoftExchange.Shortfall;
+			Assert.InRange(offered, 1, shortfall);
+			double price = ProductCurrencySoftExchange.get_currency_premium_conversion(offered);
 			Assert.Equal(price, touch_offer(price));
-			Assert.Equal(shortfall, ProductManager.ProductCurrencySoftExchange.Shortfall);
 			Assert.Equal(perk + granted, CurrencyManager.get_amount(CurrencyType.Perk));
 		} finally {
 			// The shared game's soft given back.
