@@ -80,11 +80,19 @@ public static class Prefabs
 			foreach (var ui in prefab.GetComponentsInChildren<MonoBehaviour>(true)) if (ui == component || ui is UIBase || ui is WidgetBase) slot = add_buttons(name, ui, slot);
 		}
 		// The move mode's overlay stands in front of its socket's collider: its own collider holds its on_click button, where a touch on the socket lands, and a UIDragScrollView (the map's scroll view above it, found once it shows) that takes a drag begun there to the map.
-		if (component is WidgetMapOverlay) { var collider = ((Component)Scenes.get(component, "m_collider")).gameObject; collider.AddComponent<UIButton>().onClick.Add(new EventDelegate((MonoBehaviour)component, "on_click")); collider.AddComponent<UIDragScrollView>(); }
+		if (component is WidgetMapOverlay) add_collider_button((MonoBehaviour)component).AddComponent<UIDragScrollView>();
 		if (component is UIBase) {
 			prefab.SetActive(false);
 		}
 		return prefab;
+	}
+
+	/// <summary>A map widget's own collider (its m_collider) holds the button that calls its on_click; answers the collider's object.</summary>
+	internal static GameObject add_collider_button(MonoBehaviour component)
+	{
+		var collider = ((Component)Scenes.get(component, "m_collider")).gameObject;
+		collider.AddComponent<UIButton>().onClick.Add(new EventDelegate(component, "on_click"));
+		return collider;
 	}
 
 	/// <summary>

@@ -75,7 +75,7 @@ public static class Scenes
 					}
 				}
 				// The map's sockets (an animal's, an empty one, the nest) hold their on_click button on their own collider, where a touch on what stands on them lands; the collider's UIDragScrollView still takes a drag begun there to the map.
-				foreach (var socket in manager.GetComponentsInChildren<WidgetMapSocket>(true)) ((Component)get(socket, "m_collider")).gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(socket, "on_click"));
+				foreach (var socket in manager.GetComponentsInChildren<WidgetMapSocket>(true)) Prefabs.add_collider_button(socket);
 			}
 		}
 	}

@@ -328,8 +328,8 @@ public class UiTests
 		}
 	}
 
-	[Fact]
-	public void a_touch_on_an_animal_of_the_centred_row_opens_its_radial_menu()
+	/// <summary>The map back with the meadow centred, and a socket of it that holds an animal (a Tapir where it has none).</summary>
+	static WidgetMapSocketAnimal centred_meadow_socket_with_an_animal()
 	{
 		skip_intro(skip_due_tutorials);
 		if (!Array.Exists(HabitatManager.get_animals(HabitatType.GrasslandMeadow), a => a != null)) HabitatManager.assign_habitat(AnimalManager.create_animal(LineageType.Earth, AnimalType.Tapir, false, AnimalSource.Debug), HabitatType.GrasslandMeadow);
@@ -339,7 +339,13 @@ public class UiTests
 		map.scroll_to_habitat(HabitatType.GrasslandMeadow, null);
 		Assert.True(GameFixture.frames_until(() => map.HabitatTypeVisible == HabitatType.GrasslandMeadow, 300));
 		GameFixture.frames(60);
-		var socket = Array.Find(map.GetComponentsInChildren<WidgetMapSocketAnimal>(), s => s.HabitatType == HabitatType.GrasslandMeadow && s.Animal != null);
+		return Array.Find(map.GetComponentsInChildren<WidgetMapSocketAnimal>(), s => s.HabitatType == HabitatType.GrasslandMeadow && s.Animal != null);
+	}
+
+	[Fact]
+	public void a_touch_on_an_animal_of_the_centred_row_opens_its_radial_menu()
+	{
+		var socket = centred_meadow_socket_with_an_animal();
 		Vector2 p = UICamera.mainCamera.WorldToScreenPoint(socket.Center);
 		finger(p, p);
 		var radial = Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapAnimalRadial>(), r => r.gameObject.activeInHierarchy && r.Animal == socket.Animal);
@@ -351,16 +357,8 @@ public class UiTests
 	[Fact]
 	public void a_touch_on_an_empty_unlocked_socket_in_move_mode_places_the_basket_animal()
 	{
-		skip_intro(skip_due_tutorials);
-		if (!Array.Exists(HabitatManager.get_animals(HabitatType.GrasslandMeadow), a => a != null)) HabitatManager.assign_habitat(AnimalManager.create_animal(LineageType.Earth, AnimalType.Tapir, false, AnimalSource.Debug), HabitatType.GrasslandMeadow);
-		back_to_map();
-		tap_tutorials_away();
-		var map = ScreenManager.get<ScreenMap>();
-		map.scroll_to_habitat(HabitatType.GrasslandMeadow, null);
-		Assert.True(GameFixture.frames_until(() => map.HabitatTypeVisible == HabitatType.GrasslandMeadow, 300));
-		GameFixture.frames(60);
+		var socket = centred_meadow_socket_with_an_animal();
 		// The radial's basket button: the animal goes to the basket, its socket is left empty and the map is in move mode.
-		var socket = Array.Find(map.GetComponentsInChildren<WidgetMapSocketAnimal>(), s => s.HabitatType == HabitatType.GrasslandMeadow && s.Animal != null);
 		var animal = socket.Animal;
 		HUD.Bottom.add_to_basket(animal, HabitatType.GrasslandMeadow);
 		GameFixture.frames(30);

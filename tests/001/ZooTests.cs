@@ -469,6 +469,16 @@ public class ZooTests
 		back_to_map();
 	}
 
+	/// <summary>The animal's tap on the map opens its radial menu, whose donate is tapped at once (a candy
+	/// box spawning on the board closes the menu); the popup it opens is confirmed.</summary>
+	static void confirm_donation_from_the_radial_menu(Animal animal)
+	{
+		ScreenManager.get<ScreenMap>().get_socket(animal).on_click();
+		Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapAnimalRadial>(), x => x.Animal == animal).on_donate_click();
+		GameFixture.frames(10);
+		PopupManager.get<PopupAnimalDonate>().on_confirm_click();
+	}
+
 	[Fact]
 	public void an_animal_donated_from_its_radial_menu_on_the_map_leaves_its_habitat_for_perk_currency()
 	{
@@ -480,12 +490,7 @@ public class ZooTests
 		double perk = CurrencyManager.get_amount(CurrencyType.Perk), donation = AnimalManager.get_donation(animal).Amount, profit = HabitatManager.get_profit_per_second(MEADOW);
 		int animals = AnimalManager.NumAnimals;
 
-		// The animal's tap on the map opens its radial menu, whose donate is tapped at once (a candy box
-		// spawning on the board closes the menu); the popup it opens is confirmed.
-		ScreenManager.get<ScreenMap>().get_socket(animal).on_click();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapAnimalRadial>(), x => x.Animal == animal).on_donate_click();
-		GameFixture.frames(10);
-		PopupManager.get<PopupAnimalDonate>().on_confirm_click();
+		confirm_donation_from_the_radial_menu(animal);
 		GameFixture.frames_until(() => !AnimalManager.is_in_collection(animal), 300);
 		Assert.Equal(animals - 1, AnimalManager.NumAnimals);
 		Assert.Equal(perk + donation, CurrencyManager.get_amount(CurrencyType.Perk));
@@ -511,10 +516,7 @@ public class ZooTests
 		int animals = AnimalManager.NumAnimals;
 
 		// A favourite's donate popup, confirmed, asks again; that confirmation, confirmed, donates.
-		ScreenManager.get<ScreenMap>().get_socket(animal).on_click();
-		Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapAnimalRadial>(), x => x.Animal == animal).on_donate_click();
-		GameFixture.frames(10);
-		PopupManager.get<PopupAnimalDonate>().on_confirm_click();
+		confirm_donation_from_the_radial_menu(animal);
 		GameFixture.frames(10);
 		((PopupConfirmation)PopupManager.get_active()).on_confirm_click();
 		GameFixture.frames_until(() => !AnimalManager.is_in_collection(animal) && !PopupManager.is_any_active(true) && !PopupManager.is_any_transitioning(), 300);
