@@ -26,7 +26,8 @@ public static class WeightedObjectHelper
 	}
 
 	/// <summary>
-	/// The sum of the positive weights.
+	/// The sum of the positive weights, cached afresh first, since an entry's weight follows the
+	/// game's state.
 	/// </summary>
 	public static int get_total_weight<T>(this IList<T> list) where T : IWeightedObject
 	{
@@ -35,6 +36,7 @@ public static class WeightedObjectHelper
 			return 0;
 		}
 
+		cache_weights(list);
 		int total = 0;
 		for (int i = 0; i < list.Count; i++)
 		{
@@ -47,12 +49,10 @@ public static class WeightedObjectHelper
 	}
 
 	/// <summary>
-	/// The weights are cached afresh first, since an entry's weight follows the game's state. Returns
-	/// the default (null) when the list is empty or its total weight is zero.
+	/// Returns the default (null) when the list is empty or its total weight is zero.
 	/// </summary>
 	public static T get_random_weighted_entry<T>(this IList<T> list) where T : IWeightedObject
 	{
-		cache_weights(list);
 		int total = get_total_weight(list);
 		if (total <= 0)
 		{

@@ -349,12 +349,44 @@ public class EconomyTests
 		bronze.on_purchase_click();
 		Assert.Equal(animals + 1, AnimalManager.NumAnimals);
 		Assert.True(bronze.Product.IsFreeSpinOnCooldown);
+		collect_spin(screen);
+	}
+
+	/// <summary>The spin's showcase tapped through and its spin-again offer declined, back to the map.</summary>
+	static void collect_spin(ScreenAnimalGacha screen)
+	{
 		GameFixture.frames(150);
 		screen.on_screen_click();
 		GameFixture.frames(60);
 		screen.on_spin_again_cancel_click();
 		GameFixture.frames(90);
 		UiTests.back_to_map();
+	}
+
+	/// <summary>Once the guided first set is unlocked and spun past, a spin draws from the rarity puddles.</summary>
+	[Fact]
+	public void a_premium_gacha_spin_past_the_guided_first_set_gives_an_animal()
+	{
+		UiTests.back_to_map();
+		foreach (AnimalType type in StringHelper.parse_enums<AnimalType>(ABVariables.GACHA_INITIAL_ANIMALS)) AnimalManager.unlock(type, AnimalUnlockType.Debug);
+		SaveSystem.set_int("Statistics::NumGachaSpinsEarthBronze", System.Math.Max(4, Statistics.get_num_gacha_spins(LineageType.Earth, TierType.Bronze)));
+		SaveSystem.set_double("ProductGacha::TimeAvailable", Main.CurrentTime + 3600);
+		CurrencyManager.remove_all(CurrencyType.TokenGachaBronze, CurrencySource.Debug);
+		HUD.Bottom.on_gacha_click();
+		GameFixture.frames(30);
+		var screen = up<ScreenAnimalGacha>();
+		var bronze = up<WidgetProductGacha>(w => w.Product == ProductManager.ProductGachaBronze);
+		Assert.Equal(PurchaseType.Default, bronze.Product.get_active_purchase_type());
+		double price = bronze.Product.Price.Amount;
+		give(CurrencyType.Premium, price);
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		int animals = AnimalManager.NumAnimals;
+
+		bronze.on_purchase_click();
+		Assert.Equal(animals + 1, AnimalManager.NumAnimals);
+		// paid, not refunded (a level-up on the animal's XP may pay some premium back)
+		Assert.True(CurrencyManager.get_amount(CurrencyType.Premium) < premium);
+		collect_spin(screen);
 	}
 
 	[Fact]
