@@ -337,19 +337,29 @@ public class EconomyTests
 	public void the_free_gacha_spin_tapped_on_the_gacha_screen_gives_an_animal()
 	{
 		UiTests.back_to_map();
-		SaveSystem.set_double("ProductGacha::TimeAvailable", 0);
-		CurrencyManager.remove_all(CurrencyType.TokenGachaBronze, CurrencySource.Debug);
-		HUD.Bottom.on_gacha_click();
-		GameFixture.frames(30);
-		var screen = up<ScreenAnimalGacha>();
-		var bronze = up<WidgetProductGacha>(w => w.Product == ProductManager.ProductGachaBronze);
-		Assert.Equal(PurchaseType.Free, bronze.Product.get_active_purchase_type());
+		var bronze = open_gacha_without_tokens(0, PurchaseType.Free, out var screen);
 		int animals = AnimalManager.NumAnimals;
 
 		bronze.on_purchase_click();
 		Assert.Equal(animals + 1, AnimalManager.NumAnimals);
 		Assert.True(bronze.Product.IsFreeSpinOnCooldown);
 		collect_spin(screen);
+	}
+
+	/// <summary>
+	/// The gacha screen opened from the HUD with no gacha tokens and the free spin due at free_spin_time;
+	/// its bronze spin button shows the given purchase type.
+	/// </summary>
+	static WidgetProductGacha open_gacha_without_tokens(double free_spin_time, PurchaseType shown, out ScreenAnimalGacha screen)
+	{
+		SaveSystem.set_double("ProductGacha::TimeAvailable", free_spin_time);
+		CurrencyManager.remove_all(CurrencyType.TokenGachaBronze, CurrencySource.Debug);
+		HUD.Bottom.on_gacha_click();
+		GameFixture.frames(30);
+		screen = up<ScreenAnimalGacha>();
+		var bronze = up<WidgetProductGacha>(w => w.Product == ProductManager.ProductGachaBronze);
+		Assert.Equal(shown, bronze.Product.get_active_purchase_type());
+		return bronze;
 	}
 
 	/// <summary>The spin's showcase tapped through and its spin-again offer declined, back to the map.</summary>
@@ -370,13 +380,7 @@ public class EconomyTests
 		UiTests.back_to_map();
 		foreach (AnimalType type in StringHelper.parse_enums<AnimalType>(ABVariables.GACHA_INITIAL_ANIMALS)) AnimalManager.unlock(type, AnimalUnlockType.Debug);
 		SaveSystem.set_int("Statistics::NumGachaSpinsEarthBronze", System.Math.Max(4, Statistics.get_num_gacha_spins(LineageType.Earth, TierType.Bronze)));
-		SaveSystem.set_double("ProductGacha::TimeAvailable", Main.CurrentTime + 3600);
-		CurrencyManager.remove_all(CurrencyType.TokenGachaBronze, CurrencySource.Debug);
-		HUD.Bottom.on_gacha_click();
-		GameFixture.frames(30);
-		var screen = up<ScreenAnimalGacha>();
-		var bronze = up<WidgetProductGacha>(w => w.Product == ProductManager.ProductGachaBronze);
-		Assert.Equal(PurchaseType.Default, bronze.Product.get_active_purchase_type());
+		var bronze = open_gacha_without_tokens(Main.CurrentTime + 3600, PurchaseType.Default, out var screen);
 		double price = bronze.Product.Price.Amount;
 		give(CurrencyType.Premium, price);
 		double premium = CurrencyManager.get_amount(CurrencyType.Premium);

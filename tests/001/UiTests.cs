@@ -252,14 +252,7 @@ public class UiTests
 	public void a_finger_on_each_fast_travel_row_lands_the_map_on_its_habitat()
 	{
 		skip_intro();
-		// The map lists the habitats beyond the first from the player level that opens them.
-		for (int i = 0; i < 20 && !HabitatManager.IsMultiHabitatUnlocked; i++) CurrencyManager.add_amount(CurrencyType.XP, PlayerManager.get_xp_required(), CurrencySource.Debug);
-		back_to_map();
-		tap_tutorials_away();
-		buy_the_jungle();
-		GameFixture.frames(60);
-		back_to_map();
-		var map = ScreenManager.get<ScreenMap>();
+		var map = jungle_bought_on_the_map();
 		// The jungle's and the meadow's rows stand below the first (the locked savannah's), each touched where its button stands.
 		foreach (var habitat in new[] { HabitatType.JungleAmazon, HabitatType.GrasslandMeadow })
 		{
@@ -305,15 +298,7 @@ public class UiTests
 	public void a_finger_dragged_on_the_map_brings_the_next_habitat_to_the_centre_and_back()
 	{
 		skip_intro(skip_due_tutorials);
-		// The map lists the habitats beyond the first from the player level that opens them.
-		for (int i = 0; i < 20 && !HabitatManager.IsMultiHabitatUnlocked; i++) CurrencyManager.add_amount(CurrencyType.XP, PlayerManager.get_xp_required(), CurrencySource.Debug);
-		back_to_map();
-		tap_tutorials_away();
-		buy_the_jungle();
-		// The level-up screens come up once the map is back, and go with the back key.
-		GameFixture.frames(60);
-		back_to_map();
-		var map = ScreenManager.get<ScreenMap>();
+		var map = jungle_bought_on_the_map();
 		map.scroll_to_habitat(HabitatType.GrasslandMeadow, null);
 		Assert.True(GameFixture.frames_until(() => map.HabitatTypeVisible == HabitatType.GrasslandMeadow, 300));
 		GameFixture.frames(60);
@@ -381,6 +366,20 @@ public class UiTests
 			back_to_map();
 			tap_tutorials_away();
 		}
+	}
+
+	/// <summary>A player at the level that lists the habitats beyond the first, with the jungle bought, back on the map.</summary>
+	static ScreenMap jungle_bought_on_the_map()
+	{
+		// The map lists the habitats beyond the first from the player level that opens them.
+		for (int i = 0; i < 20 && !HabitatManager.IsMultiHabitatUnlocked; i++) CurrencyManager.add_amount(CurrencyType.XP, PlayerManager.get_xp_required(), CurrencySource.Debug);
+		back_to_map();
+		tap_tutorials_away();
+		buy_the_jungle();
+		// The level-up screens come up once the map is back, and go with the back key.
+		GameFixture.frames(60);
+		back_to_map();
+		return ScreenManager.get<ScreenMap>();
 	}
 
 	[Fact]
