@@ -524,10 +524,11 @@ public class AdManager : ManagerSingleton<AdManager>
         // The slot is cleared before requesting, because request_interstitial may queue again and
         // needs the slot free.
         s_wait_to_request = null;
-        request_interstitial(s_queued_placement);
-        // The queued placement is reset after the request. If that request re-queued the same
-        // placement, this sets it back to Invalid; request_interstitial ignores Invalid.
+        var placement = s_queued_placement;
+        // The queued placement is reset before the request, so a placement that the request
+        // queues again is kept for the next retry.
         s_queued_placement = InterstitialPlacement.Invalid;
+        request_interstitial(placement);
     }
     private static void queue_interstitial(InterstitialPlacement placement)
     {
@@ -655,7 +656,7 @@ public class AdManager : ManagerSingleton<AdManager>
     }
     private static void on_screen_show_listener(ScreenBase screen)
     {
-        if (!(screen is ScreenMap))
+        if (screen is ScreenMap)
         {
             queue_interstitial(InterstitialPlacement.ScreenMapShow);
         }
