@@ -9,7 +9,12 @@ public class AnimClipGroup : MonoBehaviour
 	public UnityEngine.AnimationClip AnimationClip
 	{
 		get { return m_animation_clip; }
-		set { m_animation_clip = value; }
+		set
+		{
+			m_animation_clip = value;
+			m_anim_clip_settings = GetComponentsInChildren<AnimClipSettings>(true);
+			m_anim_clip_settings.remove_all(x => x.get_setting(value) == null, ref m_anim_clip_settings);
+		}
 	}
 
 	public bool IsPlaying
@@ -43,7 +48,7 @@ public class AnimClipGroup : MonoBehaviour
 				// match the state names.
 				AnimationState anim = animation[Name];
 
-				if (anim.length > max_time)
+				if (anim.length * Mathf.Abs(anim.speed) > max_time)
 					max_time = anim.length * Mathf.Abs(anim.speed);
 			}
 
@@ -112,6 +117,7 @@ public class AnimClipGroup : MonoBehaviour
 		{
 			Animation animation = m_animations[i];
 			this.apply_settings(animation, true);
+			animation[Name].speed = this.Speed;
 			animation.Blend(Name);
 		}
 
@@ -130,6 +136,7 @@ public class AnimClipGroup : MonoBehaviour
 			Animation animation = m_animations[i];
 			this.apply_settings(animation, true);
 
+			animation[Name].speed = this.Speed;
 			animation[Name].time = animation[Name].length; 
 			animation.Blend(Name);
 		}
