@@ -365,7 +365,7 @@ public class Animal : SaveObjectBase {
 		// Checked both before and after consumption; a candy is consumed only if it could raise
 		// the level, and a lower result is rejected.
 		Int32 levelNew = candy.get_animal_level(this);
-		if (levelNew <= 0) {
+		if (levelNew <= 0 || levelNew < Level) {
 			return false;
 		}
 		if (!BoardManager.consume(candy)) {
