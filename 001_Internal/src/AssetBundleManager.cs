@@ -285,7 +285,7 @@ public static class AssetBundleManager
     string bundleID = AssetBundleManager.ASSET_BUNDLE_ID[asset_bundle_type];
     List<string> availableBundleIds = DownloadManager.Instance.get_available_bundle_ids();
     // If the manifest is stale or does not list the bundle, the manifest is fetched first. The
-    // new-manifest listener then calls back here with the pending type.
+    // new-manifest listener then downloads the pending bundle.
     if (DownloadManager.Instance.IsForceManifest || !availableBundleIds.Contains(bundleID))
     {
       AssetBundleManager.s_pending_asset_bundle_type = asset_bundle_type;
@@ -499,7 +499,15 @@ public static class AssetBundleManager
   {
     if (AssetBundleManager.s_pending_asset_bundle_type == AssetBundleType.Invalid)
       return;
-    AssetBundleManager.force_download_asset_bundle(AssetBundleManager.s_pending_asset_bundle_type);
+    AssetBundleType pendingType = AssetBundleManager.s_pending_asset_bundle_type;
+    string bundleID = AssetBundleManager.ASSET_BUNDLE_ID[pendingType];
+    if (!DownloadManager.Instance.get_available_bundle_ids().Contains(bundleID))
+    {
+      AssetBundleManager.s_pending_asset_bundle_type = AssetBundleType.Invalid;
+      return;
+    }
+    AssetBundleManager.delete_asset_bundle(pendingType);
+    DownloadManager.Instance.download_bundle(bundleID, false, true, true, AssetBundleManager.RETRY_COUNT);
   }
 
   /// <summary>
