@@ -118,7 +118,7 @@ public class BezierPath : ValidationBehavior
         {
             Vector3 scale = m_target.localScale;
             m_target.localScale = new Vector3(
-                Mathf.Abs(scale.x) * direction.x < position.x ? -1f : 1f,
+                Mathf.Abs(scale.x) * (direction.x < 0f ? -1f : 1f),
                 scale.y,
                 scale.z
             );
@@ -152,6 +152,11 @@ public class BezierPath : ValidationBehavior
         else if (i == m_num_points - 1)
         {
             int final_index = m_num_points - 1;
+
+            if (m_options.IsEndMoving)
+            {
+                refresh_end();
+            }
 
             start = (m_transforms[final_index - 1].position + m_transforms[final_index].position) 
                     * 0.5f;
