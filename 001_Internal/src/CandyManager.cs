@@ -327,9 +327,9 @@ public class CandyManager : ManagerSingleton<CandyManager>
     {
         var level = calculate_highest_available_product_level(level_animal);
         var level_max_unlocked_current = get_max_level_unlocked();
-        // An equal level still counts as unlocked and raises the event again. Only a strictly
-        // lower level is treated as nothing new.
-        if (level < level_max_unlocked_current)
+        // An equal or lower level is treated as nothing new. Only a strictly higher level
+        // unlocks a candy and raises the event.
+        if (level <= level_max_unlocked_current)
         {
             // Nothing new is unlocked
             return false;
