@@ -153,8 +153,8 @@ public class EggDefinition : DefinitionBase, IWeightedObject
 		// skipped egg boxes reaches its cooldown. Example: cooldown 3 with 2 skipped gives weight
 		// 0.
 		if (IsHybrid || Statistics.get_num_egg_boxes_skipped(this) < CooldownNum)
-			m_weight = 0;
-
-		Weight = m_weight;
+			Weight = 0;
+		else
+			Weight = m_weight;
 	}
 }
