@@ -1092,7 +1092,7 @@ public class EggManager : ManagerSingleton<EggManager>
 	// Timestamp of when to reset video limit
 	static void refresh_time_video_reset()
 	{
-		if (Main.CurrentTime > TimeVideoReset) { return; }
+		if (Main.CurrentTime < TimeVideoReset) { return; }
 		
 		TimeVideoReset = Main.Midnight;
 		NumVideosWatched = 0;
