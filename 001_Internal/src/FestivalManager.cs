@@ -169,11 +169,29 @@ public class FestivalManager : ManagerSingleton<FestivalManager>
 		s_wait_to_update_state = null;
 	}
 
+	private static FestivalType get_habitat_final_festival_type()
+	{
+		for (Int32 i = ABVariables.FESTIVAL_HABITAT_PARAMS.Length - 1; i >= 0; --i)
+		{
+			String[] habitat_params = ABVariables.FESTIVAL_HABITAT_PARAMS[i].Value.Split(new Char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+
+			if (habitat_params.Length != 4)
+				continue;
+
+			FestivalDefinition definition = ManagerSingleton<FestivalManager>.Data.m_definitions.find(x => (x.UniqueID == habitat_params[1]));
+
+			if (definition != null)
+				return definition.FestivalType;
+		}
+
+		return FestivalType.Invalid;
+	}
+
 	static FestivalDefinition get_habitat_definition()
 	{
-		// The final habitat type is reset to Invalid on every call, so the is_habitat check below
-		// always reassigns Invalid and the save key is built from the Invalid name.
-		s_habitat_final_festival_type = FestivalType.Invalid;
+		// The final habitat type is taken from the last well-formed habitat entry; the is_habitat
+		// check below falls back to Invalid when that entry is not a habitat festival.
+		s_habitat_final_festival_type = get_habitat_final_festival_type();
 
 		if (EnumHelper.is_habitat(s_habitat_final_festival_type) == false)
 			s_habitat_final_festival_type = FestivalType.Invalid;
