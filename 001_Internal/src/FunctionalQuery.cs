@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
@@ -530,7 +531,7 @@ public class FunctionalQuery
         }
 
         // parsing  primitive queries
-        if (double.TryParse(raw_query, out m_const_double))
+        if (double.TryParse(raw_query, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out m_const_double))
         {
             m_query_type = QueryType.Double;
         }
