@@ -211,6 +211,10 @@ public class FunctionalTest
             else if (op == OperatorType.Invalid)
             {
                 op = extract_operator(raw, out raw);
+                if (op == OperatorType.Invalid)
+                {
+                    return null;
+                }
             }
             else
             {
