@@ -1420,7 +1420,13 @@ public class HabitatManager : ManagerSingleton<HabitatManager> {
             s_extra_times.Clear();
 
             // Check baby event timestamps.
-            var baby_profit_time_end = Main.CurrentTime + get_baby_seconds_remaining(habitat_type);
+            var baby_profit_time_end = 0d;
+            foreach (var baby_animal in animals) {
+                if (baby_animal == null) { continue; }
+                if (baby_animal.TimeBabyProfitEnds < current_time && baby_animal.TimeBabyProfitEnds > profit_info.PreviousTickTime) {
+                    baby_profit_time_end = Math.Max(baby_profit_time_end, baby_animal.TimeBabyProfitEnds);
+                }
+            }
             // A baby bonus that ran out between the previous tick and now adds a split point, so
             // earnings before the end use the boosted rate and earnings after it do not.
             if (baby_profit_time_end < current_time && baby_profit_time_end > profit_info.PreviousTickTime) {
