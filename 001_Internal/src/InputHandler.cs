@@ -35,6 +35,7 @@ public class InputHandler : ManagerSingleton<InputHandler>
 	{
 	    if (Input.GetMouseButtonDown(0))
 		{
+			WorldPoint = this.get_world_point();
 			return InputState.NewTouch;
 		}
 		else if (Input.GetMouseButtonUp(0))
@@ -84,7 +85,7 @@ public class InputHandler : ManagerSingleton<InputHandler>
 	{
 		if (Input.touchCount == 0)
 		{
-			return Vector3.zero;
+			return Application.isEditor ? Main.Camera.ScreenToWorldPoint(Input.mousePosition) : Vector3.zero;
 		}
 		
 		Touch touch = Input.GetTouch(0);
