@@ -73,14 +73,16 @@ public class MaterialPropertyFloatInterpolationData
       {
         if (target == null)
           yield break;
-        // t is checked before it is updated, so the last value written comes from the frame before
-        // t reached 1. The exact end value may never be set.
+        // t is checked before it is updated, so the last value written in the loop comes from the
+        // frame before t reached 1. The end value is written after the loop.
         target.SetFloat(this.PropertyName, Mathf.Lerp(this.StartValue, this.EndValue, this.Curve.Evaluate(t)));
         time += Time.deltaTime;
         t = time / this.Duration;
       }
       yield return null;
     }
+    if (target != null)
+      target.SetFloat(this.PropertyName, Mathf.Lerp(this.StartValue, this.EndValue, this.Curve.Evaluate(1.0f)));
     yield break;
   }
 }
