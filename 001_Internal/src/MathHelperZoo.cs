@@ -120,7 +120,7 @@ public static class MathHelperZoo
 
 	public static double floor_to_multiple( double value, int multiple )
 	{
-		var ceiling = Math.Ceiling( value );
+		var ceiling = Math.Floor( value );
 		if( multiple == 0 )
 			return ceiling;
 
