@@ -56,10 +56,10 @@ public class MeshEffectFlicker : CoroutineBehaviour
             // bring the colour nearer the target.
             float t = Random.Range(m_dt_min, m_dt_max);
 
-            // The easing loop ends as soon as any one channel comes within TOLERANCE of its
+            // The easing loop ends once every channel is within TOLERANCE of its
             // target.
-            while (Mathf.Abs(target_r - m_material.color.r) > TOLERANCE &&
-                Mathf.Abs(target_g - m_material.color.g) > TOLERANCE && 
+            while (Mathf.Abs(target_r - m_material.color.r) > TOLERANCE ||
+                Mathf.Abs(target_g - m_material.color.g) > TOLERANCE ||
                 Mathf.Abs(target_b - m_material.color.b) > TOLERANCE)
             {
                 yield return null;
