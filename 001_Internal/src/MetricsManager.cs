@@ -541,6 +541,8 @@ public class MetricsManager : ManagerSingleton<MetricsManager>
 		CandyManager.on_candy_sold_event                += on_candy_sold_listener;
 		CandyManager.on_quick_buy_selected_level_changed_event  += on_quick_buy_selected_level_changed_listener;
 		Currency.on_currency_added_event                += on_currency_added_listener;
+		Currency.on_currency_perk_changed_event         += on_currency_changed_listener;
+		Currency.on_currency_premium_changed_event      += on_currency_changed_listener;
 		DailyGiftManager.on_daily_gift_collected_event  += on_daily_gift_collected_listener;
 		Egg.on_egg_accelerated_event                    += on_egg_accelerated_listener;
 		Egg.on_egg_habitat_changed_event                += on_egg_habitat_changed_listener;
@@ -638,6 +640,8 @@ public class MetricsManager : ManagerSingleton<MetricsManager>
 		CandyManager.on_candy_sold_event                -= on_candy_sold_listener;
 		CandyManager.on_quick_buy_selected_level_changed_event -= on_quick_buy_selected_level_changed_listener;
 		Currency.on_currency_added_event                -= on_currency_added_listener;
+		Currency.on_currency_perk_changed_event         -= on_currency_changed_listener;
+		Currency.on_currency_premium_changed_event      -= on_currency_changed_listener;
 		DailyGiftManager.on_daily_gift_collected_event  -= on_daily_gift_collected_listener;
 		Egg.on_egg_accelerated_event                    -= on_egg_accelerated_listener;
 		Egg.on_egg_habitat_changed_event                -= on_egg_habitat_changed_listener;
