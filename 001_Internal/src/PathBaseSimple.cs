@@ -68,7 +68,7 @@ public class PathBaseSimple
         // Progress is clamped to 0..1. A duration of 0 gives a NaN or infinite ratio here.
         this.RawT = Mathf.Clamp01(this.m_current_time / this.m_duration);
 
-        // While pinging, the path runs backwards, but m_current_time keeps growing.
+        // While pinging, the path runs backwards, and m_current_time restarts from 0 on each leg.
         if (this.m_is_pinging)
         {
             this.RawT = 1f - this.RawT;
@@ -224,10 +224,11 @@ public class PathBaseSimple
         {
             if (this.m_current_time >= this.m_duration)
             {
-                this.m_is_pinging = true;
-                this.evaluate(1f);
+                this.m_is_pinging = !this.m_is_pinging;
+                this.m_current_time = 0f;
+                this.evaluate(this.m_is_pinging ? 1f : 0f);
             }
-            else if (this.m_current_time <= 0f)
+            else if (this.m_current_time < 0f)
             {
                 this.m_is_pinging = false;
                 this.evaluate(0f);
