@@ -54,7 +54,7 @@ public class PopupEggDonate : PopupConfirmation
 		// Description
 		string description = Localization.Get("DESCRIPTION_EGG_DONATE");
 		// Title
-		string title = Egg.DisplayName;
+		string title = Egg != null ? Egg.DisplayName : string.Empty;
 
 		base.show(title, description, on_continue, args);
 	}
