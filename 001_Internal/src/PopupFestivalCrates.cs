@@ -98,7 +98,7 @@ public class PopupFestivalCrates : PopupProducts
 		NGUITools.SetActive(m_display_multi, ProductFestivalVideo.IsAnyAvailable);
 		// Single displays are shown only when no multi display is active, making the two mutually
 		// exclusive.
-		NGUITools.SetActive(m_display_single, ZooHelper.is_any_active(m_display_multi, false));
+		NGUITools.SetActive(m_display_single, !ZooHelper.is_any_active(m_display_multi, false));
 
 		// Timers
 		start_timer(m_label_timer_festival);
