@@ -237,6 +237,7 @@ public class PopupNotEnoughCurrencyPremium : PopupBase
         }
         else
         {
+            invoke_show(null, null, null, args);
         }
     }
 
@@ -472,7 +473,6 @@ public class PopupNotEnoughCurrencyPremium : PopupBase
             && IncentivizeManager.IsVideoAvailable
             && get_variant_count(LineageManager.ActiveLineageType, variant) < VARIANT_LIMIT;
         
-        is_under_limit = false;
 
         switch (variant)
         {
