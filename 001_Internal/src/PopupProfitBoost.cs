@@ -318,7 +318,7 @@ public class PopupProfitBoost : PopupBase
         if (label == m_label_timer_reset)
         {
             // The reset timer only shows when no additions remain for the active lineage.
-            NGUITools.SetActive(m_label_timer_reset, seconds <= 0 && ProfitBoostManager.get_num_additions_remaining(LineageManager.ActiveLineageType) == 0);
+            NGUITools.SetActive(m_label_timer_reset, seconds > 0 && ProfitBoostManager.get_num_additions_remaining(LineageManager.ActiveLineageType) == 0);
         }
     }
     protected override void on_timer_complete(UILabel label)
