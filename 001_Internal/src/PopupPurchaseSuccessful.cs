@@ -61,7 +61,7 @@ public class PopupPurchaseSuccessful : PopupBase
         base.on_wait_for_show_tweens_complete();
 
         // If both pack widgets hold a product, the 03 widget wins because its check runs last. If
-        // the 03 widget is present but empty, the 02 result is cleared.
+        // the 03 widget is present but empty, the 02 result is kept.
         var widget_pack = (WidgetProductPack)null;
 
         if (m_widget_pack_02 != null)
@@ -73,7 +73,7 @@ public class PopupPurchaseSuccessful : PopupBase
         if (m_widget_pack_03 != null)
         {
             m_widget_pack_03.refresh();
-            widget_pack = m_widget_pack_03.Product != null ? m_widget_pack_03 : null;
+            widget_pack = m_widget_pack_03.Product != null ? m_widget_pack_03 : widget_pack;
         }
 
         // The first fly-off starts one step after the show tweens end. Each later group starts one
@@ -162,8 +162,15 @@ public class PopupPurchaseSuccessful : PopupBase
             // other count leaves both empty.
             var num_items = pack.NumItems;
 
-            m_widget_pack_02.populate(num_items == 1 ? m_product_iap : null);
-            m_widget_pack_03.populate(num_items == 2 ? m_product_iap : null);
+            if (m_widget_pack_02 != null)
+            {
+                m_widget_pack_02.populate(num_items == 1 ? m_product_iap : null);
+            }
+
+            if (m_widget_pack_03 != null)
+            {
+                m_widget_pack_03.populate(num_items == 2 ? m_product_iap : null);
+            }
         }
 
         base.show(args);
