@@ -37,7 +37,8 @@ public class PopupVideoIncent : PopupBase
 		}
 		PopupManager.show<PopupVideoIncent>(new object[]
 		{
-			source
+			source,
+			Pending
 		});
 		Pending = null;
 		return true;
@@ -85,6 +86,17 @@ public class PopupVideoIncent : PopupBase
 		m_incent_successful = true;
 		Pending = m_incent;
 		return true;
+	}
+
+	/// <summary>
+	/// The popup is dismissed while the video plays, which clears the offer; it is kept so that
+	/// on_incent_complete can leave it in Pending.
+	/// </summary>
+	public override void on_watch_video_click()
+	{
+		CurrencyDelta incent = m_incent;
+		base.on_watch_video_click();
+		m_incent = incent;
 	}
 
 	public void on_claim_click()
@@ -140,6 +152,7 @@ public class PopupVideoIncent : PopupBase
 		if (currency_delta != null && EnumHelper.is_currency_premium(currency_delta.CurrencyType))
 		{
 			m_incent = currency_delta;
+			m_incent_successful = currency_delta == Pending;
 		}
 		base.show(args);
 	}
