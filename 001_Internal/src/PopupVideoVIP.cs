@@ -99,6 +99,7 @@ public class PopupVideoVIP : PopupBase
 	public void on_claim_click()
 	{
 		m_incent_reward.claim();
+		Pending = null;
 		disable_input(this);
 		// The flyoff amount is truncated to int. The dismissal waits for the flyoff duration so
 		// the animation finishes first.
