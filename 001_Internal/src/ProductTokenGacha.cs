@@ -49,7 +49,7 @@ public class ProductTokenGacha : ProductStandardCurrency
 	{
 		base.localize_strings();
 		string text = null;
-		// Only bronze and silver tokens have a name key; any other currency formats with a null
+		// Only bronze, silver and gold tokens have a name key; any other currency formats with a null
 		// key.
 		switch (base.CurrencyType)
 		{
@@ -58,6 +58,9 @@ public class ProductTokenGacha : ProductStandardCurrency
 			break;
 		case CurrencyType.TokenGachaSilver:
 			text = "DISPLAY_NAME_PRODUCT_TOKEN_GACHA_SILVER";
+			break;
+		case CurrencyType.TokenGachaGold:
+			text = "DISPLAY_NAME_PRODUCT_TOKEN_GACHA_GOLD";
 			break;
 		}
 		m_display_name_localized = Localization.Format(text, new object[1] { Amount });
