@@ -159,6 +159,8 @@ public class ProfitBoostManager : ManagerSingleton<ProfitBoostManager>
 		EnumHelper.pad_missing_enums< LineageType >( SAVE_KEY_NUM_PURCHASES,      "NULL", false );
 		EnumHelper.pad_missing_enums< LineageType >( SAVE_KEY_NUM_TOKENS,         "NULL", false );
 		EnumHelper.pad_missing_enums< LineageType >( SAVE_KEY_NUM_VIDEOS,         "NULL", false );
+		EnumHelper.pad_missing_enums< LineageType >( SAVE_KEY_UPGRADE_LEVEL_DURATION, "NULL", false );
+		EnumHelper.pad_missing_enums< LineageType >( SAVE_KEY_UPGRADE_LEVEL_MULTIPLIER, "NULL", false );
 
 		// This starts at 1, skipping the first entry of LINEAGE_TYPE.
 		for ( int i = 1; i < EnumList.LINEAGE_TYPE.Length; ++i )
@@ -641,9 +643,9 @@ public class ProfitBoostManager : ManagerSingleton<ProfitBoostManager>
 		var result = MULTIPLIER_BASE + ( level * UPGRADE_MULTIPLIER_INCREMENT );
 
 		// The bonus multiplies the upgraded multiplier instead of replacing it. It applies only
-		// when the bonus value exceeds the upgraded multiplier and the lineage's bonus is
-		// Available or Active. Example: level 0 gives 2.0, and a bonus of 3 gives 6.0.
-		if ( include_bonus && ProfitBoostBonus != null && ProfitBoostBonus.Value > result )
+		// when the lineage's bonus is Available or Active. Example: level 0 gives 2.0, and a
+		// bonus of 3 gives 6.0.
+		if ( include_bonus && ProfitBoostBonus != null )
 		{
 			var state = get_bonus_state( lineage_type );
 
@@ -701,8 +703,7 @@ public class ProfitBoostManager : ManagerSingleton<ProfitBoostManager>
 			selection = WeightedObjectHelper.get_random_weighted_entry( s_bonuses );
 		}
 
-		// A bonus that does not exceed the base multiplier would never change
-		// get_multiplier_by_level, so it is not offered.
+		// A bonus that does not exceed the base multiplier is not offered.
 		if ( selection == null || selection.Value <= MULTIPLIER_BASE )
 		{
 			return;
