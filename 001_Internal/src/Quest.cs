@@ -26,7 +26,7 @@ public class Quest : ISortable
 
     private QuestDefinition     m_definition;
     private CurrencyDelta       m_quest_points;
-    private RewardCurrency      m_reward;
+    private RewardBase          m_reward;
     private string              m_description;
     private string              m_save_key_completion_type;
     private string              m_save_key_goal;
@@ -219,7 +219,7 @@ public class Quest : ISortable
             {
                 var reward_override = m_definition.RewardOverride;
 
-                m_reward = (reward_override.IsValid ? reward_override.build(RewardSource.Quest, false) : QuestManager.get_reward(this)) as RewardCurrency;
+                m_reward = reward_override.IsValid ? reward_override.build(RewardSource.Quest, false) : QuestManager.get_reward(this);
 
                 RewardID = m_reward != null ? m_reward.UniqueID : string.Empty;
             }
@@ -348,6 +348,8 @@ public class Quest : ISortable
             case QuestType.TournamentEnroll:                        cache_values_tournament_enroll();                       break;
             case QuestType.UpgradeAnimal:                           cache_values_upgrade_animal();                          break;
         }
+
+        ProgressInitial = Progress;
 
         // Runs after the type-specific caching, so a shorter video or tournament deadline set
         // there still wins through the TimeExpires setter.
