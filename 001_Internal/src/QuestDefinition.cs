@@ -242,7 +242,7 @@ public class QuestDefinition: DefinitionBase, IWeightedObject
     {
         if(m_animal_type != AnimalType.Invalid)
         {
-            if(Statistics.is_acquired(m_animal_type))
+            if(!Statistics.is_acquired(m_animal_type))
                 return false;
         }
 
