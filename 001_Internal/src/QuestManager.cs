@@ -1360,6 +1360,11 @@ public class QuestManager : ManagerSingleton<QuestManager>
 
 			if(quest.IsExpired && quest.Progress < quest.Goal)
 			{
+				if(quest.IsRare)
+				{
+					set_time_available_rare();
+				}
+
 				continue;
 			}
 
