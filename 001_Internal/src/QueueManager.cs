@@ -55,6 +55,13 @@ public class QueueManager : ManagerSingleton<QueueManager>
             if (queued_egg.Definition != null) s_queue_egg.AddLast(queued_egg);
         }
 
+        foreach (QueuedCandy candy in s_queue_candy) candy.cache_values();
+        int candy_index = 0;
+        foreach (QueuedCandy candy in s_queue_candy) candy.set_priority(candy_index++);
+        foreach (QueuedEgg egg in s_queue_egg) egg.cache_values();
+        int egg_index = 0;
+        foreach (QueuedEgg egg in s_queue_egg) egg.set_priority(egg_index++);
+
         NumCandy = s_queue_candy.Count;
         NumEgg = s_queue_egg.Count;
         // Set only after every candy slot has been built, so each one got its chance to copy its
