@@ -433,9 +433,8 @@ public class ResourceManager : ManagerSingleton<ResourceManager>
             return null;
         }
 
-        // The entry stays in the dictionary with a null value after completion, so the next call
-        // neither starts a new load nor returns the asset again.
-        s_requests[resource_id.FilePath] = null;
+        // The entry is removed after completion, so the next call starts a new load.
+        s_requests.Remove(resource_id.FilePath);
         return request.asset as T;
     }
 
@@ -458,9 +457,9 @@ public class ResourceManager : ManagerSingleton<ResourceManager>
         string assetName = path + resource_id.FileExtension;
         if (resource_id.IsLoadedAsync)
         {
-            // The async path uses Resources.LoadAsync on the bundle asset name, not the bundle
-            // that was just fetched.
-            local = load_async<T>(resource_id, assetName);
+            // The async path also loads from the bundle that was just fetched, since Resources
+            // cannot find bundle assets.
+            local = assetBundle.LoadAsset<T>(assetName);
         }
         else
         {
