@@ -50,8 +50,14 @@ public class RewardAnimal : RewardBase
 
     public RewardAnimal build(AnimalType animal_type, RewardSource source)
     {
+        AnimalType previous_type = m_animal_type;
+        AnimalDefinition previous_definition = m_animal_definition;
         m_animal_type = animal_type;
-        return build(source) as RewardAnimal;
+        m_animal_definition = null;
+        RewardAnimal reward = build(source) as RewardAnimal;
+        m_animal_type = previous_type;
+        m_animal_definition = previous_definition;
+        return reward;
     }
 
     public RewardAnimal build(AnimalDefinition definition, RewardSource source)
@@ -77,6 +83,7 @@ public class RewardAnimal : RewardBase
     public override bool claim()
     {
         if (IsClaimed) return false;
+        if (!IsBuilt) return false;
         if (Definition == null) return false;
         AnimalManager.create_animal(Definition, IsFancy, EnumHelper.get_animal_source(RewardSource));
         return base.claim();
@@ -96,9 +103,9 @@ public class RewardAnimal : RewardBase
     {
         // Only an unset tier is taken from rarity: rarity 1 is Bronze, 2 and 3 are Silver, 4 and 5
         // are Gold; the base then turns anything else into Bronze.
-        if (m_tier_type == TierType.Invalid && m_animal_definition != null)
+        if (m_tier_type == TierType.Invalid && Definition != null)
         {
-            switch (m_animal_definition.Rarity)
+            switch (Definition.Rarity)
             {
                 case Rarity._01: m_tier_type = TierType.Bronze; break;
                 case Rarity._02: m_tier_type = TierType.Silver; break;
