@@ -46,9 +46,10 @@ public class RewardEgg : RewardBase
         if (this.IsClaimed)
             return false;
 
-        // One egg box is created per claim whatever the amount; the base claim then records the
+        // One egg box is created per egg in the amount (at least one); the base claim then records the
         // claim state.
-        BoardManager.create_egg_box(Definition, EggSource.Reward);
+        for (int i = 0; i < Mathf.Max(1, m_amount); i++)
+            BoardManager.create_egg_box(Definition, EggSource.Reward);
 
         return base.claim();
     }
