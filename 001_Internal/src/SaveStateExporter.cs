@@ -160,7 +160,7 @@ public static class SaveStateExporter
 
 	public static bool load_from_data(byte[] data, ref Dictionary<string,int> int_dictionary, ref Dictionary<string,float> float_dictionary, ref Dictionary<string,double> double_dictionary, ref Dictionary<string,string> string_dictionary)
 	{
-		if (!decrypt_data_in_place(data)) {
+		if (IsEncryptionEnabled && !decrypt_data_in_place(data)) {
 			return false;
 		}
 		
@@ -233,6 +233,7 @@ public static class SaveStateExporter
 		}
 		catch (Exception)
 		{
+			final_data = null;
 		}
 		
 		if (file_writer == null) {
@@ -437,7 +438,7 @@ public static class SaveStateExporter
 		int num_keys = BitConverter.ToInt32(raw_save_data, save_data_byte_index);
 
 		// Check for the end of the valid data in the buffer. 
-		if (num_keys < 0 || num_keys > (raw_save_data.Length / FILE_HEADER_SIZE)) {
+		if (num_keys < 0 || num_keys > (raw_save_data.Length / (sizeof(Int32) + get_size_of_type<T>()))) {
 			return;
 		}
 		
@@ -521,7 +522,7 @@ public static class SaveStateExporter
 	private static byte[] serialize_dictionary<T>(Dictionary<string,T> dictionary)
 	{
 		if (dictionary == null) {
-			return new byte[0];
+			return BitConverter.GetBytes(0);
 		}
 		
 		byte[] data = null;
@@ -579,7 +580,7 @@ public static class SaveStateExporter
 	private static byte[] serialize_string_dictionary(Dictionary<string,string> dictionary)
 	{
 		if (dictionary == null) {
-			return new byte[0];
+			return BitConverter.GetBytes(0);
 		}
 
 		byte[] data = null;
