@@ -349,9 +349,9 @@ public class ScreenAnimalCollection : ScreenScrollable
             wait_to_send_search_event();
         }
 
-        // Only the sort type is applied here. AnimalSortAscending is never read while building, so
-        // toggling it does not reverse the order. Birthday, InHabitat, IsFavorite, Level, Profit
-        // and Rarity compare y to x, so they list high values first.
+        // The sort type is applied here, then the order is reversed when AnimalSortAscending is
+        // false. Birthday, InHabitat, IsFavorite, Level, Profit and Rarity compare y to x, so they
+        // list high values first.
         switch (AnimalSortType)
         {
             case AnimalSortType.AnimalCategory:
@@ -399,6 +399,12 @@ public class ScreenAnimalCollection : ScreenScrollable
             case AnimalSortType.Rarity:
                 m_definitions.Sort((x,y) => y.Rarity.CompareTo(x.Rarity));
                 break;
+        }
+
+        if (!AnimalSortAscending)
+        {
+            m_animals.Reverse();
+            m_definitions.Reverse();
         }
 
         int index = 0;
@@ -685,6 +691,13 @@ public class ScreenAnimalCollection : ScreenScrollable
         if (m_is_animal_donated)
         {
             toggle_donate_mode(false);
+            if (IsDonateMode)
+            {
+                m_animals_to_donate.Clear();
+                m_is_animal_donated = false;
+                m_scrollable_base.rebuild(build_data());
+                refresh_buttons();
+            }
         }
     }
     /// <summary>
