@@ -154,7 +154,7 @@ public class ScreenAnimalLevelUp : ScreenBase
 		m_widget_animal_level.populate(Animal);
 
 		// The loop waits only while the widget is loading and has no model yet; if loading ends
-		// without a model, the Celebrate call below has no object to act on.
+		// without a model, the Celebrate call below is skipped.
 		while (m_widget_animal_info.IsLoading && m_widget_animal_info.WorldObjectAnimal == null)
 		{
 			yield return null;
@@ -171,7 +171,10 @@ public class ScreenAnimalLevelUp : ScreenBase
 		NGUITools.SetActive(m_display_max, m_animal_level_data.IsNewMax);
 		NGUITools.SetActive(m_widget_animal_info, true);
 		m_widget_animal_level.show_level_delta(m_animal_level_data.LevelPrevious, m_animal_level_data.LevelNew, false);
-		m_widget_animal_info.WorldObjectAnimal.play_animation(AnimationType.Celebrate);
+		if (m_widget_animal_info.WorldObjectAnimal != null)
+		{
+			m_widget_animal_info.WorldObjectAnimal.play_animation(AnimationType.Celebrate);
+		}
 
 		// Display new candy if unlocked with animal level up rewards.
 		CandyDefinition candy_definition = CandyManager.DefinitionMaxUnlocked;
