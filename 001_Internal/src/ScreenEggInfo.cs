@@ -43,7 +43,6 @@ public class ScreenEggInfo : ScreenBase
     if (args.Length > 1)
     {
       invoke_show(ZooHelper.get<Egg>(args), 
-                  ZooHelper.get<ProductEggHybrid>(args),
                   args);
     }
   }
