@@ -699,6 +699,7 @@ public class ScreenManager : ManagerSingleton< ScreenManager >
             // Return if back is disabled
             if ( !screen.navigate_backwards() )
             {
+                s_coroutine_go_back = null;
                 yield break;
             }
 
