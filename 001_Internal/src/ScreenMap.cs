@@ -1354,9 +1354,8 @@ public class ScreenMap : ScreenScrollable
             }
             else if (visibile == HabitatType.ComingSoon || visibile == HabitatType.PortalToXYZ)
             {
-                // The end index is the length of habitats_available, not of habitat_types, so it
-                // compares against habitat_types indices only while the lists are the same size.
-                index_visible = habitats_available.Length;
+                // The end index is the length of habitat_types, so it is past every habitat index.
+                index_visible = habitat_types.Length;
             }
 
             // Do not display the arrow to the visible habitat that already has an egg, as it will be redundant
