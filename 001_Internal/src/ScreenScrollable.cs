@@ -81,9 +81,14 @@ public abstract class ScreenScrollable : ScreenBase {
 
     // A snap target from the subclass wins over the remembered item. If it is not in the new data,
     // index_of gives the index used below.
-    closest_data = get_snap_to_data();
-    if (closest_data != null) {
-      data_index = m_scrollable_base.Data.index_of(closest_data);
+    ISortable snap_target = get_snap_to_data();
+    if (snap_target != null) {
+      data_index = m_scrollable_base.Data.index_of(snap_target);
+    } else if (closest_data != null) {
+      int new_index = m_scrollable_base.Data.index_of(closest_data);
+      if (new_index >= 0) {
+        data_index = new_index;
+      }
     }
     // When the remembered item is gone after a rebuild, the old index is reused. An index of -1 or
     // one past the end falls back to value_or_default.
