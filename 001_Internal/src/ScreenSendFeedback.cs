@@ -409,7 +409,7 @@ public class ScreenSendFeedback : ScreenBase
 		string email = ABVariables.FEEDBACK_RECIPIENT_EMAIL.Value;
 		// A single-word subject ending in the studio domain is used as the recipient; the
 		// developer button relies on this.
-		if (!subject.Contains(" ") && subject.ToLower().EndsWith("@studio.example"))
+		if (!subject.Contains(" ") && !subject.Contains(",") && subject.ToLower().EndsWith("@studio.example"))
 		{
 			email = subject;
 		}
