@@ -46,14 +46,17 @@ public class StateTimer
 	}
 
 	/// <summary>
-	/// Forces the finished state and passes skip through, so a caller can use it inside a
+	/// Forces the finished state when skip is true and passes skip through, so a caller can use it inside a
 	/// condition.
 	/// </summary>
 	public bool process_skip(bool skip)
 	{
-		this.TimeElapsed = this.Duration;
-		this.TimeRemaining = 0f;
-		this.t = 1f;
+		if (skip)
+		{
+			this.TimeElapsed = this.Duration;
+			this.TimeRemaining = 0f;
+			this.t = 1f;
+		}
 		return skip;
 	}
 
