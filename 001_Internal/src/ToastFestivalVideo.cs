@@ -115,6 +115,12 @@ public class ToastFestivalVideo : ToastBase
 			}
 		}
 
+		// Check if the next reward is available yet
+		if (Main.CurrentTime < TimeAvailable)
+		{
+			return false;
+		}
+
 		// Check for null reward
 		if (m_reward == null)
 		{
