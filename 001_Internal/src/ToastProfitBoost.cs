@@ -102,6 +102,7 @@ public class ToastProfitBoost : ToastBase
 
 		// Booster
 		var warn = ProfitBoostManager.is_expiring(LineageManager.ActiveLineageType);
+		m_seconds_timer = ProfitBoostManager.get_seconds_remaining(LineageManager.ActiveLineageType);
 
 		NGUITools.SetActive(m_display_warning, warn);
 		NGUITools.SetActive(m_display_active, m_seconds_timer > 0);
