@@ -95,6 +95,12 @@ public class Toaster : UIBase
          return;
       }
 
+      if (m_wait_for_background != null)
+      {
+         StopCoroutine(m_wait_for_background);
+         m_wait_for_background = null;
+      }
+
       NGUITools.SetActive(m_faded_background, true);
       m_tween_alpha_background.ResetToBeginning();
       m_tween_alpha_background.PlayForward();
