@@ -36,7 +36,7 @@ public class TournamentContestant : ISortable
         // The sort key packs the decimal exponent and the first four digits of the mantissa.
         string exponent_string = profit_per_second.ToString("e4");
         float leader = float.Parse(exponent_string.Substring(0, exponent_string.IndexOf("e")));
-        int exponent = int.Parse(exponent_string.Substring(exponent_string.IndexOf("+")+1));
+        int exponent = int.Parse(exponent_string.Substring(exponent_string.IndexOf("e")+1));
         // Example: 12345.6 formats as 1.2346e+004, so leader 1.2346 and exponent 4 give 4 * 10000
         // + 1234 = 41234.
         SortWeight = exponent * 10000 + Mathf.FloorToInt(leader * 1000);
