@@ -75,6 +75,7 @@ public class TournamentReward : DefinitionBase
 
 			if(rewarded_animal.Definition != null)
 			{
+				m_animals[i] = rewarded_animal;
 				continue;
 			}
 
