@@ -62,11 +62,13 @@ public class TutorialAnimalGacha_00 : TutorialInteractionHighlight {
         if (ScreenPlayerLevelUp.IsPending) return;
         if (TutorialManager.is_ui_busy()) return;
         if (!ScreenMap.IsMapIdle) return;
-        // Players who have spun before have their chain skipped, but this step is still shown
-        // afterwards.
-        if (Statistics.get_num_gacha_spins() > 0) TutorialManager.skip_tutorial_chain<TutorialAnimalGacha_00>();
         ScreenBase.on_screen_dismiss_event -= on_screen_dismiss_listener;
         TutorialManager.on_tutorial_heartbeat_event -= on_tutorial_heartbeat_listener;
+        // Players who have spun before have their chain skipped, and this step is not shown.
+        if (Statistics.get_num_gacha_spins() > 0) {
+            TutorialManager.skip_tutorial_chain<TutorialAnimalGacha_00>();
+            return;
+        }
         TutorialManager.show<TutorialAnimalGacha_00>();
     }
 }
