@@ -64,7 +64,7 @@ public class TutorialPerks_00 : TutorialInteractionHighlight
         {
             return;
         }
-        // A player who already has an Earth perk active skips the chain, but this step is still
+        // A player who already has an Earth perk active skips the chain, and this step is not
         // shown below.
         if (PerkManager.get_num_perks_active(LineageType.Earth) > 0)
         {
@@ -73,6 +73,9 @@ public class TutorialPerks_00 : TutorialInteractionHighlight
         // Listeners come off before show so a later heartbeat cannot show this step a second time.
         ScreenBase.on_screen_dismiss_event -= new Action<ScreenBase>(TutorialPerks_00.on_screen_dismiss_listener);
         TutorialManager.on_tutorial_heartbeat_event -= new Action(TutorialPerks_00.on_tutorial_heartbeat_listener);
-        TutorialManager.show<TutorialPerks_00>();
+        if (PerkManager.get_num_perks_active(LineageType.Earth) == 0)
+        {
+            TutorialManager.show<TutorialPerks_00>();
+        }
     }
 }
