@@ -180,13 +180,14 @@ public class TutorialTapjoy_01 : TutorialBase
 	}
 	
 	/// <summary>
-	/// This listener never unsubscribes. If no video is available, the step is skipped before show.
+	/// This listener never unsubscribes. If no video is available, the step is skipped instead of shown.
 	/// </summary>
 	private static void unsubscribe_and_show()
 	{
 		if (!IncentivizeManager.IsVideoAvailable)
 		{
 			TutorialManager.skip<TutorialTapjoy_01>();
+			return;
 		}
 		
 		TutorialManager.show<TutorialTapjoy_01>();
