@@ -47,7 +47,7 @@ public class UIButtonHold : UIButton
 
 		// UIButton.current is set while this class runs delegates, so a press that arrives during
 		// another button's delegates is ignored.
-		if (UIButton.current != null || !this.isEnabled)
+		if (UIButton.current != null || (is_pressed && !this.isEnabled))
 		{
 			return;
 		}
@@ -97,7 +97,7 @@ public class UIButtonHold : UIButton
 
 	/// <summary>
 	/// A button disabled mid-press still fires release, so listeners paired with press are not left
-	/// hanging. Unity stops coroutines on disable, which is why the handle is only cleared here.
+	/// hanging. Unity does not stop coroutines when only the component is disabled, so the pending hold is stopped here.
 	/// </summary>
 	protected override void OnDisable()
 	{
@@ -108,6 +108,10 @@ public class UIButtonHold : UIButton
 
 		m_has_dragged_out = false;
 		m_has_been_pressed = false;
+		if (m_coroutine_hold != null)
+		{
+			StopCoroutine(m_coroutine_hold);
+		}
 		m_coroutine_hold = null;
 
 		base.OnDisable();
