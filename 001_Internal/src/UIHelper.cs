@@ -1048,14 +1048,13 @@ public static class UIHelper
         {
             var animation = animations[i];
 
-            if (animation == null)
+            if (animation == null || animation.clip == null)
                 continue;
 
             NGUITools.SetActive(animation, true);
             animation.enabled = true;
             animation.Play();
-            // Unlike the single-animation overload, a non-null animation with no clip reaches
-            // clip.length here.
+            // As in the single-animation overload, an animation with no clip is skipped above.
             total_animation_time = Mathf.Max(total_animation_time, animation.clip.length);
         }
 
@@ -2229,10 +2228,12 @@ public static class UIHelper
             // anything else
             else
             {
+                // The current state is saved before forcing the button off, unless an earlier
+                // disable already saved it, so a later enable can restore it. disable_requests is
+                // kept by reference, not copied.
+                if (!widget.WasAvailable.HasValue || widget.DisableRequests == null)
+                    widget.WasAvailable = widget.IsAvailable;
                 widget.DisableRequests = disable_requests;
-                // The current state is saved before forcing the button off, so a later enable can
-                // restore it. disable_requests is kept by reference, not copied.
-                widget.WasAvailable = widget.IsAvailable;
                 widget.IsAvailable = false;
             }
         }
@@ -2276,9 +2277,11 @@ public static class UIHelper
             // anything else
             else
             {
+                // The prior availability is recorded before the widget is forced off, unless an
+                // earlier disable already recorded it.
+                if (!widget.WasAvailable.HasValue || widget.DisableRequests == null)
+                    widget.WasAvailable = widget.IsAvailable;
                 widget.DisableRequests = disable_requests;
-                // The prior availability is recorded before the widget is forced off.
-                widget.WasAvailable = widget.IsAvailable;
                 widget.IsAvailable = false;
             }
         }
