@@ -476,11 +476,11 @@ public class UIScrollableBase : ValidationBehavior, IGameObjectRename
             // Data index of the top row, looked up in the old array before m_data is replaced.
             int index = Array.IndexOf(m_data, m_widgets[ 0 ].Data);
             // The shorter array would leave rows past its end; the list is pulled back one cell
-            // for each removed item. For example, 20 items shrinking to 17 moves back 3 cells and
-            // subtracts 3 from index.
+            // for each row that would fall past the end. For example, with the last row showing
+            // item 19, 20 items shrinking to 17 moves back 3 cells and subtracts 3 from index.
             if ((index + m_num_widgets) > data.Length)
             {
-                int start_att_y = m_data.Length - data.Length;
+                int start_att_y = (index + m_num_widgets) - data.Length;
                 index -= start_att_y;
 
                 int dir_scan = m_scroll_view.contentPivot == UIWidget.Pivot.Top ? -1 : 1;
