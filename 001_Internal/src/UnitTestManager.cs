@@ -529,6 +529,7 @@ public class UnitTestManager : ManagerSingleton<UnitTestManager>
                 {
                     s_target_test = test;
                     TargetTestName = string.Empty;
+                    TargetTypeName = string.Empty;
                 }
             }
         }
@@ -633,11 +634,14 @@ public class UnitTestManager : ManagerSingleton<UnitTestManager>
 
         NumTestsFailed++;
 
-        // The last failure wins, and after this s_target_test also limits the rest of the current
-        // run.
+        // The last failure wins. In the editor s_target_test is also set for the rest of the
+        // current run.
         TargetTestName = test.Name;
         TargetTypeName = CurrentTypeName;
-        s_target_test = test;
+        if (Application.isEditor)
+        {
+            s_target_test = test;
+        }
     }
 
     /// <summary>
