@@ -12,6 +12,7 @@ public class VisualEffectTimeScaled : VisualEffect
     public override bool on_spawned(float duration_override = -1)
     {
         m_current_time = 0;
+        m_time_scale = 1;
 
         var max_duration = 0f;
         var max_delay = 0f;
@@ -54,6 +55,8 @@ public class VisualEffectTimeScaled : VisualEffect
         for (int i = 0; i < m_particle_systems.Length; i++)
         {
             var particle_system = m_particle_systems[i];
+            if (particle_system == null)
+                continue;
 
             // Systems already past their own end are left as they are.
             if (particle_system.time < particle_system.main.duration + particle_system.main.startDelay.constant + particle_system.main.startLifetime.constant)
