@@ -168,6 +168,7 @@ public class VisualEffectsManager : ManagerSingleton<VisualEffectsManager>
         var visual_effect = ResourceManager.create<VisualEffect>(resouce_id, Data.m_temp_object_container);
         if (visual_effect == null)
             return null;
+        s_pending_visual_effects.Remove(visual_effect);
         // The effect is activated before on_spawned, because time-scaled effects skip particle
         // systems that are inactive in the hierarchy.
         visual_effect.gameObject.SetActive(true);
