@@ -254,6 +254,9 @@ public class WidgetBase : ResourceBase {
 
 	protected virtual void on_show_start() {
 		NGUITools.SetActive(this, true);
+		if (gameObject.activeInHierarchy) {
+			add_listeners();
+		}
 		stop_tweens();
 
 		if (!gameObject.activeInHierarchy) {
