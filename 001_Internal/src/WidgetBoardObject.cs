@@ -96,7 +96,7 @@ public class WidgetBoardObject
     {
         float interp = (Time.time - TimeStateChanged) * inverse_duration;
 
-        if (interp >= 1.0f)
+        if (!(interp < 1.0f))
         {
             interp = 1.0f;
             set_state(WidgetBoardObjectState.Resting);
