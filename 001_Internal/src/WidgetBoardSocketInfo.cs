@@ -24,6 +24,8 @@ public class WidgetBoardSocketInfo : WidgetBase
             return;
         }
 
+        NGUITools.SetActive(this, true);
+
         int  amount = reward.Amount;
         bool single = amount == 1;
 
