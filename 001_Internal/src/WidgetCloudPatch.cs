@@ -206,6 +206,7 @@ public class WidgetCloudPatch : WidgetBase {
         UIHelper.set_value(m_label_popup_list_category, m_popup_list_category.value);
         // Changing category invalidates the chosen type, so the type label goes back to the
         // invalid entry before the list is rebuilt.
+        m_popup_list_type.value = EnumCache.ANIMAL_TYPE[AnimalType.Invalid];
         UIHelper.set_value(m_label_popup_list_type, EnumCache.ANIMAL_TYPE[AnimalType.Invalid]);
         populate_animal_type();
         set_display_name_animal();
