@@ -67,6 +67,8 @@ public class WidgetFestivalSubObjective : WidgetBase
             // A claim still running from the previous data is stopped so its reward is not claimed
             // against the new row.
             TimeHelper.stop_coroutine(this, ref m_coroutine_claim);
+            ScreenFestivalObjectives screen = ScreenManager.get<ScreenFestivalObjectives>();
+            if (screen != null) { screen.enable_input(this); }
         }
 
         // Populate
@@ -160,6 +162,7 @@ public class WidgetFestivalSubObjective : WidgetBase
 
         // Let the runtime free the memory
         m_coroutine_claim = null;
+        refresh();
     }
 
     /// <summary>
