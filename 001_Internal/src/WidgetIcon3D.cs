@@ -23,8 +23,8 @@ public class WidgetIcon3D : WidgetBase
 		}
 
 		GameHelper.add_child_to_parent(obj.transform, transform, false);
-		// SetLayer is applied to the object's own layer, so its children take that layer.
-		NGUITools.SetLayer(obj, obj.layer);
+		// SetLayer applies the widget's layer to the object and its children.
+		NGUITools.SetLayer(obj, gameObject.layer);
 
 		// Match renderer sorting orders to prefab hierarchy.
 		SpriteRenderer[] renderers = obj.GetComponentsInChildren<SpriteRenderer>();
