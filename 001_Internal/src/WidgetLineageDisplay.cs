@@ -32,8 +32,8 @@ public class WidgetLineageDisplay : WidgetBase
 		// We refresh Lineage whenever any festival changes state or bundle finishes loading, so skip repopulate.
 		base.show(false);
 
-		// This tests LineageType.Invalid, not the requested lineage_type.
-		if (m_is_hidden_until_unlocked && !LineageManager.is_lineage_unlocked(LineageType.Invalid))
+		// This tests the requested lineage_type.
+		if (m_is_hidden_until_unlocked && !LineageManager.is_lineage_unlocked(lineage_type))
 		{
 			dismiss(false);
 			return;
