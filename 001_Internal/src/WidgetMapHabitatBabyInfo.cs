@@ -15,7 +15,7 @@ public class WidgetMapHabitatBabyInfo : WidgetMap
     /// Leaves HabitatType unset and plays no sound for a null map, a non-habitat payload, an
     /// invalid type or a transition habitat.
     /// </summary>
-    public void populate(WidgetScrollableMap map, Transform anchor)
+    public override void populate(WidgetScrollableMap map, Transform anchor)
     {
         base.populate(map, anchor);
         
