@@ -37,7 +37,7 @@ public class WidgetMapOverlay : WidgetMap
     public override void on_click()
     {
         var animal = HUD.Bottom.BasketAnimal;
-        if(animal == null)
+        if(animal == null || !m_is_unlocked)
         {
             return;
         }
@@ -158,8 +158,8 @@ public class WidgetMapOverlay : WidgetMap
 
     private void on_animal_habitat_changed_listener(Animal animal, HabitatType habitat_type_previous, HabitatType habitat_type_new)
     {
-        // Only animals leaving this habitat update the overlay.
-        if(habitat_type_previous == HabitatType)
+        // Only animals leaving or entering this habitat update the overlay.
+        if(habitat_type_previous == HabitatType || habitat_type_new == HabitatType)
         {
             refresh();
         }
