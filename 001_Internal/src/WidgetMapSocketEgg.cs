@@ -342,8 +342,18 @@ public class WidgetMapSocketEgg : WidgetMapSocket
 	private void remove_all()
 	{
 		remove_widget_egg();
+		remove_widget_egg_assign();
 		remove_world_object_egg();
 		remove_world_object_incubator();
+	}
+
+	private void remove_widget_egg_assign()
+	{
+		if (!(m_widget_map_egg_assign == null))
+		{
+			m_widget_map_egg_assign.return_to_pool(true);
+			m_widget_map_egg_assign = null;
+		}
 	}
 
 	private void remove_widget_egg()
