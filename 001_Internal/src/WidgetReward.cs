@@ -74,8 +74,7 @@ public class WidgetReward : WidgetBase
         populate(m_reward as RewardBoardSocket);
         populate(m_reward as RewardCandy);
         populate(m_reward as RewardCurrency);
-        // Runs last and always turns the perk display off, overriding the currency perk flag set
-        // just before.
+        // Runs last and turns the perk display off unless a currency reward set it just before.
         populate_system(m_system_type);
     }
     
@@ -157,6 +156,9 @@ public class WidgetReward : WidgetBase
         {
             m_widget_system_unlocked[i].populate(system);
         }
-        NGUITools.SetActive(m_display_perk, false);
+        if (!(m_reward is RewardCurrency))
+        {
+            NGUITools.SetActive(m_display_perk, false);
+        }
     }
 }
