@@ -120,8 +120,8 @@ public class WidgetScrollableAnimalRow : WidgetScrollable
             m_widgets_definition[i].refresh();
         }
 
-        // Only the header row, which has no data, shows the overall collection count.
-        if(m_data == null)
+        // Only the header row, which holds neither animals nor definitions, shows the overall collection count.
+        if(m_data != null && !m_data.IsAnimals && !m_data.IsDefinitions)
         {
             UIHelper.set_progress(m_label_animal_count, AnimalManager.NumAnimalTypesAcquired, AnimalManager.NumDefinitions);
         }
