@@ -43,6 +43,8 @@ public class WidgetScrollableCandy : WidgetScrollable
 			return;
 		}
 
+		NGUITools.SetActive(this, true);
+
 		for (int i = 0; i < m_widgets_product.Length; i++)
 		{
 			// Slots past the row's definitions get the default, so a short final row leaves extra
