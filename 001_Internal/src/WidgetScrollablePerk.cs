@@ -70,6 +70,8 @@ public class WidgetScrollablePerk : WidgetScrollable
 			return;
 		}
 
+		NGUITools.SetActive(this, true);
+
 		var definitions = m_data.Definitions;
 		var requirements = new List<PerkDefinition>(2);
 		for (int i = 0; i < m_widgets_perk.Length; ++i)
