@@ -140,6 +140,7 @@ public class WidgetScrollableQuest : WidgetScrollable
         // Any claim or skip from the previous quest is stopped before the widget shows new data.
         TimeHelper.stop_coroutine(this, ref m_coroutine_claim);
         TimeHelper.stop_coroutine(this, ref m_coroutine_complete);
+        if (m_screen_quests != null) { m_screen_quests.enable_input(this); }
 
         if (m_widget_star_rarity != null)
         {
@@ -247,6 +248,7 @@ public class WidgetScrollableQuest : WidgetScrollable
         Quest.claim_rewards();
         m_screen_quests.enable_input(this);
         m_coroutine_claim = null;
+        refresh();
     }
 
     private IEnumerator skip_quest_coroutine()
