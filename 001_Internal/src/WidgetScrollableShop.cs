@@ -57,12 +57,6 @@ public class WidgetScrollableShop : WidgetScrollable
             return;
         }
 
-        // A row with one product is left as it is and children are not populated.
-        if (m_data.Products.Count == 1)
-        {
-            return;
-        }
-
         for (int i = 0; i < m_widgets_shop.Length; ++i)
         {
             // Slots beyond the product count get the default, typically null.
