@@ -55,6 +55,8 @@ public class WidgetScrollableTournamentContestant : WidgetScrollable
             // Reference check on the cast to object skips any overloaded null comparison.
             if ((object)m_contestant.Friend != null)
                 set_facebook_texture();
+            else
+                set_portrait_texture();
             refresh();
         }
     }
