@@ -628,6 +628,7 @@ public class WorldObjectAnimal : WorldObjectBase {
         TimeHelper.stop_coroutine(this, ref m_coroutine_ambient_behavior);
         TimeHelper.stop_coroutine(this, ref m_coroutine_idle);
         TimeHelper.stop_coroutine(this, ref m_coroutine_pathing);
+        TimeHelper.stop_coroutine(this, ref m_wait_to_start_ambient_behavior);
     }
 
     private void wait_to_blink() {
