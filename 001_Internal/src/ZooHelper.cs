@@ -263,7 +263,11 @@ public static class ZooHelper
             object[] obj_args = args[i] as object[];
             if (obj_args != null)
             {
-                args_t.AddRange(get_all<T>(obj_args));
+                List<T> nested_args = get_all<T>(obj_args);
+                if (nested_args != null)
+                {
+                    args_t.AddRange(nested_args);
+                }
             }
             T arg = args[i] as T;
             if (arg != null)
@@ -324,7 +328,11 @@ public static class ZooHelper
             object[] obj_args = args[i] as object[];
             if (obj_args != null)
             {
-                args_t.AddRange(get_all<T>(obj_args));
+                List<T> nested_args = get_all<T>(obj_args);
+                if (nested_args != null)
+                {
+                    args_t.AddRange(nested_args);
+                }
             }
             T arg = args[i] as T;
             if (arg != null)
