@@ -29,7 +29,7 @@ public abstract class ABVariableArray<T> : ABVariableBase
 		this.DefaultValue = default_value;
 
 		// Example: {1, 2, 3} is stored as "1,2,3".
-		m_unparsed_default_value = string.Join(",", (from x in default_value select x.ToString()).ToArray());
+		m_unparsed_default_value = string.Join(",", (from x in default_value select System.Convert.ToString(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray());
 
 		m_parse_is_dirty = true;
 		m_value_is_dirty = true;
@@ -167,9 +167,10 @@ public abstract class ABVariableArray<T> : ABVariableBase
 		{
 			OverrideEnabled = true;
 			m_unparsed_value = value_override;
-			// Only the value flag is set, so an array parsed before the override loaded stays
-			// until the parse flag is next set.
+			// Both flags are set, so an array parsed before the override loaded is replaced
+			// on the next read.
 			m_value_is_dirty = true;
+			m_parse_is_dirty = true;
 		}
 	}
 }
