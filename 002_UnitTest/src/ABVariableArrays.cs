@@ -1,3 +1,5 @@
+using System.Globalization;
+
 public class ABVariableArrayBool : ABVariableArray<bool>
 {
 	public ABVariableArrayBool(string name, bool[] default_value) : base(name, default_value) { }
@@ -28,7 +30,7 @@ public class ABVariableArrayFloat : ABVariableArray<float>
 	public ABVariableArrayFloat(string name, float[] default_value) : base(name, default_value) { }
 
 	/// <summary>
-	/// Entries that fail to parse become 0; parsing uses the current culture.
+	/// Entries that fail to parse become 0; parsing uses the invariant culture.
 	/// </summary>
 	protected override float[] parse_values()
 	{
@@ -41,7 +43,7 @@ public class ABVariableArrayFloat : ABVariableArray<float>
 			values = new float[split_vals.Length];
 			for (int i = 0; i < split_vals.Length; ++i)
 			{
-				float.TryParse(split_vals[i], out values[i]);
+				float.TryParse(split_vals[i], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out values[i]);
 			}
 		}
 		return values;
