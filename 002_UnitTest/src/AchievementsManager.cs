@@ -164,8 +164,8 @@ public class AchievementsManager : Singleton<AchievementsManager>
                                 string display_name = "",
                                 bool send_immediate = true)
     {
-        // This overload passes true for send_immediate whatever value the caller gives.
-        add_achievement(id, (float)target_amount, display_name, true);
+        // This overload passes the caller's send_immediate value through.
+        add_achievement(id, (float)target_amount, display_name, send_immediate);
     }
 
     /// <summary>
@@ -181,7 +181,7 @@ public class AchievementsManager : Singleton<AchievementsManager>
                                 string display_name = "",
                                 bool send_immediate = true)
     {
-        add_achievement(id, target_amount, 0, display_name, true);
+        add_achievement(id, target_amount, 0, display_name, send_immediate);
     }
 
     /// <summary>
@@ -199,7 +199,7 @@ public class AchievementsManager : Singleton<AchievementsManager>
                                 string display_name = "",
                                 bool send_immediate = true)
     {
-        add_achievement(id, (float)target_amount, (float)initial_amount, display_name, true);
+        add_achievement(id, (float)target_amount, (float)initial_amount, display_name, send_immediate);
     }
 
     /// <summary>
