@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Globalization;
 
 /// <summary>
 /// Sends each event to the Android plugin and then mirrors it to the optional metrics system.
@@ -27,9 +28,9 @@ public class AppsFlyer
 		float revenue_amount_float;
 
 		// If the amount fails to parse, the purchase is dropped silently and neither the plugin
-		// nor metrics sees it. Parsing follows the current culture, so "1,99" versus "1.99"
-		// depends on the device locale.
-		if (!float.TryParse(revenue_amount, out revenue_amount_float))
+		// nor metrics sees it. Parsing uses the invariant culture, so the amount is read with a
+		// dot decimal separator regardless of the device locale.
+		if (!float.TryParse(revenue_amount, NumberStyles.Float, CultureInfo.InvariantCulture, out revenue_amount_float))
 		{
 			return;
 		}
