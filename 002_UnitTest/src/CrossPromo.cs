@@ -1590,7 +1590,7 @@ public static class CrossPromo
 					}
 				}
 				
-				if(!parse_specific_criteria(saved_campaign, key, campaign_node.Value))
+				if(campaign_node.Value != null && !parse_specific_criteria(saved_campaign, key, campaign_node.Value))
 					return false;
 			}
 
