@@ -117,7 +117,7 @@ namespace CyleBex
     {
       if (NetworkTime.IsLoginDateSet == true)
       {
-        m_target_date = NetworkTime.LastConfirmedDate + OriginalDuration;
+        m_target_date = NetworkTime.ProjectedDate + OriginalDuration;
         
         if (on_timer_target_set_event != null)
           on_timer_target_set_event(TimerID, m_target_date);
@@ -145,6 +145,8 @@ namespace CyleBex
     
     private void on_network_date_update_listener(DateTime new_date)
     {
+      m_internal_update_timer = 0f;
+
       if (m_target_date == DateTime.MaxValue)
       {
         m_target_date = new_date + OriginalDuration;
@@ -167,20 +169,22 @@ namespace CyleBex
     }
     
     /// <summary>
-    /// Adds up frame time. When that sum reaches the remaining seconds, it asks for a fresh network
-    /// date so the finish can be confirmed.
+    /// Takes the time since the last confirmed date. When that time reaches the seconds remaining
+    /// from that date, it asks for a fresh network date so the finish can be confirmed.
     /// </summary>
     private void on_unity_update_listener(float delta_time)
     {
       if (NetworkTime.IsLoginDateSet == true)
       {
-        if (TimeRemaining.TotalSeconds > 0)
+        if (m_timer_finished == false)
         {
-          if (m_internal_update_timer < TimeRemaining.TotalSeconds)
-          {
-            m_internal_update_timer += delta_time;
+          double confirmed_remaining = (m_target_date - NetworkTime.LastConfirmedDate).TotalSeconds;
 
-            if (TimeRemaining.TotalSeconds <= m_internal_update_timer )
+          if (m_internal_update_timer < confirmed_remaining)
+          {
+            m_internal_update_timer = Time.time - NetworkTime.TimeOfLastConfirmedDate;
+
+            if (confirmed_remaining <= m_internal_update_timer )
               NetworkTime.update_network_date();
           }
         }
