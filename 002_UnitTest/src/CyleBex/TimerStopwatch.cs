@@ -84,6 +84,7 @@ namespace CyleBex
     
     public override void clear()
     {
+      UnityEventManager.Instance.on_unity_update_event -= on_unity_update_listener;
       PlayerPrefs.DeleteKey(build_save_key());
     }
     
