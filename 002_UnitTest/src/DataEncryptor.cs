@@ -141,6 +141,7 @@ public class DataEncryptor
 
 		try
 		{
+			aes.GenerateIV();
 			int iv_size = aes.IV.Length;
 
 			var system_version_as_bytes = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(SYSTEM_VERSION));
