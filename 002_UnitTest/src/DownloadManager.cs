@@ -552,9 +552,11 @@ public class DownloadManager : MonoBehaviour {
       // The bundled manifest will only exist in ios or android.
       string path = string.Format( "DLC/{0}/default-manifest-{1}", AppIDs.InternalGameID, Platform );
       TextAsset default_manifest_text_asset = Resources.Load( path ) as TextAsset;
-      // Without a bundled default, the cached manifest text is never parsed, and
-      // m_download_manifest stays as it was.
+      // Without a bundled default, the cached manifest text is used if it exists.
       if ( default_manifest_text_asset == null ) {
+         if ( !string.IsNullOrEmpty( manifest_text ) ) {
+            m_download_manifest = DownloadManifest.parse_manifest( manifest_text, true );
+         }
          return;
       }
       string default_manifest_text = default_manifest_text_asset.text;
@@ -825,8 +827,15 @@ public class DownloadManager : MonoBehaviour {
          }
 
          // Check for a bundle version in the manifest that is greater than the one that's cached.
-         if ( manifest_bundle_info.VersionFloat < cache_data.VersionFloat ) {
+         if ( manifest_bundle_info.VersionFloat <= cache_data.VersionFloat ) {
             continue;
+         }
+         if ( m_loaded_asset_bundles.ContainsKey( bundle_id ) ) {
+            m_need_to_recheck_files_on_disk = true;
+         }
+         else {
+            delete_file( cache_data.FileInfo );
+            cached_removal.Add( bundle_id );
          }
       }
 
