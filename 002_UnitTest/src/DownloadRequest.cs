@@ -179,9 +179,9 @@ public class DownloadRequest
 
         Progress = 1.0f;
         ResponseCode = m_request.responseCode;
-        // Only network errors count as failure here. An HTTP error status with a non-empty body
-        // continues to the data and hash checks.
-        if (m_request.isNetworkError)
+        // Network errors and HTTP error statuses count as failure here. Other responses continue
+        // to the data and hash checks.
+        if (m_request.isNetworkError || m_request.isHttpError)
         {
             on_failure(m_request.error, false);
         }

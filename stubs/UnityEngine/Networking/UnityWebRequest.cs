@@ -50,6 +50,7 @@ namespace UnityEngine.Networking
 
 		public bool isDone { get { return m_job != null && m_job.done; } }
 		public bool isNetworkError { get { return isDone && m_job.network_error != null; } }
+		public bool isHttpError { get { return responseCode >= 400; } }
 		public long responseCode { get { return isDone && m_job.network_error == null ? m_job.status_code : 0; } }
 		public float downloadProgress { get { return m_job == null ? 0f : m_job.progress; } }
 		public float uploadProgress { get { return isDone ? 1f : 0f; } }
