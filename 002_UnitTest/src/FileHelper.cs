@@ -144,6 +144,6 @@ public static class FileHelper
 		var to_uri = new Uri(target_path);
 		
 		var relative_uri = from_uri.MakeRelativeUri(to_uri);
-		return relative_uri.ToString();
+		return Uri.UnescapeDataString(relative_uri.ToString());
 	}
 }
