@@ -206,7 +206,7 @@ public static class GCCloudDataHandler
         }
 
         // Set before construction so the callback's reset pairs with it; if the constructor throws
-        // ArgumentException the flag stays set and later loads report busy.
+        // ArgumentException the catch clears the flag so later loads are not refused.
         s_get_process_busy = true;
         s_data_is_loading = true;
 
@@ -219,6 +219,7 @@ public static class GCCloudDataHandler
         }
         catch( ArgumentException exception )
         {
+            s_get_process_busy = false;
             invoke_load_data_failed_event(exception.Message);
         }
     }
@@ -459,7 +460,7 @@ public static class GCCloudDataHandler
                 // Returns with busy still set so queued posts wait until this retry finishes.
                 return;
             }
-            invoke_load_data_failed_event(((int)post_form.ServerCode) + ":" + post_form.ServerCode);
+            invoke_post_player_data_failed_event(((int)post_form.ServerCode) + ":" + post_form.ServerCode);
         }
         else
         {
