@@ -79,9 +79,9 @@ public static class GCCloudSaveManager
         }
         catch (ArgumentException ae)
         {
-            if (s_save_state_post_failed_event != null)
+            if (s_header_info_load_failed_event != null)
             {
-                s_save_state_post_failed_event(ae.Message);
+                s_header_info_load_failed_event(ae.Message);
             }
         }
     }
@@ -265,7 +265,7 @@ public static class GCCloudSaveManager
             return;
         }
 
-        int save_id = s_save_state_header_info[save_type].Max();
+        int save_id = s_save_state_header_info[save_type].DefaultIfEmpty().Max();
         load_save_state(user_id, secondary_user_ids, save_type, save_id);
     }
 
