@@ -370,6 +370,7 @@ public class GCFacebookManager : MonoBehaviour
 
         // stop polling for app requests
         CoroutineManager.Instance.stop_coroutine( s_coroutine_object, "gcfacebook_manager_poll_app_requests_coroutine" );
+        m_app_requests_started = false;
          
         // The user and friends are cleared right away. on_logout_complete_event is raised only
         // once the SDK's FB.IsLoggedIn turns false, which the coroutine started below waits for.
@@ -570,8 +571,8 @@ public class GCFacebookManager : MonoBehaviour
     {
         load_current_user();
 		
-		// The app-request poller is started at most once for the life of the manager. Later logins
-		// and resumes only reload the user.
+		// The app-request poller is started at most once per login, and logout lets it start again.
+		// Later resumes only reload the user.
 		if ( m_load_app_requests && !m_app_requests_started ) {
 			m_app_requests_started = true;
 			CoroutineManager.Instance.start_coroutine( s_coroutine_object, "gcfacebook_manager_poll_app_requests_coroutine", poll_app_requests_coroutine() ) ;
