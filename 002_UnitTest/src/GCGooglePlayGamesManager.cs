@@ -294,6 +294,7 @@ public class GCGooglePlayGamesManager : ScriptableObject {
         m_last_data_request = DateTime.Now;
 
         load_current_user();
+        load_friends();
     }
 
     private void load_current_user() {
