@@ -975,8 +975,8 @@ public static class GameHelper
 		float time = 0.0f;
 		float t = 0.0f;
 
-		// The loop exits before t is applied once it reaches 1, so the final frame lands on the
-		// last partial step, not exactly on end_position.
+		// The loop exits before t is applied once it reaches 1, so end_position is set after the
+		// loop to finish exactly on it.
 		while(t < 1.0f)
 		{
 			if(IsWorldPaused == false)
@@ -994,6 +994,8 @@ public static class GameHelper
 			
 			yield return WAIT_FOR_END_OF_FRAME;
 		}
+
+		if(target != null) { target.localPosition = end_position; }
 	}
 	#endregion
 
