@@ -158,7 +158,7 @@ public class GooglePlayGamesAchievementsAdapter : AchievementsAdapterBase {
 
         //This code is here to make sure changed achievements are
         //posted to the server
-        foreach (var achievement_pair in m_achievements)
+        foreach (var achievement_pair in new List<KeyValuePair<string, Achievement>>(m_achievements))
         {
             Achievement achievement = achievement_pair.Value;
 
