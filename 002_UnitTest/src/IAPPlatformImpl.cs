@@ -110,11 +110,14 @@ public abstract class IAPPlatformImpl<T> : IIAPPlatform where T : TransactionInf
 			on_purchase_failed_event(reason);
 		}
 
-		if (m_active_transaction != null && m_active_transaction == failed_info)
+		if (failed_info != null)
 		{
-			m_active_transaction.Status = TransactionResult.Failed;
-			m_active_transaction.Error = (reason != string.Empty) ? reason : "Unknown Error";
-			m_active_transaction = null;
+			failed_info.Status = TransactionResult.Failed;
+			failed_info.Error = (reason != string.Empty) ? reason : "Unknown Error";
+			if (m_active_transaction == failed_info)
+			{
+				m_active_transaction = null;
+			}
 		}
 	}
 
