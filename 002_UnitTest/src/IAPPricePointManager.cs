@@ -91,7 +91,10 @@ public class IAPPricePointManager : MonoBehaviourSingleton<IAPPricePointManager>
         IAPPricePoint ipp = null;
         if(m_offer_name_to_price_point.TryGetValue(offer_name, out ipp))
         {
-            for(int i = 0; i < ipp.GroupNames.Length; i++)
+            ipp.CurrentIndex = new_index;
+            save_index(ipp.DefaultOffer, new_index);
+
+            for(int i = 0; ipp.GroupNames != null && i < ipp.GroupNames.Length; i++)
             {
                 string group_name = ipp.GroupNames[i];
                 List<IAPPricePoint> group_list = m_group_id_to_iap_price_point_list[group_name];
