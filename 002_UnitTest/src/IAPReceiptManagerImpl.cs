@@ -139,6 +139,15 @@ public class IAPReceiptManagerImpl : IIAPReceiptManager
         }
         catch(Exception)
         {
+            // Keep a copy of the unreadable file so the next save does not destroy its receipts.
+            try
+            {
+                var receipts_path = Path.Combine(IAPSaveDirectory, RECEIPTS_SAVE_FILENAME);
+                File.Copy(receipts_path, receipts_path + ".bak", true);
+            }
+            catch(Exception)
+            {
+            }
             return;
         }
 
