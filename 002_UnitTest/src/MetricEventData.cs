@@ -452,15 +452,12 @@ public class MetricEventData : System.IComparable
         var event_data = obj as MetricEventData;
         if (event_data == null) return 1;
 
-        if (this.EventName.CompareTo(event_data.EventName) == 0
-            && this.PrimaryType.CompareTo(event_data.PrimaryType) == 0
-            && this.SecondaryType.CompareTo(event_data.SecondaryType) == 0
-            && this.TertiaryType.CompareTo(event_data.TertiaryType) == 0)
-        {
-            return 0;
-        }
+        int result = this.EventName.CompareTo(event_data.EventName);
+        if (result == 0) result = this.PrimaryType.CompareTo(event_data.PrimaryType);
+        if (result == 0) result = this.SecondaryType.CompareTo(event_data.SecondaryType);
+        if (result == 0) result = this.TertiaryType.CompareTo(event_data.TertiaryType);
 
-        return -1;
+        return result;
     }
 
 
