@@ -520,8 +520,8 @@ public class NetworkStateManager : MonoBehaviour
         {
             NetworkObject network_object = async_result.AsyncState as NetworkObject;
             // Claims the attempt. If the timeout already claimed it, this late reply is dropped.
-            // On a partial read the flag stays at 1, so the follow-up callback returns here and
-            // the bytes are never completed.
+            // On a partial read the flag is reset to 0 before the follow-up receive, so the
+            // follow-up callback or the timeout can claim it again.
             if (Interlocked.CompareExchange(ref network_object.Flag, FLAG_RECEIVED, 0) != 0)
             {
                 return;
@@ -530,6 +530,7 @@ public class NetworkStateManager : MonoBehaviour
             if (receive_count < NTP_MESSAGE_SIZE)
             {
                 // Reads the remainder into the same buffer after the bytes already received.
+                Interlocked.Exchange(ref network_object.Flag, 0);
                 network_object.Socket.BeginReceive(network_object.Data, receive_count, NTP_MESSAGE_SIZE - receive_count, SocketFlags.None, on_receive_complete, network_object);
             }
             else
