@@ -81,6 +81,8 @@ public class TapjoyAdapter : AdWrapperBase, IIncentivized
 
     private bool m_spending_points;
 
+    private int m_pending_spend_points;
+
     private string m_placement_alias = string.Empty;
 
     private bool m_content_ready_listener_attached;
@@ -654,14 +656,14 @@ public class TapjoyAdapter : AdWrapperBase, IIncentivized
     }
 
     /// <summary>
-    /// On first use, the balance is written as the lifetime baseline. A balance below the stored
+    /// On first use, a lifetime baseline of zero is written. A balance below the stored
     /// lifetime is reported as an error but is still returned in full.
     /// </summary>
     private int get_spendable_points(int points)
     {
-        if (!PlayerPrefs.HasKey(m_lifetime_tapjoy_points_save_key))
+        if (!string.IsNullOrEmpty(m_lifetime_tapjoy_points_save_key) && !PlayerPrefs.HasKey(m_lifetime_tapjoy_points_save_key))
         {
-            LifeTimeTapjoyPoints = points;
+            LifeTimeTapjoyPoints = 0;
         }
         if (points != 0)
         {
@@ -687,6 +689,7 @@ public class TapjoyAdapter : AdWrapperBase, IIncentivized
             // The amount is added to the lifetime before the spend. The success listener then
             // treats lifetime minus the remaining balance as the amount to grant.
             LifeTimeTapjoyPoints += points_to_spend;
+            m_pending_spend_points = points_to_spend;
             m_spending_points = true;
             Tapjoy.SpendCurrency(points_to_spend);
         }
@@ -766,6 +769,8 @@ public class TapjoyAdapter : AdWrapperBase, IIncentivized
 
     public void spend_tap_points_failed_listener(string error)
     {
+        LifeTimeTapjoyPoints -= m_pending_spend_points;
+        m_pending_spend_points = 0;
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
         dictionary.Add("GC_PROVIDER_NAME", get_identity());
         dictionary.Add("GC_PLACEMENT_ALIAS", m_placement_alias);
