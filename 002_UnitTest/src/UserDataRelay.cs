@@ -74,7 +74,7 @@ public abstract class UserDataRelay : SocialApiRelay
 
 
         object returned_data;
-        if (!local_data.TryGetValue(SEND_DATA_KEY, out returned_data))
+        if (!local_data.TryGetValue(RETURN_DATA_KEY, out returned_data))
         {
             ServerCode = VerificationCodes.InvalidData;
             return;
