@@ -548,7 +548,13 @@ public class ZooTests
 		Assert.True(GameFixture.frames_until(() => map.HabitatTypeVisible == MEADOW, 300));
 		GameFixture.frames(60);
 		Func<WidgetMapSocketAnimal> socket = () => Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapSocketAnimal>(), x => x.Animal == animal);
-		Assert.True(GameFixture.frames_until(() => socket() != null && socket().WorldObjectAnimal != null, 300));
+		// The level-up screens that earlier tests' meals left pending come up over the idle map
+		// meanwhile: each closed by a tap, as the player closes it.
+		Assert.True(GameFixture.frames_until(() => {
+			if (ScreenManager.get_active() is ScreenAnimalLevelUp animal_up && !animal_up.IsInputDisabled) animal_up.on_screen_click();
+			if (ScreenManager.get_active() is ScreenPlayerLevelUp player_up && !player_up.IsInputDisabled) player_up.on_screen_click();
+			return !ScreenAnimalLevelUp.IsPending && !ScreenPlayerLevelUp.IsPending && ScreenManager.get_active() is ScreenMap && socket() != null && socket().WorldObjectAnimal != null;
+		}, 900));
 		Candy candy = candy_on_board(level);
 		Assert.True(GameFixture.frames_until(() => HUD.Bottom.get_widget_candy(candy) != null, 300));
 		WidgetCandy widget = HUD.Bottom.get_widget_candy(candy);
