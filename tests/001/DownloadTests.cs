@@ -34,6 +34,22 @@ public class DownloadTests
 	}
 
 	[Fact]
+	public void a_bundle_forced_after_a_failed_bundle_arrives_once_the_fresh_manifest_is_in()
+	{
+		Assert.True(GameFixture.frames_until(() => DownloadManager.Instance.IsSystemReady), "the download system did not start");
+		// A bundle that failed to load marks the manifest stale, so the next forced download fetches
+		// the manifest first and goes on with the bundle when it is in.
+		DownloadManager.Instance.IsForceManifest = true;
+		AssetBundleManager.force_download_asset_bundle(AssetBundleType.Tournaments);
+		try {
+			Assert.True(GameFixture.frames_until(() => DownloadManager.Instance.is_bundle_loaded("tournaments")), "the bundle did not arrive");
+		}
+		finally {
+			AssetBundleManager.delete_asset_bundle(AssetBundleType.Tournaments);
+		}
+	}
+
+	[Fact]
 	public void a_cross_promotion_campaign_in_the_ab_values_gets_ready_for_its_toast()
 	{
 		FeatureSetup.returning_player(9);
