@@ -553,4 +553,30 @@ public class EconomyTests
 		}
 		UiTests.back_to_map();
 	}
+
+	[Fact]
+	public void a_premium_video_watched_from_its_offer_comes_back_to_be_claimed()
+	{
+		UiTests.skip_intro(UiTests.skip_due_tutorials);
+		Assert.True(GameFixture.frames_until(() => IronSourceAdapter.IsInitialized && !AdSystem.IsBusy && UIManager.IncentRequester == null));
+		UiTests.back_to_map();
+		UiTests.tap_tutorials_away();
+		// Offered as the game's own interstitial offers it; watching closes the offer, the video fills.
+		PopupManager.show<PopupVideoIncent>(new CurrencyDelta(CurrencyType.Premium, 3, CurrencySource.VideoIncent), UISource.InternalInterstitial);
+		Assert.True(GameFixture.frames_until(() => PopupManager.is_active<PopupVideoIncent>() && !PopupManager.is_any_transitioning()));
+		IronSourceDevicePlugin.TestNextAdFills = true;
+		PopupManager.get_active().on_watch_video_click();
+		Assert.True(GameFixture.frames_until(() => UIManager.IncentRequester == null));
+
+		// The earned reward comes back (after any popup that the shared game left pending, closed
+		// by the back key) and the back key claims it.
+		Assert.True(UiTests.frames_until_tapping_tutorials_away(() => {
+			if (PopupManager.is_any_active() && !PopupManager.is_active<PopupVideoIncent>() && !PopupManager.is_any_transitioning()) UiTests.press_back();
+			return PopupManager.is_active<PopupVideoIncent>() && !PopupManager.is_any_transitioning();
+		}, 600), "the earned reward was not offered again");
+		double premium = CurrencyManager.get_amount(CurrencyType.Premium);
+		UiTests.press_back();
+		Assert.True(GameFixture.frames_until(() => !PopupManager.is_active<PopupVideoIncent>()));
+		Assert.Equal(premium + 3, CurrencyManager.get_amount(CurrencyType.Premium));
+	}
 }
