@@ -119,6 +119,20 @@ public class TournamentTests : IDisposable
 	}
 
 	[Fact]
+	public void a_player_earning_less_than_one_a_second_is_ranked_on_the_leaderboard()
+	{
+		start(Main.Date);
+		enroll();
+		Assert.True(TournamentManager.IsEnrolled);
+		// A new player's best profit, as the heartbeat records it.
+		TournamentManager.ProfitPerSecondMax = 0.5;
+
+		TournamentLeaderboard board = null;
+		TournamentManager.request_leaderboard(x => board = x);
+		Assert.Contains(board.Global, x => x.UniqueID == PlayerManager.UserID);
+	}
+
+	[Fact]
 	public void a_rank_fraction_maps_to_the_percentile_band_at_or_below_it()
 	{
 		Assert.Equal(Percentile.TopOne, TournamentManager.calculate_percentile(0.01f));
