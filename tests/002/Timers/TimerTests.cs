@@ -116,4 +116,41 @@ public class TimerTests : IDisposable
 			typeof(NetworkTime).GetProperty("IsLoginDateSet").SetValue(null, false);
 		}
 	}
+
+	[Fact]
+	public void a_network_timer_started_after_the_last_date_query_finishes_when_it_is_due()
+	{
+		NetworkTime.initialize();
+		World.set_connected(true);
+		DateTime network_date = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+		float confirmed_at = UnityEngine.Time.time;
+		typeof(NetworkTime).GetProperty("LastConfirmedDate").SetValue(null, network_date);
+		typeof(NetworkTime).GetProperty("TimeOfLastConfirmedDate").SetValue(null, confirmed_at);
+		typeof(NetworkTime).GetProperty("IsLoginDateSet").SetValue(null, true);
+		var finished = new List<string>();
+		Action<string> on_finished = id => finished.Add(id);
+		TimerNetwork.on_timer_finished_event += on_finished;
+		try
+		{
+			World.seconds(5f);
+			TimerManager.add_network_timer("gift", TimeSpan.FromSeconds(4));
+			// Each date query is answered with the time server's clock.
+			float until = UnityEngine.Time.time + 5.5f;
+			while (UnityEngine.Time.time < until)
+			{
+				World.set_static(typeof(NetworkStateManager), "s_network_date", network_date.AddSeconds(UnityEngine.Time.time - confirmed_at));
+				World.frames(1);
+			}
+
+			Assert.Equal(new[] { "gift" }, finished);
+			TimerManager.cancel_timer("gift");
+		}
+		finally
+		{
+			TimerNetwork.on_timer_finished_event -= on_finished;
+			World.set_static(typeof(NetworkStateManager), "s_network_date", default(DateTime));
+			typeof(NetworkTime).GetProperty("IsLoginDateSet").SetValue(null, false);
+			World.set_connected(false);
+		}
+	}
 }
