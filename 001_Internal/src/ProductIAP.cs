@@ -151,7 +151,7 @@ public abstract class ProductIAP : ProductBase
 
         if (Offer != null)
         {
-            if (!float.TryParse(Offer.USDPrice, out usd))
+            if (!float.TryParse(Offer.USDPrice, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out usd))
             {
             }
         }
