@@ -1542,7 +1542,7 @@ public class ProductManager :
         // Spending totals only change when the offer reports a USD price that parses; otherwise
         // the tier logic still runs with the previous highest price.
         if ((product.Offer != null) &&
-            float.TryParse(product.Offer.USDPrice, out price_usd))
+            float.TryParse(product.Offer.USDPrice, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out price_usd))
         {
             HighestIAPUSD = Mathf.Max(HighestIAPUSD, price_usd);
             TotalIAPUSD += price_usd;
