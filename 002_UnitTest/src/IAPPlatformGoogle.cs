@@ -368,7 +368,7 @@ public class IAPPlatformGoogle : IAPPlatformImpl<TransactionInfoGoogle>
 		string metadata = "{\"" + BUNDLE_ID + "\":\"" + AppIDs.PackageBundleID + "\",\"" + PURCHASE_TOKEN + "\":\"" + purchase.purchaseToken + "\"}";
 
 		double offer_price;
-		bool result = double.TryParse(m_active_transaction.Offer.USDPrice, out offer_price);
+		bool result = double.TryParse(m_active_transaction.Offer.USDPrice, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out offer_price);
 		if (!result)
 		{
 			offer_price = 0;
