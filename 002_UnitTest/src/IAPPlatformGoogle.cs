@@ -356,7 +356,7 @@ public class IAPPlatformGoogle : IAPPlatformImpl<TransactionInfoGoogle>
 
 	protected override void invoke_purchase_failed_event(TransactionInfo failed_info, string reason)
 	{
-		if (m_unconsumed_pending_transactions.Count > 0 && m_unconsumed_pending_transactions[0] == m_active_transaction)
+		if (m_unconsumed_pending_transactions.Count > 0 && m_unconsumed_pending_transactions[0] == failed_info)
 		{
 			m_unconsumed_pending_transactions.RemoveAt(0);
 		}
