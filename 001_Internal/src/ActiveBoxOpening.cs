@@ -33,7 +33,7 @@ public class ActiveBoxOpening
     set
     {
       // Setting CandyBox is ignored once an EggBox is set.
-      if (!((UnityEngine.Object) this.m_egg_box == (UnityEngine.Object) null))
+      if (!(this.m_egg_box == null))
         return;
       this.m_candy_box = value;
     }
@@ -76,7 +76,7 @@ public class ActiveBoxOpening
     }
     set
     {
-      if (!((UnityEngine.Object) this.m_candy_box == (UnityEngine.Object) null))
+      if (!(this.m_candy_box == null))
         return;
       this.m_egg_box = value;
     }

@@ -24,7 +24,7 @@ public class ActiveMerge
   {
     // With any widget missing the merge stays in State Invalid with zeroed vectors, and neither
     // widget begins merging.
-    if ((UnityEngine.Object) widget_candy_source == (UnityEngine.Object) null || (UnityEngine.Object) widget_candy_target == (UnityEngine.Object) null || (UnityEngine.Object) widget_socket_target == (UnityEngine.Object) null)
+    if (widget_candy_source == null || widget_candy_target == null || widget_socket_target == null)
       return;
     this.CandyNew = event_data.CandyNew;
     this.ComboLength = event_data.ComboLength;

@@ -321,12 +321,12 @@ public static class AssetBundleManager
   public static AssetBundle get_asset_bundle(AssetBundleType asset_bundle_type)
   {
     if (asset_bundle_type == AssetBundleType.Invalid)
-      return (AssetBundle) null;
+      return null;
     string bundleID = AssetBundleManager.ASSET_BUNDLE_ID[asset_bundle_type];
     if (!DownloadManager.Instance.is_bundle_downloaded(bundleID))
     {
       AssetBundleManager.force_download_asset_bundle(asset_bundle_type);
-      return (AssetBundle) null;
+      return null;
     }
     if (!DownloadManager.Instance.is_bundle_loaded(bundleID))
       return DownloadManager.Instance.load_bundle(bundleID);
@@ -419,14 +419,14 @@ public static class AssetBundleManager
     if (!AssetBundleManager.is_festival(asset_bundle_type))
       return true;
     ABVariableString abvTotal;
-    if (AssetBundleManager.ASSET_BUNDLE_ABV.TryGetValue(asset_bundle_type, out abvTotal) && (object) abvTotal != null && string.IsNullOrEmpty(((ABVariable<string>) abvTotal).Value))
+    if (AssetBundleManager.ASSET_BUNDLE_ABV.TryGetValue(asset_bundle_type, out abvTotal) && abvTotal != null && string.IsNullOrEmpty(abvTotal.Value))
       return false;
     if (EnumHelper.is_habitat(asset_bundle_type))
       return FestivalManager.IsHabitatFestivalAvailable;
     // The setting may hold several values separated by "|". Only the part before the first "|"
     // names the festival. For "a|b", "a" is used.
-    int length = ((ABVariable<string>) abvTotal).Value.IndexOf("|");
-    FestivalType festivalType = EnumHelper.get_festival_type(length != -1 ? ((ABVariable<string>) abvTotal).Value.Substring(0, length) : ((ABVariable<string>) abvTotal).Value);
+    int length = abvTotal.Value.IndexOf("|");
+    FestivalType festivalType = EnumHelper.get_festival_type(length != -1 ? abvTotal.Value.Substring(0, length) : abvTotal.Value);
     // Only the festival named by the server setting is downloaded. Other festival packs are
     // skipped.
     if (asset_bundle_type != EnumHelper.get_asset_bundle_type(festivalType))
@@ -457,12 +457,12 @@ public static class AssetBundleManager
 
   private static void add_listeners()
   {
-    DownloadManager.on_bundle_download_failed_event += (Action<string, DownloadManager.ErrorStatus>) AssetBundleManager.on_bundle_download_failed_listener;
-    DownloadManager.on_bundle_load_failed_event += (Action<string>) AssetBundleManager.on_bundle_load_failed_listener;
-    DownloadManager.on_bundle_download_succeeded_event += (Action<string>) AssetBundleManager.on_bundle_download_succeeded_listener;
-    DownloadManager.on_new_manifest_downloaded_event += (Action) AssetBundleManager.on_new_manifest_downloaded_listener;
-    DownloadManager.on_system_ready_event += (Action) AssetBundleManager.on_system_ready_listener;
-    DownloadManager.on_system_init_failed_event += (Action) AssetBundleManager.on_system_init_failed_listener;
+    DownloadManager.on_bundle_download_failed_event += AssetBundleManager.on_bundle_download_failed_listener;
+    DownloadManager.on_bundle_load_failed_event += AssetBundleManager.on_bundle_load_failed_listener;
+    DownloadManager.on_bundle_download_succeeded_event += AssetBundleManager.on_bundle_download_succeeded_listener;
+    DownloadManager.on_new_manifest_downloaded_event += AssetBundleManager.on_new_manifest_downloaded_listener;
+    DownloadManager.on_system_ready_event += AssetBundleManager.on_system_ready_listener;
+    DownloadManager.on_system_init_failed_event += AssetBundleManager.on_system_init_failed_listener;
   }
 
   /// <summary>
@@ -515,15 +515,15 @@ public static class AssetBundleManager
   /// </summary>
   private static void on_system_ready_listener()
   {
-    DownloadManager.on_system_ready_event -= (Action) AssetBundleManager.on_system_ready_listener;
-    DownloadManager.on_system_init_failed_event -= (Action) AssetBundleManager.on_system_init_failed_listener;
+    DownloadManager.on_system_ready_event -= AssetBundleManager.on_system_ready_listener;
+    DownloadManager.on_system_init_failed_event -= AssetBundleManager.on_system_init_failed_listener;
     AssetBundleManager.auto_download_asset_bundles();
   }
 
   private static void on_system_init_failed_listener()
   {
-    DownloadManager.on_system_ready_event -= (Action) AssetBundleManager.on_system_ready_listener;
-    DownloadManager.on_system_init_failed_event -= (Action) AssetBundleManager.on_system_init_failed_listener;
+    DownloadManager.on_system_ready_event -= AssetBundleManager.on_system_ready_listener;
+    DownloadManager.on_system_init_failed_event -= AssetBundleManager.on_system_init_failed_listener;
     // Init failed, so the next forced download fetches the manifest first.
     DownloadManager.Instance.IsForceManifest = true;
   }

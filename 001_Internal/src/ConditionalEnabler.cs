@@ -22,11 +22,11 @@ public class ConditionalEnabler : MonoBehaviour
         {
             Component component = this.m_disable_in_edit_mode[num];
             // Looked up by reflection because Component has no common enabled property.
-            PropertyInfo property = ((object)component).GetType().GetProperty("enabled");
+            PropertyInfo property = component.GetType().GetProperty("enabled");
             if (property != null)
             {
                 // Components run only in play mode and are switched off in edit mode.
-                property.SetValue((object)component, (object)Application.isPlaying, null);
+                property.SetValue(component, Application.isPlaying, null);
             }
             num++;
         }

@@ -25,7 +25,7 @@ public class IndexBasedFloat : MonoBehaviour
   public void setup()
   {
     // Ranges are sorted by Start so a lower range is filled before a higher one builds on it.
-    Array.Sort<IndexBasedFloat.DefinitionMultiplier>(this.m_multiplier_definitions, (Comparison<IndexBasedFloat.DefinitionMultiplier>) ((x, y) => x.Start.CompareTo(y.Start)));
+    Array.Sort<IndexBasedFloat.DefinitionMultiplier>(this.m_multiplier_definitions, (x, y) => x.Start.CompareTo(y.Start));
     this.m_table = new Dictionary<int, float>();
     foreach (IndexBasedFloat.DefinitionManual manualDefinition in this.m_manual_definitions)
     {

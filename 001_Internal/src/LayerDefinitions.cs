@@ -66,7 +66,7 @@ public static class LayerDefinitions
 
   public static bool is_map(Component component)
   {
-    if ((UnityEngine.Object) component == (UnityEngine.Object) null)
+    if (component == null)
       return false;
     else
       return LayerDefinitions.is_map(ZooHelper.get_layer(component));

@@ -204,7 +204,7 @@ public class Main : ManagerSingleton<Main>
 
     public static bool NotificationsOn
     {
-        get => (bool)ABVariables.NOTIFICATIONS_LOCAL_ACTIVE.Value && SaveSystem.get_bool(SAVE_KEY_NOTIFICATIONS, true);
+        get => ABVariables.NOTIFICATIONS_LOCAL_ACTIVE.Value && SaveSystem.get_bool(SAVE_KEY_NOTIFICATIONS, true);
         set
         {
             if (NotificationsOn == value)
@@ -647,17 +647,17 @@ public class Main : ManagerSingleton<Main>
             CurrencyManager.add_amount(CurrencyType.ProfitMultiplier, (float)ABVariables.DEBUG_STARTING_PROFIT_MULTIPLIER.Value, CurrencySource.Debug);
         }
 
-        if ((bool)ABVariables.DEBUG_IS_GAMEPLAY_AUTOMATION.Value)
+        if (ABVariables.DEBUG_IS_GAMEPLAY_AUTOMATION.Value)
         {
             GameplayAutomation.start();
         }
 
-        if ((bool)ABVariables.DEBUG_IS_FUCNTIONAL_TESTS.Value)
+        if (ABVariables.DEBUG_IS_FUCNTIONAL_TESTS.Value)
         {
             FunctionalTestManager.start();
         }
 
-        if ((bool)ABVariables.DEBUG_IS_TEST_SUITE.Value)
+        if (ABVariables.DEBUG_IS_TEST_SUITE.Value)
         {
             UnitTestManager.enter_test_suite();
             UnitTestManager.run_test_suite();

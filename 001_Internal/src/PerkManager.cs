@@ -24,7 +24,7 @@ public class PerkManager : ManagerSingleton<PerkManager>
     public static int PlayerLevelRequirement {
         // The cast assumes the variable is registered as an int. A different type would throw
         // InvalidCastException.
-        get { return ((ABVariable<int>)ABVariables.PERK_PLAYER_LEVEL_REQUIREMENT).Value; }
+        get { return ABVariables.PERK_PLAYER_LEVEL_REQUIREMENT.Value; }
     }
 
     #endregion
@@ -752,7 +752,7 @@ public class PerkManager : ManagerSingleton<PerkManager>
 
         // Remote alterations are applied after the maps are built, so a changed PerkType does not
         // move a definition between s_definition_map lists.
-        alter_definitions(s_definition_map_hex, ((ABVariable<string>)ABVariables.PERK_DEFINITIONS).Value);
+        alter_definitions(s_definition_map_hex, ABVariables.PERK_DEFINITIONS.Value);
 
         // Assign sort weights
         assign_sort_weight(RootDefinition, 0);

@@ -15,6 +15,6 @@ public class PopupFacebookInvite : PopupBase
 		else if (!FacebookRewardManager.can_send_invites())
 			PopupManager.show<PopupFacebookLimitReached>(true, UISource.PopupFacebookInviteButtonInvite);
 		else
-			GCFacebookManager.Instance.show_app_invite_request(Localization.Get("DESCRIPTION_FACEBOOK_APP_INVITE"), Localization.Get("TITLE_FACEBOOK_APP_INVITE"), "AppInvite", (Dictionary<string, object>)null);
+			GCFacebookManager.Instance.show_app_invite_request(Localization.Get("DESCRIPTION_FACEBOOK_APP_INVITE"), Localization.Get("TITLE_FACEBOOK_APP_INVITE"), "AppInvite", null);
 	}
 }

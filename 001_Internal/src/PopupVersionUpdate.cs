@@ -23,7 +23,7 @@ public class PopupVersionUpdate : PopupBase
 		IsPending = false;
 		// Shows only if an update is flagged available, from session 2 on, at player level 9 or
 		// higher, and after at least one Earth animal is unlocked.
-		if (!((ABVariable<bool>)ABVariables.SYSTEM_IS_UPDATE_AVAILABLE).Value || Main.Session < SESSION_REQUIREMENT || PlayerManager.Level < PLAYER_LEVEL_REQUIREMENT || Statistics.get_num_animals_unlocked(LineageType.Earth) == 0)
+		if (!ABVariables.SYSTEM_IS_UPDATE_AVAILABLE.Value || Main.Session < SESSION_REQUIREMENT || PlayerManager.Level < PLAYER_LEVEL_REQUIREMENT || Statistics.get_num_animals_unlocked(LineageType.Earth) == 0)
 		{
 			return false;
 		}

@@ -179,7 +179,7 @@ public class ProductManager :
     {
         get
         {
-            return ((ABVariable<int>)ABVariables.SHOP_PLAYER_LEVEL_REQUIREMENT).Value;
+            return ABVariables.SHOP_PLAYER_LEVEL_REQUIREMENT.Value;
         }
     }
 
@@ -416,7 +416,7 @@ public class ProductManager :
             return null;
         }
 
-        return (T)CollectionHelper.find(products, match);
+        return CollectionHelper.find(products, match);
     }
 
     /// <summary>

@@ -725,7 +725,7 @@ public class QuestManager : ManagerSingleton<QuestManager>
         });
         if(rewards_tier_definition == (null))
         {
-            return (RewardManager.get_reward(tier_type, RewardSource.Quest, (System.Collections.Generic.List<CurrencyType>)(null)));
+            return (RewardManager.get_reward(tier_type, RewardSource.Quest, null));
         }
 
         RewardBase reward = rewards_tier_definition.get_reward(quest.RewardID);
@@ -1294,7 +1294,7 @@ public class QuestManager : ManagerSingleton<QuestManager>
 
         // This reuses the single coroutine handle, so a later call replaces the pending one rather
         // than stacking another.
-        ManagerSingleton<QuestManager>.wait_to_call((System.Action)(on_wait_to_assign_quests), ref s_wait_to_assign_quests, (float)(assign_seconds), false);
+        ManagerSingleton<QuestManager>.wait_to_call(on_wait_to_assign_quests, ref s_wait_to_assign_quests, (float)(assign_seconds), false);
     }
     /// <summary>
     /// Rolls the daily counters over once the stored reset time has passed. Getters call this

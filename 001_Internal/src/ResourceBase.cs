@@ -31,7 +31,7 @@ public abstract class ResourceBase : ValidationBehavior
 
   public virtual void return_to_pool(bool send_to_recycling = true)
   {
-    NGUITools.SetActive((Component) this, false);
-    ResourceManager.return_to_pool((ResourceBase) this, send_to_recycling);
+    NGUITools.SetActive(this, false);
+    ResourceManager.return_to_pool(this, send_to_recycling);
   }
 }

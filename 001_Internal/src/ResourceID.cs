@@ -37,7 +37,7 @@ public class ResourceID
   /// </summary>
   public ResourceID(ResourceID source)
   {
-    if (source == (ResourceID) null)
+    if (source == null)
       return;
     this.m_file_extension = source.FileExtension;
     this.m_file_path = source.FilePath;
@@ -110,10 +110,10 @@ public class ResourceID
   /// </summary>
   public static bool operator ==(ResourceID left_side, ResourceID right_side)
   {
-    if (object.ReferenceEquals((object) left_side, (object) null))
-      return object.ReferenceEquals((object) right_side, (object) null);
-    if (object.ReferenceEquals((object) right_side, (object) null))
-      return object.ReferenceEquals((object) left_side, (object) null);
+    if (object.ReferenceEquals(left_side, null))
+      return object.ReferenceEquals(right_side, null);
+    if (object.ReferenceEquals(right_side, null))
+      return object.ReferenceEquals(left_side, null);
     return left_side.AssetBundleType == right_side.AssetBundleType && left_side.FileExtension == right_side.FileExtension && left_side.FilePath == right_side.FilePath;
   }
 

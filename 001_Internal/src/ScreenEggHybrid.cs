@@ -136,13 +136,13 @@ public class ScreenEggHybrid : ScreenScrollable
 
   public void on_dismiss_left_click()
   {
-    m_widget_animal_info_left.populate((Animal)null);
+    m_widget_animal_info_left.populate(null);
     toggle_preview(false);
   }
 
   public void on_dismiss_right_click()
   {
-    m_widget_animal_info_right.populate((Animal)null);
+    m_widget_animal_info_right.populate(null);
     toggle_preview(false);
   }
 
@@ -301,8 +301,8 @@ public class ScreenEggHybrid : ScreenScrollable
     NGUITools.SetActive(m_button_dismiss_left, IsEggIdle);
     NGUITools.SetActive(m_button_dismiss_right, IsEggIdle);
     UIHelper.set_loc(m_label_title, IsEggIdle ? "TITLE_CHOOSE_ANIMALS" : "TITLE_EGG_INFO");
-    ZooHelper.populate(m_widgets_animal_fancy_left, (AnimalDefinition)null);
-    ZooHelper.populate(m_widgets_animal_fancy_right, (AnimalDefinition)null);
+    ZooHelper.populate(m_widgets_animal_fancy_left, null);
+    ZooHelper.populate(m_widgets_animal_fancy_right, null);
     m_widget_animal_hybrid.populate((AnimalDefinition)null);
     // An egg's existing pair fills the slots as first and last of its AnimalTypes.
     m_widget_animal_info_left.populate(m_egg != null ? EnumHelper.first_enum<AnimalType>(m_egg.AnimalTypes, AnimalType.Invalid) : AnimalType.Invalid);
@@ -444,11 +444,11 @@ public class ScreenEggHybrid : ScreenScrollable
     }
     if (definition == m_widget_animal_info_left.Definition) // Animal is already selected; dismiss the left widget.
     {
-      m_widget_animal_info_left.populate((Animal)null);
+      m_widget_animal_info_left.populate(null);
     }
     else if (definition == m_widget_animal_info_right.Definition) // Animal is already selected; dismiss the right widget.
     {
-      m_widget_animal_info_right.populate((Animal)null);
+      m_widget_animal_info_right.populate(null);
     }
     else if (m_widget_animal_info_left.Definition == null && definition != m_widget_animal_info_right.Definition) // Left widget is empty; populate it.
     {

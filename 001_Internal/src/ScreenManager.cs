@@ -109,7 +109,7 @@ public class ScreenManager : ManagerSingleton< ScreenManager >
 		if ( screen_map != null )
 		{
 			UIHelper.set_parent( screen_map, ManagerSingleton< ScreenManager >.Data.m_screens_root );
-			s_screens[ typeof( ScreenMap ) ] = ( ScreenBase )screen_map;
+			s_screens[ typeof( ScreenMap ) ] = screen_map;
 		}
 
 		ScreenTransition screen_transition = ManagerSingleton< ScreenManager >.Data.m_screen_transition;
@@ -575,7 +575,7 @@ public class ScreenManager : ManagerSingleton< ScreenManager >
             return screen;
         }
 
-        screen = ( ScreenBase )UIPrefabReferences.instantiate< T >();
+        screen = UIPrefabReferences.instantiate< T >();
         if ( screen == null )
         {
             return null;

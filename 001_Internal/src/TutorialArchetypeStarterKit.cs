@@ -182,7 +182,7 @@ public class TutorialRewardCrates_03 : TutorialBase
 	{
 		// Input off and the step skipped before granting, so a double tap cannot add the price
 		// twice.
-		disable_input((MonoBehaviour)this);
+		disable_input(this);
 		TutorialManager.skip<TutorialRewardCrates_03>();
 
 		ProductRewardCrate product = ProductManager.get_first<ProductRewardCrate>();
@@ -191,7 +191,7 @@ public class TutorialRewardCrates_03 : TutorialBase
 		CurrencyDelta price = product != null ? product.Price : new CurrencyDelta(CurrencyType.Invalid, 0.0, CurrencySource.Tutorial);
 		// The granted amount equals the crate price, so the player can afford exactly one crate.
 		CurrencyManager.add_amount(price);
-		float length = FlyoffManager.show_currency_flyoffs((MonoBehaviour)this, price, 0.0f, this.m_flyoff_origin);
+		float length = FlyoffManager.show_currency_flyoffs(this, price, 0.0f, this.m_flyoff_origin);
 
 		wait_to_dismiss(length, UISource.TutorialButton);
 	}

@@ -534,7 +534,7 @@ public abstract class UIBase : ResourceBase {
 			parent = anchor;
 		}
 
-		m_widget_unavailable_info = (WidgetUnavailableInfo)ResourceManager.create<T>(UIPrefabReferences.get_resource_id<T>(), parent, true);
+		m_widget_unavailable_info = ResourceManager.create<T>(UIPrefabReferences.get_resource_id<T>(), parent, true);
 		m_widget_unavailable_info.show(anchor, text, on_widget_unavailable_info_hide_complete);
 	}
 

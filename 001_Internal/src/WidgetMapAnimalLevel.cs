@@ -14,7 +14,7 @@ public class WidgetMapAnimalLevel : WidgetMap
 
   public void populate(WidgetMapSocketAnimal socket, Direction direction = Direction.Invalid)
   {
-    populate((WidgetMapSocket)socket, direction, null);
+    populate(socket, direction, null);
 
     if (Animal == null)
     {

@@ -52,7 +52,7 @@ public class WidgetScrollableMap : WidgetScrollable
     {
       // Null when no habitat object exists, as happens after populate with a non-habitat
       // definition.
-      return (UnityEngine.Object) this.m_world_object_habitat != (UnityEngine.Object) null ? this.m_world_object_habitat.AttachPointGrandOpening : (Transform) null;
+      return this.m_world_object_habitat != null ? this.m_world_object_habitat.AttachPointGrandOpening : null;
     }
   }
 
@@ -70,7 +70,7 @@ public class WidgetScrollableMap : WidgetScrollable
   {
     get
     {
-      if ((UnityEngine.Object) WidgetScrollableMap.s_transform_2D == (UnityEngine.Object) null)
+      if (WidgetScrollableMap.s_transform_2D == null)
         WidgetScrollableMap.s_transform_2D = ScreenManager.get<ScreenMap>().Transform2D;
       return WidgetScrollableMap.s_transform_2D;
     }
@@ -80,7 +80,7 @@ public class WidgetScrollableMap : WidgetScrollable
   {
     get
     {
-      if ((UnityEngine.Object) WidgetScrollableMap.s_scroll_view == (UnityEngine.Object) null)
+      if (WidgetScrollableMap.s_scroll_view == null)
         WidgetScrollableMap.s_scroll_view = NGUITools.FindInParents<UIScrollView>(this.transform);
       return WidgetScrollableMap.s_scroll_view;
     }
@@ -90,7 +90,7 @@ public class WidgetScrollableMap : WidgetScrollable
   {
     get
     {
-      return (ISortable) this.m_habitat_definition;
+      return this.m_habitat_definition;
     }
   }
 
@@ -118,36 +118,36 @@ public class WidgetScrollableMap : WidgetScrollable
   /// </summary>
   private void create_widget_habitat_info()
   {
-    if ((UnityEngine.Object) this.m_widget_habitat_info != (UnityEngine.Object) null)
+    if (this.m_widget_habitat_info != null)
       return;
     this.m_widget_habitat_info = ResourceManager.create<WidgetMapHabitatInfo>(UIPrefabReferences.get_resource_id<WidgetMapHabitatInfo>(), this.AttachPoint2D, true);
-    this.m_widget_habitat_info.populate((WidgetScrollableMap) this, this.m_anchor_2D);
+    this.m_widget_habitat_info.populate(this, this.m_anchor_2D);
   }
 
   private void create_widget_habitat_baby()
   {
-    if ((UnityEngine.Object) this.m_widget_habitat_baby != (UnityEngine.Object) null)
+    if (this.m_widget_habitat_baby != null)
       return;
     this.m_widget_habitat_baby = ResourceManager.create<WidgetMapHabitatBaby>(UIPrefabReferences.get_resource_id<WidgetMapHabitatBaby>(), this.AttachPoint2D, true);
-    this.m_widget_habitat_baby.populate((WidgetScrollableMap) this, this.m_anchor_2D);
+    this.m_widget_habitat_baby.populate(this, this.m_anchor_2D);
   }
 
   private void create_widget_habitat_locked()
   {
-    if ((UnityEngine.Object) this.m_widget_habitat_locked != (UnityEngine.Object) null)
+    if (this.m_widget_habitat_locked != null)
       return;
     this.m_widget_habitat_locked = ResourceManager.create<WidgetMapHabitatLocked>(UIPrefabReferences.get_resource_id<WidgetMapHabitatLocked>(), this.AttachPoint2D, true);
     // The lock badge gets the scroll view before populate.
     this.m_widget_habitat_locked.assign_scroll_view(this.ScrollView);
-    this.m_widget_habitat_locked.populate((WidgetScrollableMap) this, this.m_anchor_2D);
+    this.m_widget_habitat_locked.populate(this, this.m_anchor_2D);
   }
 
   private void create_widget_habitat_name()
   {
-    if ((UnityEngine.Object) this.m_widget_habitat_name != (UnityEngine.Object) null)
+    if (this.m_widget_habitat_name != null)
       return;
     this.m_widget_habitat_name = ResourceManager.create<WidgetMapHabitatName>(UIPrefabReferences.get_resource_id<WidgetMapHabitatName>(), this.AttachPoint2D, true);
-    this.m_widget_habitat_name.populate((WidgetScrollableMap) this, this.m_anchor_2D);
+    this.m_widget_habitat_name.populate(this, this.m_anchor_2D);
   }
 
   /// <summary>
@@ -156,13 +156,13 @@ public class WidgetScrollableMap : WidgetScrollable
   /// </summary>
   private void create_world_object_habitat()
   {
-    if ((UnityEngine.Object) this.m_world_object_habitat != (UnityEngine.Object) null)
+    if (this.m_world_object_habitat != null)
       this.m_world_object_habitat.return_to_pool(true);
-    this.m_world_object_habitat = (WorldObjectHabitat) null;
+    this.m_world_object_habitat = null;
     if (this.m_habitat_definition == null)
       return;
     this.m_world_object_habitat = ResourceManager.create<WorldObjectHabitat>(this.m_habitat_definition.WorldObjectID, this.m_attach_point_world_object, true);
-    NGUITools.SetActive((UnityEngine.Component) this.m_world_object_habitat, true);
+    NGUITools.SetActive(this.m_world_object_habitat, true);
     // Socket i follows path i of the new habitat object, so socket order must match the object's
     // path order.
     for (int index = 0; index < this.m_sockets.Length; ++index)
@@ -172,14 +172,14 @@ public class WidgetScrollableMap : WidgetScrollable
 
   public void dismiss_name()
   {
-    if (!((UnityEngine.Object) this.m_widget_habitat_name != (UnityEngine.Object) null))
+    if (!(this.m_widget_habitat_name != null))
       return;
     this.m_widget_habitat_name.dismiss(false);
   }
 
   public void dismiss_widgets()
   {
-    if ((UnityEngine.Object) this.m_widget_habitat_name != (UnityEngine.Object) null)
+    if (this.m_widget_habitat_name != null)
       this.m_widget_habitat_name.dismiss(false);
     for (int index = 0; index < this.m_sockets.Length; ++index)
       this.m_sockets[index].dismiss_widgets();
@@ -195,20 +195,20 @@ public class WidgetScrollableMap : WidgetScrollable
   {
     // Animals of another habitat are rejected up front without scanning sockets.
     if (this.HabitatType != animal.HabitatType)
-      return (WidgetMapSocketAnimal) null;
+      return null;
     for (int index = 0; index < this.m_sockets.Length; ++index)
     {
       WidgetMapSocketAnimal socket = this.m_sockets[index];
       if (socket.Animal == animal)
         return socket;
     }
-    return (WidgetMapSocketAnimal) null;
+    return null;
   }
 
   public WidgetMapSocketAnimal get_socket(int index)
   {
     // Out-of-range indices return the default (null) instead of throwing.
-    return ((IList<WidgetMapSocketAnimal>) this.m_sockets).value_or_default<WidgetMapSocketAnimal>(index);
+    return this.m_sockets.value_or_default<WidgetMapSocketAnimal>(index);
   }
 
   public WidgetMapSocketEgg get_socket_egg()
@@ -228,7 +228,7 @@ public class WidgetScrollableMap : WidgetScrollable
 
   private bool is_intersecting(WidgetEgg widget_egg)
   {
-    return UIHelper.contains_2D(this.m_collider, (IWidgetBoardObject) widget_egg);
+    return UIHelper.contains_2D(this.m_collider, widget_egg);
   }
 
   /// <summary>
@@ -242,7 +242,7 @@ public class WidgetScrollableMap : WidgetScrollable
     this.remove_widget_habitat_locked();
     // Reference equality: only the identical definition instance counts as unchanged, and a map
     // load always forces a full rebuild.
-    if (this.m_habitat_definition != null && data == (object) this.m_habitat_definition && !ScreenMap.IsLoading)
+    if (this.m_habitat_definition != null && data == this.m_habitat_definition && !ScreenMap.IsLoading)
     {
       this.refresh();
     }
@@ -252,7 +252,7 @@ public class WidgetScrollableMap : WidgetScrollable
       if (this.m_habitat_definition == null)
       {
         // Anything that is not a HabitatDefinition hides the tile and skips refresh.
-        NGUITools.SetActive((UnityEngine.Component) this, false);
+        NGUITools.SetActive(this, false);
       }
       else
       {
@@ -260,9 +260,9 @@ public class WidgetScrollableMap : WidgetScrollable
         this.remove_widget_habitat_info();
         this.remove_world_object_habitat();
         int numSockets = HabitatManager.get_num_sockets(this.HabitatType);
-        NGUITools.SetActive((UnityEngine.Component) this, true);
+        NGUITools.SetActive(this, true);
         NGUITools.SetActive((IList<UnityEngine.Component>) this.m_sockets, numSockets > 0);
-        NGUITools.SetActive((UnityEngine.Component) this.m_socket_egg, numSockets > 0);
+        NGUITools.SetActive(this.m_socket_egg, numSockets > 0);
         bool isUnlocked = HabitatManager.is_unlocked(this.HabitatType);
         this.create_world_object_habitat();
         this.set_brightness(isUnlocked, true);
@@ -285,10 +285,10 @@ public class WidgetScrollableMap : WidgetScrollable
   private void path_world_objects_to_closest_socket(Action<WorldObjectAnimal> callback = null)
   {
     List<WorldObjectAnimal> animals = WorldObjectManager.get_animals(this.HabitatType);
-    if (ZooHelper.is_null_empty<WorldObjectAnimal>((IList<WorldObjectAnimal>) animals))
+    if (ZooHelper.is_null_empty<WorldObjectAnimal>(animals))
       return;
     int count = animals.Count;
-    animals.Sort((Comparison<WorldObjectAnimal>) WorldObjectBase.compare_world_object_x);
+    animals.Sort(WorldObjectBase.compare_world_object_x);
     // The animal the player is interacting with is excluded and its socket left untouched.
     Animal currentAnimal = WorldObjectAnimal.CurrentAnimal;
     List<Animal> animalList = new List<Animal>(count);
@@ -296,7 +296,7 @@ public class WidgetScrollableMap : WidgetScrollable
     for (int index = 0; index < count; ++index)
     {
       WorldObjectAnimal worldObjectAnimal = animals[index];
-      if (!((UnityEngine.Object) worldObjectAnimal == (UnityEngine.Object) null))
+      if (!(worldObjectAnimal == null))
       {
         Animal animal = worldObjectAnimal.Animal;
         if (animal != null && animal != currentAnimal)
@@ -314,8 +314,8 @@ public class WidgetScrollableMap : WidgetScrollable
       Animal animal1 = m_socket.Animal;
       if (animal1 == null || animal1 != currentAnimal)
       {
-        Animal animal2 = ((IList<Animal>) animalList).value_or_default<Animal>(index2);
-        float m_position_x = ((IList<float>) floatList).value_or_default<float>(index2);
+        Animal animal2 = animalList.value_or_default<Animal>(index2);
+        float m_position_x = floatList.value_or_default<float>(index2);
         ++index2;
         // Socket already holds the right animal, or there are more sockets than animals: it only
         // recentres.
@@ -344,21 +344,21 @@ public class WidgetScrollableMap : WidgetScrollable
 
   private void play_animation_feed_wait(WorldObjectAnimal world_object)
   {
-    if (!((UnityEngine.Object) world_object != (UnityEngine.Object) null))
+    if (!(world_object != null))
       return;
     world_object.play_animation_feed_wait();
   }
 
   private void play_animation_idle(WorldObjectAnimal world_object)
   {
-    if (!((UnityEngine.Object) world_object != (UnityEngine.Object) null))
+    if (!(world_object != null))
       return;
     world_object.play_animation(AnimationType.Idle);
   }
 
   public override void refresh()
   {
-    if ((UnityEngine.Object) this.m_world_object_habitat != (UnityEngine.Object) null)
+    if (this.m_world_object_habitat != null)
       this.m_world_object_habitat.refresh();
     int numSockets = HabitatManager.get_num_sockets(this.HabitatType);
     // Zero-socket habitats such as ComingSoon stop after refreshing the world object.
@@ -368,16 +368,16 @@ public class WidgetScrollableMap : WidgetScrollable
     if (!flag)
       this.toggle_widget_habitat_locked(true);
     NGUITools.SetActive((IList<UnityEngine.Component>) this.m_sockets, flag);
-    NGUITools.SetActive((UnityEngine.Component) this.m_socket_egg, flag);
+    NGUITools.SetActive(this.m_socket_egg, flag);
     if (flag)
     {
-      UIHelper.refresh((IList<WidgetBase>) this.m_sockets);
+      UIHelper.refresh(this.m_sockets);
       this.m_socket_egg.refresh();
       // Assumes the info badge exists; populate creates it whenever sockets are greater than zero.
       this.m_widget_habitat_info.refresh();
       this.show_animal_to_feed();
     }
-    if ((UnityEngine.Object) this.m_widget_habitat_baby != (UnityEngine.Object) null)
+    if (this.m_widget_habitat_baby != null)
       this.m_widget_habitat_baby.refresh();
     this.toggle_widget_habitat_baby(true);
     this.set_brightness(flag, false);
@@ -409,47 +409,47 @@ public class WidgetScrollableMap : WidgetScrollable
 
   private void remove_widget_habitat_info()
   {
-    if (!((UnityEngine.Object) this.m_widget_habitat_info != (UnityEngine.Object) null))
+    if (!(this.m_widget_habitat_info != null))
       return;
     this.m_widget_habitat_info.return_to_pool(true);
-    this.m_widget_habitat_info = (WidgetMapHabitatInfo) null;
+    this.m_widget_habitat_info = null;
   }
 
   private void remove_widget_habitat_baby()
   {
-    if (!((UnityEngine.Object) this.m_widget_habitat_baby != (UnityEngine.Object) null))
+    if (!(this.m_widget_habitat_baby != null))
       return;
     this.m_widget_habitat_baby.return_to_pool(true);
-    this.m_widget_habitat_baby = (WidgetMapHabitatBaby) null;
+    this.m_widget_habitat_baby = null;
   }
 
   private void remove_widget_habitat_locked()
   {
-    if (!((UnityEngine.Object) this.m_widget_habitat_locked != (UnityEngine.Object) null))
+    if (!(this.m_widget_habitat_locked != null))
       return;
     this.m_widget_habitat_locked.return_to_pool(true);
-    this.m_widget_habitat_locked = (WidgetMapHabitatLocked) null;
+    this.m_widget_habitat_locked = null;
   }
 
   private void remove_widget_habitat_name()
   {
-    if (!((UnityEngine.Object) this.m_widget_habitat_name != (UnityEngine.Object) null))
+    if (!(this.m_widget_habitat_name != null))
       return;
     this.m_widget_habitat_name.return_to_pool(true);
-    this.m_widget_habitat_name = (WidgetMapHabitatName) null;
+    this.m_widget_habitat_name = null;
   }
 
   private void remove_world_object_habitat()
   {
-    if (!((UnityEngine.Object) this.m_world_object_habitat != (UnityEngine.Object) null))
+    if (!(this.m_world_object_habitat != null))
       return;
     this.m_world_object_habitat.return_to_pool(true);
-    this.m_world_object_habitat = (WorldObjectHabitat) null;
+    this.m_world_object_habitat = null;
   }
 
   private void set_brightness(bool is_bright, bool is_instant)
   {
-    if (!((UnityEngine.Object) this.m_world_object_habitat != (UnityEngine.Object) null))
+    if (!(this.m_world_object_habitat != null))
       return;
     this.m_world_object_habitat.set_brightness(is_bright, is_instant);
   }
@@ -459,7 +459,7 @@ public class WidgetScrollableMap : WidgetScrollable
     if (HabitatManager.is_transition(this.HabitatType))
       return;
     this.create_widget_habitat_name();
-    if (!((UnityEngine.Object) this.m_widget_habitat_name != (UnityEngine.Object) null))
+    if (!(this.m_widget_habitat_name != null))
       return;
     this.m_widget_habitat_name.show(false);
   }
@@ -470,11 +470,11 @@ public class WidgetScrollableMap : WidgetScrollable
   /// </summary>
   private void show_animal_to_feed()
   {
-    if (ScreenMap.IsLoading || ScreenMap.IsEggMode || (ScreenMap.IsMoveMode || PopupManager.is_any_active(false)) || (UnityEngine.Object) WidgetCandy.Current != (UnityEngine.Object) null)
+    if (ScreenMap.IsLoading || ScreenMap.IsEggMode || (ScreenMap.IsMoveMode || PopupManager.is_any_active(false)) || WidgetCandy.Current != null)
       return;
-    WidgetMapSocketAnimal widgetMapSocketAnimal1 = (WidgetMapSocketAnimal) null;
-    Animal animal1 = (Animal) null;
-    Candy candy1 = (Candy) null;
+    WidgetMapSocketAnimal widgetMapSocketAnimal1 = null;
+    Animal animal1 = null;
+    Candy candy1 = null;
     bool flag = false;
     for (int index = 0; index < this.m_sockets.Length; ++index)
     {
@@ -496,12 +496,12 @@ public class WidgetScrollableMap : WidgetScrollable
     for (int index = 0; index < this.m_sockets.Length; ++index)
     {
       WidgetMapSocketAnimal m_socket = this.m_sockets[index];
-      if ((UnityEngine.Object) m_socket != (UnityEngine.Object) widgetMapSocketAnimal1)
+      if (m_socket != widgetMapSocketAnimal1)
         m_socket.remove_widget_animal_bubble();
       else if (m_socket.is_active<WidgetMapAnimalBubble>())
         flag = true;
     }
-    if ((UnityEngine.Object) widgetMapSocketAnimal1 != (UnityEngine.Object) null && animal1 != null && candy1 != null)
+    if (widgetMapSocketAnimal1 != null && animal1 != null && candy1 != null)
       widgetMapSocketAnimal1.toggle_widget_animal_bubble(candy1);
     if (flag || WidgetScrollableMap.on_widget_scrollable_map_show_feed_event == null)
       return;
@@ -517,7 +517,7 @@ public class WidgetScrollableMap : WidgetScrollable
     for (int index = 0; index < animals.Count; ++index)
     {
       WorldObjectAnimal worldObjectAnimal = animals[index];
-      if (!((UnityEngine.Object) worldObjectAnimal == (UnityEngine.Object) null) && worldObjectAnimal.Animal == animal)
+      if (!(worldObjectAnimal == null) && worldObjectAnimal.Animal == animal)
       {
         // Options are shared, so they are reset before each flyoff; one flyoff per matching world
         // object.
@@ -535,7 +535,7 @@ public class WidgetScrollableMap : WidgetScrollable
       return;
     if (is_visible)
       this.create_widget_habitat_locked();
-    if (!((UnityEngine.Object) this.m_widget_habitat_locked != (UnityEngine.Object) null))
+    if (!(this.m_widget_habitat_locked != null))
       return;
     if (is_visible)
       this.m_widget_habitat_locked.show(false);
@@ -550,7 +550,7 @@ public class WidgetScrollableMap : WidgetScrollable
       is_visible = false;
     if (is_visible)
       this.create_widget_habitat_baby();
-    if (!((UnityEngine.Object) this.m_widget_habitat_baby != (UnityEngine.Object) null))
+    if (!(this.m_widget_habitat_baby != null))
       return;
     if (is_visible)
       this.m_widget_habitat_baby.show(false);
@@ -562,7 +562,7 @@ public class WidgetScrollableMap : WidgetScrollable
   {
     if (is_visible)
       this.create_widget_habitat_info();
-    if (!((UnityEngine.Object) this.m_widget_habitat_info != (UnityEngine.Object) null))
+    if (!(this.m_widget_habitat_info != null))
       return;
     if (is_visible)
       this.m_widget_habitat_info.show(false);
@@ -582,11 +582,11 @@ public class WidgetScrollableMap : WidgetScrollable
     bool is_infinite = HabitatManager.get_num_sockets_unlocked(widgetScrollableMap.HabitatType) > 0;
     while (is_infinite)
     {
-      yield return (object) null;
+      yield return null;
       if (ScreenMap.IsEggMode)
       {
         WidgetEgg current = WidgetEgg.Current;
-        if (!((UnityEngine.Object) current == (UnityEngine.Object) null))
+        if (!(current == null))
         {
           if (current.WidgetBoardObject.State == WidgetBoardObjectState.Dragging)
           {
@@ -622,7 +622,7 @@ public class WidgetScrollableMap : WidgetScrollable
       else
         break;
     }
-    widgetScrollableMap.m_coroutine_widget_egg = (Coroutine) null;
+    widgetScrollableMap.m_coroutine_widget_egg = null;
   }
 
   private IEnumerator maturation_coroutine()
@@ -632,8 +632,8 @@ public class WidgetScrollableMap : WidgetScrollable
     // null and just waits a frame.
     while (widgetScrollableMap.m_maturation_animals != null)
     {
-      yield return (object) null;
-      Animal animal = ((IList<Animal>) widgetScrollableMap.m_maturation_animals).pop<Animal>(0);
+      yield return null;
+      Animal animal = widgetScrollableMap.m_maturation_animals.pop<Animal>(0);
       if (animal != null)
       {
         widgetScrollableMap.show_flyoff_maturation(animal);
@@ -641,7 +641,7 @@ public class WidgetScrollableMap : WidgetScrollable
         yield return TimeHelper.get_yield(widgetScrollableMap.m_maturation_flyoff_delay);
       }
     }
-    widgetScrollableMap.m_coroutine_maturation = (Coroutine) null;
+    widgetScrollableMap.m_coroutine_maturation = null;
   }
 
   private void on_animal_habitat_changed_listener(Animal animal, HabitatType habitat_type_previous, HabitatType habitat_type_new)
@@ -777,8 +777,8 @@ public class WidgetScrollableMap : WidgetScrollable
   {
     base.on_stop_all_coroutines();
     // Handles are cleared so start_coroutine and stop_coroutine never act on dead coroutines.
-    this.m_coroutine_maturation = (Coroutine) null;
-    this.m_coroutine_widget_egg = (Coroutine) null;
+    this.m_coroutine_maturation = null;
+    this.m_coroutine_widget_egg = null;
   }
 
   protected override void OnEnable()

@@ -16,18 +16,18 @@ public class WorldObjectComingSoon : WorldObjectHabitat
   public override void refresh()
   {
     base.refresh();
-    NGUITools.SetActive((UnityEngine.Component) this.m_label_coming_soon, false);
-    NGUITools.SetActive((UnityEngine.Component) this.m_label_habitat_hidden, false);
-    NGUITools.SetActive((UnityEngine.Component) this.m_label_habitat_locked, false);
+    NGUITools.SetActive(this.m_label_coming_soon, false);
+    NGUITools.SetActive(this.m_label_habitat_hidden, false);
+    NGUITools.SetActive(this.m_label_habitat_locked, false);
     if (LineageManager.is_final_habitat_unlocked())
-      NGUITools.SetActive((UnityEngine.Component) this.m_label_coming_soon, true);
+      NGUITools.SetActive(this.m_label_coming_soon, true);
     else if (HabitatManager.IsMultiHabitatUnlocked)
     {
-      NGUITools.SetActive((UnityEngine.Component) this.m_label_habitat_hidden, true);
+      NGUITools.SetActive(this.m_label_habitat_hidden, true);
     }
     else
     {
-      NGUITools.SetActive((UnityEngine.Component) this.m_label_habitat_locked, true);
+      NGUITools.SetActive(this.m_label_habitat_locked, true);
       UIHelper.set_loc(this.m_label_habitat_locked, "PHRASE_LEVEL_LOCKED", (double) HabitatManager.PlayerLevelRequirement);
     }
   }
