@@ -66,10 +66,10 @@ public class ProductCurrencySoftExchange : ProductStandardCurrency
         if (s_max_currency_conversion == double.MaxValue)
         {
             ProductCurrencyPremium[] products = ProductManager.get_products_iap_vanilla();
-            ProductCurrencyPremium m_product = CollectionHelper.find(products, x => { return x.PriceTier == PRICE_TIER_CAP; });
+            ProductCurrencyPremium product = CollectionHelper.find(products, x => { return x.PriceTier == PRICE_TIER_CAP; });
 
-            if (m_product != null)
-                s_max_currency_conversion = m_product.get_amount(CurrencyType.Premium);
+            if (product != null)
+                s_max_currency_conversion = product.get_amount(CurrencyType.Premium);
             else
                 return -1;
         }

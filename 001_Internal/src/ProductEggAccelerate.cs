@@ -84,12 +84,12 @@ public class ProductEggAccelerate : ProductStandard
         double exponent = Math.Max(1, ABVariables.EGG_ACCELERATE_EXPONENT.Value);
         double amount = Math.Min(max_price, Math.Pow(Egg.SecondsRemaining / interval, 1 / exponent));
 
-        double m_perk_value = PerkManager.get_total_value(PerkType.PriceProduct, ProductType.EggAccelerate);
+        double perk_value = PerkManager.get_total_value(PerkType.PriceProduct, ProductType.EggAccelerate);
         // Only a perk value strictly between 0 and 1 counts as a discount; other values leave the
         // price unchanged.
-        if (m_perk_value > 0 && m_perk_value < 1)
+        if (perk_value > 0 && perk_value < 1)
         {
-            amount *= m_perk_value;
+            amount *= perk_value;
             IsAffectedByPerk = true;
         }
 

@@ -60,8 +60,8 @@ public class ProductEggHybrid : ProductStandard
         // The purchase count is saved before the egg is created; the egg is then passed on so the
         // purchased event can carry it.
         SaveSystem.set_int(SAVE_KEY_NUM_PURCHASES, SaveSystem.get_int(SAVE_KEY_NUM_PURCHASES) + 1);
-        Egg m_egg = EggManager.create_egg(EggType.Hybrid, EggSource.Product);
-        base.finalize_purchase(m_egg, args);
+        Egg egg = EggManager.create_egg(EggType.Hybrid, EggSource.Product);
+        base.finalize_purchase(egg, args);
     }
 
     public override void localize_strings()
@@ -87,10 +87,10 @@ public class ProductEggHybrid : ProductStandard
     protected override void send_product_purchased_event(ValidationBehavior source, params object[] args)
     {
         // Takes the egg added by finalize_purchase from the arguments.
-        Egg m_egg = args.get<Egg>();
+        Egg egg = args.get<Egg>();
         if (on_product_egg_hybrid_purchased_event != null)
         {
-            on_product_egg_hybrid_purchased_event(this, m_egg, source);
+            on_product_egg_hybrid_purchased_event(this, egg, source);
         }
     }
     #endregion METHODS

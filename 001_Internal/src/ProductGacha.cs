@@ -277,12 +277,12 @@ public class ProductGacha : ProductStandard
         IsAffectedByPerk = false;
 
         double price_amount = m_price_default.Amount;
-        double m_perk_value = PerkManager.get_total_value(PerkType.PriceProduct, ProductType);
+        double perk_value = PerkManager.get_total_value(PerkType.PriceProduct, ProductType);
         // Only values strictly between 0 and 1 count as a discount. Example: base 100 with perk
         // 0.85 costs 85.
-        if (m_perk_value > 0 && m_perk_value < 1)
+        if (perk_value > 0 && perk_value < 1)
         {
-            price_amount *= m_perk_value;
+            price_amount *= perk_value;
             IsAffectedByPerk = true;
         }
 

@@ -348,8 +348,8 @@ public abstract class ProductIAP : ProductBase
             return;
         }
 
-        StringBuilder s_builder_prefix = new StringBuilder(price.Length);
-        StringBuilder s_builder_price = new StringBuilder(price.Length);
+        StringBuilder builder_prefix = new StringBuilder(price.Length);
+        StringBuilder builder_price = new StringBuilder(price.Length);
 
         // Scanning keeps every digit, '.' and ',' anywhere in the string, but a non-digit only
         // while no digit has been seen, so "$4.99" gives prefix "$" and amount "4.99", and
@@ -360,16 +360,16 @@ public abstract class ProductIAP : ProductBase
 
             if (Char.IsDigit(c) || (c == '.') || (c == ','))
             {
-                s_builder_price.Append(c);
+                builder_price.Append(c);
             }
-            else if (s_builder_price.Length == 0)
+            else if (builder_price.Length == 0)
             {
-                s_builder_prefix.Append(c);
+                builder_prefix.Append(c);
             }
         }
 
-        m_display_price_amount = s_builder_price.ToString();
-        m_display_price_prefix = s_builder_prefix.ToString();
+        m_display_price_amount = builder_price.ToString();
+        m_display_price_prefix = builder_prefix.ToString();
     }
 
     private void on_iap_purchase_successful_listener(IAPOffer offer)

@@ -310,18 +310,18 @@ public class WidgetScrollableMap : WidgetScrollable
     int index2 = 0;
     for (; index1 < this.m_sockets.Length; ++index1)
     {
-      WidgetMapSocketAnimal m_socket = this.m_sockets[index1];
-      Animal animal1 = m_socket.Animal;
+      WidgetMapSocketAnimal socket = this.m_sockets[index1];
+      Animal animal1 = socket.Animal;
       if (animal1 == null || animal1 != currentAnimal)
       {
         Animal animal2 = animalList.value_or_default<Animal>(index2);
-        float m_position_x = floatList.value_or_default<float>(index2);
+        float position_x = floatList.value_or_default<float>(index2);
         ++index2;
         // Socket already holds the right animal, or there are more sockets than animals: it only
         // recentres.
         if (animal2 == null || animal1 == animal2)
         {
-          m_socket.path_to_center(callback);
+          socket.path_to_center(callback);
         }
         else
         {
@@ -329,14 +329,14 @@ public class WidgetScrollableMap : WidgetScrollable
           // ends up in two sockets.
           for (int index3 = 0; index3 < this.m_sockets.Length; ++index3)
           {
-            m_socket = this.m_sockets[index3];
-            if (m_socket.Animal == animal2 || m_socket.Animal == animal1)
-              m_socket.remove_animal();
+            socket = this.m_sockets[index3];
+            if (socket.Animal == animal2 || socket.Animal == animal1)
+              socket.remove_animal();
           }
-          m_socket = this.m_sockets[index1];
-          m_socket.populate(animal2);
+          socket = this.m_sockets[index1];
+          socket.populate(animal2);
           // Starts the walk from the animal's recorded world x so it does not jump.
-          m_socket.path_to_center(m_position_x, callback);
+          socket.path_to_center(position_x, callback);
         }
       }
     }
@@ -478,8 +478,8 @@ public class WidgetScrollableMap : WidgetScrollable
     bool flag = false;
     for (int index = 0; index < this.m_sockets.Length; ++index)
     {
-      WidgetMapSocketAnimal m_socket = this.m_sockets[index];
-      Animal animal2 = m_socket.Animal;
+      WidgetMapSocketAnimal socket = this.m_sockets[index];
+      Animal animal2 = socket.Animal;
       if (animal2 != null)
       {
         Candy candy2 = CandyManager.find_highest_level_candy(animal2.Level);
@@ -487,7 +487,7 @@ public class WidgetScrollableMap : WidgetScrollable
         // these are not a strict ordering, so the result depends on socket order.
         if (candy2 != null && (animal1 == null || animal2.Level < animal1.Level || ((int) animal2.Rarity > (int) animal1.Rarity || animal2.ProfitPerSecond > animal1.ProfitPerSecond)))
         {
-          widgetMapSocketAnimal1 = m_socket;
+          widgetMapSocketAnimal1 = socket;
           animal1 = animal2;
           candy1 = candy2;
         }
@@ -495,10 +495,10 @@ public class WidgetScrollableMap : WidgetScrollable
     }
     for (int index = 0; index < this.m_sockets.Length; ++index)
     {
-      WidgetMapSocketAnimal m_socket = this.m_sockets[index];
-      if (m_socket != widgetMapSocketAnimal1)
-        m_socket.remove_widget_animal_bubble();
-      else if (m_socket.is_active<WidgetMapAnimalBubble>())
+      WidgetMapSocketAnimal socket = this.m_sockets[index];
+      if (socket != widgetMapSocketAnimal1)
+        socket.remove_widget_animal_bubble();
+      else if (socket.is_active<WidgetMapAnimalBubble>())
         flag = true;
     }
     if (widgetMapSocketAnimal1 != null && animal1 != null && candy1 != null)
