@@ -38,16 +38,14 @@ public class ProductGacha : ProductStandard
     {
         get
         {
-            bool m_free_spin_available = IsTimeBased && SecondsRemaining <= 0;
-            return m_free_spin_available;
+            return IsTimeBased && SecondsRemaining <= 0;
         }
     }
     public bool IsFreeSpinOnCooldown
     {
         get
         {
-            bool m_free_spin_on_cooldown = IsTimeBased && SecondsRemaining > 0;
-            return m_free_spin_on_cooldown;
+            return IsTimeBased && SecondsRemaining > 0;
         }
     }
     public bool IsTimeBased { get { return TierType == TierType.Bronze; } }

@@ -576,10 +576,9 @@ public class WidgetScrollableMap : WidgetScrollable
   /// </summary>
   private IEnumerator widget_egg_coroutine()
   {
-    WidgetScrollableMap widgetScrollableMap = this;
-    int num_animals = HabitatManager.get_num_animals(widgetScrollableMap.HabitatType);
+    int num_animals = HabitatManager.get_num_animals(this.HabitatType);
     // A habitat with no unlocked sockets never loops and exits at once.
-    bool is_infinite = HabitatManager.get_num_sockets_unlocked(widgetScrollableMap.HabitatType) > 0;
+    bool is_infinite = HabitatManager.get_num_sockets_unlocked(this.HabitatType) > 0;
     while (is_infinite)
     {
       yield return null;
@@ -590,27 +589,22 @@ public class WidgetScrollableMap : WidgetScrollable
         {
           if (current.WidgetBoardObject.State == WidgetBoardObjectState.Dragging)
           {
-            if ((double) current.WorldToScreen.y >= (double) ScreenMap.TopOfBoard && widgetScrollableMap.is_intersecting(current))
+            if ((double) current.WorldToScreen.y >= (double) ScreenMap.TopOfBoard && this.is_intersecting(current))
             {
-              if (!widgetScrollableMap.m_socket_egg.is_active<WidgetMapEgg>())
+              if (!this.m_socket_egg.is_active<WidgetMapEgg>())
               {
-                WidgetMapSocketEgg socketEgg1 = widgetScrollableMap.m_socket_egg;
                 // With no animals yet, toggle_widget_egg receives false while the assign widget is
                 // still shown.
-                bool flag1 = num_animals > 0;
-                socketEgg1.toggle_widget_egg(flag1);
+                this.m_socket_egg.toggle_widget_egg(num_animals > 0);
                 
-                WidgetMapSocketEgg socketEgg2 = widgetScrollableMap.m_socket_egg;
-                socketEgg2.toggle_widget_egg_assign(true);
+                this.m_socket_egg.toggle_widget_egg_assign(true);
               }
             }
             else
             {
-              WidgetMapSocketEgg socketEgg1 = widgetScrollableMap.m_socket_egg;
-              socketEgg1.toggle_widget_egg(false);
+              this.m_socket_egg.toggle_widget_egg(false);
               
-              WidgetMapSocketEgg socketEgg2 = widgetScrollableMap.m_socket_egg;
-              socketEgg2.toggle_widget_egg_assign(false);
+              this.m_socket_egg.toggle_widget_egg_assign(false);
             }
           }
           else
@@ -622,26 +616,25 @@ public class WidgetScrollableMap : WidgetScrollable
       else
         break;
     }
-    widgetScrollableMap.m_coroutine_widget_egg = null;
+    this.m_coroutine_widget_egg = null;
   }
 
   private IEnumerator maturation_coroutine()
   {
-    WidgetScrollableMap widgetScrollableMap = this;
     // The list is never null, so this loops until the coroutine is stopped; an empty queue pops
     // null and just waits a frame.
-    while (widgetScrollableMap.m_maturation_animals != null)
+    while (this.m_maturation_animals != null)
     {
       yield return null;
-      Animal animal = widgetScrollableMap.m_maturation_animals.pop<Animal>(0);
+      Animal animal = this.m_maturation_animals.pop<Animal>(0);
       if (animal != null)
       {
-        widgetScrollableMap.show_flyoff_maturation(animal);
+        this.show_flyoff_maturation(animal);
         // Spaces successive maturation flyoffs by m_maturation_flyoff_delay.
-        yield return TimeHelper.get_yield(widgetScrollableMap.m_maturation_flyoff_delay);
+        yield return TimeHelper.get_yield(this.m_maturation_flyoff_delay);
       }
     }
-    widgetScrollableMap.m_coroutine_maturation = null;
+    this.m_coroutine_maturation = null;
   }
 
   private void on_animal_habitat_changed_listener(Animal animal, HabitatType habitat_type_previous, HabitatType habitat_type_new)
