@@ -291,8 +291,8 @@ public class WidgetScrollableMap : WidgetScrollable
     animals.Sort(WorldObjectBase.compare_world_object_x);
     // The animal the player is interacting with is excluded and its socket left untouched.
     Animal currentAnimal = WorldObjectAnimal.CurrentAnimal;
-    List<Animal> animalList = new List<Animal>(count);
-    List<float> floatList = new List<float>(count);
+    List<Animal> sorted_animals = new List<Animal>(count);
+    List<float> sorted_positions_x = new List<float>(count);
     for (int index = 0; index < count; ++index)
     {
       WorldObjectAnimal worldObjectAnimal = animals[index];
@@ -301,25 +301,25 @@ public class WidgetScrollableMap : WidgetScrollable
         Animal animal = worldObjectAnimal.Animal;
         if (animal != null && animal != currentAnimal)
         {
-          animalList.Add(animal);
-          floatList.Add(worldObjectAnimal.transform.position.x);
+          sorted_animals.Add(animal);
+          sorted_positions_x.Add(worldObjectAnimal.transform.position.x);
         }
       }
     }
-    int index1 = 0;
-    int index2 = 0;
-    for (; index1 < this.m_sockets.Length; ++index1)
+    int socket_index = 0;
+    int sorted_index = 0;
+    for (; socket_index < this.m_sockets.Length; ++socket_index)
     {
-      WidgetMapSocketAnimal socket = this.m_sockets[index1];
-      Animal animal1 = socket.Animal;
-      if (animal1 == null || animal1 != currentAnimal)
+      WidgetMapSocketAnimal socket = this.m_sockets[socket_index];
+      Animal socket_animal = socket.Animal;
+      if (socket_animal == null || socket_animal != currentAnimal)
       {
-        Animal animal2 = animalList.value_or_default<Animal>(index2);
-        float position_x = floatList.value_or_default<float>(index2);
-        ++index2;
+        Animal sorted_animal = sorted_animals.value_or_default<Animal>(sorted_index);
+        float position_x = sorted_positions_x.value_or_default<float>(sorted_index);
+        ++sorted_index;
         // Socket already holds the right animal, or there are more sockets than animals: it only
         // recentres.
-        if (animal2 == null || animal1 == animal2)
+        if (sorted_animal == null || socket_animal == sorted_animal)
         {
           socket.path_to_center(callback);
         }
@@ -327,14 +327,14 @@ public class WidgetScrollableMap : WidgetScrollable
         {
           // Clears both the incoming animal's old socket and this socket's old animal so no animal
           // ends up in two sockets.
-          for (int index3 = 0; index3 < this.m_sockets.Length; ++index3)
+          for (int other_index = 0; other_index < this.m_sockets.Length; ++other_index)
           {
-            socket = this.m_sockets[index3];
-            if (socket.Animal == animal2 || socket.Animal == animal1)
+            socket = this.m_sockets[other_index];
+            if (socket.Animal == sorted_animal || socket.Animal == socket_animal)
               socket.remove_animal();
           }
-          socket = this.m_sockets[index1];
-          socket.populate(animal2);
+          socket = this.m_sockets[socket_index];
+          socket.populate(sorted_animal);
           // Starts the walk from the animal's recorded world x so it does not jump.
           socket.path_to_center(position_x, callback);
         }
@@ -364,12 +364,12 @@ public class WidgetScrollableMap : WidgetScrollable
     // Zero-socket habitats such as ComingSoon stop after refreshing the world object.
     if (numSockets <= 0)
       return;
-    bool flag = HabitatManager.is_unlocked(this.HabitatType);
-    if (!flag)
+    bool is_habitat_unlocked = HabitatManager.is_unlocked(this.HabitatType);
+    if (!is_habitat_unlocked)
       this.toggle_widget_habitat_locked(true);
-    NGUITools.SetActive((IList<UnityEngine.Component>) this.m_sockets, flag);
-    NGUITools.SetActive(this.m_socket_egg, flag);
-    if (flag)
+    NGUITools.SetActive((IList<UnityEngine.Component>) this.m_sockets, is_habitat_unlocked);
+    NGUITools.SetActive(this.m_socket_egg, is_habitat_unlocked);
+    if (is_habitat_unlocked)
     {
       UIHelper.refresh(this.m_sockets);
       this.m_socket_egg.refresh();
@@ -380,7 +380,7 @@ public class WidgetScrollableMap : WidgetScrollable
     if (this.m_widget_habitat_baby != null)
       this.m_widget_habitat_baby.refresh();
     this.toggle_widget_habitat_baby(true);
-    this.set_brightness(flag, false);
+    this.set_brightness(is_habitat_unlocked, false);
     // Restarts the maturation drain, replacing any running instance.
     TimeHelper.start_coroutine<WidgetScrollableMap>(this, this.maturation_coroutine(), ref this.m_coroutine_maturation);
   }
@@ -472,41 +472,41 @@ public class WidgetScrollableMap : WidgetScrollable
   {
     if (ScreenMap.IsLoading || ScreenMap.IsEggMode || (ScreenMap.IsMoveMode || PopupManager.is_any_active(false)) || WidgetCandy.Current != null)
       return;
-    WidgetMapSocketAnimal widgetMapSocketAnimal1 = null;
-    Animal animal1 = null;
-    Candy candy1 = null;
-    bool flag = false;
+    WidgetMapSocketAnimal socket_to_feed = null;
+    Animal animal_to_feed = null;
+    Candy candy_to_feed = null;
+    bool is_bubble_shown = false;
     for (int index = 0; index < this.m_sockets.Length; ++index)
     {
       WidgetMapSocketAnimal socket = this.m_sockets[index];
-      Animal animal2 = socket.Animal;
-      if (animal2 != null)
+      Animal socket_animal = socket.Animal;
+      if (socket_animal != null)
       {
-        Candy candy2 = CandyManager.find_highest_level_candy(animal2.Level);
+        Candy socket_candy = CandyManager.find_highest_level_candy(socket_animal.Level);
         // A candidate replaces the current pick if it is lower level, rarer or more profitable;
         // these are not a strict ordering, so the result depends on socket order.
-        if (candy2 != null && (animal1 == null || animal2.Level < animal1.Level || ((int) animal2.Rarity > (int) animal1.Rarity || animal2.ProfitPerSecond > animal1.ProfitPerSecond)))
+        if (socket_candy != null && (animal_to_feed == null || socket_animal.Level < animal_to_feed.Level || ((int) socket_animal.Rarity > (int) animal_to_feed.Rarity || socket_animal.ProfitPerSecond > animal_to_feed.ProfitPerSecond)))
         {
-          widgetMapSocketAnimal1 = socket;
-          animal1 = animal2;
-          candy1 = candy2;
+          socket_to_feed = socket;
+          animal_to_feed = socket_animal;
+          candy_to_feed = socket_candy;
         }
       }
     }
     for (int index = 0; index < this.m_sockets.Length; ++index)
     {
       WidgetMapSocketAnimal socket = this.m_sockets[index];
-      if (socket != widgetMapSocketAnimal1)
+      if (socket != socket_to_feed)
         socket.remove_widget_animal_bubble();
       else if (socket.is_active<WidgetMapAnimalBubble>())
-        flag = true;
+        is_bubble_shown = true;
     }
-    if (widgetMapSocketAnimal1 != null && animal1 != null && candy1 != null)
-      widgetMapSocketAnimal1.toggle_widget_animal_bubble(candy1);
-    if (flag || WidgetScrollableMap.on_widget_scrollable_map_show_feed_event == null)
+    if (socket_to_feed != null && animal_to_feed != null && candy_to_feed != null)
+      socket_to_feed.toggle_widget_animal_bubble(candy_to_feed);
+    if (is_bubble_shown || WidgetScrollableMap.on_widget_scrollable_map_show_feed_event == null)
       return;
     // May fire with null animal and candy when nothing is feedable.
-    WidgetScrollableMap.on_widget_scrollable_map_show_feed_event(animal1, candy1);
+    WidgetScrollableMap.on_widget_scrollable_map_show_feed_event(animal_to_feed, candy_to_feed);
   }
 
   private void show_flyoff_maturation(Animal animal)
