@@ -230,8 +230,8 @@ public class AnimalGachaEntry : IWeightedObject
 	/// </summary>
 	public void set_cooldowns(int num_spins)
 	{
-		NextValidLifetimeSpinsBronze = num_spins + 3;
-		NextValidLifetimeSpinsSilver = num_spins + 3;
-		NextValidLifetimeSpinsGold = num_spins + 1;
+		NextValidLifetimeSpinsBronze = num_spins + COOLDOWN_SPINS_BRONZE;
+		NextValidLifetimeSpinsSilver = num_spins + COOLDOWN_SPINS_SILVER;
+		NextValidLifetimeSpinsGold = num_spins + COOLDOWN_SPINS_GOLD;
 	}
 }

@@ -33,7 +33,7 @@ public class FacebookExchangeData : ISortable
 		build_currencys(currency_type);
 		// Preselects friends whose weight exceeds 4 (SOCIAL_SCORE_PRESELECTION) for outgoing
 		// sends.
-		IsSelected = SortWeight > 4;
+		IsSelected = SortWeight > SOCIAL_SCORE_PRESELECTION;
 	}
 
 	public List<CurrencyDelta> CurrencyDelta { get; private set; }

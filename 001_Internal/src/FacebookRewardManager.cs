@@ -31,7 +31,7 @@ public static class FacebookRewardManager
 			{
 				return string.Empty;
 			}
-			return Localization.Format(StringCache.KEYS_DESCRIPTION_LOCKED_ANIMAL[LineageType.Earth], 7);
+			return Localization.Format(StringCache.KEYS_DESCRIPTION_LOCKED_ANIMAL[LineageType.Earth], LEVEL_REQUIREMENT);
 		}
 	}
 
@@ -40,7 +40,7 @@ public static class FacebookRewardManager
 		get
 		{
 			// Unlocked by login, level 7 or having ever acquired a crate key.
-			return GCFacebookManager.Instance.IsLoggedIn || PlayerManager.Level >= 7 || Statistics.get_num_acquired(CurrencyType.CrateKey) > 0.0;
+			return GCFacebookManager.Instance.IsLoggedIn || PlayerManager.Level >= LEVEL_REQUIREMENT || Statistics.get_num_acquired(CurrencyType.CrateKey) > 0.0;
 		}
 	}
 
@@ -61,7 +61,7 @@ public static class FacebookRewardManager
 	{
 		get
 		{
-			return Mathf.Max(0, 5 - NumDailyInviteSent);
+			return Mathf.Max(0, INVITE_LIMIT_PER_DAY - NumDailyInviteSent);
 		}
 	}
 
@@ -156,7 +156,7 @@ public static class FacebookRewardManager
 		{
 			return 0;
 		}
-		return Mathf.Max(0, 10 - get_num_requests_sent(app_request_type));
+		return Mathf.Max(0, REQUEST_LIMIT_PER_DAY - get_num_requests_sent(app_request_type));
 	}
 
 	public static int get_num_requests_sent(string app_request_type)

@@ -146,7 +146,7 @@ public class FortuneWheelManager : ManagerSingleton<FortuneWheelManager>
             RewardManager.clear_overrides();
         }
         RewardCurrency rewardCurrency = null;
-        List<RewardCurrency> list = new List<RewardCurrency>(12);
+        List<RewardCurrency> list = new List<RewardCurrency>(NUM_REWARDS);
         for (int i = 0; i < FortuneWheelManager.s_rewards.Length; i++)
         {
             bool flag2 = i == FortuneWheelManager.JACKPOT_INDICES[0] || i == FortuneWheelManager.JACKPOT_INDICES[1];
@@ -195,8 +195,8 @@ public class FortuneWheelManager : ManagerSingleton<FortuneWheelManager>
     /// </summary>
     public static RewardCurrency[] get_rewards()
     {
-        List<RewardCurrency> list = new List<RewardCurrency>(12);
-        for (int i = 0; i < 12; i++)
+        List<RewardCurrency> list = new List<RewardCurrency>(NUM_REWARDS);
+        for (int i = 0; i < NUM_REWARDS; i++)
         {
             RewardCurrency rewardCurrency = ManagerSingleton<FortuneWheelManager>.Data.m_rewards[i];
             list.Add(new RewardCurrency(rewardCurrency, RewardSource.FortuneWheel, TierType.Bronze, false, true));

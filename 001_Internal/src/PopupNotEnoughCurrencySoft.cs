@@ -402,7 +402,7 @@ public class PopupNotEnoughCurrencySoft : PopupProducts
 		{
 			return false;
 		}
-		return get_variant_count(LineageManager.ActiveLineageType, variant) < 3;
+		return get_variant_count(LineageManager.ActiveLineageType, variant) < VARIANT_LIMIT;
 	}
 
 	private bool is_profit_boost_visible()

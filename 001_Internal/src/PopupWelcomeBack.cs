@@ -323,7 +323,7 @@ public class PopupWelcomeBack : PopupBase
 				ActiveVariant = Variant.Invalid;
 				assign_variant();
 			}
-			if (Main.IsGamePlayable && (Time.unscaledTime - time_start > 5.0 || Application.isEditor))
+			if (Main.IsGamePlayable && (Time.unscaledTime - time_start > TIMEOUT || Application.isEditor))
 			{
 				break;
 			}

@@ -136,16 +136,16 @@ public class ProductRewardCrate : ProductStandard
 		switch (TierType)
 		{
 		case TierType.Bronze:
-			num2 = 9.0;
-			num3 = 2.23;
+			num2 = PRICE_BRONZE;
+			num3 = COEFFICIENT_BRONZE;
 			break;
 		case TierType.Silver:
-			num2 = 99.0;
-			num3 = 1.511;
+			num2 = PRICE_SILVER;
+			num3 = COEFFICIENT_SILVER;
 			break;
 		case TierType.Gold:
-			num2 = 199.0;
-			num3 = 1.506;
+			num2 = PRICE_GOLD;
+			num3 = COEFFICIENT_GOLD;
 			break;
 		}
 		num2 *= Math.Pow(num3, PurchaseCounter);

@@ -111,7 +111,7 @@ public static class SaveSystem
 			}
 			// One int chunk holds 32 bits, so a length of 70 bits gives ceil(70 / 32) = 3 chunks,
 			// keys "00" to "02".
-			int num2 = Mathf.CeilToInt((float)num * 0.03125f);
+			int num2 = Mathf.CeilToInt((float)num * ONE_OVER_32f);
 			for (int i = 0; i < num2; i++)
 			{
 				SaveSystem.delete_key(save_key + i.ToString("00"), SaveKeyType.Other);
@@ -272,7 +272,7 @@ public static class SaveSystem
 			}
 			// Chunk count comes from the stored length, not the result length, so only chunks that
 			// were written are read.
-			int num = Mathf.CeilToInt((float)@int * 0.03125f);
+			int num = Mathf.CeilToInt((float)@int * ONE_OVER_32f);
 			for (int i = 0; i < num; i++)
 			{
 				int @int2 = SaveSystem.get_int(save_key_prefix + i.ToString("00"), 0);
@@ -550,7 +550,7 @@ public static class SaveSystem
 			{
 				return false;
 			}
-			int num = Mathf.CeilToInt((float)@int * 0.03125f);
+			int num = Mathf.CeilToInt((float)@int * ONE_OVER_32f);
 			for (int i = 0; i < num; i++)
 			{
 				if (!SaveSystem.has_key(save_key + i.ToString("00"), SaveKeyType.Other))
@@ -886,7 +886,7 @@ public static class SaveSystem
 		// The length is written first so a reader knows how many chunks follow. A shorter array
 		// leaves the old higher-numbered chunk keys behind, though readers ignore them.
 		SaveSystem.set_int(save_key_prefix + "len", bit_array.Length);
-		int num = Mathf.CeilToInt((float)bit_array.Length * 0.03125f);
+		int num = Mathf.CeilToInt((float)bit_array.Length * ONE_OVER_32f);
 		for (int i = 0; i < num; i++)
 		{
 			int num2 = 0;

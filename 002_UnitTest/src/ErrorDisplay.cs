@@ -340,7 +340,7 @@ public class ErrorDisplay : MonoBehaviour
         {
             // This is an 80:512 banner scaled to the screen width. For example, a width of 1080
             // gives a height of 168.75.
-            banner_height = (80.0f / 512.0f) * Screen.width;
+            banner_height = (BANNER_HEIGHT / BANNER_WIDTH) * Screen.width;
         }
 
         // Screen.height / 3 is integer division, and the scrollbar size stays 0 until the skin is
