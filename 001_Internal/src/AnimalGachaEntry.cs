@@ -186,9 +186,9 @@ public class AnimalGachaEntry : IWeightedObject
 	public AnimalGachaEntry(AnimalDefinition definition)
 	{
 		Definition = definition;
-		m_save_key_next_valid_lifetime_spins_bronze = string.Format("AnimalGachaEntry::NextValidLifetimeSpinsBronze{0}", Definition.UniqueID);
-		m_save_key_next_valid_lifetime_spins_silver = string.Format("AnimalGachaEntry::NextValidLifetimeSpinsSilver{0}", Definition.UniqueID);
-		m_save_key_next_valid_lifetime_spins_gold = string.Format("AnimalGachaEntry::NextValidLifetimeSpinsGold{0}", Definition.UniqueID);
+		m_save_key_next_valid_lifetime_spins_bronze = string.Format(SAVE_KEY_NEXT_VALID_LIFETIME_SPINS_BRONZE, Definition.UniqueID);
+		m_save_key_next_valid_lifetime_spins_silver = string.Format(SAVE_KEY_NEXT_VALID_LIFETIME_SPINS_SILVER, Definition.UniqueID);
+		m_save_key_next_valid_lifetime_spins_gold = string.Format(SAVE_KEY_NEXT_VALID_LIFETIME_SPINS_GOLD, Definition.UniqueID);
 	}
 
 	/// <summary>

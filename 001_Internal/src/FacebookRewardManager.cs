@@ -48,12 +48,12 @@ public static class FacebookRewardManager
 	{
 		get
 		{
-			return SaveSystem.get_int("Social::InviteCount");
+			return SaveSystem.get_int(SAVE_KEY_FACEBOOK_INVITE_COUNT);
 		}
 		private set
 		{
 			// Clamped so the stored count never goes negative.
-			SaveSystem.set_int("Social::InviteCount", Mathf.Max(0, value));
+			SaveSystem.set_int(SAVE_KEY_FACEBOOK_INVITE_COUNT, Mathf.Max(0, value));
 		}
 	}
 
@@ -79,9 +79,9 @@ public static class FacebookRewardManager
 		}
 		// The stored time is the next midnight; once passed, the counter resets and the deadline
 		// moves forward. The reset happens lazily, only when this is called.
-		if (Main.CurrentTime > SaveSystem.get_double("Social::InviteTime"))
+		if (Main.CurrentTime > SaveSystem.get_double(SAVE_KEY_FACEBOOK_INVITE_TIME))
 		{
-			SaveSystem.set_double("Social::InviteTime", Main.Midnight);
+			SaveSystem.set_double(SAVE_KEY_FACEBOOK_INVITE_TIME, Main.Midnight);
 			NumDailyInviteSent = 0;
 		}
 		return NumRemainingInvites > 0;
@@ -254,7 +254,7 @@ public static class FacebookRewardManager
 		}
 		if (!s_save_key_request_list.TryGetValue(app_request_type, out string value))
 		{
-			value = string.Format("Social::RequestType{0}", app_request_type);
+			value = string.Format(SAVE_KEY_FACEBOOK_REQUEST_LIST, app_request_type);
 			s_save_key_request_list[app_request_type] = value;
 		}
 		return value;
@@ -268,7 +268,7 @@ public static class FacebookRewardManager
 		}
 		if (!s_save_key_request_time.TryGetValue(app_request_type, out string value))
 		{
-			value = string.Format("Social::RequestTime{0}", app_request_type);
+			value = string.Format(SAVE_KEY_FACEBOOK_REQUEST_TIME, app_request_type);
 			s_save_key_request_time[app_request_type] = value;
 		}
 		return value;

@@ -88,11 +88,11 @@ public class FortuneWheelManager : ManagerSingleton<FortuneWheelManager>
         {
             // Before any spin is saved, the cooldown starts at the full configured value, so
             // jackpots stay out of the first draws.
-            return SaveSystem.get_int("FortuneWheelManager::JackpotCooldown", ManagerSingleton<FortuneWheelManager>.Data.m_jackpot_cooldown);
+            return SaveSystem.get_int(SAVE_KEY_JACKPOT_COOLDOWN, ManagerSingleton<FortuneWheelManager>.Data.m_jackpot_cooldown);
         }
         private set
         {
-            SaveSystem.set_int("FortuneWheelManager::JackpotCooldown", value);
+            SaveSystem.set_int(SAVE_KEY_JACKPOT_COOLDOWN, value);
         }
     }
 
@@ -100,11 +100,11 @@ public class FortuneWheelManager : ManagerSingleton<FortuneWheelManager>
     {
         get
         {
-            return SaveSystem.get_int("FortuneWheelManager::NumVideos", 0);
+            return SaveSystem.get_int(SAVE_KEY_NUM_VIDEOS, 0);
         }
         private set
         {
-            SaveSystem.set_int("FortuneWheelManager::NumVideos", value);
+            SaveSystem.set_int(SAVE_KEY_NUM_VIDEOS, value);
         }
     }
 
@@ -112,11 +112,11 @@ public class FortuneWheelManager : ManagerSingleton<FortuneWheelManager>
     {
         get
         {
-            return SaveSystem.get_double("FortuneWheelManager::TimeVideoReset", 0.0);
+            return SaveSystem.get_double(SAVE_KEY_TIME_VIDEO_RESET, 0.0);
         }
         private set
         {
-            SaveSystem.set_double("FortuneWheelManager::TimeVideoReset", value);
+            SaveSystem.set_double(SAVE_KEY_TIME_VIDEO_RESET, value);
         }
     }
 

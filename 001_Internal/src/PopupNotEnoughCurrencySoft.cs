@@ -111,11 +111,11 @@ public class PopupNotEnoughCurrencySoft : PopupProducts
 	{
 		get
 		{
-			return SaveSystem.get_double("PopupNotEnoughCurrencySoft::TimeVariantReset");
+			return SaveSystem.get_double(SAVE_KEY_VARIANT_TIME_RESET);
 		}
 		set
 		{
-			SaveSystem.set_double("PopupNotEnoughCurrencySoft::TimeVariantReset", value);
+			SaveSystem.set_double(SAVE_KEY_VARIANT_TIME_RESET, value);
 		}
 	}
 

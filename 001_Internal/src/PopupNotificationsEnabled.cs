@@ -14,11 +14,11 @@ public class PopupNotificationsEnabled : PopupBase
 	{
 		get
 		{
-			return SaveSystem.get_bool("PopupNotificationsEnabled::CollectedReward");
+			return SaveSystem.get_bool(SAVE_KEY_COLLECTED_REWARD);
 		}
 		private set
 		{
-			SaveSystem.set_bool("PopupNotificationsEnabled::CollectedReward", value);
+			SaveSystem.set_bool(SAVE_KEY_COLLECTED_REWARD, value);
 		}
 	}
 

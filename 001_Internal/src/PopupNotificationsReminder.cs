@@ -21,11 +21,11 @@ public class PopupNotificationsReminder : PopupBase
 	{
 		get
 		{
-			return SaveSystem.get_int("PopupNotificationsReminder::Cooldown");
+			return SaveSystem.get_int(SAVE_KEY_COOLDOWN);
 		}
 		set
 		{
-			SaveSystem.set_int("PopupNotificationsReminder::Cooldown", value);
+			SaveSystem.set_int(SAVE_KEY_COOLDOWN, value);
 		}
 	}
 
@@ -33,11 +33,11 @@ public class PopupNotificationsReminder : PopupBase
 	{
 		get
 		{
-			return SaveSystem.get_int("PopupNotificationsReminder::TimesShown");
+			return SaveSystem.get_int(SAVE_KEY_TIMES_SHOWN);
 		}
 		set
 		{
-			SaveSystem.set_int("PopupNotificationsReminder::TimesShown", value);
+			SaveSystem.set_int(SAVE_KEY_TIMES_SHOWN, value);
 		}
 	}
 

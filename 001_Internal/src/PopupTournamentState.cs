@@ -130,8 +130,8 @@ public class PopupTournamentState : PopupBase
 		// Keys are suffixed with the active lineage, so each lineage remembers its own previous
 		// league.
 		string a = EnumCache.LINEAGE_TYPE[TournamentManager.ActiveLineage];
-		s_save_key_current_sub_tier = string.Format("PopupTournamentState::SubTier{0}", a);
-		s_save_key_current_tier_type = string.Format("PopupTournamentState::TierType{0}", a);
+		s_save_key_current_sub_tier = string.Format(SAVE_KEY_SUB_TIER, a);
+		s_save_key_current_tier_type = string.Format(SAVE_KEY_TIER_TYPE, a);
 		FeatureState featureState = TournamentManager.FeatureState;
 		NGUITools.SetActive(m_display_active, featureState == FeatureState.Active);
 		NGUITools.SetActive(m_display_preview, featureState == FeatureState.Preview);

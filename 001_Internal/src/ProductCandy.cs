@@ -130,7 +130,7 @@ public class ProductCandy : ProductStandard
 		ProductCandy.s_save_keys_num_purchases = new Dictionary<int, string>(numCandyDefinitions);
 		for (int i = 1; i <= numCandyDefinitions; i++)
 		{
-			ProductCandy.s_save_keys_num_purchases[i] = string.Format("ProductCandy::NumPurchases{0}", i);
+			ProductCandy.s_save_keys_num_purchases[i] = string.Format(SAVE_KEY_NUM_PURCHASES, i);
 		}
 	}
 

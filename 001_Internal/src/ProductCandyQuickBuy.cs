@@ -12,7 +12,7 @@ public class ProductCandyQuickBuy : ProductCandy
 		get
 		{
 			// Replaces the base check, so "coming soon" has no effect here.
-			return SaveSystem.get_bool("ProductCandyQuickBuy::IsUnlocked", false);
+			return SaveSystem.get_bool(SAVE_KEY_IS_UNLOCKED, false);
 		}
 	}
 
@@ -30,6 +30,6 @@ public class ProductCandyQuickBuy : ProductCandy
 
 	public static void unlock()
 	{
-		SaveSystem.set_bool("ProductCandyQuickBuy::IsUnlocked", true);
+		SaveSystem.set_bool(SAVE_KEY_IS_UNLOCKED, true);
 	}
 }

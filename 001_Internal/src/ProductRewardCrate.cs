@@ -83,8 +83,8 @@ public class ProductRewardCrate : ProductStandard
 	{
 		// Save keys must be built before update_price, which reads the counter and timer through
 		// them.
-		m_save_key_purchase_counter = string.Format("ProductRewardCrate::Counter{0}", EnumCache.TIER_TYPE[TierType]);
-		m_save_key_purchase_timer = string.Format("ProductRewardCrate::Timer{0}", EnumCache.TIER_TYPE[TierType]);
+		m_save_key_purchase_counter = string.Format(SAVE_KEY_COUNTER, EnumCache.TIER_TYPE[TierType]);
+		m_save_key_purchase_timer = string.Format(SAVE_KEY_TIMER, EnumCache.TIER_TYPE[TierType]);
 		update_price();
 		clamp_tier_type();
 		base.setup();

@@ -114,11 +114,11 @@ public class ScreenSendFeedback : ScreenBase
 		{
 			// Persisted in the save system, so the count outlives the session; settings reads it
 			// to decide whether to refresh cloud patch data.
-			return SaveSystem.get_int("ScreenSendFeedback::NumEmailSent", 0);
+			return SaveSystem.get_int(NUM_EMAIL_SENT, 0);
 		}
 		private set
 		{
-			SaveSystem.set_int("ScreenSendFeedback::NumEmailSent", value);
+			SaveSystem.set_int(NUM_EMAIL_SENT, value);
 		}
 	}
 
