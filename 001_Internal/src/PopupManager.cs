@@ -386,7 +386,7 @@ public class PopupManager : ManagerSingleton<PopupManager> {
     /// </summary>
     private static void on_habitat_offline_profit_listener(LineageType lineage_type, double profit, double offline_time) {
         if (offline_time <= 0.0 || Main.IsFirstSession) return;
-        PopupWelcomeBack.CurrencyType[lineage_type] = profit;
+        PopupWelcomeBack.ProfitOffline[lineage_type] = profit;
         PopupWelcomeBack.SecondsOffline[lineage_type] = offline_time;
         PopupDailyGift.IsPending = DailyGiftManager.IsAvailable;
         PopupFestivalState.IsPending = (FestivalManager.FeatureState == FeatureState.Invalid

@@ -19,11 +19,7 @@ public class PopupWelcomeBack : PopupBase
 
 	private const double TIMEOUT = 5.0;
 
-	/// <summary>
-	/// Despite the name, s_currency_type holds offline profit amounts per lineage, not currency
-	/// types.
-	/// </summary>
-	private static Dictionary<LineageType, double> s_currency_type, s_seconds_offline;
+	private static Dictionary<LineageType, double> s_profit_offline, s_seconds_offline;
 
 	private static bool s_is_incent_successful;
 
@@ -82,16 +78,16 @@ public class PopupWelcomeBack : PopupBase
 	/// <summary>
 	/// Created lazily with every lineage padded to 0, so indexing by any lineage never throws.
 	/// </summary>
-	public static Dictionary<LineageType, double> CurrencyType
+	public static Dictionary<LineageType, double> ProfitOffline
 	{
 		get
 		{
-			if (s_currency_type == null)
+			if (s_profit_offline == null)
 			{
-				s_currency_type = new Dictionary<LineageType, double>(new EnumEqualityComparer<LineageType>());
-				EnumHelper.pad_missing_enums(s_currency_type, 0.0, false);
+				s_profit_offline = new Dictionary<LineageType, double>(new EnumEqualityComparer<LineageType>());
+				EnumHelper.pad_missing_enums(s_profit_offline, 0.0, false);
 			}
-			return s_currency_type;
+			return s_profit_offline;
 		}
 	}
 
@@ -102,7 +98,7 @@ public class PopupWelcomeBack : PopupBase
 	{
 		get
 		{
-			return CurrencyType[LineageManager.ActiveLineageType] > 1.0;
+			return ProfitOffline[LineageManager.ActiveLineageType] > 1.0;
 		}
 	}
 
@@ -193,8 +189,8 @@ public class PopupWelcomeBack : PopupBase
 		LineageType activeLineageType = LineageManager.ActiveLineageType;
 		// Credits the stored profit a second time, then doubles the displayed figure. For example,
 		// 500 offline becomes 1000 shown, with 500 added now.
-		CurrencyManager.add_amount(LineageManager.ActiveCurrencySoft, CurrencyType[activeLineageType], CurrencySource.VideoOfflineProfit);
-		CurrencyType[activeLineageType] *= 2.0;
+		CurrencyManager.add_amount(LineageManager.ActiveCurrencySoft, ProfitOffline[activeLineageType], CurrencySource.VideoOfflineProfit);
+		ProfitOffline[activeLineageType] *= 2.0;
 		s_is_incent_successful = true;
 		refresh();
 		return true;
@@ -248,7 +244,7 @@ public class PopupWelcomeBack : PopupBase
 	{
 		s_is_incent_successful = false;
 		// Profit and offline time are reset only for the active lineage.
-		CurrencyType[LineageManager.ActiveLineageType] = 0.0;
+		ProfitOffline[LineageManager.ActiveLineageType] = 0.0;
 		SecondsOffline[LineageManager.ActiveLineageType] = 0.0;
 	}
 
@@ -280,7 +276,7 @@ public class PopupWelcomeBack : PopupBase
 		}
 		LineageType activeLineageType = LineageManager.ActiveLineageType;
 		UIHelper.set_timer(m_label_time, SecondsOffline[activeLineageType]);
-		UIHelper.set_value(m_label_profit_lineage, StringHelper.build_string(EnumHelper.get_currency_type_soft(activeLineageType), CurrencyType[activeLineageType]), color);
+		UIHelper.set_value(m_label_profit_lineage, StringHelper.build_string(EnumHelper.get_currency_type_soft(activeLineageType), ProfitOffline[activeLineageType]), color);
 		// Every display is hidden first; the variant's populate method then enables only its own.
 		NGUITools.SetActive(m_display_content_background, false);
 		NGUITools.SetActive(m_display_default, false);

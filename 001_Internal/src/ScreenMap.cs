@@ -754,19 +754,19 @@ public class ScreenMap : ScreenScrollable
         for (int i = 0; i < habitat_types.Length; i++)
         {
             HabitatType habitat_type = habitat_types[i];
-            // Despite its name, is_locked is true when the habitat is unlocked. Unlocked habitats
+            // Unlocked habitats
             // are always listed; the first habitat that is not unlocked ends the loop, and is
             // listed only when multi-habitat is unlocked. Example: habitats A, B, C with only A
             // unlocked gives VisitorCenter, A, ComingSoon, or VisitorCenter, A, B, ComingSoon with
             // multi-habitat.
-            bool is_locked = HabitatManager.is_unlocked(habitat_type);
+            bool is_unlocked = HabitatManager.is_unlocked(habitat_type);
 
-            if (is_locked || is_multi_habitat_unlocked)
+            if (is_unlocked || is_multi_habitat_unlocked)
             {
                 habitat_definitions.Add(HabitatManager.get_definition(habitat_type));
             }
 
-            if (is_locked == false)
+            if (is_unlocked == false)
             {
                 break;
             }
