@@ -133,11 +133,11 @@ public class FortuneWheelManager : ManagerSingleton<FortuneWheelManager>
         }
         // The number of tokens spent so far picks the preset prize, so spin 0 uses
         // PRESET_REWARDS[0], and so on while the index is valid.
-        int num = (int)Statistics.get_num_spent(CurrencyType.TokenFortuneWheel);
-        bool flag = RewardManager.PRESET_REWARDS.is_index_valid(num);
-        if (flag)
+        int num_spent = (int)Statistics.get_num_spent(CurrencyType.TokenFortuneWheel);
+        bool is_preset = RewardManager.PRESET_REWARDS.is_index_valid(num_spent);
+        if (is_preset)
         {
-            currency_type = RewardManager.PRESET_REWARDS[num];
+            currency_type = RewardManager.PRESET_REWARDS[num_spent];
         }
         if (RewardManager.DebugCurrencyType != CurrencyType.Invalid)
         {
@@ -149,10 +149,10 @@ public class FortuneWheelManager : ManagerSingleton<FortuneWheelManager>
         List<RewardCurrency> list = new List<RewardCurrency>(NUM_REWARDS);
         for (int i = 0; i < FortuneWheelManager.s_rewards.Length; i++)
         {
-            bool flag2 = i == FortuneWheelManager.JACKPOT_INDICES[0] || i == FortuneWheelManager.JACKPOT_INDICES[1];
+            bool is_jackpot_slot = i == FortuneWheelManager.JACKPOT_INDICES[0] || i == FortuneWheelManager.JACKPOT_INDICES[1];
             // Jackpots are skipped on preset spins and while the cooldown is running. Everything
             // else is always eligible.
-            if (!flag2 || (!flag && FortuneWheelManager.JackpotCooldown <= 0))
+            if (!is_jackpot_slot || (!is_preset && FortuneWheelManager.JackpotCooldown <= 0))
             {
                 list.Add(FortuneWheelManager.s_rewards[i]);
             }
@@ -235,7 +235,7 @@ public class FortuneWheelManager : ManagerSingleton<FortuneWheelManager>
         }
         // Matches by position in s_rewards, so only the template instances count, not built
         // copies.
-        int num = FortuneWheelManager.s_rewards.index_of(reward);
-        return num == FortuneWheelManager.JACKPOT_INDICES[0] || num == FortuneWheelManager.JACKPOT_INDICES[1];
+        int index = FortuneWheelManager.s_rewards.index_of(reward);
+        return index == FortuneWheelManager.JACKPOT_INDICES[0] || index == FortuneWheelManager.JACKPOT_INDICES[1];
     }
 }

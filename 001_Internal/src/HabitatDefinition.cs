@@ -84,10 +84,10 @@ public class HabitatDefinition : DefinitionBase
         get
         {
             HabitatType[] habitatTypes = LineageManager.get_habitat_types(this.m_lineage_type);
-            int num = habitatTypes.index_of(this.m_habitat_type);
-            if (num >= 0)
+            int index = habitatTypes.index_of(this.m_habitat_type);
+            if (index >= 0)
             {
-                return num;
+                return index;
             }
             return (int)this.m_habitat_type;
         }

@@ -131,29 +131,29 @@ public class ProductRewardCrate : ProductStandard
 			PurchaseTimer = Main.Midnight;
 			PurchaseCounter = 0;
 		}
-		double num2 = m_price.Amount;
-		double num3 = 1.0;
+		double price = m_price.Amount;
+		double coefficient = 1.0;
 		switch (TierType)
 		{
 		case TierType.Bronze:
-			num2 = PRICE_BRONZE;
-			num3 = COEFFICIENT_BRONZE;
+			price = PRICE_BRONZE;
+			coefficient = COEFFICIENT_BRONZE;
 			break;
 		case TierType.Silver:
-			num2 = PRICE_SILVER;
-			num3 = COEFFICIENT_SILVER;
+			price = PRICE_SILVER;
+			coefficient = COEFFICIENT_SILVER;
 			break;
 		case TierType.Gold:
-			num2 = PRICE_GOLD;
-			num3 = COEFFICIENT_GOLD;
+			price = PRICE_GOLD;
+			coefficient = COEFFICIENT_GOLD;
 			break;
 		}
-		num2 *= Math.Pow(num3, PurchaseCounter);
+		price *= Math.Pow(coefficient, PurchaseCounter);
 		// The same perk factor is applied twice, because apply_perk ignores its tier argument, so
 		// a factor of 0.8 gives 0.64 overall.
-		num2 = apply_perk(TierType.Global, num2);
-		num2 = apply_perk(m_tier_type, num2);
-		m_price = new CurrencyDelta(CurrencyType.CrateKey, Math.Ceiling(num2), CurrencySource.ProductRewardCrate);
+		price = apply_perk(TierType.Global, price);
+		price = apply_perk(m_tier_type, price);
+		m_price = new CurrencyDelta(CurrencyType.CrateKey, Math.Ceiling(price), CurrencySource.ProductRewardCrate);
 	}
 
 	private double apply_perk(TierType tier_type, double price)

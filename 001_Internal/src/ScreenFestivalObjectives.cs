@@ -173,36 +173,36 @@ public class ScreenFestivalObjectives : ScreenScrollable
 	/// </summary>
 	private void snap_to_target()
 	{
-		FestivalObjective festivalObjective = null;
+		FestivalObjective target = null;
 		if (this.m_scrollable_base.Data.is_null_empty<ISortable>())
 		{
 			return;
 		}
-		for (int i = 0; festivalObjective == null && i < this.m_scrollable_base.Data.Length; i++)
+		for (int i = 0; target == null && i < this.m_scrollable_base.Data.Length; i++)
 		{
 			// Assumes every row is a FestivalObjective; any other row type throws here.
-			FestivalObjective festivalObjective2 = this.m_scrollable_base.Data[i] as FestivalObjective;
-			if (festivalObjective2.IsRewardReady)
+			FestivalObjective objective = this.m_scrollable_base.Data[i] as FestivalObjective;
+			if (objective.IsRewardReady)
 			{
-				festivalObjective = festivalObjective2;
+				target = objective;
 			}
-			for (int j = 0; festivalObjective == null && j < festivalObjective2.SubObjectives.Length; j++)
+			for (int j = 0; target == null && j < objective.SubObjectives.Length; j++)
 			{
-				if (festivalObjective2.SubObjectives[j].IsRewardReady)
+				if (objective.SubObjectives[j].IsRewardReady)
 				{
-					festivalObjective = festivalObjective2;
+					target = objective;
 				}
 			}
 		}
-		for (int k = 0; festivalObjective == null && k < this.m_scrollable_base.Data.Length; k++)
+		for (int k = 0; target == null && k < this.m_scrollable_base.Data.Length; k++)
 		{
-			FestivalObjective festivalObjective3 = this.m_scrollable_base.Data[k] as FestivalObjective;
-			if (festivalObjective3.Progress < 1.0)
+			FestivalObjective objective = this.m_scrollable_base.Data[k] as FestivalObjective;
+			if (objective.Progress < 1.0)
 			{
-				festivalObjective = festivalObjective3;
+				target = objective;
 			}
 		}
-		this.m_scrollable_base.snap_to_data(festivalObjective);
+		this.m_scrollable_base.snap_to_data(target);
 	}
 
 	/// <summary>
