@@ -472,7 +472,6 @@ public class PopupNotEnoughCurrencyPremium : PopupBase
             && m_currency_delta.Amount < 10
             && IncentivizeManager.IsVideoAvailable
             && get_variant_count(LineageManager.ActiveLineageType, variant) < VARIANT_LIMIT;
-        
 
         switch (variant)
         {
