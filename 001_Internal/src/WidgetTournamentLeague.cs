@@ -36,7 +36,8 @@ public class WidgetTournamentLeague : WidgetBase
 
     public void show(TournamentLeauge tournament_league)
     {
-        // Hidden first so an invalid or null league leaves nothing visible.
+        // Shown first, with its show tweens (the argument skips none); an invalid or null league
+        // then leaves the labels and sprites as they were.
         show(false);
         if (tournament_league == null || !tournament_league.IsValid)
             return;
