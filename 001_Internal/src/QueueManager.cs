@@ -55,12 +55,8 @@ public class QueueManager : ManagerSingleton<QueueManager>
             if (queued_egg.Definition != null) s_queue_egg.AddLast(queued_egg);
         }
 
-        foreach (QueuedCandy candy in s_queue_candy) candy.cache_values();
-        int candy_index = 0;
-        foreach (QueuedCandy candy in s_queue_candy) candy.set_priority(candy_index++);
-        foreach (QueuedEgg egg in s_queue_egg) egg.cache_values();
-        int egg_index = 0;
-        foreach (QueuedEgg egg in s_queue_egg) egg.set_priority(egg_index++);
+        renumber(s_queue_candy);
+        renumber(s_queue_egg);
 
         NumCandy = s_queue_candy.Count;
         NumEgg = s_queue_egg.Count;
@@ -181,11 +177,7 @@ public class QueueManager : ManagerSingleton<QueueManager>
         candy_box = BoardManager.create_candy_box(queued_candy.Definition, CandySource.Dequeue);
         queued_candy.destroy();
 
-        // Two passes: read every entry's values before any rewrites its keys, so renumbering to
-        // slots 0..n-1 never reads a slot already overwritten.
-        foreach (QueuedCandy candy in s_queue_candy) candy.cache_values();
-        int queue_index = 0;
-        foreach (QueuedCandy candy in s_queue_candy) candy.set_priority(queue_index++);
+        renumber(s_queue_candy);
 
         if (on_queue_candy_changed_event != null) on_queue_candy_changed_event(queued_candy, false);
         return candy_box != null;
@@ -204,12 +196,21 @@ public class QueueManager : ManagerSingleton<QueueManager>
         egg_box = BoardManager.create_egg_box(queued_egg.Definition, EggSource.Dequeue);
         queued_egg.destroy();
 
-        foreach (QueuedEgg egg in s_queue_egg) egg.cache_values();
-        int queue_index = 0;
-        foreach (QueuedEgg egg in s_queue_egg) egg.set_priority(queue_index++);
+        renumber(s_queue_egg);
 
         if (on_queue_egg_changed_event != null) on_queue_egg_changed_event(queued_egg, false);
         return egg_box != null;
+    }
+
+    /// <summary>
+    /// Two passes: read every entry's values before any rewrites its keys, so renumbering to
+    /// slots 0..n-1 never reads a slot already overwritten.
+    /// </summary>
+    private static void renumber<T>(LinkedList<T> queue) where T : QueuedObject
+    {
+        foreach (T queued in queue) queued.cache_values();
+        int queue_index = 0;
+        foreach (T queued in queue) queued.set_priority(queue_index++);
     }
 
     private static void patch()
