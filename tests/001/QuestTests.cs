@@ -33,6 +33,9 @@ public class QuestTests
 	[Fact]
 	public void the_daily_rewards_come_three_a_day_four_hours_apart_each_with_quest_points()
 	{
+		// A new day for the daily chain: a session test that runs the clock half an hour on can pass
+		// the daily reset (04:00 UTC), which leaves the chain waiting from that later time.
+		SaveSystem.set_double("QuestManager::TimeDailyReset", Main.CurrentTime - 1);
 		Assert.Equal(0, QuestManager.CurrentDailyReward);
 		for (int step = 0; step < 3; step++) {
 			RewardBase reward = QuestManager.get_reward_daily();
