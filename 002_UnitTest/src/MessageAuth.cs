@@ -15,7 +15,7 @@ using UnityEngine;
 // compare it against the provided signature.
 
 // The sign(...) function uses the hmac_sha256(...) function to create the HMAC hash, then it
-// strings together the hash with a copy of the secret key.
+// strings together the hash with a copy of the message.
 //
 // The ‘verify_hmac()’ and ‘verify_hmac_rfc_4231()’ functions run the HMAC algorithm against
 // known test vectors. These functions are good examples for how to make use
@@ -36,7 +36,7 @@ public class MessageAuth
 	// (no one should ever be able to read the Secret Key, it should always remain
 	// hidden/protected).
 	//
-	// Pass true for ‘return_hash_only’ to get only the HMAC without the key appended.
+	// Pass true for ‘return_hash_only’ to get only the HMAC without the message appended.
 
 	public const int BLOCK_SIZE = 64;
 	private const int OUTPUT_SIZE = 32;
@@ -48,12 +48,12 @@ public class MessageAuth
 			return hmac_sha256(data, key);
 		}
 
-		// Make space to send the Message/HMAC combination in a single buffer with the secret key at the end.
-		byte[] result_hash = new byte[OUTPUT_SIZE + key.Length];
+		// Make space to send the Message/HMAC combination in a single buffer, the HMAC first.
+		byte[] result_hash = new byte[OUTPUT_SIZE + data.Length];
 
 		byte[] hash = hmac_sha256(data, key);
 		hash.CopyTo(result_hash, 0);
-		key.CopyTo(result_hash, hash.Length);
+		data.CopyTo(result_hash, hash.Length);
 
 		return result_hash;
 	}

@@ -76,6 +76,15 @@ public class ServerCallTests : IDisposable
 	}
 
 	[Fact]
+	public void a_signed_message_is_its_hmac_then_the_message_without_the_key()
+	{
+		byte[] data = System.Text.Encoding.UTF8.GetBytes("zoo");
+		byte[] signed = MessageAuth.sign(data, MessageAuth.SigningKey);
+		Assert.Equal(MessageAuth.hmac_sha256(data, MessageAuth.SigningKey), signed[..32]);
+		Assert.Equal(data, signed[32..]);
+	}
+
+	[Fact]
 	public void a_posted_call_is_signed_and_a_signed_answer_is_accepted()
 	{
 		m_server.Answer = request => (200, signed_answer(new Dictionary<string, object> { { "Answer", "yes" }, { "Count", 3 } }));
