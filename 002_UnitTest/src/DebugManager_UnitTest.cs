@@ -35,6 +35,7 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 	{
 		m_activated = false;
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isTrue(m_activated);
 	}
