@@ -46,6 +46,7 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		m_activated = false;
 		DebugManager.disable_system_logging();
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isTrue(m_activated);
 
