@@ -126,10 +126,13 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		// here.
 		DebugManager.enable_system_logging(string.Empty);
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		UnitTest.Assert.isTrue(m_activated);
 		m_activated = false;
+		DebugManager.log_debug("DebugManagerUnitTest1", "DebugManager log event check");
 		UnitTest.Assert.isTrue(m_activated);
 		m_activated = false;
+		DebugManager.log_debug("DebugManagerUnitTest2", "DebugManager log event check");
 		UnitTest.Assert.isTrue(m_activated);
 		m_activated = false;
 
