@@ -256,6 +256,7 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		DebugManager.OnLogEvent += on_debug_log_contents_listener;
 		
 		string expected_log = "DebugManager logging is working!";
+		DebugManager.log_debug(expected_log);
 
 		DebugManager.OnLogEvent -= on_debug_log_contents_listener;
 
