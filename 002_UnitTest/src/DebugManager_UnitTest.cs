@@ -274,6 +274,7 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		m_log_activation_count = 0;
 
 		DebugManager.OnLogEvent += on_debug_log_activation_count_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event count check");
 		DebugManager.OnLogEvent -= on_debug_log_activation_count_listener;
 
 		// Exactly one delivery per log call is expected; a second call to the same listener would
