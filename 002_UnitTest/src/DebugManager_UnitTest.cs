@@ -295,6 +295,7 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		DebugManager.OnLogEvent += on_debug_log_format_check_listener;
 		
 		string expected_log_start = "DebugManager log format check!";
+		DebugManager.log_debug(expected_log_start);
 
 		DebugManager.OnLogEvent -= on_debug_log_format_check_listener;
 
