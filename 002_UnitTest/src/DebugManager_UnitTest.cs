@@ -71,6 +71,7 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 
 		DebugManager.disable_system_logging("DebugManagerUnitTest");
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 		m_activated = false;
@@ -78,18 +79,21 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		// expected to be muted.
 		DebugManager.disable_system_logging("DebugManagerUnitTest1", string.Empty);
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest1", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 		m_activated = false;
 		// A null element inside the names list must be tolerated the same way as an empty one.
 		DebugManager.disable_system_logging("DebugManagerUnitTest2", null);
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest2", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 		m_activated = false;
 		// A null names array must not throw, and muting is expected to stay as it was.
 		DebugManager.disable_system_logging(null);
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 
@@ -115,8 +119,10 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		// An empty string next to a real name must not stop that name from being re-enabled.
 		DebugManager.enable_system_logging("DebugManagerUnitTest", string.Empty);
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		UnitTest.Assert.isTrue(m_activated);
 		m_activated = false;
+		DebugManager.log_debug("DebugManagerUnitTest1", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 		m_activated = false;
