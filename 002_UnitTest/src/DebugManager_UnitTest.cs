@@ -151,6 +151,7 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		m_activated = false;
 		DebugManager.disable_system_logging("DebugManagerUnitTest");
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 
@@ -158,6 +159,7 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		m_activated = false;
 		DebugManager.enable_system_logging("DebugManagerUnitTest");
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isTrue(m_activated);
 
@@ -166,16 +168,19 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		DebugManager.disable_system_logging("DebugManagerUnitTest*");
 		m_activated = false;
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest1", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 
 		m_activated = false;
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 
 		m_activated = false;
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("UnitTest.DebugManagerUnitTest1", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isTrue(m_activated);
 
@@ -185,16 +190,19 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		DebugManager.disable_system_logging("*DebugManagerUnitTest");
 		m_activated = false;
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest1", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isTrue(m_activated);
 
 		m_activated = false;
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 
 		m_activated = false;
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("UnitTest.DebugManagerUnitTest1", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isTrue(m_activated);
 
@@ -204,16 +212,19 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		DebugManager.disable_system_logging("*DebugManagerUnitTest*");
 		m_activated = false;
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest1", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 
 		m_activated = false;
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManagerUnitTest", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 
 		m_activated = false;
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("UnitTest.DebugManagerUnitTest1", "DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 
@@ -223,11 +234,13 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		// is muted.
 		DebugManager.disable_system_logging("Default");
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 		m_activated = false;
 		DebugManager.enable_system_logging("Default");
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isTrue(m_activated);
 		m_activated = false;
@@ -235,6 +248,7 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		// repeated disables of a name must not stack.
 		DebugManager.disable_system_logging("Default", "Default", "Default");
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isFalse(m_activated);
 		m_activated = false;
@@ -242,6 +256,7 @@ public class DebugManager_UnitTest : UnitTest.TestCase
 		// resume afterwards.
 		DebugManager.enable_system_logging("Default", "Default");
 		DebugManager.OnLogEvent += on_debug_log_event_check_listener;
+		DebugManager.log_debug("DebugManager log event check");
 		DebugManager.OnLogEvent -= on_debug_log_event_check_listener;
 		UnitTest.Assert.isTrue(m_activated);
 	}
