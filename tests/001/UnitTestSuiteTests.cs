@@ -65,6 +65,7 @@ public class UnitTestSuiteTests
 		Assert.Equal(15, passed.Concat(failed).Count(n => typeof(AppIDs).Assembly.GetType(n.Split('.')[0]) != null));
 		Assert.Contains("MessageAuth_UnitTest.test_hmac_rfc_4231", passed);
 		Assert.Contains("DebugManager_UnitTest.test_log_level_set", passed);
+		Assert.Equal(7, passed.Count(n => n.StartsWith("DebugManager_UnitTest.") && n != "DebugManager_UnitTest.test_get_current_stack_trace"));
 		// The AppIDs checks read the AppIDs_UnitTest asset that ships with the game; the game's own
 		// AppIDs is back after them.
 		Assert.Equal(5, passed.Count(n => n.StartsWith("AppIDs_UnitTest.")));
