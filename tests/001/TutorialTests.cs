@@ -92,7 +92,14 @@ public class TutorialTests
 			UiTests.back_to_map();
 			TutorialManager.show<TutorialIntro_00>();
 
-			step<TutorialIntro_00>().on_text_step_click();
+			// Step 00 is dismissed while a screen is up over the map (the settings): the next step
+			// comes up once the player is back on the map.
+			TutorialIntro_00 first = step<TutorialIntro_00>();
+			ScreenManager.show<ScreenSettings>();
+			GameFixture.frames(60);
+			first.on_text_step_click();
+			GameFixture.frames(90);
+			UiTests.back_to_map();
 			step<TutorialIntro_01>().on_animal_00_click();
 			step<TutorialIntro_02>().on_text_step_click();
 			step<TutorialIntro_03>();
