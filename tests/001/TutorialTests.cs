@@ -92,8 +92,8 @@ public class TutorialTests
 			UiTests.back_to_map();
 			TutorialManager.show<TutorialIntro_00>();
 
-			// Step 00 is dismissed while a screen is up over the map (the settings): the next step
-			// comes up once the player is back on the map.
+			// Steps 00 and 05 are dismissed while a screen is up over the map (the settings): the
+			// next step comes up once the player is back on the map.
 			TutorialIntro_00 first = step<TutorialIntro_00>();
 			ScreenManager.show<ScreenSettings>();
 			GameFixture.frames(60);
@@ -114,7 +114,9 @@ public class TutorialTests
 			drag(candy, animal.transform.position);
 			Assert.False(candy.IsOnBoard);
 			step<TutorialIntro_05>();
-			close_level_up();
+			ScreenManager.show<ScreenSettings>();
+			GameFixture.frames(90);
+			UiTests.back_to_map();
 			step<TutorialIntro_06>();
 			quick_buy();
 			quick_buy();
