@@ -64,8 +64,14 @@ public class TutorialProfitBoost_02 : TutorialInteractionHighlight
 
     private static void unsubscribe_and_show()
     {
+        // As step 01: waits, still subscribed, while another tutorial (step 01 itself, shown on the
+        // same dismiss of step 00) is up or the boost popup is not open.
+        if (TutorialManager.is_any_active() || !PopupManager.is_active<PopupProfitBoost>())
+        {
+            return;
+        }
         TutorialBase.on_tutorial_dismiss_event -= new Action<TutorialBase>(TutorialProfitBoost_02.on_tutorial_dismiss_listener);
-        // No busy check here; a player who has already boosted gets a skip in place of a show.
+        // A player who has already boosted gets a skip in place of a show.
         if (Statistics.get_num_profit_boost() > 0)
         {
             TutorialManager.skip<TutorialProfitBoost_02>();

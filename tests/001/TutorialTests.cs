@@ -161,6 +161,36 @@ public class TutorialTests
 	}
 
 	/// <summary>
+	/// The profit boost's steps, for a player who has not boosted: the toast's tap opens the boost
+	/// popup, which closes step 00; step 01 gives the price, and only then step 02 points at the
+	/// popup's activate button.
+	/// </summary>
+	[Fact]
+	public void the_profit_boost_steps_come_one_after_another()
+	{
+		UiTests.back_to_map();
+		var counts = EnumList.LINEAGE_TYPE.Skip(1).Select(l => "Statistics::NumProfitBoost" + EnumCache.LINEAGE_TYPE[l]).ToDictionary(k => k, k => SaveSystem.get_int(k));
+		try
+		{
+			foreach (string key in counts.Keys) SaveSystem.set_int(key, 0);
+			TutorialManager.reset<TutorialProfitBoost_02>(); TutorialManager.reset<TutorialProfitBoost_01>(); TutorialManager.reset<TutorialProfitBoost_00>();
+			Assert.True(UiTests.frames_until_tapping_tutorials_away(() => { TutorialManager.show<TutorialProfitBoost_00>(); return TutorialManager.get_active() is TutorialProfitBoost_00 && TutorialManager.get_active().IsIdle; }, 300));
+			HUD.Toaster.get<ToastProfitBoost>().on_click();
+			Assert.True(GameFixture.frames_until(() => TutorialManager.get_active() is TutorialProfitBoost_01 && TutorialManager.get_active().IsIdle, 300));
+			((TutorialProfitBoost_01)TutorialManager.get_active()).on_button_click();
+			Assert.True(GameFixture.frames_until(() => TutorialManager.get_active() is TutorialProfitBoost_02, 300), "up: " + TutorialManager.get_active());
+			GameFixture.frames(30);
+			TutorialManager.get_active().on_text_step_click();
+			GameFixture.frames(60);
+		}
+		finally
+		{
+			foreach (var count in counts) SaveSystem.set_int(count.Key, count.Value);
+			UiTests.back_to_map();
+		}
+	}
+
+	/// <summary>
 	/// The level-up screen (one instance, shown again for each level-up) closes each time it comes
 	/// up: a tap while it plays skips the play and the next tap closes it, also when an earlier
 	/// showing was skipped.
