@@ -224,9 +224,8 @@ public class PopupNotEnoughCurrencySoft : PopupProducts
 	{
 		base.refresh();
 		NGUITools.SetActive(m_button_debug, DebugManager.IsDebugBuild);
-		// Hidden here and re-enabled by populate_incent, so refresh from the debug button alone
-		// leaves the offer hidden.
-		NGUITools.SetActive(m_display_incent_offer, value: false);
+		// The incent offer shows only for the Incent variant, so a debug switch away hides it.
+		NGUITools.SetActive(m_display_incent_offer, CurrentVariant == Variant.Incent);
 		refresh_profit_boost();
 	}
 

@@ -538,4 +538,19 @@ public class UiTests
 		int after = AlertManager.get_num_active(AlertType.RewardCrate);
 		Assert.True(after > before, $"alert {before} -> {after}");
 	}
+
+	[Fact]
+	public void the_soft_popup_s_video_variant_shows_its_free_offer()
+	{
+		back_to_map();
+		Assert.True(IncentivizeManager.IsVideoAvailable);
+		PopupManager.show<PopupNotEnoughCurrencySoft>(new CurrencyDelta(CurrencyType.Soft, 1e12, CurrencySource.Debug), (Action)null, UISource.Invalid);
+		GameFixture.frames(10);
+		var popup = PopupManager.get_active();
+		Assert.IsType<PopupNotEnoughCurrencySoft>(popup);
+		Assert.Equal(PopupNotEnoughCurrencySoft.Variant.Incent, PopupNotEnoughCurrencySoft.CurrentVariant);
+		var offer = (GameObject)typeof(PopupNotEnoughCurrencySoft).GetField("m_display_incent_offer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
+		Assert.True(offer.activeSelf);
+		back_to_map();
+	}
 }
