@@ -146,7 +146,7 @@ public class WidgetAnimalInfo : WidgetBase, IWidgetAnimal
 
     public void on_info_click()
     {
-        ScreenManager.show<ScreenAnimalInfo>(UISource.WidgetAnimalInfoButtonInfo);
+        ScreenManager.show<ScreenAnimalInfo>(Animal, UISource.WidgetAnimalInfoButtonInfo);
     }
 
     public override void on_stop_all_coroutines()

@@ -378,6 +378,10 @@ public class ZooTests
 		ScreenManager.get<ScreenAnimalInfo>().on_back_click();
 		GameFixture.frames(30);
 		Assert.IsType<ScreenAnimalCollection>(ScreenManager.get_active());
+		// The card's info button opens the info of the card's animal too.
+		cards[0].on_info_click();
+		GameFixture.frames(30);
+		Assert.Same(cards[0].Animal, (ScreenManager.get_active() as ScreenAnimalInfo)?.Animal);
 		back_to_map();
 	}
 
