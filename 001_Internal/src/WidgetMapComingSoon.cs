@@ -28,12 +28,6 @@ public class WidgetMapComingSoon : WidgetMap
 
             NGUITools.SetActive(m_display_hidden_habitat,   true);
         }
-        
-        // These two calls run after either branch, so the coming-soon display always ends up
-        // active and the hidden-habitat display always ends up inactive.
-        NGUITools.SetActive(m_display_coming_soon,      true);
-
-        NGUITools.SetActive(m_display_hidden_habitat,   false);
     }
 
     protected override void add_listeners()
