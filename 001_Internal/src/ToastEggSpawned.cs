@@ -77,6 +77,7 @@ public class ToastEggSpawned : ToastBase
         base.add_listeners();
 
         // EGG_EVENT
+        Egg.on_egg_habitat_changed_event += on_egg_habitat_changed_listener;
         Egg.on_egg_incubation_event += on_egg_incubation_listener;
 
         // WIDGET_EGG_EVENT
@@ -89,6 +90,7 @@ public class ToastEggSpawned : ToastBase
         base.remove_listeners();
 
         // EGG_EVENT
+        Egg.on_egg_habitat_changed_event -= on_egg_habitat_changed_listener;
         Egg.on_egg_incubation_event -= on_egg_incubation_listener;
 
         // WIDGET_EGG_EVENT
@@ -110,6 +112,15 @@ public class ToastEggSpawned : ToastBase
     }
 
     // EGG_EVENT
+    private void on_egg_habitat_changed_listener(Egg egg)
+    {
+        // An egg placed in a habitat waits there for its incubation to be started.
+        if (egg != null)
+        {
+            m_eggs.Add(egg);
+        }
+    }
+
     private void on_egg_incubation_listener(Egg egg)
     {
         remove_egg(egg);
