@@ -276,6 +276,12 @@ public abstract class WorldObjectBase : ResourceBase,
     private Vector3 m_default_scale_left = Vector3.zero;
     private Vector3 m_default_scale_right = Vector3.zero;
     /// <summary>
+    /// The default enlarge and shrink tweens, built when none are authored; their scales are set
+    /// from the current facing on each call.
+    /// </summary>
+    private TweenScale m_tween_scale_enlarge = null;
+    private TweenScale m_tween_scale_shrink = null;
+    /// <summary>
     /// Starts as Left because the defaults captured in Awake are the left-facing pose.
     /// </summary>
     private Direction m_direction = Direction.Left;
@@ -320,17 +326,22 @@ public abstract class WorldObjectBase : ResourceBase,
 
         if (m_tweens_enlarge.is_null_empty())
         {
-            // On first use, builds a default tween to 1.25x over 0.25 s from the right-facing
-            // scale. Example: (-1,1,1) goes to (-1.25,1.25,1.25).
-            TweenScale tween_scale = m_transform_scale.
+            // On first use, builds a default tween to 1.25x over 0.25 s.
+            m_tween_scale_enlarge = m_transform_scale.
                                         gameObject.
                                         AddComponent<TweenScale>();
 
-            tween_scale.from = m_default_scale_right;
-            tween_scale.to = m_default_scale_right * 1.25f;
-            tween_scale.duration = 0.25f;
+            m_tween_scale_enlarge.duration = 0.25f;
 
-            m_tweens_enlarge = new UITweener[] { tween_scale };
+            m_tweens_enlarge = new UITweener[] { m_tween_scale_enlarge };
+        }
+
+        // The default tween runs from the current facing's scale. Example: facing right, (-1,1,1)
+        // goes to (-1.25,1.25,1.25).
+        if (m_tween_scale_enlarge != null)
+        {
+            m_tween_scale_enlarge.from = m_direction == Direction.Left ? m_default_scale_left : m_default_scale_right;
+            m_tween_scale_enlarge.to = m_tween_scale_enlarge.from * 1.25f;
         }
 
         // Stops the opposite tween so the two never drive the scale at the same time.
@@ -670,18 +681,22 @@ public abstract class WorldObjectBase : ResourceBase,
             return;
         }
 
-        // The default tween runs from 1.25x back to the right-facing scale over 0.25 s.
+        // The default tween runs from 1.25x back to the current facing's scale over 0.25 s.
         if (m_tweens_shrink.is_null_empty())
         {
-            TweenScale tween_scale = m_transform_scale.
+            m_tween_scale_shrink = m_transform_scale.
                                         gameObject.
                                         AddComponent<TweenScale>();
 
-            tween_scale.from = m_default_scale_right * 1.25f;
-            tween_scale.to = m_default_scale_right;
-            tween_scale.duration = 0.25f;
+            m_tween_scale_shrink.duration = 0.25f;
 
-            m_tweens_shrink = new UITweener[] { tween_scale };
+            m_tweens_shrink = new UITweener[] { m_tween_scale_shrink };
+        }
+
+        if (m_tween_scale_shrink != null)
+        {
+            m_tween_scale_shrink.to = m_direction == Direction.Left ? m_default_scale_left : m_default_scale_right;
+            m_tween_scale_shrink.from = m_tween_scale_shrink.to * 1.25f;
         }
 
         m_tweens_enlarge.stop();

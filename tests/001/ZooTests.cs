@@ -473,6 +473,29 @@ public class ZooTests
 		back_to_map();
 	}
 
+	[Fact]
+	public void an_animal_enlarged_and_shrunk_on_the_map_keeps_the_side_it_faces()
+	{
+		back_to_map();
+		Animal animal = HabitatManager.get_animals(MEADOW).FirstOrDefault(x => x != null) ?? animal_in(MEADOW, AnimalType.Tapir);
+		Func<WidgetMapSocketAnimal> socket = () => Array.Find(UnityEngine.Object.FindObjectsOfType<WidgetMapSocketAnimal>(), x => x.Animal == animal);
+		Assert.True(GameFixture.frames_until(() => socket() != null && socket().WorldObjectAnimal != null, 300));
+		WorldObjectAnimal world_object = socket().WorldObjectAnimal;
+		var scale = (UnityEngine.Transform)typeof(WorldObjectBase).GetField("m_transform_scale", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(world_object);
+		// Its default tweens are built on the first call, facing right, and serve it facing left too.
+		foreach (Direction direction in new[] { Direction.Right, Direction.Left }) {
+			world_object.stop_pathing();
+			world_object.set_direction(direction);
+			float x = scale.localScale.x;
+			world_object.enlarge();
+			GameFixture.frames(15);
+			Assert.Equal(x * 1.25f, scale.localScale.x, 3);
+			world_object.shrink();
+			GameFixture.frames(15);
+			Assert.Equal(x, scale.localScale.x, 3);
+		}
+	}
+
 	/// <summary>The animal's tap on the map opens its radial menu, whose donate is tapped at once (a candy
 	/// box spawning on the board closes the menu); the popup it opens is confirmed.</summary>
 	static void confirm_donation_from_the_radial_menu(Animal animal)
