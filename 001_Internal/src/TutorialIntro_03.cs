@@ -41,22 +41,31 @@ public class TutorialIntro_03 : TutorialQuickBuy
 	{
 		if (tutorial is TutorialIntro_02)
 		{
+			// The dismiss comes once, so a busy map at that moment leaves the step to the
+			// heartbeat, which tries again every second.
+			TutorialManager.on_tutorial_heartbeat_event += on_tutorial_heartbeat_listener;
 			unsubscribe_and_show();
 		}
+	}
+
+	private static void on_tutorial_heartbeat_listener()
+	{
+		unsubscribe_and_show();
 	}
 	
 	// *** STATICS *** //
 	
 	private static void unsubscribe_and_show()
 	{
-		// A busy map leaves the listener in place, so this step waits for another dismiss of
-		// TutorialIntro_02.
-		if (!ScreenMap.IsMapIdle)
+		// If the map is busy or another tutorial is up, the listeners stay subscribed, and the
+		// heartbeat shows this step once the map is idle and no tutorial is up.
+		if (!ScreenMap.IsMapIdle || TutorialManager.is_any_active())
 		{
 			return;
 		}
 		
 		TutorialBase.on_tutorial_dismiss_event -= on_tutorial_dismiss_listener;
+		TutorialManager.on_tutorial_heartbeat_event -= on_tutorial_heartbeat_listener;
 		
 		TutorialManager.show<TutorialIntro_03>();
 	}

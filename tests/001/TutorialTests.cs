@@ -92,7 +92,7 @@ public class TutorialTests
 			UiTests.back_to_map();
 			TutorialManager.show<TutorialIntro_00>();
 
-			// Steps 00 and 05 are dismissed while a screen is up over the map (the settings): the
+			// Steps 00, 02 and 05 are dismissed while a screen is up over the map (the settings): the
 			// next step comes up once the player is back on the map.
 			TutorialIntro_00 first = step<TutorialIntro_00>();
 			ScreenManager.show<ScreenSettings>();
@@ -101,7 +101,12 @@ public class TutorialTests
 			GameFixture.frames(90);
 			UiTests.back_to_map();
 			step<TutorialIntro_01>().on_animal_00_click();
-			step<TutorialIntro_02>().on_text_step_click();
+			TutorialIntro_02 second = step<TutorialIntro_02>();
+			ScreenManager.show<ScreenSettings>();
+			GameFixture.frames(60);
+			second.on_text_step_click();
+			GameFixture.frames(90);
+			UiTests.back_to_map();
 			step<TutorialIntro_03>();
 			quick_buy();
 			// The candy dropped far from the animal goes back to its socket; dropped on it, it is eaten.
