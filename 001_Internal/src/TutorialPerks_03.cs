@@ -56,13 +56,22 @@ public class TutorialPerks_03 : TutorialInteractionHighlight
     {
         if (tutorial is TutorialPerks_02)
         {
+            // The dismiss comes once, so a busy UI at that moment leaves the step to the
+            // heartbeat, which tries again every second.
+            TutorialManager.on_tutorial_heartbeat_event += new Action(TutorialPerks_03.on_tutorial_heartbeat_listener);
             TutorialPerks_03.unsubscribe_and_show();
         }
     }
 
+    private static void on_tutorial_heartbeat_listener()
+    {
+        TutorialPerks_03.unsubscribe_and_show();
+    }
+
     /// <summary>
-    /// Shown only after step 02 is dismissed; if the UI is busy at that moment the listener stays
-    /// attached until another tutorial dismissal.
+    /// Shown only after step 02 is dismissed; if the UI is busy at that moment (another tutorial
+    /// up counts as busy) the listeners stay attached, and the heartbeat shows this step once the
+    /// UI is idle.
     /// </summary>
     private static void unsubscribe_and_show()
     {
@@ -71,6 +80,7 @@ public class TutorialPerks_03 : TutorialInteractionHighlight
             return;
         }
         TutorialBase.on_tutorial_dismiss_event -= new Action<TutorialBase>(TutorialPerks_03.on_tutorial_dismiss_listener);
+        TutorialManager.on_tutorial_heartbeat_event -= new Action(TutorialPerks_03.on_tutorial_heartbeat_listener);
         TutorialManager.show<TutorialPerks_03>();
     }
 }

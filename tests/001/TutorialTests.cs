@@ -196,6 +196,41 @@ public class TutorialTests
 	}
 
 	/// <summary>
+	/// The perks steps on the perks screen: step 02 closed while the player has the game menu open;
+	/// the next step comes up once the menu is closed.
+	/// </summary>
+	[Fact]
+	public void the_perks_steps_go_on_after_a_step_closed_with_the_game_menu_open()
+	{
+		UiTests.back_to_map();
+		UiTests.tap_tutorials_away();
+		// (A player past the intro saves; a game that does not waits for its save, which keeps the UI
+		// busy.)
+		bool saving = Main.IsSavingEnabled;
+		Main.IsSavingEnabled = true;
+		try
+		{
+			TutorialManager.reset<TutorialPerks_04>(); TutorialManager.reset<TutorialPerks_03>(); TutorialManager.reset<TutorialPerks_02>();
+			ScreenManager.show<ScreenPerks>();
+			GameFixture.frames(60);
+			Assert.True(UiTests.frames_until_tapping_tutorials_away(() => { TutorialManager.show<TutorialPerks_02>(); return TutorialManager.get_active() is TutorialPerks_02 && TutorialManager.get_active().IsIdle; }, 300));
+			var menu = HUD.Bottom.GetComponentInChildren<WidgetGameMenu>(true);
+			HUD.Bottom.on_menu_click();
+			GameFixture.frames(40);
+			TutorialManager.get_active().on_text_step_click();
+			GameFixture.frames(40);
+			menu.on_dismiss_click();
+			Assert.True(GameFixture.frames_until(() => TutorialManager.get_active() is TutorialPerks_03 && TutorialManager.get_active().IsIdle, 300), "up: " + TutorialManager.get_active());
+		}
+		finally
+		{
+			UiTests.tap_tutorials_away();
+			UiTests.back_to_map();
+			Main.IsSavingEnabled = saving;
+		}
+	}
+
+	/// <summary>
 	/// The level-up screen (one instance, shown again for each level-up) closes each time it comes
 	/// up: a tap while it plays skips the play and the next tap closes it, also when an earlier
 	/// showing was skipped.
