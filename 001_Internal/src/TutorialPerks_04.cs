@@ -65,17 +65,28 @@ public class TutorialPerks_04 : TutorialInteractionHighlight
     {
         if (tutorial is TutorialPerks_03)
         {
+            // The dismiss comes once, so a busy UI at that moment leaves the step to the
+            // heartbeat, which tries again every second.
+            TutorialManager.on_tutorial_heartbeat_event += new Action(TutorialPerks_04.on_tutorial_heartbeat_listener);
             TutorialPerks_04.unsubscribe_and_show();
         }
     }
 
+    private static void on_tutorial_heartbeat_listener()
+    {
+        TutorialPerks_04.unsubscribe_and_show();
+    }
+
     private static void unsubscribe_and_show()
     {
+        // If the UI is busy (another tutorial up counts as busy), the listeners stay attached, and
+        // the heartbeat shows this step once the UI is idle.
         if (TutorialManager.is_ui_busy())
         {
             return;
         }
         TutorialBase.on_tutorial_dismiss_event -= new Action<TutorialBase>(TutorialPerks_04.on_tutorial_dismiss_listener);
+        TutorialManager.on_tutorial_heartbeat_event -= new Action(TutorialPerks_04.on_tutorial_heartbeat_listener);
         TutorialManager.show<TutorialPerks_04>();
     }
 }

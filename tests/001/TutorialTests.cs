@@ -196,8 +196,8 @@ public class TutorialTests
 	}
 
 	/// <summary>
-	/// The perks steps on the perks screen: step 02 closed while the player has the game menu open;
-	/// the next step comes up once the menu is closed.
+	/// The perks steps on the perks screen: steps 02 and 03 closed while the player has the game menu
+	/// open; the next step comes up once the menu is closed.
 	/// </summary>
 	[Fact]
 	public void the_perks_steps_go_on_after_a_step_closed_with_the_game_menu_open()
@@ -221,6 +221,12 @@ public class TutorialTests
 			GameFixture.frames(40);
 			menu.on_dismiss_click();
 			Assert.True(GameFixture.frames_until(() => TutorialManager.get_active() is TutorialPerks_03 && TutorialManager.get_active().IsIdle, 300), "up: " + TutorialManager.get_active());
+			HUD.Bottom.on_menu_click();
+			GameFixture.frames(40);
+			ScreenManager.get<ScreenPerks>().get_widget_perk(0, 0).on_show_info_click();
+			GameFixture.frames(40);
+			menu.on_dismiss_click();
+			Assert.True(GameFixture.frames_until(() => TutorialManager.get_active() is TutorialPerks_04, 300), "up: " + TutorialManager.get_active());
 		}
 		finally
 		{
