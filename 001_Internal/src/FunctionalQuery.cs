@@ -367,6 +367,13 @@ public class FunctionalQuery
                                                                                          Statistics.get_statistic(m_statistic_type);
         }
 
+        // Only bool function calls are carried out (FunctionalTestManager.exec_function_call), so a
+        // function-call query cannot be resolved here.
+        if (!string.IsNullOrEmpty(m_function_call))
+        {
+            return null;
+        }
+
         // If the data is not supplied, then we cannot resolve the value.
         if (data == null)
         {
@@ -455,6 +462,13 @@ public class FunctionalQuery
         }
 
         if (m_statistic_type != StatisticType.Invalid)
+        {
+            return null;
+        }
+
+        // Only bool function calls are carried out (FunctionalTestManager.exec_function_call), so a
+        // function-call query cannot be resolved here.
+        if (!string.IsNullOrEmpty(m_function_call))
         {
             return null;
         }
