@@ -16,8 +16,8 @@ public class FunctionalExpression
     public TestState TestState { get { return m_test_state; } }
 
     /// <summary>
-    /// The expression becomes Pending only when both queries are valid and of the same query type.
-    /// Otherwise it stays Invalid and exec does nothing.
+    /// The expression becomes Pending only when both queries are valid and of the same query type,
+    /// or both numbers (Int and Double). Otherwise it stays Invalid and exec does nothing.
     /// </summary>
     public FunctionalExpression(int functional_test_id, string raw_event, string lhs, string rhs, OperatorType operator_type)
     {
@@ -41,7 +41,7 @@ public class FunctionalExpression
             return;
         }
 
-        if (m_query_lhs.QueryType != m_query_rhs.QueryType)
+        if (m_query_lhs.QueryType != m_query_rhs.QueryType && !(m_query_lhs.IsNumber && m_query_rhs.IsNumber))
         {
             return;
         }

@@ -7,7 +7,8 @@ using UnityEngine;
 /// <summary>
 /// A single operand of a test expression. It resolves to exactly one of four kinds: a constant, a
 /// helper function call, an event data key (optionally drilling into a property), or a gameplay
-/// statistic. Its QueryType fixes which get_ accessor returns a value.
+/// statistic. Its QueryType fixes which get_ accessor returns a value (an Int one answers
+/// get_double too).
 /// </summary>
 public class FunctionalQuery
 {
@@ -95,7 +96,7 @@ public class FunctionalQuery
             return false;
         }
 
-        if (query_rhs.QueryType != this.QueryType)
+        if (query_rhs.QueryType != this.QueryType && !(IsNumber && query_rhs.IsNumber))
         {
             return false;
         }
@@ -105,7 +106,9 @@ public class FunctionalQuery
             return false;
         }
 
-        switch (this.QueryType)
+        // An Int query meets a Double one where an int value is compared with a whole constant
+        // (which parses as Double): the two are compared as doubles.
+        switch (query_rhs.QueryType != this.QueryType ? QueryType.Double : this.QueryType)
         {
             case QueryType.Bool:
                 return exec_bool(query_rhs, data, operator_type);
@@ -132,6 +135,11 @@ public class FunctionalQuery
     public QueryType QueryType
     {
         get { return m_query_type; }
+    }
+
+    public bool IsNumber
+    {
+        get { return m_query_type == QueryType.Int || m_query_type == QueryType.Double; }
     }
 
     public string RawQuery
@@ -343,6 +351,12 @@ public class FunctionalQuery
 
     public double? get_double(Dictionary<string, object> data = null)
     {
+        // An Int query answers as a double where it is compared with a Double one (see exec).
+        if (this.QueryType == QueryType.Int)
+        {
+            return get_int(data);
+        }
+
         if (this.QueryType != QueryType.Double)
         {
             return null;
@@ -410,7 +424,8 @@ public class FunctionalQuery
         }
 
         // A constant that parsed as an integer still becomes Double, because double.TryParse is
-        // tried first in parse_const_value. Int constants therefore never occur from that path.
+        // tried first in parse_const_value. Int constants therefore never occur from that path;
+        // an Int query and a whole constant are compared as doubles (see exec).
         if (m_is_const)
         {
             return m_const_int;

@@ -43,6 +43,7 @@ public class DebugTests
 			"2,on_functional_test_complete,functional_test[IsFailFirstExec] == true,,X",
 			"3,on_screen_show,is_active[ScreenMap] == true,,",
 			"4,on_functional_test_complete,get_ft_time[FunctionalTest] >= 0,,",
+			"5,on_functional_test_complete,functional_test[ID] == 99,,",
 			"6,on_no_such_event,is_active[ScreenMap] == true,,",
 			"7,on_screen_show,is_active[ScreenMap] == true,,",
 		});
@@ -51,15 +52,16 @@ public class DebugTests
 			Assert.True(FunctionalTestManager.IsActive);
 			Assert.True(FunctionalTestManager.IsCompiled);
 			// The import stops at the row naming an unknown event: rows 6 and 7 are not read.
-			Assert.Equal(new[] { 1, 2, 3, 4 }, FunctionalTestManager.get_tests(TestState.Pending).ConvertAll(t => t.ID));
+			Assert.Equal(new[] { 1, 2, 3, 4, 5 }, FunctionalTestManager.get_tests(TestState.Pending).ConvertAll(t => t.ID));
 
-			// A test completing anywhere raises the completion event that tests 1, 2 and 4 wait on; when
-			// they have run, the results file is written. Test 4's function call (only bool calls are
-			// carried out) cannot be resolved, so it stays pending.
+			// A test completing anywhere raises the completion event that tests 1, 2, 4 and 5 wait on;
+			// when they have run, the results file is written. Test 4's function call (only bool calls
+			// are carried out) cannot be resolved, so it stays pending; test 5 compares the completed
+			// test's int ID with a whole number.
 			var trigger = new FunctionalTest(99, "on_functional_test_complete", "1 == 1", "");
 			trigger.exec();
 			Assert.Equal(TestState.Passed, trigger.TestState);
-			Assert.Equal(new[] { "1,Passed", "2,Failed", "3,Pending", "4,Pending" }, File.ReadAllLines(results));
+			Assert.Equal(new[] { "1,Passed", "2,Failed", "3,Pending", "4,Pending", "5,Passed" }, File.ReadAllLines(results));
 		} finally {
 			FunctionalTestManager.stop();
 			File.Delete("/sdcard/ZooFunctionalTests.csv");
