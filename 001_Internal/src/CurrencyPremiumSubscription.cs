@@ -15,11 +15,11 @@ public static class CurrencyPremiumSubscription
 	private const int NUM_DAYS = 30;
 
 	/// <summary>
-	/// True only below level 5, so the offer is shown to low-level players.
+	/// True from level 5 up, so the offer waits until the player reaches the level requirement.
 	/// </summary>
 	public static bool IsAvailable
 	{
-		get { return PlayerManager.Level < LEVEL_REQUIREMENT; }
+		get { return PlayerManager.Level >= LEVEL_REQUIREMENT; }
 	}
 	public static double SecondsRemaining
 	{

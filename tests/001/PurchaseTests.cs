@@ -95,6 +95,21 @@ public class PurchaseTests
 		UiTests.back_to_map();
 	}
 
+	/// <summary>The premium subscription's offer, an interstitial of players from level 7 with no subscription running, waits only for its level (5).</summary>
+	[Fact]
+	public void the_subscription_offer_can_show_to_a_player_past_its_level()
+	{
+		UiTests.back_to_map();
+		if (!(ScreenManager.get_active() is ScreenMap)) HUD.Bottom.on_map_click();
+		EconomyTests.clear_tutorials();
+		try {
+			FeatureSetup.returning_player(7);
+			Assert.True(GameFixture.frames_until(() => new InternalInterstitialCurrencyPremiumSubscription().can_show(), 300), "the subscription offer cannot show");
+		} finally {
+			FeatureSetup.restore_player();
+		}
+	}
+
 	/// <summary>A finger's tap on the button through the UI camera and UICamera; answers whether its click reached the button.</summary>
 	static bool touch(UIButton button)
 	{
