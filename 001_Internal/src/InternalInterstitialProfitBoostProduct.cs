@@ -39,8 +39,8 @@ public class InternalInterstitialProfitBoostProduct : InternalInterstitialPopupB
 
 	#region Methods
 	/// <summary>
-	/// s_products is never filled here, so whatever get_product returns for a null list decides
-	/// whether this popup can ever show.
+	/// s_products is the vanilla premium set (with a discount coupon's product in it while one
+	/// runs), taken again on each lookup.
 	/// </summary>
 	private	static	ProductCurrencyPremium[]	s_products	= null;
 	private	static	ProductCurrencyPremium		s_product	= null;
@@ -49,6 +49,7 @@ public class InternalInterstitialProfitBoostProduct : InternalInterstitialPopupB
 	{
 		PriceTier	price_tier	= ProductManager.get_price_tier();
 
+		s_products	= ProductManager.get_products_iap_vanilla();
 		s_product	= ProductCurrencyPremium.get_product(s_products, price_tier);
 	}
 

@@ -85,6 +85,25 @@ public class AdTests
 		IronSourceDevicePlugin.TestNextAdFills = false;
 	}
 
+	/// <summary>The profit boost's product offer, an interstitial of players from level 7 with less than 30 minutes of boost left, finds its product for the player's price tier.</summary>
+	[Fact]
+	public void the_profit_boost_product_offer_finds_its_product()
+	{
+		const string BOOST_END = "ProfitBoostManager::ProfitMultiplierEffectEarthTimeEnd";
+		double end = SaveSystem.get_double(BOOST_END);
+		UiTests.back_to_map();
+		if (!(ScreenManager.get_active() is ScreenMap)) HUD.Bottom.on_map_click();
+		EconomyTests.clear_tutorials();
+		try {
+			FeatureSetup.returning_player(7);
+			SaveSystem.set_double(BOOST_END, Main.CurrentTime + 600);
+			Assert.True(GameFixture.frames_until(() => new InternalInterstitialProfitBoostProduct().can_show(), 300), "the profit boost product offer cannot show");
+		} finally {
+			SaveSystem.set_double(BOOST_END, end);
+			FeatureSetup.restore_player();
+		}
+	}
+
 	[Fact]
 	public void failed_free_candy_videos_start_the_cooldown_only_at_the_scene_threshold_of_failures()
 	{
