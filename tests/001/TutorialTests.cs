@@ -39,6 +39,8 @@ public class TutorialTests
 		GameFixture.frames(30);
 	}
 
+	/// <summary>The step is closed while the settings are up over the map; then the player goes back to the map.</summary>
+	static void dismiss_over_the_settings(Action dismiss) { ScreenManager.show<ScreenSettings>(); GameFixture.frames(60); dismiss(); GameFixture.frames(90); UiTests.back_to_map(); }
 	static void quick_buy() { HUD.Bottom.TransformWidgetQuickBuy.GetComponent<WidgetProductCandyQuickBuy>().on_purchase_click(); GameFixture.frames(10); }
 
 	static void close_level_up()
@@ -94,19 +96,9 @@ public class TutorialTests
 
 			// Steps 00, 02 and 05 are dismissed while a screen is up over the map (the settings): the
 			// next step comes up once the player is back on the map.
-			TutorialIntro_00 first = step<TutorialIntro_00>();
-			ScreenManager.show<ScreenSettings>();
-			GameFixture.frames(60);
-			first.on_text_step_click();
-			GameFixture.frames(90);
-			UiTests.back_to_map();
+			dismiss_over_the_settings(step<TutorialIntro_00>().on_text_step_click);
 			step<TutorialIntro_01>().on_animal_00_click();
-			TutorialIntro_02 second = step<TutorialIntro_02>();
-			ScreenManager.show<ScreenSettings>();
-			GameFixture.frames(60);
-			second.on_text_step_click();
-			GameFixture.frames(90);
-			UiTests.back_to_map();
+			dismiss_over_the_settings(step<TutorialIntro_02>().on_text_step_click);
 			step<TutorialIntro_03>();
 			quick_buy();
 			// The candy dropped far from the animal goes back to its socket; dropped on it, it is eaten.
