@@ -154,6 +154,8 @@ public class DebugTests
 		// (A dismissed step's object goes a second later; till then the game makes no other.)
 		GameFixture.frames_until(() => !TutorialManager.is_any_active(), 300);
 		GameFixture.frames(45);
+		// A popup that waited behind the steps is closed: the step shown over it would hold the bot.
+		UiTests.back_to_map();
 		ZooTests.clear_board();
 		TutorialManager.reset<TutorialIntro_03>();
 		TutorialManager.show<TutorialIntro_03>();
@@ -162,7 +164,8 @@ public class DebugTests
 		var touched = new List<string>();
 		try {
 			// (Stopped between two touches: a touch the bot leaves pressed holds every later bot back.)
-			Assert.True(bot_until(() => TutorialManager.is_complete<TutorialIntro_03>() && UICamera.DebugTouch == null, 900, touched));
+			Assert.True(bot_until(() => TutorialManager.is_complete<TutorialIntro_03>() && UICamera.DebugTouch == null, 900, touched),
+				"touched " + string.Join(", ", touched) + "; popup " + PopupManager.get_active() + ", screen " + ScreenManager.get_active());
 		} finally {
 			TutorialManager.skip_tutorial_chain<TutorialIntro_00>();
 			Main.IsSavingEnabled = saving;
